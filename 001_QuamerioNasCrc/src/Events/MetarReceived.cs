@@ -1,0 +1,9 @@
+using Quamerio.Nas.Common;
+using Quamerio.Nas.Crc.Serialization;
+
+namespace Quamerio.Nas.Crc.Events;
+
+/// <summary>
+/// Published as a global event, so every subscriber gets each report.
+/// </summary>
+public record MetarReceived(Metar Metar) : IGlobalEvent;

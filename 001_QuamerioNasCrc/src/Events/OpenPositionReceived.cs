@@ -1,0 +1,9 @@
+using Quamerio.Nas.Crc.Serialization;
+using Quamerio.Nas.Messaging.Entities;
+
+namespace Quamerio.Nas.Crc.Events;
+
+/// <summary>
+/// Wraps the received position object without changing it.
+/// </summary>
+public record OpenPositionReceived(OpenPositionDto OpenPosition) : IGlobalEvent;

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Quamerio.Nas.Crc.NasData;
+
+/// <summary>
+/// Refreshes the aircraft specs data file; Run is awaited as a single pass.
+/// </summary>
+public interface IAircraftSpecsUpdater
+{
+    Task Run();
+}

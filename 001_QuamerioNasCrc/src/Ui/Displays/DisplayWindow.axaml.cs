@@ -1,0 +1,263 @@
+using System;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Media.Immutable;
+using Avalonia.Platform;
+using Avalonia.Styling;
+using Avalonia.Xaml.Interactions.Core;
+using Avalonia.Xaml.Interactivity;
+using Serilog;
+using Quamerio.Nas.Common;
+using Quamerio.Nas.Crc.Ui.Dialogs;
+using Quamerio.Nas.Crc.Ui.Displays.Asdex;
+using Quamerio.Nas.Crc.Ui.Displays.Browser;
+using Quamerio.Nas.Crc.Ui.Displays.Eram;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
+using Quamerio.Nas.Crc.Ui.Displays.Stars;
+using Quamerio.Nas.Crc.Ui.Displays.TowerCab;
+using Quamerio.Nas.Crc.Ui.ViewModels;
+using Quamerio.Nas.Crc.Ui.ViewModels.Windows;
+using ILogger = Serilog.ILogger;
+
+namespace Quamerio.Nas.Crc.Ui.Displays;
+
+public partial class DisplayWindow : Window, IDialogOwner
+{
+    private static readonly IBrush TitleBarBrush = new ImmutableSolidColorBrush(0xFF141414);
+    private static readonly IBrush TabsBorderBrush = new ImmutableSolidColorBrush(0xFF333333);
+
+    private void InitializeComponent()
+    {
+        var nameScope = new NameScope();
+
+        MinWidth = 300;
+        MinHeight = 300;
+        WindowStartupLocation = WindowStartupLocation.Manual;
+        ExtendClientAreaToDecorationsHint = true;
+        ExtendClientAreaChromeHints = ExtendClientAreaChromeHints.NoChrome;
+        ExtendClientAreaTitleBarHeightHint = 0;
+        this.Bind(CanResizeProperty, new Binding("CanResize"));
+        Name = "DWindow";
+        nameScope.Register("DWindow", this);
+        this.Bind(TitleProperty, new Binding("Title"));
+        Width = 800;
+        Height = 450;
+
+        Resources.Add("thicknessConverter", CreateThicknessConverter());
+        Resources.Add("DisplayMenu", CreateDisplayMenu());
+
+        DataTemplates.Add(new FuncDataTemplate<EramDisplayViewModel>((_, _) => new EramDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<StarsDisplayViewModel>((_, _) => new StarsDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<TowerCabDisplayViewModel>((_, _) => new TowerCabDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<AsdexDisplayViewModel>((_, _) => new AsdexDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<SaabSaidDisplayViewModel>((_, _) => new SaabSaidDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<BrowserDisplayViewModel>((_, _) => new BrowserDisplayView()));
+
+        AddKeyBinding("CMD+S", "SaveCommand");
+        AddKeyBinding("CMD+SHIFT+S", "SaveAsCommand");
+        AddKeyBinding("CMD+SHIFT+P", "OpenProfileCommand");
+        AddKeyBinding("CMD+F12", "ToggleTitleBarCommand");
+        AddKeyBinding("CMD+SHIFT+F12", "ToggleBorderCommand");
+        AddKeyBinding("SHIFT+F12", "ToggleTabsCommand");
+        AddKeyBinding("ALT+F12", "ToggleTopMostCommand");
+        AddKeyBinding("SHIFT+ALT+F12", "ToggleFullScreenCommand");
+        AddKeyBinding("CMD+G", "ShowGeneralSettingsCommand");
+        AddKeyBinding("CMD+P", "ShowDisplaySettingsCommand");
+        AddKeyBinding("CMD+D", "DuplicateDisplayCommand");
+        AddKeyBinding("CMD+B", "ShowBookmarksCommand");
+        AddKeyBinding("CMD+ENTER", "ToggleMaximizedCommand");
+        AddKeyBinding("CMD+T", "NewTabCommand");
+        AddKeyBinding("CMD+N", "NewDisplayCommand");
+        AddKeyBinding("CMD+ALT+N", "NewWindowCommand");
+        AddKeyBinding("CMD+M", "ShowMessagesCommand");
+        AddKeyBinding("CMD+SHIFT+M", "ShowMapsCommand");
+        AddKeyBinding("CMD+L", "ShowListsCommand");
+        AddKeyBinding("CMD+I", "ShowInfoCommand");
+        AddKeyBinding("CMD+OemQuestion", "ShowKeyboardShortcutsCommand");
+        AddKeyBinding("TAB", "NextDisplayCommand");
+        AddKeyBinding("ALT+TAB", "NextTabCommand");
+        AddKeyBinding("ALT+SHIFT+TAB", "PreviousTabCommand");
+        AddKeyBinding("CMD+W", "CloseTabCommand");
+        AddKeyBinding("CMD+SHIFT+PAGEUP", "MoveTabLeftCommand");
+        AddKeyBinding("CMD+SHIFT+PAGEDOWN", "MoveTabRightCommand");
+        var closeWindowKeyBinding = AddKeyBinding("ALT+F4", "CloseWindowCommand");
+        closeWindowKeyBinding.Bind(KeyBinding.CommandParameterProperty, new Binding { Source = this });
+        AddKeyBinding("CMD+F", "FindCommand");
+
+        var border = new Border { BorderBrush = TitleBarBrush };
+        Content = border;
+        border.Bind(Border.BorderThicknessProperty, new Binding("ShowBorder")
+        {
+            Converter = Resources["thicknessConverter"] as IValueConverter
+        });
+
+        var rootGrid = new Grid
+        {
+            Background = new ImmutableSolidColorBrush(0xFF000000),
+            RowDefinitions = new RowDefinitions("Auto,*")
+        };
+        border.Child = rootGrid;
+
+        var titleBar = new Grid { Height = 24, Background = TitleBarBrush };
+        Grid.SetRow(titleBar, 0);
+        titleBar.Bind(IsVisibleProperty, new Binding("ShowTitleBar"));
+        titleBar.PointerPressed += InputElement_OnPointerPressed;
+        titleBar.PointerReleased += InputElement_OnPointerReleased;
+        titleBar.PointerMoved += InputElement_OnPointerMoved;
+        rootGrid.Children.Add(titleBar);
+
+        var leftPanel = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            HorizontalAlignment = HorizontalAlignment.Left
+        };
+        titleBar.Children.Add(leftPanel);
+
+        var menuButton = new Button
+        {
+            Width = 28,
+            FontSize = 12,
+            Focusable = false,
+            ContextMenu = Resources["DisplayMenu"] as ContextMenu,
+            Theme = FindTheme("MenuButtonStyle")
+        };
+        ToolTip.SetTip(menuButton, "Menu");
+        menuButton.Click += MenuButton_Click;
+        leftPanel.Children.Add(menuButton);
+
+        var titleText = new TextBlock
+        {
+            Name = "TitleText",
+            Margin = new Thickness(6, 0, 0, 0),
+            VerticalAlignment = VerticalAlignment.Center,
+            Foreground = new ImmutableSolidColorBrush(0xFFFFFFFF)
+        };
+        nameScope.Register("TitleText", titleText);
+        titleText.Bind(TextBlock.TextProperty, new Binding("Title"));
+        leftPanel.Children.Add(titleText);
+
+        var rightPanel = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            HorizontalAlignment = HorizontalAlignment.Right
+        };
+        titleBar.Children.Add(rightPanel);
+
+        rightPanel.Children.Add(CreateCaptionButton("Minimize", "MinimizeButtonStyle", Handle_Minimize));
+
+        var restoreButton = CreateCaptionButton("Restore", "RestoreButtonStyle", Handle_Restore);
+        restoreButton.Name = "RestoreButton";
+        nameScope.Register("RestoreButton", restoreButton);
+        AddWindowStateTrigger(restoreButton, "Maximized", "True");
+        AddWindowStateTrigger(restoreButton, "FullScreen", "True");
+        AddWindowStateTrigger(restoreButton, "Normal", "False");
+        rightPanel.Children.Add(restoreButton);
+
+        var maximizeButton = CreateCaptionButton("Maximize", "MaximizeButtonStyle", Handle_Maximize);
+        maximizeButton.Name = "MaximizeButton";
+        nameScope.Register("MaximizeButton", maximizeButton);
+        AddWindowStateTrigger(maximizeButton, "Maximized", "False");
+        AddWindowStateTrigger(maximizeButton, "FullScreen", "False");
+        AddWindowStateTrigger(maximizeButton, "Normal", "True");
+        rightPanel.Children.Add(maximizeButton);
+
+        rightPanel.Children.Add(CreateCaptionButton("Close", "CloseButtonStyle", Handle_Close));
+
+        var contentGrid = new Grid { RowDefinitions = new RowDefinitions("Auto,*") };
+        Grid.SetRow(contentGrid, 1);
+        rootGrid.Children.Add(contentGrid);
+
+        var tabs = new ItemsControl
+        {
+            Name = "Tabs",
+            BorderBrush = TabsBorderBrush,
+            BorderThickness = new Thickness(0, 0, 0, 1),
+            ItemsPanel = new FuncTemplate<Panel?>(() => new StackPanel { Orientation = Orientation.Horizontal }),
+            ItemTemplate = CreateTabTemplate()
+        };
+        nameScope.Register("Tabs", tabs);
+        Grid.SetRow(tabs, 0);
+        tabs.Bind(ItemsControl.ItemsSourceProperty, new Binding("Displays"));
+        tabs.Bind(IsVisibleProperty, new Binding("!HideTabs"));
+        contentGrid.Children.Add(tabs);
+
+        var displays = new ItemsControl
+        {
+            Name = "Displays",
+            ItemsPanel = new FuncTemplate<Panel?>(() => new Grid())
+        };
+        nameScope.Register("Displays", displays);
+        Grid.SetRow(displays, 1);
+        displays.Bind(ItemsControl.ItemsSourceProperty, new Binding("Displays"));
+        contentGrid.Children.Add(displays);
+
+        NameScope.SetNameScope(this, nameScope);
+        nameScope.Complete();
+    }
+
+    private KeyBinding AddKeyBinding(string gesture, string commandPath)
+    {
+        // KeyGesture.Parse throws on a gesture string it cannot read, so a bad literal fails while
+        // the window is being built.
+        var keyBinding = new KeyBinding { Gesture = KeyGesture.Parse(gesture) };
+        keyBinding.Bind(KeyBinding.CommandProperty, new Binding(commandPath));
+        KeyBindings.Add(keyBinding);
+        return keyBinding;
+    }
+
+    private Button CreateCaptionButton(string tip, string themeKey, EventHandler<RoutedEventArgs> onClick)
+    {
+        var button = new Button
+        {
+            Width = 36,
+            FontSize = 8,
+            Focusable = false,
+            Theme = FindTheme(themeKey)
+        };
+        ToolTip.SetTip(button, tip);
+        button.Click += onClick;
+        return button;
+    }
+
+    /// <summary>
+    /// Returns null when the key is missing or the resource is not a ControlTheme, and the button
+    /// then keeps its default theme.
+    /// </summary>
+    private ControlTheme? FindTheme(string key)
+    {
+        return this.FindResource(key) as ControlTheme;
+    }
+
+    /// <summary>
+    /// Each call adds one state-to-visibility rule. Restore and Maximize get opposite values for
+    /// the same three states, so exactly one of them shows; a state with no trigger keeps whatever
+    /// visibility the last trigger set.
+    /// </summary>
+    private static void AddWindowStateTrigger(Button button, string windowState, string isVisible)
+    {
+        var trigger = new DataTriggerBehavior { Value = windowState };
+        trigger.Bind(DataTriggerBehavior.BindingProperty, new Binding(nameof(WindowState))
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
+            {
+                AncestorType = typeof(Window),
+                Tree = TreeType.Visual
+            }
+        });
+
+        // The window state reaches the trigger as text, so Value and IsVisible are strings;
+        // ChangePropertyAction converts "True"/"False" to bool when it sets the property.
+        var action = new ChangePropertyAction { PropertyName = "IsVisible", Value = isVisible };
+        action.Bind(ChangePropertyAction.TargetObjectProperty, new Binding { Source = button });
+        trigger.Actions.Add(action);
+
+        Interaction.GetBehaviors(button).Add(trigger);
+    }
+}

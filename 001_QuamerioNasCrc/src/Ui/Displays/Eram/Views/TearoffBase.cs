@@ -1,0 +1,13 @@
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
+
+namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
+
+/// <summary>
+/// Base for items torn off the toolbar; a null Location means no placement has been set yet.
+/// </summary>
+public abstract class TearoffBase
+{
+    public string Id { get; init; }
+
+    public AnchoredLocation? Location { get; set; }
+}

@@ -1,0 +1,18 @@
+using Ninject;
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Menus;
+using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
+
+namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
+
+/// <summary>
+/// Creates toolbar menus; the generic form accepts any MenuBase subtype.
+/// </summary>
+public interface IMenuFactory
+{
+    T CreateMenu<T>() where T : MenuBase;
+
+    /// <summary>
+    /// Has its own method, separate from the generic CreateMenu.
+    /// </summary>
+    AltitudeLimitsMenu CreateAltitudeLimitsMenu();
+}

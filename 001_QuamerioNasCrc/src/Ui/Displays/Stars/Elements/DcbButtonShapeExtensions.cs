@@ -1,0 +1,26 @@
+using System.Drawing;
+
+namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements;
+
+/// <summary>
+/// Maps a button shape to its pixel size, which depends on the panel's orientation.
+/// </summary>
+public static class DcbButtonShapeExtensions
+{
+    /// <summary>
+    /// Horizontal is the result of DcbLocation.IsHorizontal for the panel's current location. Only
+    /// the Weather shape uses it.
+    /// </summary>
+    public static Size Size(this DcbButtonShape shape, bool horizontal)
+    {
+        // FullHeight is exactly two HalfHeight cells stacked (40 + 40 = 80 high, both 76 wide). A
+        // value with no arm throws instead of returning an empty size.
+        return shape switch
+        {
+            DcbButtonShape.HalfHeight => new Size(76, 40),
+            DcbButtonShape.FullHeight => new Size(76, 80),
+            DcbButtonShape.Weather => new Size(horizontal ? 49 : 76, horizontal ? 80 : 50),
+            _ => throw new ApplicationException($"Unsupported {nameof(DcbButtonShape)} value: {shape}")
+        };
+    }
+}

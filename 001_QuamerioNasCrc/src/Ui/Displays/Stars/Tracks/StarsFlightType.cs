@@ -1,0 +1,12 @@
+namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
+
+/// <summary>
+/// There is no zero member, so default(StarsFlightType) has no name.
+/// </summary>
+[Flags]
+public enum StarsFlightType
+{
+    Departure = 1 << 0,
+    Arrival = 1 << 1,
+    Overflight = 1 << 2,
+}

@@ -1,0 +1,23 @@
+namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Elements;
+
+public enum ImageDownloadStatus
+{
+    CheckingForUpdate,
+    UpdateAvailable,
+    CurrentVersion,
+    Downloading,
+    Unfinished
+}
+
+public static class ImageDownloadStatusExtensions
+{
+    /// <summary>
+    /// True once no check or download is in progress, including unfinished.
+    /// </summary>
+    public static bool IsFinal(this ImageDownloadStatus status) => status switch
+    {
+        ImageDownloadStatus.CheckingForUpdate => false,
+        ImageDownloadStatus.Downloading => false,
+        _ => true
+    };
+}

@@ -1,0 +1,36 @@
+using Quamerio.Nas.Data.VideoMaps;
+
+namespace Quamerio.Nas.Crc.Ui.Extensions;
+
+public static class LineStyleExtensions
+{
+    /// <summary>
+    /// 16-bit stipple mask, one bit per pattern step; Solid and any unlisted style map to all bits
+    /// set, which draws a continuous line.
+    /// </summary>
+    public static ushort GetStipplePattern(this LineStyle lse)
+    {
+        return lse switch
+        {
+            LineStyle.Dotted => 0xFF,
+            LineStyle.Dashed => 0xF0F,
+            LineStyle.DotDash => 0xFE38,
+            _ => 0xFFFF
+        };
+    }
+
+    /// <summary>
+    /// Repeat count for each pattern bit; the patterned styles are stretched by 2, the rest stay at
+    /// 1.
+    /// </summary>
+    public static int GetStippleFactor(this LineStyle lse)
+    {
+        return lse switch
+        {
+            LineStyle.Dotted => 2,
+            LineStyle.Dashed => 2,
+            LineStyle.DotDash => 2,
+            _ => 1
+        };
+    }
+}

@@ -1,0 +1,19 @@
+namespace Quamerio.Nas.Crc.Ui.Hardware;
+
+internal static class KsdSpecialKeyExtensions
+{
+    /// <summary>
+    /// Button indexes start at 0 while key values start at 1, so index 0 gives value 1.
+    /// </summary>
+    public static KsdSpecialKey ToKsdSpecialKey(this int buttonIndex)
+    {
+        try
+        {
+            return (KsdSpecialKey)(buttonIndex + 1);
+        }
+        catch
+        {
+            return KsdSpecialKey.NoOp;
+        }
+    }
+}

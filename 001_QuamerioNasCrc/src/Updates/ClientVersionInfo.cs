@@ -1,0 +1,5 @@
+using System;
+
+namespace Quamerio.Nas.Crc.Updates;
+
+public record ClientVersionInfo(Version Version, string UpdaterUrl);
