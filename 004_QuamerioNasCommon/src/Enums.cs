@@ -263,6 +263,11 @@ namespace Quamerio.Nas.Common
         /// Yellow
         /// </summary>
         Yellow = 3,
+
+        Blue = 4,
+        Red = 5,
+        Olive = 6,
+        Any = 7,
     }
 
     /// <summary>

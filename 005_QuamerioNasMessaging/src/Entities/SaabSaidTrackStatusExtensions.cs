@@ -1,7 +1,4 @@
 using MessagePack;
-using Quamerio.Nas.Data.Aircraft;
-using Quamerio.Nas.Data.PropertySerializers.Messagepack;
-using Quamerio.Nas.Data.Routing.Fpl;
 
 namespace Quamerio.Nas.Messaging.Entities
 {

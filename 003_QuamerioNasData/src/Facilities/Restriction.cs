@@ -1,0 +1,9 @@
+namespace Quamerio.Nas.Data.Facilities;
+
+/// <summary>
+/// An ARTCC restriction entry; the client reads none of its fields.
+/// </summary>
+public class Restriction
+{
+    public string? Id { get; set; }
+}

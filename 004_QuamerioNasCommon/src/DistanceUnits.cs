@@ -1,0 +1,8 @@
+namespace Quamerio.Nas.Common;
+
+public enum DistanceUnits
+{
+    NauticalMile,
+    StatuteMile,
+    Feet
+}
