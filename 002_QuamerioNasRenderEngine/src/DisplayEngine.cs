@@ -12,7 +12,6 @@ using Quamerio.Nas.Render.Engine.Models;
 using Quamerio.Nas.Render.Engine.Models.Shaders;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
-using Quamerio.Nas.Render.Engine.Renderable.Textures;
 using Quamerio.Nas.Render.Engine.Utils;
 using Quamerio.Nas.Render.Engine.Views;
 
@@ -218,7 +217,7 @@ public class DisplayEngine : Deconstructable
     public LineStrip ConstructLineStrip(List<PointF> points, double zIndex, double thickness = 1, LineStyle style = LineStyle.Solid, Color color = default, bool renderToMainScreen = false)
     {
         var buffer = points.Select(p => p.PointToVector()).ToList();
-        var viewType = renderToMainScreen ? ViewType.ScreenCopy : ViewType.Screen;
+        var viewType = renderToMainScreen ? ViewType.MainScreen : ViewType.Screen;
         return ConstructLineStrip(buffer, zIndex, viewType, thickness, style, color);
     }
 
@@ -385,7 +384,7 @@ public class DisplayEngine : Deconstructable
     /// <param name="renderToMainScreen">Whether to render this quad to the main screen.</param>
     public void RenderQuad(RectangleF rectangle, double zIndex, Color fillColor = default, Color borderColor = default, int borderThickness = 0, double rotation = 0, bool renderToMainScreen = false)
     {
-        var viewType = renderToMainScreen ? ViewType.ScreenCopy : ViewType.Screen;
+        var viewType = renderToMainScreen ? ViewType.MainScreen : ViewType.Screen;
         var element = new Quad(rectangle, zIndex, viewType, fillColor, borderColor, borderThickness, rotation);
         this.Render(element);
     }
@@ -457,7 +456,7 @@ public class DisplayEngine : Deconstructable
     /// <inheritdoc cref="RenderLine(GeoPoint, GeoPoint, double, Color, double, LineStyle, RectangleF?)"/>
     public void RenderLine(PointF point1, PointF point2, double zIndex, Color color, double thickness = 1, LineStyle style = LineStyle.Solid, bool renderToMainScreen = false, RectangleF? mask = null)
     {
-        var viewType = renderToMainScreen ? ViewType.ScreenCopy : ViewType.Screen;
+        var viewType = renderToMainScreen ? ViewType.MainScreen : ViewType.Screen;
         var element = new Line(point1.PointToVector(), point2.PointToVector(), zIndex, viewType, color, thickness, style, mask);
 
         this.Render(element);
@@ -647,7 +646,7 @@ public class DisplayEngine : Deconstructable
 
         // The angle is negated because headings run clockwise while CreateRotationZ turns
         // counterclockwise.
-        var rotMatrix = Matrix4x4.CreateRotationZ(-(float)(rotation + worldRotation).DegreesToRadians());
+        var rotMatrix = Matrix4x4.CreateRotationZ(-(float)GeoCalc.DegreesToRadians(rotation + worldRotation));
         var transMatrix = Matrix4x4.CreateTranslation(new Vector3(geoPoint.Offset(WorldOffset).GeoPointToVector(), 0));
         // X is divided by LongitudeScaleFactor to undo the world view's longitude compression. For
         // example, with a factor of 0.5 and a scaleFactor of 1, X is scaled by 2 while Y and Z
@@ -686,7 +685,7 @@ public class DisplayEngine : Deconstructable
     public void Render(RenderableElement element, Vector2 translation, double scale = 1, double rotation = 0, IRenderOptions? options = null)
     {
         var scaleMatrix = Matrix4x4.CreateScale((float)scale);
-        var rotMatrix = Matrix4x4.CreateRotationZ((float)rotation.DegreesToRadians());
+        var rotMatrix = Matrix4x4.CreateRotationZ((float)GeoCalc.DegreesToRadians(rotation));
         var transMatrix = Matrix4x4.CreateTranslation(translation.X, translation.Y, 0);
 
         //Order matters below. First create our scale, rotate, and translate matrices and multiply them together in that order.
@@ -776,7 +775,7 @@ public class DisplayEngine : Deconstructable
     }
 
     /// <summary>
-    /// Sets the main screen size and offset to use for the <see cref="ViewType.ScreenCopy"/> view type.
+    /// Sets the main screen size and offset to use for the <see cref="ViewType.MainScreen"/> view type.
     /// </summary>
     /// <param name="size">The size of the main screen, in pixels.</param>
     /// <param name="offset">The offset of the main screen.</param>
@@ -845,7 +844,7 @@ public class DisplayEngine : Deconstructable
         var origin = PointToGeoPoint(point);
         // A single longitude scaling is taken at the cursor's geo point. It is used for the
         // bearing, the distance and the offset, so all three are computed the same way.
-        var scaling = origin.LongitudeScalingFactor();
+        var scaling = GeoCalc.LongitudeScalingFactor(origin);
         var degrees = origin.BearingTo(settings.Center, scaling);
 
         // 2) A percent change in zoom

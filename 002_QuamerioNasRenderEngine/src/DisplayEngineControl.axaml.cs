@@ -7,7 +7,6 @@ using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Markup.Xaml;
 using Avalonia.Threading;
-using OpenTK.Mathematics;
 using OpenTK.Windowing.Common;
 
 namespace Quamerio.Nas.Render.Engine;

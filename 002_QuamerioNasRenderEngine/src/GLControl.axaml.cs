@@ -6,7 +6,6 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Platform;
-using OpenTK.Mathematics;
 using OpenTK.Windowing.Common;
 using OpenTKAvalonia;
 using Point = System.Drawing.Point;

@@ -10,7 +10,7 @@ public static class GeoCalc
     public const double NAUTICAL_MILES_PER_DEGREE = 60.0;
     private const double EARTH_RADIUS_NM = 3440.065;
 
-    public static double DegreesToRadians(double degrees) => degrees * Math.PI / 180.0;
+    public static double DegreesToRadians(this double degrees) => degrees * Math.PI / 180.0;
 
     public static double RadiansToDegrees(double radians) => radians * 180.0 / Math.PI;
 
@@ -34,7 +34,7 @@ public static class GeoCalc
     /// <summary>
     /// The factor that turns a longitude difference at this point into the same scale as latitude.
     /// </summary>
-    public static double LongitudeScalingFactor(GeoPoint point) => Math.Cos(DegreesToRadians(point.Lat));
+    public static double LongitudeScalingFactor(this GeoPoint point) => Math.Cos(DegreesToRadians(point.Lat));
 
     public static double CartesianDistance(GeoPoint a, GeoPoint b) => CartesianDistance(a, b, 1.0);
 

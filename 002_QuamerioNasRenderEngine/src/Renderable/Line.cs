@@ -32,7 +32,7 @@ namespace Quamerio.Nas.Render.Engine.Renderable
                   Color color,
                   double thickness,
                   LineStyle style,
-                  RectangleF? mask) : base(zIndex, viewType)
+                  RectangleF? mask = null) : base(zIndex, viewType)
     {
       Point1 = point1;
       Point2 = point2;

@@ -109,12 +109,12 @@ namespace Quamerio.Nas.Render.Engine.Utils
       return points;
     }
 
-    internal static Vector2 PointToVector(PointF point)
+    internal static Vector2 PointToVector(this PointF point)
     {
       return new(point.X, point.Y);
     }
 
-    internal static Vector2 GeoPointToVector(GeoPoint geoPoint)
+    internal static Vector2 GeoPointToVector(this GeoPoint geoPoint)
     {
       // Longitude is used as X and latitude as Y, matching the vertex layout that LineStrip
       // converts back with new(pt.Y, pt.X).

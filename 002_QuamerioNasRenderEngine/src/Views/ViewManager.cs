@@ -210,7 +210,7 @@ internal class ViewManager
   private void RebuildWorldModelMatrix()
   {
     var transform = Matrix4x4.CreateTranslation(-((float)Center.Lon - WorldOffset.X), -((float)Center.Lat - WorldOffset.Y), 0.0f);
-    var rotate = Matrix4x4.CreateRotationZ((float)Rotation.DegreesToRadians());
+    var rotate = Matrix4x4.CreateRotationZ((float)GeoCalc.DegreesToRadians(Rotation));
     var scale = Matrix4x4.CreateScale((float)LongitudeScaleFactor, 1.0f, 1.0f);
     // With System.Numerics row vectors this applies the translation, then the longitude stretch,
     // then the rotation.

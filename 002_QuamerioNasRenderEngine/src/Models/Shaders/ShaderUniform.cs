@@ -94,4 +94,14 @@ public enum ShaderUniform
     /// Uniform for passing a contrast color into a shader.
     /// </summary>
     ContrastColor,
+
+    /// <summary>
+    /// Uniform for the phase, in pixels, of the diagonal stripes of the SaabSaid temporary area shader.
+    /// </summary>
+    LeadingEdge,
+
+    /// <summary>
+    /// Uniform for the rotation, in degrees, of the cross hatching of the ASDE-X temporary area shader.
+    /// </summary>
+    Cross3Rotation,
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
-using Quamerio.Nas.Data.Definitions.Colors;
 using Quamerio.Nas.Render.Engine.Models;
 using Quamerio.Nas.Render.Engine.Models.Shaders;
 
@@ -16,7 +15,7 @@ internal class Text(
     FontType fontType,
     int fontSize,
     bool renderToMainScreen = false)
-    : RenderableElement(zIndex, renderToMainScreen ? Views.ViewType.Normal : Views.ViewType.System)
+    : RenderableElement(zIndex, renderToMainScreen ? Views.ViewType.MainScreen : Views.ViewType.Screen)
 {
     /// <summary>
     /// The single text blocks/lines to render.

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Quamerio.Nas.Render.Engine.Renderable.Text;
 
-public class TextFragment(string text, Color color, Color backgroundColor = default,
+public class TextFragment(string text, Color color = default, Color backgroundColor = default,
     Color? underlineColor = default, bool underlined = false, bool addNewLineToEnd = false)
 {
     public string Text { get; set; } = text;
@@ -25,6 +25,10 @@ public class TextBlock(List<TextFragment> fragments, int lineSpacing = 0)
     public TextBlock(int lineSpacing = 0) : this([], lineSpacing)
     {
         
+    }
+
+    public TextBlock(TextFragment fragment) : this([fragment])
+    {
     }
     
     public List<TextFragment> Fragments { get; } = fragments;

@@ -1,0 +1,24 @@
+#shader vertex
+#version 330 core
+layout(location = 0) in vec2 aPosition;
+uniform mat4 projection;
+uniform mat4 model;
+void main()
+{
+    gl_Position = projection * model * vec4(aPosition, 0.0, 1.0);
+}
+
+#shader fragment
+#version 330 core
+uniform vec4 color;
+uniform vec4 borderColor;
+uniform vec2 center;
+uniform float radius;
+out vec4 fragColor;
+void main()
+{
+    float d = distance(gl_FragCoord.xy, center);
+    if (d > radius)
+        discard;
+    fragColor = d > radius - 1.0 && borderColor.a > 0.0 ? borderColor : color;
+}

@@ -1,0 +1,23 @@
+#shader vertex
+#version 330 core
+layout(location = 0) in vec2 aPosition;
+uniform mat4 projection;
+uniform mat4 model;
+void main()
+{
+    gl_Position = projection * model * vec4(aPosition, 0.0, 1.0);
+}
+
+#shader fragment
+#version 330 core
+uniform vec4 color;
+uniform vec2 center;
+uniform float innerRadius;
+uniform float outerRadius;
+out vec4 fragColor;
+void main()
+{
+    // Clear inside innerRadius, fading to the full color at outerRadius and beyond.
+    float t = smoothstep(innerRadius, outerRadius, distance(gl_FragCoord.xy, center));
+    fragColor = vec4(color.rgb, color.a * t);
+}
