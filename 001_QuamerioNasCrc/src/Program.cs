@@ -6,8 +6,12 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
-using AdonisUI.Controls;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+using AvaloniaExtensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Ninject;
@@ -18,30 +22,40 @@ using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
+using Quamerio.Nas.Crc.Ui.Controls;
 using Quamerio.Nas.Crc.Ui.Startup;
+using Quamerio.Nas.Crc.Ui.ViewModels;
 using Quamerio.Nas.Crc.Updates;
 using Quamerio.Nas.Crc.Voice;
-using MessageBox = AdonisUI.Controls.MessageBox;
-using MessageBoxButton = AdonisUI.Controls.MessageBoxButton;
-using MessageBoxImage = AdonisUI.Controls.MessageBoxImage;
 
 namespace Quamerio.Nas.Crc;
 
-public partial class App
+public partial class App : Application
 {
     private StandardKernel mContainer;
     private static Mutex sSingleInstanceMutex;
 
-    protected override async void OnStartup(StartupEventArgs e)
+    public override void Initialize()
     {
-        base.OnStartup(e);
+        AvaloniaXamlLoader.Load(this);
+    }
+
+    public override async void OnFrameworkInitializationCompleted()
+    {
+        base.OnFrameworkInitializationCompleted();
+
+        // Closing the startup window must not end the program; the session manager ends it.
+        var desktop = (IClassicDesktopStyleApplicationLifetime)ApplicationLifetime!;
+        desktop.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+        desktop.Exit += OnExit;
+        var args = desktop.Args ?? [];
 
         var exePath = Environment.ProcessPath;
 
         if (exePath == null)
         {
             ShowError("Process path returned null.");
-            Shutdown();
+            this.Shutdown();
             return;
         }
 
@@ -50,7 +64,7 @@ public partial class App
         if (installPath == null)
         {
             ShowError("Install path returned null.");
-            Shutdown();
+            this.Shutdown();
             return;
         }
 
@@ -72,7 +86,7 @@ public partial class App
 
         mContainer = new StandardKernel(new Bindings());
 
-        SetupLogging(e.Args.Contains("--debug", StringComparer.InvariantCultureIgnoreCase));
+        SetupLogging(args.Contains("--debug", StringComparer.InvariantCultureIgnoreCase));
 
         var fileVersion = GetType().Assembly.GetCustomAttribute<AssemblyProductAttribute>();
         var version = GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>();
@@ -95,7 +109,7 @@ public partial class App
         startupWindow.Show();
 
         string profile = null;
-        var profileArg = e.Args.FirstOrDefault(a => a.StartsWith("--profile="));
+        var profileArg = args.FirstOrDefault(a => a.StartsWith("--profile="));
 
         if (profileArg != null)
         {
@@ -115,13 +129,22 @@ public partial class App
             }
 
             Log.Information("App is already running, shutting down");
-            Shutdown();
+            this.Shutdown();
             return;
+        }
+
+        var nasServerUrl = args.FirstOrDefault(a => a.StartsWith("--nasServerUrl="));
+
+        if (nasServerUrl != null)
+        {
+            var url = nasServerUrl.Split("=")[1];
+            mContainer.Get<IClientUpdater>().OverrideServerUrl(url);
+            mContainer.Get<INasConfigurationProvider>().OverrideServerUrl(url);
         }
 
         if (await CheckForClientUpdates())
         {
-            Shutdown();
+            this.Shutdown();
             return;
         }
 
@@ -198,7 +221,7 @@ public partial class App
         mContainer.Get<DiscordRpc>();
         mContainer.Get<IPttManager>();
 
-        var voiceServerUrl = e.Args.FirstOrDefault(a => a.StartsWith("--voiceServerUrl="));
+        var voiceServerUrl = args.FirstOrDefault(a => a.StartsWith("--voiceServerUrl="));
 
         if (voiceServerUrl != null)
         {
@@ -317,11 +340,9 @@ public partial class App
         }
     }
 
-    protected override void OnExit(ExitEventArgs e)
+    private void OnExit(object? sender, ControlledApplicationLifetimeExitEventArgs e)
     {
         mContainer?.Dispose();
-
-        base.OnExit(e);
     }
 
     private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
@@ -336,9 +357,27 @@ public partial class App
         ShowError(ex.Message);
     }
 
+    /// <summary>
+    /// Blocks until the box is closed, running the UI loop meanwhile.
+    /// </summary>
     private static void ShowError(string error)
     {
-        MessageBox.Show("An error has occurred. Please refer to the log file for details. The error is: " + error, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Invoke(() => ShowError(error));
+            return;
+        }
+
+        var box = new CrcMessageBox(new CrcMessageBoxViewModel
+        {
+            Type = CrcMessageBoxType.Error,
+            Caption = "Error",
+            Message = "An error has occurred. Please refer to the log file for details. The error is: " + error
+        });
+        using var cancellationSource = new CancellationTokenSource();
+        box.Closed += (_, _) => cancellationSource.Cancel();
+        box.Show();
+        Dispatcher.UIThread.MainLoop(cancellationSource.Token);
     }
 
     private void HandleError(Exception ex, string context, bool fatal)
@@ -349,7 +388,7 @@ public partial class App
 
         if (fatal)
         {
-            Shutdown();
+            this.Shutdown();
         }
     }
 }

@@ -3,6 +3,8 @@ using Avalonia;
 using Avalonia.Logging;
 using Avalonia.ReactiveUI;
 using Avalonia.WebView.Desktop;
+using Quamerio.Nas.Crc;
+using Velopack;
 
 namespace AvaloniaApp;
 
@@ -16,8 +18,11 @@ internal sealed class Program
     // SynchronizationContext-reliant code before AppMain is called: things aren't initialized
     // yet and stuff might break.
     [STAThread]
-    public static void Main(string[] args) => BuildAvaloniaApp()
-        .StartWithClassicDesktopLifetime(args);
+    public static void Main(string[] args)
+    {
+        VelopackApp.Build().Run();
+        BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
+    }
 
     // Avalonia configuration, don't remove; also used by visual designer.
     public static AppBuilder BuildAvaloniaApp()
@@ -27,6 +32,7 @@ internal sealed class Program
             .LogToTrace(level: LogEventLevel.Warning)
             .UseReactiveUI()
             .UseDesktopWebView()
-            .With(new AvaloniaNativePlatformOptions() { RenderingMode = [AvaloniaNativeRenderingMode.OpenGl] });
+            .With(new AvaloniaNativePlatformOptions() { RenderingMode = [AvaloniaNativeRenderingMode.OpenGl] })
+            .With(new X11PlatformOptions { RenderingMode = [X11RenderingMode.Glx], GlxRendererBlacklist = new List<string>() });
 
 }

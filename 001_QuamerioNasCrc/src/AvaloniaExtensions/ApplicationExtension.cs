@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
 
 namespace AvaloniaExtensions;
 /// <summary>
@@ -30,11 +31,15 @@ public static class ApplicationExtension
         return null;
     }
 
+    /// <summary>
+    /// Runs from the UI loop, since the lifetime's shutdown also stops the dispatcher and may be asked
+    /// for before the loop has started.
+    /// </summary>
     public static void Shutdown(this Application app)
     {
         if (app.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
-            desktop.Shutdown();
+            Dispatcher.UIThread.Post(() => desktop.Shutdown());
         }
     }
 

@@ -11,6 +11,11 @@ public interface INasConfigurationProvider
     /// </summary>
     Task Initialize();
 
+    /// <summary>
+    /// Loads the configuration from another server, keeping the configuration's path.
+    /// </summary>
+    void OverrideServerUrl(string url);
+
     // URLs
 
     string GetDataApiBaseUrl();

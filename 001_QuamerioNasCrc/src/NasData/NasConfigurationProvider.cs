@@ -19,6 +19,7 @@ public class NasConfigurationProvider : INasConfigurationProvider
 {
     private const string NAS_CONFIGURATION_URL = "https://config.service.example/";
     private NasConfiguration mNasConfiguration;
+    private string mConfigurationUrl = NAS_CONFIGURATION_URL;
 
     private readonly List<string> mMetarUrls;
     private readonly IDownloader mDownloader;
@@ -44,8 +45,8 @@ public class NasConfigurationProvider : INasConfigurationProvider
             Converters = { new JsonStringEnumConverter() }
         };
 
-        Log.Information("Loading NAS configuration from {Url}", NAS_CONFIGURATION_URL);
-        var json = await mDownloader.DownloadStringAsync(NAS_CONFIGURATION_URL);
+        Log.Information("Loading NAS configuration from {Url}", mConfigurationUrl);
+        var json = await mDownloader.DownloadStringAsync(mConfigurationUrl);
         mNasConfiguration = JsonSerializer.Deserialize<NasConfiguration>(json, serializerOptions) ??
                             throw new ApplicationException("Could not deserialize NAS configuration.");
 
@@ -84,6 +85,11 @@ public class NasConfigurationProvider : INasConfigurationProvider
         }
     }
     
+    public void OverrideServerUrl(string url)
+    {
+        mConfigurationUrl = url.TrimEnd('/') + new Uri(NAS_CONFIGURATION_URL).AbsolutePath;
+    }
+
     public string GetDataApiBaseUrl()
     {
         // Guards calls made before Initialize has stored a configuration.

@@ -39,7 +39,7 @@ public class Profile
 
     public PositionRole Role { get; set; }
 
-    public NetworkRating NetworkRating { get; set; } = NetworkRating.S1;
+    public NetworkRating NetworkRating { get; set; } = NetworkRating.Student1;
 
     public string ArtccId { get; init; } = "";
     /// <summary>

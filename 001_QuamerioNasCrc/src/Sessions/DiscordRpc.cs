@@ -140,7 +140,7 @@ public class DiscordRpc : IDisposable
             var asset = mSessionManager.CurrentSession.PrimaryDisplayType switch
             {
                 DisplayType.Eram => "eram",
-                DisplayType.Asdex or DisplayType.Surface => "asdex",
+                DisplayType.Asdex or DisplayType.SaabSaid => "asdex",
                 DisplayType.TowerCab => "tower-cab",
                 _ => "stars"
             };

@@ -115,7 +115,7 @@ public class SessionManager : ISessionManager
 			Log.Error(e, "Error starting client session");
 			ShowProfileListDialog();
 			mDialogService.ShowMessage("Error",
-				"Error starting client session. Please refer to the log file for details.\r\n\r\n" + e.Message);
+				"Error starting client session. Please refer to the log file for details.\r\n\r\n" + e.Message, true);
 		}
 	}
 	

@@ -10,13 +10,20 @@ namespace Quamerio.Nas.Crc.Updates;
 public class ClientUpdater : IClientUpdater {
     private const string VERSION_INFO_URL = "https://updates.example/";
     private readonly IDownloader mDownloader;
+    private string mVersionInfoUrl = VERSION_INFO_URL;
 
     public ClientUpdater(IDownloader downloader) {
         mDownloader = downloader;
     }
 
     public async Task<bool> Run() {
-        var mgr = new UpdateManager(VERSION_INFO_URL);
+        var mgr = new UpdateManager(mVersionInfoUrl);
+
+        // A build run in place was not installed by the updater, so there is nothing to update.
+        if (!mgr.IsInstalled) {
+            Log.Information("Not installed through the updater, skipping the client update check");
+            return false;
+        }
 
         Log.Information("Downloading latest version information");
         var newVersion = await mgr.CheckForUpdatesAsync();
@@ -37,5 +44,9 @@ public class ClientUpdater : IClientUpdater {
         // not take effect.
         mgr.ApplyUpdatesAndRestart(newVersion, null);
         return true;
+    }
+
+    public void OverrideServerUrl(string url) {
+        mVersionInfoUrl = url.TrimEnd('/') + new Uri(VERSION_INFO_URL).AbsolutePath;
     }
 }

@@ -6,4 +6,9 @@ public interface IClientUpdater
     /// Run is asynchronous and reports its outcome as a bool.
     /// </summary>
     Task<bool> Run();
+
+    /// <summary>
+    /// Points the update feed at another server, keeping the feed's path.
+    /// </summary>
+    void OverrideServerUrl(string url);
 }

@@ -19,8 +19,8 @@ public partial class CrcMessageBox : Window
         // Types not listed here get no initial focus.
         switch (mViewModel.Type)
         {
-            case CrcMessageBoxType.Ok:
-            case CrcMessageBoxType.Alert:
+            case CrcMessageBoxType.Message:
+            case CrcMessageBoxType.Error:
                 OkButton.Focus();
                 break;
             case CrcMessageBoxType.Confirm:

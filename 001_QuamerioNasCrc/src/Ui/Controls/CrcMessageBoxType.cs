@@ -5,7 +5,7 @@ namespace Quamerio.Nas.Crc.Ui.Controls;
 /// </summary>
 public enum CrcMessageBoxType
 {
-    Info,
+    Message,
     Error,
     Confirm,
 }

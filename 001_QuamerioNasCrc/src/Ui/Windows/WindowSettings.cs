@@ -1,4 +1,4 @@
-using Quamerio.Nas.Crc.Ui.LayoutManager;
+using Quamerio.Nas.Crc.Ui.Windows.LayoutManager;
 
 namespace Quamerio.Nas.Crc.Ui.Windows;
 
