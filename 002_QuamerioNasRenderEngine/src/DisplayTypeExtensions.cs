@@ -17,6 +17,10 @@ public static class DisplayTypeExtensions
     };
   }
 
+  public static bool IsRadar(this DisplayType type) => type is DisplayType.Eram or DisplayType.Stars;
+
+  public static bool IsNonRadar(this DisplayType type) => !type.IsRadar();
+
   public static string HeaderText(this DisplayType type)
   {
     return type switch

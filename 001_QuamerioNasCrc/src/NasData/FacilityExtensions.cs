@@ -10,15 +10,15 @@ public static class FacilityExtensions
 {
     public static bool IsValidForDisplayType(this Facility facility, DisplayType displayType)
     {
-        // Rdp is never valid, and any unlisted display type throws.
+        // Browser is never valid, and any unlisted display type throws.
         return displayType switch
         {
-            DisplayType.Courses => facility.Positions.Exists(p => p.IsValidForDisplayType(DisplayType.Courses)),
+            DisplayType.Eram => facility.Positions.Exists(p => p.IsValidForDisplayType(DisplayType.Eram)),
             DisplayType.Stars => facility.Positions.Exists(p => p.IsValidForDisplayType(DisplayType.Stars)),
             DisplayType.Asdex => facility.AsdexConfiguration is not null,
-            DisplayType.Said => facility.SaidConfiguration?.SaabConfiguration is not null,
-            DisplayType.Tcab => facility.TowerCabConfiguration is not null,
-            DisplayType.Rdp => false,
+            DisplayType.SaabSaid => facility.SaidConfiguration?.SaabConfiguration is not null,
+            DisplayType.TowerCab => facility.TowerCabConfiguration is not null,
+            DisplayType.Browser => false,
             _ => throw new ArgumentOutOfRangeException(nameof(displayType))
         };
     }
@@ -30,7 +30,7 @@ public static class FacilityExtensions
         {
             FacilityType.Artcc => 1,
             FacilityType.Tracon => 2,
-            FacilityType.TowerCab => 3,
+            FacilityType.Atct => 3,
             FacilityType.AtctTracon => 4,
             FacilityType.AtctRapcon => 5,
             _ => 999

@@ -30,6 +30,11 @@ public class Profile
 
     public string Name { get; set; } = "";
 
+    /// <summary>
+    /// A default profile is selected first in the profile list.
+    /// </summary>
+    public bool IsDefault { get; set; }
+
     public DateTime? LastUsedAt { get; set; }
     /// <summary>
     /// Compared against "Live" to decide whether presence is shown.

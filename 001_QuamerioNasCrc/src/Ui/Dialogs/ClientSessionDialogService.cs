@@ -54,7 +54,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         mHelpShown = true;
 
         var dialog = dialogFactory.CreateHelpDialog();
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         // This reset is skipped if showing throws, which leaves the flag set and the dialog
         // unopenable afterwards.
@@ -71,7 +71,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         mConnectDialogShown = true;
 
         var dialog = dialogFactory.CreateConnectDialog();
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         mConnectDialogShown = false;
     }
@@ -89,7 +89,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         mGeneralSettingsShown = true;
 
         var dialog = dialogFactory.CreateGeneralSettingsDialog();
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         mGeneralSettingsShown = false;
     }
@@ -104,7 +104,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         mProfileSettingsShown = true;
 
         var dialog = dialogFactory.CreateProfileSettingsDialog();
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         mProfileSettingsShown = false;
     }
@@ -119,7 +119,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         mSaveProfileAsShown = true;
 
         var dialog = dialogFactory.CreateSaveProfileAsDialog();
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         mSaveProfileAsShown = false;
     }
@@ -137,7 +137,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
 
         // STARS and browser dialogs take the view model's DisplayContext rather than the settings,
         // so those casts rely on the settings type matching the view model type.
-        var dialog = displayViewModel.BaseSettings switch
+        Window dialog = displayViewModel.BaseSettings switch
         {
             AsdexDisplaySettings settings => dialogFactory.CreateAsdexDisplaySettingsDialog(settings),
             SaabSaidDisplaySettings settings => dialogFactory.CreateSaabSaidDisplaySettingsDialog(settings),
@@ -165,7 +165,7 @@ public class ClientSessionDialogService(IDialogFactory dialogFactory, ISessionMa
         // A null view model makes the add-display dialog create a new window rather than add a
         // tab.
         var dialog = dialogFactory.CreateAddDisplayDialog(null);
-        await ShowDialog(dialog, sessionManager.CurrentSession.PrimaryDisplayWindow);
+        await ShowDialog(dialog, (IDialogOwner)sessionManager.CurrentSession.PrimaryDisplayWindow!);
 
         mShowAddDisplayWindowShown = false;
     }

@@ -7,10 +7,8 @@ using Quamerio.Nas.Crc.Ui.ViewModels;
 
 namespace Quamerio.Nas.Crc.Ui.Dialogs;
 
-public class ConnectDialog : DialogWindow
+public partial class ConnectDialog : DialogWindow
 {
-    internal ComboBox PositionList;
-
     public ConnectDialog(ConnectViewModel viewModel)
     {
         InitializeComponent();
@@ -25,17 +23,5 @@ public class ConnectDialog : DialogWindow
     public void Cancel_Click(object sender, RoutedEventArgs e)
     {
         Close();
-    }
-
-    [MemberNotNull(nameof(PositionList))]
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
-        PositionList = this.FindNameScope()?.Find<ComboBox>("PositionList");
     }
 }

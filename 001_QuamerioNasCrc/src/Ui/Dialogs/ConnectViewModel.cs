@@ -209,7 +209,7 @@ namespace Quamerio.Nas.Crc.Ui.Dialogs
                 && SelectedPosition.Position.StarsConfiguration is null
             )
             {
-                mDialogService.ShowMessage("Error", "In order to connect using the selected position, your primary display cannot be a STARS display because the selected position is not configured for use with STARS.", showCancel: true);
+                mDialogService.ShowMessage("Error", "In order to connect using the selected position, your primary display cannot be a STARS display because the selected position is not configured for use with STARS.", isError: true);
 
                 return;
             }
@@ -240,7 +240,7 @@ namespace Quamerio.Nas.Crc.Ui.Dialogs
                 }
                 else
                 {
-                    mDialogService.ShowMessage("Error", "In order to connect using the selected position, you must have a STARS display configured for that position.", showCancel: true);
+                    mDialogService.ShowMessage("Error", "In order to connect using the selected position, you must have a STARS display configured for that position.", isError: true);
 
                     return;
                 }

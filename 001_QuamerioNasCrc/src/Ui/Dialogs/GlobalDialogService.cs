@@ -8,6 +8,7 @@ using Avalonia.Threading;
 using AvaloniaExtensions;
 using Quamerio.Nas.Crc.Ui.Controls;
 using Quamerio.Nas.Crc.Ui.Profiles;
+using Quamerio.Nas.Crc.Ui.ViewModels;
 
 namespace Quamerio.Nas.Crc.Ui.Dialogs;
 

@@ -5,15 +5,18 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Quamerio.Nas.Crc.Ui.Dialogs;
-using Quamerio.Nas.Data;
 
 namespace Quamerio.Nas.Crc.Ui.Displays;
 
 public partial class DisplayWindow : Window, IDialogOwner
 {
-    public DisplayWindow()
+    public DisplayWindow(DisplayWindowViewModel viewModel)
     {
-        // Loads the XAML layout; named controls stay unset until this runs.
+        // Builds the window's controls; named controls stay unset until this runs.
         InitializeComponent();
+        DataContext = viewModel;
+        viewModel.DialogOwner = this;
     }
+
+    public DisplayWindowViewModel ViewModel => (DisplayWindowViewModel)DataContext!;
 }

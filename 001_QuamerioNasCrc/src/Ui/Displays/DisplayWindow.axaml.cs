@@ -13,8 +13,6 @@ using Avalonia.Platform;
 using Avalonia.Styling;
 using Avalonia.Xaml.Interactions.Core;
 using Avalonia.Xaml.Interactivity;
-using Serilog;
-using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Dialogs;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex;
 using Quamerio.Nas.Crc.Ui.Displays.Browser;
@@ -22,9 +20,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
 using Quamerio.Nas.Crc.Ui.Displays.Stars;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab;
-using Quamerio.Nas.Crc.Ui.ViewModels;
-using Quamerio.Nas.Crc.Ui.ViewModels.Windows;
-using ILogger = Serilog.ILogger;
 
 namespace Quamerio.Nas.Crc.Ui.Displays;
 
@@ -51,49 +46,50 @@ public partial class DisplayWindow : Window, IDialogOwner
         Height = 450;
 
         Resources.Add("thicknessConverter", CreateThicknessConverter());
-        Resources.Add("DisplayMenu", CreateDisplayMenu());
+        Resources.Add("nonCloseablePadding", "12 2 12 2");
+        Resources.Add("CloseablePadding", "12 2 5 2");
+        Resources.Add("DisplayMenu", BuildContextMenu());
 
-        DataTemplates.Add(new FuncDataTemplate<EramDisplayViewModel>((_, _) => new EramDisplayView()));
-        DataTemplates.Add(new FuncDataTemplate<StarsDisplayViewModel>((_, _) => new StarsDisplayView()));
-        DataTemplates.Add(new FuncDataTemplate<TowerCabDisplayViewModel>((_, _) => new TowerCabDisplayView()));
-        DataTemplates.Add(new FuncDataTemplate<AsdexDisplayViewModel>((_, _) => new AsdexDisplayView()));
-        DataTemplates.Add(new FuncDataTemplate<SaabSaidDisplayViewModel>((_, _) => new SaabSaidDisplayView()));
-        DataTemplates.Add(new FuncDataTemplate<BrowserDisplayViewModel>((_, _) => new BrowserDisplayView()));
+        DataTemplates.Add(new FuncDataTemplate<EramDisplayViewModel>((_, _) => ShownWhenSelected(new EramDisplay())));
+        DataTemplates.Add(new FuncDataTemplate<StarsDisplayViewModel>((_, _) => ShownWhenSelected(new StarsDisplay())));
+        DataTemplates.Add(new FuncDataTemplate<TowerCabDisplayViewModel>((_, _) => ShownWhenSelected(new TowerCabDisplay())));
+        DataTemplates.Add(new FuncDataTemplate<AsdexDisplayViewModel>((_, _) => ShownWhenSelected(new AsdexDisplay())));
+        DataTemplates.Add(new FuncDataTemplate<SaabSaidDisplayViewModel>((_, _) => ShownWhenSelected(new SaabSaidDisplay())));
+        DataTemplates.Add(new FuncDataTemplate<BrowserDisplayViewModel>((_, _) => ShownWhenSelected(new BrowserDisplay())));
 
-        AddKeyBinding("CMD+S", "SaveCommand");
-        AddKeyBinding("CMD+SHIFT+S", "SaveAsCommand");
-        AddKeyBinding("CMD+SHIFT+P", "OpenProfileCommand");
-        AddKeyBinding("CMD+F12", "ToggleTitleBarCommand");
-        AddKeyBinding("CMD+SHIFT+F12", "ToggleBorderCommand");
-        AddKeyBinding("SHIFT+F12", "ToggleTabsCommand");
-        AddKeyBinding("ALT+F12", "ToggleTopMostCommand");
-        AddKeyBinding("SHIFT+ALT+F12", "ToggleFullScreenCommand");
+        AddKeyBinding("CMD+F12", "MaximizeCommand");
+        AddKeyBinding("SHIFT+F12", "ChangePositionCommand");
+        AddKeyBinding("ALT+F12", "SecondaryActionCommand");
+        AddKeyBinding("SHIFT+ALT+F12", "SecondaryAlternateActionCommand");
+        AddKeyBinding("CMD+S", "SaveProfileCommand");
+        AddKeyBinding("CMD+SHIFT+S", "SaveProfileAsCommand");
+        AddKeyBinding("CMD+P", "ShowProfileSettingsCommand");
+        AddKeyBinding("CMD+SHIFT+P", "SwitchProfileCommand");
+        AddKeyBinding("CMD+B", "ToggleTitleBarCommand");
+        AddKeyBinding("CMD+ENTER", "ToggleResizingBorderCommand");
         AddKeyBinding("CMD+G", "ShowGeneralSettingsCommand");
-        AddKeyBinding("CMD+P", "ShowDisplaySettingsCommand");
-        AddKeyBinding("CMD+D", "DuplicateDisplayCommand");
-        AddKeyBinding("CMD+B", "ShowBookmarksCommand");
-        AddKeyBinding("CMD+ENTER", "ToggleMaximizedCommand");
-        AddKeyBinding("CMD+T", "NewTabCommand");
-        AddKeyBinding("CMD+N", "NewDisplayCommand");
-        AddKeyBinding("CMD+ALT+N", "NewWindowCommand");
-        AddKeyBinding("CMD+M", "ShowMessagesCommand");
-        AddKeyBinding("CMD+SHIFT+M", "ShowMapsCommand");
-        AddKeyBinding("CMD+L", "ShowListsCommand");
-        AddKeyBinding("CMD+I", "ShowInfoCommand");
-        AddKeyBinding("CMD+OemQuestion", "ShowKeyboardShortcutsCommand");
-        AddKeyBinding("TAB", "NextDisplayCommand");
+        AddKeyBinding("CMD+D", "ShowDisplaySettingsCommand");
+        AddKeyBinding("CMD+T", "ToggleTopDownModeCommand");
+        AddKeyBinding("CMD+ALT+N", "NewTabCommand");
+        AddKeyBinding("CMD+N", "NewWindowCommand");
+        AddKeyBinding("CMD+M", "ToggleMessagesAreaCommand");
+        AddKeyBinding("CMD+L", "ToggleControllerListCommand");
+        AddKeyBinding("CMD+I", "ToggleVoiceSwitchCommand");
+        AddKeyBinding("CMD+OemQuestion", "ShowHelpCommand");
         AddKeyBinding("ALT+TAB", "NextTabCommand");
         AddKeyBinding("ALT+SHIFT+TAB", "PreviousTabCommand");
         AddKeyBinding("CMD+W", "CloseTabCommand");
         AddKeyBinding("CMD+SHIFT+PAGEUP", "MoveTabLeftCommand");
         AddKeyBinding("CMD+SHIFT+PAGEDOWN", "MoveTabRightCommand");
-        var closeWindowKeyBinding = AddKeyBinding("ALT+F4", "CloseWindowCommand");
-        closeWindowKeyBinding.Bind(KeyBinding.CommandParameterProperty, new Binding { Source = this });
-        AddKeyBinding("CMD+F", "FindCommand");
+        for (var i = 0; i <= 9; i++)
+        {
+            AddKeyBinding($"CMD+ALT+D{i}", "SetBookmarkCommand").CommandParameter = i.ToString();
+            AddKeyBinding($"CMD+D{i}", "RecallBookmarkCommand").CommandParameter = i.ToString();
+        }
 
         var border = new Border { BorderBrush = TitleBarBrush };
         Content = border;
-        border.Bind(Border.BorderThicknessProperty, new Binding("ShowBorder")
+        border.Bind(Border.BorderThicknessProperty, new Binding("IsResizingBorderVisible")
         {
             Converter = Resources["thicknessConverter"] as IValueConverter
         });
@@ -107,7 +103,7 @@ public partial class DisplayWindow : Window, IDialogOwner
 
         var titleBar = new Grid { Height = 24, Background = TitleBarBrush };
         Grid.SetRow(titleBar, 0);
-        titleBar.Bind(IsVisibleProperty, new Binding("ShowTitleBar"));
+        titleBar.Bind(IsVisibleProperty, new Binding("IsTitleBarVisible"));
         titleBar.PointerPressed += InputElement_OnPointerPressed;
         titleBar.PointerReleased += InputElement_OnPointerReleased;
         titleBar.PointerMoved += InputElement_OnPointerMoved;

@@ -13,14 +13,6 @@ namespace Quamerio.Nas.Crc.Ui.Displays;
 /// </summary>
 public partial class DisplayWindow : Window, IDialogOwner
 {
-    #region Constructors
-
-    public DisplayWindow()
-    {
-    }
-
-    #endregion
-
     #region Context Menu
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Avalonia.Markup.Xaml;
-using Quamerio.Nas.Crc.Ui.Converters;
 
 namespace Quamerio.Nas.Crc.Ui.Extensions;
 
@@ -32,12 +31,15 @@ public class EnumBindingSourceExtension(Type enumType) : MarkupExtension
         // nothing is dropped.
         var enumerable = from object enumValue in Enum.GetValues(mEnumType)
             where !enumValue.Equals(mExclude)
-            select new EnumDescription { Value = enumValue, Description = GetDescription(enumValue) };
+            select Describe((Enum)enumValue);
 
         return enumerable.ToArray();
     }
 
-    private string GetDescription(object enumValue)
+    public static EnumerationMember Describe(Enum enumValue) =>
+        new() { Value = enumValue, Description = GetDescription(enumValue) };
+
+    private static string GetDescription(Enum enumValue)
     {
         ArgumentNullException.ThrowIfNull(enumValue, nameof(enumValue));
 
@@ -46,12 +48,12 @@ public class EnumBindingSourceExtension(Type enumType) : MarkupExtension
 
         // Looks up the field by the value's name; a value with no named field throws instead of
         // falling back.
-        return ((mEnumType.GetField(value) ?? throw new ArgumentOutOfRangeException(nameof(enumValue))).GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false).FirstOrDefault() as System.ComponentModel.DescriptionAttribute)?.Description
+        return ((enumValue.GetType().GetField(value) ?? throw new ArgumentOutOfRangeException(nameof(enumValue))).GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false).FirstOrDefault() as System.ComponentModel.DescriptionAttribute)?.Description
             ?? value;
     }
 }
 
-public class EnumerationMember
+public record EnumerationMember
 {
     public string? Description { get; set; }
     public object? Value { get; set; }

@@ -12,9 +12,9 @@ public static class LineStyleExtensions
     {
         return lse switch
         {
-            LineStyle.Dotted => 0xFF,
-            LineStyle.Dashed => 0xF0F,
-            LineStyle.DotDash => 0xFE38,
+            LineStyle.ShortDashed => 0xFF,
+            LineStyle.LongDashed => 0xF0F,
+            LineStyle.LongDashShortDash => 0xFE38,
             _ => 0xFFFF
         };
     }
@@ -27,9 +27,9 @@ public static class LineStyleExtensions
     {
         return lse switch
         {
-            LineStyle.Dotted => 2,
-            LineStyle.Dashed => 2,
-            LineStyle.DotDash => 2,
+            LineStyle.ShortDashed => 2,
+            LineStyle.LongDashed => 2,
+            LineStyle.LongDashShortDash => 2,
             _ => 1
         };
     }

@@ -1,4 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using Quamerio.Nas.Crc.Io;
+using Quamerio.Nas.Crc.NasData;
+using Quamerio.Nas.Data.Facilities;
 
 namespace Quamerio.Nas.Crc.Ui.Profiles;
 
@@ -7,6 +10,17 @@ namespace Quamerio.Nas.Crc.Ui.Profiles;
 /// </summary>
 public partial class ArtccStatusViewModel : ObservableObject
 {
+    private CancellationTokenSource? mInstallCancellation;
+
+    public ArtccStatusViewModel(ArtccSummary summary, bool isInstalled)
+    {
+        Summary = summary;
+        Label = $"{summary.Id} - {summary.Name}";
+        Refresh(isInstalled);
+    }
+
+    public ArtccSummary Summary { get; }
+
     /// <summary>
     /// Gets the display label.
     /// </summary>
@@ -48,4 +62,38 @@ public partial class ArtccStatusViewModel : ObservableObject
     /// </summary>
     [ObservableProperty]
     public partial bool ShowUninstallButton { get; private set; }
+
+    /// <summary>
+    /// An installed ARTCC whose data file is older than the server's summary can be installed again.
+    /// </summary>
+    public void Refresh(bool isInstalled)
+    {
+        var isOutdated = isInstalled &&
+                         File.GetLastWriteTimeUtc(PathProvider.GetArtccDataFilePath(Summary.Id)) < Summary.LastUpdatedAt;
+        IsMuted = !isInstalled;
+        Status = !isInstalled ? "Not installed" : isOutdated ? "Update available" : "Installed";
+        ShowInstallButton = !IsInstalling && (!isInstalled || isOutdated);
+        ShowUninstallButton = !IsInstalling && isInstalled && !isOutdated;
+    }
+
+    public async Task Install(IArtccInstaller installer)
+    {
+        mInstallCancellation = new CancellationTokenSource();
+        IsInstalling = true;
+        ShowInstallButton = false;
+        ShowUninstallButton = false;
+        try
+        {
+            await installer.Install(Summary.Id, status => InstallProgress = status, mInstallCancellation.Token);
+        }
+        finally
+        {
+            IsInstalling = false;
+            InstallProgress = null;
+            mInstallCancellation.Dispose();
+            mInstallCancellation = null;
+        }
+    }
+
+    public void CancelInstall() => mInstallCancellation?.Cancel();
 }

@@ -2,11 +2,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
-using NuGet.Versioning;
-using Quamerio.Nas.Crc.Common.Event;
+using Serilog;
+using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.Dialogs;
-using Quamerio.Nas.Crc.Ui.ViewModels;
 
 namespace Quamerio.Nas.Crc.Ui.Profiles;
 
@@ -15,8 +14,11 @@ namespace Quamerio.Nas.Crc.Ui.Profiles;
 /// </summary>
 /// <param name="viewSetter">A callback to set the view.</param>
 /// <param name="viewCloser">A callback to close the view.</param>
-public partial class ManageArtccsViewModel(ViewSetter viewSetter, ViewCloser viewCloser) : ObservableObject
+public partial class ManageArtccsViewModel(IArtccRepository artccRepository, IArtccInstaller artccInstaller,
+    IGlobalDialogService dialogService, ViewSetter viewSetter, ViewCloser viewCloser) : ObservableObject
 {
+    private bool mCloseWhenIdle;
+
     /// <summary>
     /// Gets the initialize command.
     /// </summary>
@@ -54,5 +56,73 @@ public partial class ManageArtccsViewModel(ViewSetter viewSetter, ViewCloser vie
     /// Gets or sets the sorted ARTCCs.
     /// </summary>
     [ObservableProperty]
-    public ObservableCollection<ArtccStatusViewModel> sortedArtccs = [];
+    public partial ObservableCollection<ArtccStatusViewModel> SortedArtccs { get; set; } = [];
+
+    private Task OnInitialized()
+    {
+        SortedArtccs = new ObservableCollection<ArtccStatusViewModel>(artccRepository.GetAllArtccSummaries()
+            .OrderBy(s => s.Id)
+            .Select(s => new ArtccStatusViewModel(s, artccRepository.IsInstalled(s.Id))));
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Closing while installs run cancels them; the view is disabled and closes once they have stopped.
+    /// </summary>
+    private void OnViewClosing(CancelEventArgs e)
+    {
+        var installing = SortedArtccs.Where(a => a.IsInstalling).ToList();
+        if (installing.Count == 0)
+        {
+            return;
+        }
+
+        e.Cancel = true;
+        mCloseWhenIdle = true;
+        viewSetter(false);
+        installing.ForEach(a => a.CancelInstall());
+    }
+
+    private async Task OnInstallArtcc(ArtccStatusViewModel artcc)
+    {
+        try
+        {
+            await artcc.Install(artccInstaller);
+        }
+        catch (Exception e)
+        {
+            Log.Error(e, "Error installing ARTCC {Id}", artcc.Summary.Id);
+            dialogService.ShowMessage("Error", $"Failed to install {artcc.Summary.Id}: {e.Message}", true);
+        }
+
+        artcc.Refresh(artccRepository.IsInstalled(artcc.Summary.Id));
+        if (mCloseWhenIdle && !SortedArtccs.Any(a => a.IsInstalling))
+        {
+            viewCloser();
+        }
+    }
+
+    private Task OnUninstallArtcc(ArtccStatusViewModel artcc)
+    {
+        if (dialogService.Confirm($"Are you sure you want to uninstall {artcc.Summary.Id}?"))
+        {
+            artccInstaller.Uninstall(artcc.Summary.Id);
+            artcc.Refresh(artccRepository.IsInstalled(artcc.Summary.Id));
+        }
+
+        return Task.CompletedTask;
+    }
+
+    private Task OnCancelInstall(ArtccStatusViewModel artcc)
+    {
+        artcc.CancelInstall();
+        return Task.CompletedTask;
+    }
 }
+
+/// <summary>
+/// Enables or disables the view.
+/// </summary>
+public delegate void ViewSetter(bool isEnabled);
+
+public delegate void ViewCloser();

@@ -8,15 +8,8 @@ using Quamerio.Nas.Crc.Ui.Dialogs;
 
 namespace Quamerio.Nas.Crc.Ui.Profiles;
 
-public class NewProfileDialog : DialogWindow
+public partial class NewProfileDialog : DialogWindow
 {
-    internal DialogWindow Window;
-    internal ComboBox ArtccList;
-    internal ComboBox FacilityList;
-    internal ComboBox DisplayTypeList;
-    internal ComboBox PositionList;
-    internal TextBox ProfileNameField;
-
     public NewProfileDialog(NewProfileViewModel viewModel)
     {
         // Required to initialize variables
@@ -45,22 +38,5 @@ public class NewProfileDialog : DialogWindow
     public void Cancel_Click(object sender, RoutedEventArgs e)
     {
         this.Close();
-    }
-
-
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-        var nameScope = this.FindNameScope();
-        Window = nameScope?.Find<DialogWindow>("Window");
-        ArtccList = nameScope?.Find<ComboBox>("ArtccList");
-        FacilityList = nameScope?.Find<ComboBox>("FacilityList");
-        DisplayTypeList = nameScope?.Find<ComboBox>("DisplayTypeList");
-        PositionList = nameScope?.Find<ComboBox>("PositionList");
-        ProfileNameField = nameScope?.Find<TextBox>("ProfileNameField");
     }
 }

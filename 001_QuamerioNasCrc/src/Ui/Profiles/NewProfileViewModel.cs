@@ -310,6 +310,11 @@ public partial class NewProfileViewModel : IViewCloser, IDisposable, INotifyProp
         }
     }
 
+    private void HandlePositionSelected()
+    {
+        IsNameFieldEnabled = SelectedPosition != null;
+    }
+
     private void NotifyCanExecuteChanged() => CreateProfileCommand.NotifyCanExecuteChanged();
 
     /// <summary>

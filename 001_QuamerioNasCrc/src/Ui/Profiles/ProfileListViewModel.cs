@@ -11,7 +11,6 @@ using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.Dialogs;
 using PropertyChanged;
-using Quamerio.Nas.Crc.Ui.Annotations;
 
 namespace Quamerio.Nas.Crc.Ui.Profiles
 {
@@ -211,7 +210,7 @@ namespace Quamerio.Nas.Crc.Ui.Profiles
                 mProfileRepository.Export(profile.Profile, path);
                 FileInfo finfo = new FileInfo(path);
                 // Only the file name is shown, not the full path.
-                mDialogService.ShowMessage("Success", $"Exported profile to {finfo.Name}");
+                mDialogService.ShowMessage("Success", $"Exported profile to {finfo.Name}", false);
             }
             catch (Exception e)
             {

@@ -6,7 +6,7 @@ namespace Quamerio.Nas.Data.Facilities;
 public static class PositionExtensions
 {
     /// <summary>
-    /// ASDE-X and tower cab accept every position, so the facility-level check decides them. ADS-B
+    /// ASDE-X and tower cab accept every position, so the facility-level check decides them. Browser
     /// never matches, and an undefined enum value throws.
     /// </summary>
     public static bool IsValidForDisplayType(this Position position, DisplayType displayType)
@@ -17,7 +17,7 @@ public static class PositionExtensions
             DisplayType.Stars => position.StarsConfiguration != null,
             DisplayType.Asdex => true,
             DisplayType.TowerCab => true,
-            DisplayType.Adsb => false,
+            DisplayType.Browser => false,
             _ => throw new ArgumentOutOfRangeException(nameof(displayType))
         };
     }
