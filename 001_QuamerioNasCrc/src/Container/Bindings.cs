@@ -5,6 +5,7 @@ using Quamerio.Nas.Crc.Logging;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Profiles;
+using Quamerio.Nas.Crc.Ui.Windows;
 using Quamerio.Nas.Crc.Updates;
 using Quamerio.Nas.Crc.Voice;
 
@@ -14,7 +15,7 @@ namespace Quamerio.Nas.Crc.Container;
 /// Binds each service the program resolves. Services are single instances; windows and view
 /// models are created new each time (concrete types bind to themselves).
 /// </summary>
-public class Bindings : NinjectModule
+public partial class Bindings : NinjectModule
 {
     public override void Load()
     {
@@ -46,8 +47,15 @@ public class Bindings : NinjectModule
         Bind<IClientSessionFactory>().ToFactory();
         Bind<IProfileListDialogFactory>().ToFactory();
         Bind<DiscordRpc>().ToSelf().InSingletonScope();
+        Bind<ILayoutManager>().To<Ui.Windows.LayoutManager.LayoutManager>().InSingletonScope();
+        LoadSessionBindings();
 
         // Voice
         Bind<IPttManager>().To<PttManager>().InSingletonScope();
     }
+
+    /// <summary>
+    /// The session's services that need the display types; Bindings.2.cs binds them.
+    /// </summary>
+    partial void LoadSessionBindings();
 }

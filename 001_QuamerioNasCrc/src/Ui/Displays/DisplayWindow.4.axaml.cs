@@ -19,7 +19,10 @@ public partial class DisplayWindow : Window, IDialogOwner
         var headerText = new TextBlock
         {
             Name = "HeaderText",
-            [!TextBlock.TextProperty] = new Binding("DisplayHeaderText"),
+            [!TextBlock.TextProperty] = new Binding
+            {
+                Converter = new FuncValueConverter<IDisplayViewModel, string>(d => d == null ? "" : DisplayWindowViewModel.GetHeaderText(d))
+            },
             Padding = new Thickness(12, 2, 5, 2),
         };
 

@@ -7,6 +7,11 @@ using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.Dialogs;
+using Quamerio.Nas.Crc.Ui.Displays.Asdex;
+using Quamerio.Nas.Crc.Ui.Displays.Browser;
+using Quamerio.Nas.Crc.Ui.Displays.Eram;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
+using Quamerio.Nas.Crc.Ui.Displays.Stars;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Browser.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
@@ -14,6 +19,7 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 using Quamerio.Nas.Crc.Ui.Windows;
+using Quamerio.Nas.Render.Engine;
 
 namespace Quamerio.Nas.Crc.Ui.Displays;
 
@@ -96,7 +102,7 @@ public class DisplayWindowViewModel : WindowViewModel, IDisposable
         }
     }
 
-    public override string Title => SelectedDisplay?.HeaderText ?? "";
+    public override string Title => SelectedDisplay == null ? "" : GetHeaderText(SelectedDisplay);
 
     /// <summary>
     /// The profile's first window is its primary: closing it ends the session.
@@ -209,7 +215,7 @@ public class DisplayWindowViewModel : WindowViewModel, IDisposable
 
         Settings.Bookmarks.RemoveAll(b => b.Index == index);
         Settings.Bookmarks.Add(new DisplayWindowBookmark(index, SelectedDisplay.BaseSettings.Id));
-        SelectedDisplay.SetBookmark(index);
+        BookmarkSetter(SelectedDisplay)?.Invoke(index);
         Session.Profile.HasUnsavedChanges = true;
         EventBus.Notify($"Bookmark {index} set.");
     }
@@ -224,8 +230,36 @@ public class DisplayWindowViewModel : WindowViewModel, IDisposable
         }
 
         SelectedDisplay = display;
-        display.RecallBookmark(index);
+        BookmarkRecaller(display)?.Invoke(index);
     }
+
+    /// <summary>
+    /// Displays that name themselves give their own header; the others show their display type.
+    /// </summary>
+    public static string GetHeaderText(IDisplayViewModel display) => display switch
+    {
+        StarsDisplayViewModel stars => stars.HeaderText,
+        BrowserDisplayViewModel browser => browser.HeaderText,
+        _ => display.BaseSettings.DisplayType.HeaderText()
+    };
+
+    private static Action<int>? BookmarkSetter(IDisplayViewModel display) => display switch
+    {
+        EramDisplayViewModel d => d.SetBookmark,
+        StarsDisplayViewModel d => d.SetBookmark,
+        AsdexDisplayViewModel d => d.SetBookmark,
+        SaabSaidDisplayViewModel d => d.SetBookmark,
+        _ => null
+    };
+
+    private static Action<int>? BookmarkRecaller(IDisplayViewModel display) => display switch
+    {
+        EramDisplayViewModel d => d.RecallBookmark,
+        StarsDisplayViewModel d => d.RecallBookmark,
+        AsdexDisplayViewModel d => d.RecallBookmark,
+        SaabSaidDisplayViewModel d => d.RecallBookmark,
+        _ => null
+    };
 
     public void Dispose()
     {
