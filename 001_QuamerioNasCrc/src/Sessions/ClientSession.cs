@@ -81,6 +81,7 @@ public partial class ClientSession : IDisposable
         EventBus.Register(this);
         OpenDisplayWindows();
         await mProfileRepository.SaveLastUsedAt(Profile.Id);
+        Profile.LastUsedAt = DateTime.UtcNow;
 
         Log.Information("Started session for profile {ProfileName}", Profile.Name);
         EventBus.Publish(this, ClientSessionStarted.Instance);

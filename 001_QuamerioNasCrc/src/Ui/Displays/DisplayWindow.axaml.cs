@@ -120,6 +120,7 @@ public partial class DisplayWindow : Window, IDialogOwner
         {
             Width = 28,
             FontSize = 12,
+            Content = "\u2261",
             Focusable = false,
             ContextMenu = Resources["DisplayMenu"] as ContextMenu,
             Theme = FindTheme("MenuButtonStyle")
@@ -203,7 +204,8 @@ public partial class DisplayWindow : Window, IDialogOwner
         // KeyGesture.Parse throws on a gesture string it cannot read, so a bad literal fails while
         // the window is being built.
         var keyBinding = new KeyBinding { Gesture = KeyGesture.Parse(gesture) };
-        keyBinding.Bind(KeyBinding.CommandProperty, new Binding(commandPath));
+        // A key binding is outside the visual tree, so it reads the command from the window.
+        keyBinding.Bind(KeyBinding.CommandProperty, new Binding("DataContext." + commandPath) { Source = this });
         KeyBindings.Add(keyBinding);
         return keyBinding;
     }
@@ -236,17 +238,10 @@ public partial class DisplayWindow : Window, IDialogOwner
     /// the same three states, so exactly one of them shows; a state with no trigger keeps whatever
     /// visibility the last trigger set.
     /// </summary>
-    private static void AddWindowStateTrigger(Button button, string windowState, string isVisible)
+    private void AddWindowStateTrigger(Button button, string windowState, string isVisible)
     {
         var trigger = new DataTriggerBehavior { Value = windowState };
-        trigger.Bind(DataTriggerBehavior.BindingProperty, new Binding(nameof(WindowState))
-        {
-            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
-            {
-                AncestorType = typeof(Window),
-                Tree = TreeType.Visual
-            }
-        });
+        trigger.Bind(DataTriggerBehavior.BindingProperty, new Binding(nameof(WindowState)) { Source = this });
 
         // The window state reaches the trigger as text, so Value and IsVisible are strings;
         // ChangePropertyAction converts "True"/"False" to bool when it sets the property.

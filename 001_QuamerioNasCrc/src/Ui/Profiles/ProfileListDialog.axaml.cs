@@ -1,5 +1,7 @@
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using Avalonia.Threading;
 
 namespace Quamerio.Nas.Crc.Ui.Profiles;
 
@@ -18,6 +20,21 @@ public partial class ProfileListDialog : Window
         if (viewModel.SelectedProfile != null && !viewModel.SelectedProfile.InRenameMode)
         {
             viewModel.StartClientSessionCommand.Execute(viewModel.SelectedProfile);
+        }
+    }
+
+    /// <summary>
+    /// The name box takes the keyboard as soon as rename mode shows it.
+    /// </summary>
+    private void RenameBox_PropertyChanged(object? sender, AvaloniaPropertyChangedEventArgs e)
+    {
+        if (e.Property == IsVisibleProperty && e.NewValue is true && sender is TextBox box)
+        {
+            Dispatcher.UIThread.Post(() =>
+            {
+                box.Focus();
+                box.SelectAll();
+            });
         }
     }
 }
