@@ -41,15 +41,6 @@ public sealed class ToolWindowPushRequested : IGlobalEvent
     public static ToolWindowPushRequested Instance { get; } = new();
 }
 
-public sealed class ControllerListSettingsChanged : IGlobalEvent
-{
-    // force singleton
-    private ControllerListSettingsChanged()
-    { }
-
-    public static ControllerListSettingsChanged Instance { get; } = new();
-}
-
 public sealed class MessagesAreaSettingsChanged : IGlobalEvent
 {
     // force singleton

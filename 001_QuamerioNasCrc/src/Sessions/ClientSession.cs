@@ -79,6 +79,7 @@ public partial class ClientSession : IDisposable
 
         mIsStarted = true;
         EventBus.Register(this);
+        OpenToolWindows();
         OpenDisplayWindows();
         await mProfileRepository.SaveLastUsedAt(Profile.Id);
         Profile.LastUsedAt = DateTime.UtcNow;
@@ -176,6 +177,8 @@ public partial class ClientSession : IDisposable
         IsServerSessionStarted = false;
         IsServerSessionActive = false;
     }
+
+    partial void OpenToolWindows();
 
     partial void OpenDisplayWindows();
 
