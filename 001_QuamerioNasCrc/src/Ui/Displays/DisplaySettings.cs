@@ -22,6 +22,9 @@ public abstract class DisplaySettings
     /// </summary>
     public bool IsSecondary { get; set; }
 
+    [JsonIgnore]
+    public bool IsPrimary => !IsSecondary;
+
     /// <summary>
     /// A transient display is dropped when the profile is saved.
     /// </summary>

@@ -12,6 +12,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Browser;
 using Quamerio.Nas.Crc.Ui.Displays.Eram;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
 using Quamerio.Nas.Crc.Ui.Displays.Stars;
+using Quamerio.Nas.Crc.Ui.Displays.TowerCab;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Browser.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
@@ -240,6 +241,7 @@ public class DisplayWindowViewModel : WindowViewModel, IDisposable
     {
         StarsDisplayViewModel stars => stars.HeaderText,
         BrowserDisplayViewModel browser => browser.HeaderText,
+        TowerCabDisplayViewModel towerCab => towerCab.HeaderText,
         _ => display.BaseSettings.DisplayType.HeaderText()
     };
 
