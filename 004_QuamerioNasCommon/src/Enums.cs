@@ -26,6 +26,10 @@ namespace Quamerio.Nas.Common
         /// I1-I3 ratings
         /// </summary>
         Instructor = 3,
+        Supervisor = 4,
+        FlightServiceStation = 5,
+        ServiceProvider = 6,
+        None = 7,
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace Quamerio.Nas.Crc.Sessions;
 /// holds the state the session manager and presence read; the displays and connection come with
 /// the display window and networking.
 /// </summary>
-public class ClientSession : IDisposable
+public partial class ClientSession : IDisposable
 {
     public ClientSession(Profile profile)
     {

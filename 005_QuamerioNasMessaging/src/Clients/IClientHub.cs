@@ -11,6 +11,12 @@ namespace Quamerio.Nas.Messaging.Clients;
 /// </summary>
 public interface IClientHub
 {
+    Task StartSession(StartSessionDto dto);
+    Task EndSession();
+    Task ActivateSession();
+    Task DeactivateSession();
+    Task SetFrequencies(SetFrequenciesDto dto);
+
     Task Subscribe(Topic topic);
     Task Unsubscribe(Topic topic);
 
@@ -30,6 +36,7 @@ public interface IClientHub
 
     Task SetVoiceType(string aircraftId, VoiceType voiceType);
     Task RequestNewBeaconCode(string aircraftId);
+    Task AmendFlightPlan(FlightPlanDto flightPlan);
 
     /// <summary>
     /// Returns the position's auto-track airport list as the server holds it after the update; an
