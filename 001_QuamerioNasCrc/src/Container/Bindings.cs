@@ -1,12 +1,23 @@
 using Ninject.Extensions.Factory;
 using Ninject.Modules;
+using Quamerio.Nas.Crc.CommandProcessing;
+using Quamerio.Nas.Crc.Commands;
+using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.Logging;
 using Quamerio.Nas.Crc.NasData;
+using Quamerio.Nas.Crc.Networking;
+using Quamerio.Nas.Crc.OpenPositions;
 using Quamerio.Nas.Crc.Sessions;
+using Quamerio.Nas.Crc.Ui.Hardware;
+using Quamerio.Nas.Crc.Ui.Sounds;
+using Quamerio.Nas.Crc.Ui.ToolWindows;
+using Quamerio.Nas.Crc.Ui.ToolWindows.MessagesArea;
+using Quamerio.Nas.Crc.Ui.ToolWindows.VoiceSwitch;
 using Quamerio.Nas.Crc.Ui.Profiles;
 using Quamerio.Nas.Crc.Updates;
 using Quamerio.Nas.Crc.Voice;
+using Quamerio.Nas.Crc.Weather;
 
 namespace Quamerio.Nas.Crc.Container;
 
@@ -49,5 +60,31 @@ public class Bindings : NinjectModule
 
         // Voice
         Bind<IPttManager>().To<PttManager>().InSingletonScope();
+        Bind<IVoiceManager>().To<VoiceManager>().InSingletonScope();
+        Bind<ISoundManager>().To<SoundManager>().InSingletonScope();
+
+        // Network
+        Bind<INetworkClient>().To<NetworkClient>().InSingletonScope();
+        Bind<IEntitySubscriptionManager>().To<EntitySubscriptionManager>().InSingletonScope();
+        Bind<IClientSpokeFactory>().ToFactory();
+        Bind<IUdpMessengerFactory>().ToFactory();
+        Bind<IOpenPositionRepository>().To<OpenPositionRepository>().InSingletonScope();
+        Bind<IFlightPlanRepository>().To<FlightPlanRepository>().InSingletonScope();
+        Bind<IMetarRepository>().To<MetarRepository>().InSingletonScope();
+        Bind<INexradRepository>().To<NexradRepository>().InSingletonScope();
+
+        // Commands
+        Bind<ICommandBus>().To<CommandBus>().InSingletonScope();
+        Bind<ICommandBusMiddlewareFactory>().ToFactory();
+        Bind<ICommandHandlerFactory>().To<CommandHandlerFactory>().InSingletonScope();
+        Bind<IDotCommandProcessor>().To<DotCommandProcessor>().InSingletonScope();
+        Bind<IAliasParser>().To<AliasParser>().InSingletonScope();
+
+        // Tool windows and hardware
+        Bind<IToolWindowFactory>().ToFactory();
+        Bind<ITabViewModelFactory>().ToFactory();
+        Bind<ITransceiverSetViewModelFactory>().ToFactory();
+        Bind<IVcsKeyboardReader>().To<VcsKeyboardReader>().InSingletonScope();
+        Bind<IVcsStarsKeyboardReader>().To<VcsStarsKeyboardReader>().InSingletonScope();
     }
 }

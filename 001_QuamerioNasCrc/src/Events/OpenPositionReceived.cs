@@ -1,4 +1,3 @@
-using Quamerio.Nas.Crc.Serialization;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Events;

@@ -37,7 +37,7 @@ public partial class OpenPositionRepository : IOpenPositionRepository
         // The field stays null until the await completes, and Dispose allows for that.
         mOpenPositionsSubscription = await mEntitySubscriptionManager.SubscribeToEntities<OpenPositionDto>(
             Topic.OpenPositions(mSessionManager.CurrentSession.PrimaryFacility.Id),
-            ReceiveOpenPosition, deleteEntity: DeleteOpenPosition);
+            ReceiveOpenPosition, deleteAction: DeleteOpenPosition);
     }
 
     public void HandleEvent(Disconnected _)

@@ -10,7 +10,8 @@ namespace Quamerio.Nas.Crc.Sessions;
 
 /// <summary>
 /// The session's connection: connecting starts a server session for the chosen position, which
-/// non-observers work as the active controller.
+/// non-observers then work as the active controller. The session state follows the events
+/// published here.
 /// </summary>
 public partial class ClientSession
 {
@@ -18,12 +19,9 @@ public partial class ClientSession
     private NasEnvironment? mEnvironment;
     private string? mSelectedAircraftId;
 
-    public Artcc Artcc { get; set; } = null!;
     public Facility? PrimaryRadarFacility => PrimaryFacility == null ? null : Artcc?.DetermineRadarFacility(PrimaryFacility);
     public string Callsign { get; private set; } = "";
-    public PositionRole Role { get; private set; }
     public NetworkRating NetworkRating { get; private set; }
-    public bool IsServerSessionStarted { get; private set; }
     public bool HasSupervisorPrivileges => NetworkRating >= NetworkRating.Supervisor;
     public bool IsLive => mEnvironment is { IsSweatbox: false };
 
@@ -42,40 +40,44 @@ public partial class ClientSession
         }
     }
 
+    /// <summary>
+    /// A failure after the hub connection is made disconnects again before it is passed on.
+    /// </summary>
     public async Task Connect(INetworkClient networkClient, NasEnvironment environment, Position position, PositionRole role,
         NetworkRating rating, string realName)
     {
-        EventBus.Register(this);
         EventBus.Publish(this, new ConnectionInitiated(PrimaryPosition!));
         mNetworkClient = networkClient;
         await networkClient.Connect(environment.ClientHubUrl);
-        IsConnected = true;
+        try
+        {
+            var assembly = GetType().Assembly;
+            await networkClient.Hub.StartSession(new StartSessionDto(Profile.ArtccId, PrimaryFacility?.Id ?? Profile.ArtccId,
+                position.Id!, role, rating, assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product,
+                assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? "", realName,
+                Profile.ControllerInfo, Environment.MachineName, null, false));
+        }
+        catch
+        {
+            await networkClient.Disconnect();
+            throw;
+        }
+
         mEnvironment = environment;
-        Role = role;
         NetworkRating = rating;
         IsObserver = rating == NetworkRating.Observer || role == PositionRole.Observer;
-
-        var facilityId = PrimaryFacility?.Id ?? Profile.ArtccId;
-        var assembly = GetType().Assembly;
-        var version = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? "";
-        await networkClient.Hub.StartSession(new StartSessionDto(Profile.ArtccId, facilityId, position.Id!, role, rating,
-            assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product, version, realName, Profile.ControllerInfo,
-            Environment.MachineName, null, false));
-
         var previousPosition = PrimaryPosition;
         PrimaryPosition = position;
-        Callsign = position.Callsign ?? "";
         Profile.LastUsedPositionId = position.Id;
         Profile.LastUsedEnvironment = environment.Name;
-        IsServerSessionStarted = true;
+        Callsign = position.Callsign ?? "";
         EventBus.Publish(this, CallsignChanged.Instance);
-        if (previousPosition != null && previousPosition != position)
+        if (previousPosition != null && previousPosition.Id != position.Id)
         {
             EventBus.Publish(this, new ActivePositionChanged(previousPosition, position, true));
         }
 
         EventBus.Publish(this, ServerSessionStarted.Instance);
-
         if (!IsObserver)
         {
             await networkClient.Hub.ActivateSession();
@@ -100,13 +102,10 @@ public partial class ClientSession
 
     public void SetServerSessionActive(bool isActive)
     {
-        if (IsServerSessionActive == isActive)
+        if (IsServerSessionActive != isActive)
         {
-            return;
+            EventBus.Publish(this, isActive ? ServerSessionActivated.Instance : ServerSessionDeactivated.Instance);
         }
-
-        IsServerSessionActive = isActive;
-        EventBus.Publish(this, isActive ? ServerSessionActivated.Instance : ServerSessionDeactivated.Instance);
     }
 
     public async Task SendFrequencies(List<int> transmit, List<int> listen)
@@ -117,17 +116,13 @@ public partial class ClientSession
         }
     }
 
-    public void HandleEvent(Disconnected _)
+    public void HandleEvent(ConnectionStateChanged evt)
     {
-        IsConnected = false;
-        SetServerSessionActive(false);
-        if (IsServerSessionStarted)
+        if (evt.ConnectionState == ConnectionState.Disconnected && Callsign != "")
         {
-            IsServerSessionStarted = false;
-            EventBus.Publish(this, ServerSessionEnded.Instance);
+            Callsign = "";
+            SelectedAircraftId = null;
+            EventBus.Publish(this, CallsignChanged.Instance);
         }
-
-        Callsign = "";
-        EventBus.Publish(this, CallsignChanged.Instance);
     }
 }

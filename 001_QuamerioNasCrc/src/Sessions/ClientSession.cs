@@ -26,10 +26,13 @@ public partial class ClientSession : IDisposable
     public bool IsPrimaryPositionSet => PrimaryPosition != null;
     public bool IsConnected { get; private set; }
     public bool IsObserver { get; private set; }
+    public bool IsServerSessionStarted { get; private set; }
     public bool IsServerSessionActive { get; private set; }
+    public Artcc Artcc { get; private set; } = null!;
 
     public Task Start()
     {
+        EventBus.Register(this);
         EventBus.Publish(this, ClientSessionStarted.Instance);
         return Task.CompletedTask;
     }
@@ -45,8 +48,30 @@ public partial class ClientSession : IDisposable
         return End();
     }
 
+    public void HandleEvent(Connected evt) => IsConnected = true;
+
+    public void HandleEvent(Disconnected evt)
+    {
+        IsConnected = false;
+        IsServerSessionStarted = false;
+        IsServerSessionActive = false;
+    }
+
+    public void HandleEvent(ServerSessionStarted evt) => IsServerSessionStarted = true;
+
+    public void HandleEvent(ServerSessionActivated evt) => IsServerSessionActive = true;
+
+    public void HandleEvent(ServerSessionDeactivated evt) => IsServerSessionActive = false;
+
+    public void HandleEvent(ServerSessionEnded evt)
+    {
+        IsServerSessionStarted = false;
+        IsServerSessionActive = false;
+    }
+
     public void Dispose()
     {
+        EventBus.Unregister(this);
         GC.SuppressFinalize(this);
     }
 }

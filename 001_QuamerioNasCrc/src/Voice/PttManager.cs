@@ -15,6 +15,14 @@ public class PttManager : IPttManager
     private readonly Lazy<IVoiceManager> mVoiceManager;
     private readonly bool[] mPressed = new bool[2];
     private bool mAssigning;
+    private static KeyboardCallback? sKeyboardCallback;
+
+    /// <summary>
+    /// Reports a key of an attached VCS keyboard; no keyboard is attached here, so it is only held.
+    /// </summary>
+    public delegate void KeyboardCallback(int device, uint key, bool pressed);
+
+    public static void setKeyboardCallback(KeyboardCallback callback) => sKeyboardCallback = callback;
 
     public PttManager(GeneralSettings generalSettings, Lazy<IVoiceManager> voiceManager)
     {

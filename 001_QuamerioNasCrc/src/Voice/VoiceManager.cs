@@ -5,6 +5,7 @@ using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.NasData;
+using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Utils;
@@ -1484,7 +1485,7 @@ public class VoiceManager : IVoiceManager, IDisposable
                 ""); // no need to specify callsign, since voice_server does not support the concept
 
             // Get transceivers, gathering from extended primaries if this is a primary set
-            var transceivers = transceiverSet.Transceivers;
+            IEnumerable<Transceiver> transceivers = transceiverSet.Transceivers;
             // Extension transceivers are merged into the primary's frequency, and DistinctBy drops
             // any id shared by both sets.
             if (transceiverSet.IsPrimary)

@@ -28,5 +28,9 @@ public enum FacilityType
 	/// <summary>
 	/// A control tower
 	/// </summary>
-	Atct
+	Atct,
+
+	NonAtct,
+
+	Tower
 }

@@ -22,19 +22,3 @@ public class ControllerListSettings : ToolWindowSettings
         ShowTitleBar = true
     };
 }
-
-/// <summary>
-/// Defines the different types of groups that can be found in the controller list.
-/// </summary>
-public enum GroupType
-{
-    /// <summary>
-    /// Only Atis and Observers have their collapse state saved in GeneralSettings.
-    /// </summary>
-    Fss,
-    Tracon,
-    Center,
-    Supervisory,
-    Atis,
-    Observers
-}

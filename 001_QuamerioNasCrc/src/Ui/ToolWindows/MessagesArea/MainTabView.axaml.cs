@@ -11,6 +11,14 @@ public partial class MainTabView : UserControl
 {
     private MainTabViewModel ViewModel => (MainTabViewModel)DataContext!;
 
+    public MainTabView()
+    {
+        InitializeComponent();
+        Loaded += MainTabView_Loaded;
+        Unloaded += MainTabView_Unloaded;
+        CommandLine.AddHandler(KeyDownEvent, CommandLine_PreviewKeyDown, RoutingStrategies.Tunnel);
+    }
+
     private void OnFocus(object sender, RoutedEventArgs e)
     {
         CommandLine.Focus();

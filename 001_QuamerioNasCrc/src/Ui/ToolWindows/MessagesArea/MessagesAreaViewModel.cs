@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Data.Facilities;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.OpenPositions;
@@ -333,8 +332,8 @@ public class MessagesAreaViewModel : ToolWindowViewModel, IDisposable
             tab = await CreateChatTab(evt.From);
         }
 
-        tab.AddText($"{evt.From}: {evt.Text}", isTextOverride ? MessageType.AtcGuide : MessageType.IncomingPrivate);
-        mSoundManager.Play(isTextOverride ? SoundEvent.AtcGuideMessage : SoundEvent.PrivateMessage);
+        tab.AddText($"{evt.From}: {evt.Text}", isTextOverride ? MessageType.TextOverride : MessageType.IncomingPrivate);
+        mSoundManager.Play(isTextOverride ? SoundEvent.TextOverride : SoundEvent.PrivateMessage);
 
         if (isTextOverride)
         {

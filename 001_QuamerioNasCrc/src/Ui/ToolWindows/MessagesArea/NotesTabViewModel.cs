@@ -1,6 +1,5 @@
 using Avalonia.Platform.Storage;
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Data.Models;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Commands;

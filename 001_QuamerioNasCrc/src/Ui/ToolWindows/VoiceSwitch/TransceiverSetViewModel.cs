@@ -78,16 +78,16 @@ public class TransceiverSetViewModel : INotifyPropertyChanged
     /// </summary>
     public void Refresh()
     {
-        var tenFeature = TransceiverSet.IsTransmitEnabled ? FeatureState.Enabled : FeatureState.Disabled;
-        var reFeature = TransceiverSet.IsReceiveEnabled ? FeatureState.Enabled : FeatureState.Disabled;
+        var tenFeature = TransceiverSet.IsTransmitEnabled ? FeatureState.On : FeatureState.Off;
+        var reFeature = TransceiverSet.IsReceiveEnabled ? FeatureState.On : FeatureState.Off;
 
         // Active overrides enabled or disabled while transmitting.
         TransmitState = TransceiverSet.IsTransmitting ? FeatureState.Active : tenFeature;
         // Receive shows Active only when not also transmitting; while transmitting it falls back
         // to enabled or disabled.
         ReceiveState = TransceiverSet.IsReceiving && !TransceiverSet.IsTransmitting ? FeatureState.Active : reFeature;
-        SpeakerState = TransceiverSet.IsOnSpeaker ? FeatureState.Enabled : FeatureState.Disabled;
-        CrossCoupleState = TransceiverSet.IsCrossCoupled ? FeatureState.Enabled : FeatureState.Disabled;
-        CrossCoupleAcrossState = TransceiverSet.IsCrossCoupledAcross ? FeatureState.Enabled : FeatureState.Disabled;
+        SpeakerState = TransceiverSet.IsOnSpeaker ? FeatureState.On : FeatureState.Off;
+        CrossCoupleState = TransceiverSet.IsCrossCoupled ? FeatureState.On : FeatureState.Off;
+        CrossCoupleAcrossState = TransceiverSet.IsCrossCoupledAcross ? FeatureState.On : FeatureState.Off;
     }
 }
