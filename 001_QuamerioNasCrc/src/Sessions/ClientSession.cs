@@ -33,6 +33,7 @@ public partial class ClientSession : IDisposable
     public Task Start()
     {
         EventBus.Register(this);
+        OpenToolWindows();
         EventBus.Publish(this, ClientSessionStarted.Instance);
         return Task.CompletedTask;
     }
