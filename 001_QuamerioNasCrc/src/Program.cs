@@ -23,6 +23,7 @@ using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Controls;
+using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Ui.Startup;
 using Quamerio.Nas.Crc.Ui.ViewModels;
 using Quamerio.Nas.Crc.Updates;
@@ -220,6 +221,7 @@ public partial class App : Application
 
         mContainer.Get<DiscordRpc>();
         mContainer.Get<IPttManager>();
+        mContainer.Get<IVcsKeyboardReader>().Initialize();
 
         var voiceServerUrl = args.FirstOrDefault(a => a.StartsWith("--voiceServerUrl="));
 
