@@ -11,9 +11,6 @@ using Quamerio.Nas.Crc.OpenPositions;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Ui.Sounds;
-using Quamerio.Nas.Crc.Ui.ToolWindows;
-using Quamerio.Nas.Crc.Ui.ToolWindows.MessagesArea;
-using Quamerio.Nas.Crc.Ui.ToolWindows.VoiceSwitch;
 using Quamerio.Nas.Crc.Ui.Profiles;
 using Quamerio.Nas.Crc.Updates;
 using Quamerio.Nas.Crc.Voice;
@@ -25,7 +22,7 @@ namespace Quamerio.Nas.Crc.Container;
 /// Binds each service the program resolves. Services are single instances; windows and view
 /// models are created new each time (concrete types bind to themselves).
 /// </summary>
-public class Bindings : NinjectModule
+public partial class Bindings : NinjectModule
 {
     public override void Load()
     {
@@ -81,10 +78,13 @@ public class Bindings : NinjectModule
         Bind<IAliasParser>().To<AliasParser>().InSingletonScope();
 
         // Tool windows and hardware
-        Bind<IToolWindowFactory>().ToFactory();
-        Bind<ITabViewModelFactory>().ToFactory();
-        Bind<ITransceiverSetViewModelFactory>().ToFactory();
+        LoadToolWindowBindings();
         Bind<IVcsKeyboardReader>().To<VcsKeyboardReader>().InSingletonScope();
         Bind<IVcsStarsKeyboardReader>().To<VcsStarsKeyboardReader>().InSingletonScope();
     }
+
+    /// <summary>
+    /// The tool window factories; Bindings.ToolWindows.cs binds them.
+    /// </summary>
+    partial void LoadToolWindowBindings();
 }

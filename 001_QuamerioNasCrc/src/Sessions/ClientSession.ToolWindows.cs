@@ -12,7 +12,7 @@ public partial class ClientSession
     [Inject]
     public IToolWindowFactory ToolWindowFactory { private get; set; } = null!;
 
-    private void OpenToolWindows()
+    partial void OpenToolWindows()
     {
         foreach (var settings in Profile.AllToolWindowSettings)
         {

@@ -70,6 +70,8 @@ public partial class ClientSession : IDisposable
         IsServerSessionActive = false;
     }
 
+    partial void OpenToolWindows();
+
     public void Dispose()
     {
         EventBus.Unregister(this);
