@@ -57,7 +57,7 @@ public class NexradRepository : INexradRepository
             new Topic(TopicCategory.NexradData, facilityId), data => ReceiveNexradData(facilityId, data));
     }
 
-    public void ReceiveNexradData(string facilityId, NexradDataDto data)
+    private void ReceiveNexradData(string facilityId, NexradDataDto data)
     {
         var regions = BuildRegions(data);
         mStarsRegions[facilityId] = regions;
