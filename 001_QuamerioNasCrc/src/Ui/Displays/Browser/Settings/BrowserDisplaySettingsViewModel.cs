@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.Browser.Settings;
@@ -241,4 +242,33 @@ public partial class BrowserDisplaySettingsViewModel : INotifyPropertyChanged, I
         return !string.IsNullOrWhiteSpace(mDisplayContext.CurrentUrl);
     }
 
+    /// <summary>
+    /// Writes the edited values to the display settings and tells the open tab which of them
+    /// changed.
+    /// </summary>
+    private void Save()
+    {
+        var settings = mDisplayContext.Settings;
+
+        if (!string.Equals(settings.InitialUrl, InitialUrl, StringComparison.Ordinal))
+        {
+            settings.InitialUrl = InitialUrl;
+            EventBus.Publish(this, BrowserInitialUrlChanged.Instance, settings.EventScope);
+        }
+
+        var label = string.IsNullOrWhiteSpace(Label) ? null : Label;
+        if (!string.Equals(settings.Label, label, StringComparison.Ordinal))
+        {
+            settings.Label = label;
+            EventBus.Publish(this, BrowserTabLabelChanged.Instance, settings.EventScope);
+        }
+
+        if (SelectedZoomFactor != null && settings.ZoomFactor != SelectedZoomFactor.ZoomFactor)
+        {
+            settings.ZoomFactor = SelectedZoomFactor.ZoomFactor;
+            EventBus.Publish(this, BrowserTabZoomFactorChanged.Instance, settings.EventScope);
+        }
+
+        CloseView?.Invoke();
+    }
 }

@@ -11,9 +11,10 @@ using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Input;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Crc.Weather;
-using Quamerio.Nas.Render.Engine.Data;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.TowerCab.Input.IInputManager;
+using Metar = Quamerio.Nas.Common.Metar;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Elements;
 
@@ -46,9 +47,9 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
     /// </summary>
     private Color MetarColor => mMetar is null ? mColorIfr : mMetar.Conditions switch
     {
-        MetarCondition.MarginalVisual => mColorMvfr,
-        MetarCondition.Instrument => mColorIfr,
-        MetarCondition.LowInstrument => mColorLifr,
+        MetarCondition.Mvfr => mColorMvfr,
+        MetarCondition.Ifr => mColorIfr,
+        MetarCondition.Lifr => mColorLifr,
         _ => mColorVfr
     };
     public int InputPriority { get; }
@@ -146,7 +147,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
 
             // While a new report is unacknowledged, the off phase dims its color to brightness 50
             // instead of hiding it, so the text never vanishes.
-            var color = mMetarIsNew && !mBlinkOn ? MetarColor.ApplyColorBrightness(50) : MetarColor;
+            var color = mMetarIsNew && !mBlinkOn ? RenderUtils.ApplyColorBrightness(MetarColor, 50) : MetarColor;
             if (mMetar is null)
             {
                 elements.Add(new("NO METAR AVAILABLE", color));
@@ -174,7 +175,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
         }
 
         // Height is measured from the status row only and reused for the command row.
-        var textSize = mDisplayContext.Engine.MeasureText(new(elements), FontType.Inter, DisplaySettings.StatusTextFontSize);
+        var textSize = mDisplayContext.Engine.MeasureText(new(elements), FontType.TowerCab, DisplaySettings.StatusTextFontSize);
         var height = textSize.Height;
         var loc = new Point(PADDING, DisplaySettings.StatusTextAtTop ? PADDING : (mDisplayContext.Size.Height - height) - PADDING);
         var rendered = 0;
@@ -182,7 +183,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
         {
             // Text sits 0.1 in front of the background band, which is drawn at the element's own
             // depth.
-            mDisplayContext.Engine.RenderText(new(elements), loc, mZCoord + 0.1f, FontType.Inter, DisplaySettings.StatusTextFontSize, false);
+            mDisplayContext.Engine.RenderText(new(elements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
             rendered++;
 
 
@@ -199,7 +200,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
 
         if (commandElements.Count > 0)
         {
-            mDisplayContext.Engine.RenderText(new(commandElements), loc, mZCoord + 0.1f, FontType.Inter, DisplaySettings.StatusTextFontSize, false);
+            mDisplayContext.Engine.RenderText(new(commandElements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
             rendered++;
         }
 
