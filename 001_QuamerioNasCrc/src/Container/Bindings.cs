@@ -49,5 +49,9 @@ public class Bindings : NinjectModule
 
         // Voice
         Bind<IPttManager>().To<PttManager>().InSingletonScope();
+
+        // Tower cab
+        Bind<Ui.Displays.TowerCab.Elements.IBackgroundImageDownloader>().To<Ui.Displays.TowerCab.Elements.BackgroundImageDownloader>().InSingletonScope();
+        Bind<Ui.Displays.TowerCab.Elements.IDisplayElementFactory>().ToFactory();
     }
 }

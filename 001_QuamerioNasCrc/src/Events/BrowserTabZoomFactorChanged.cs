@@ -1,4 +1,3 @@
-using Quamerio.Nas.Common.Events;
 
 namespace Quamerio.Nas.Crc.Events;
 

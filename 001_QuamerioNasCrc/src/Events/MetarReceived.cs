@@ -1,5 +1,4 @@
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Crc.Serialization;
 
 namespace Quamerio.Nas.Crc.Events;
 

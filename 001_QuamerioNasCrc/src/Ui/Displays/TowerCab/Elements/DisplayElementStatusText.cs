@@ -175,7 +175,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
         }
 
         // Height is measured from the status row only and reused for the command row.
-        var textSize = mDisplayContext.Engine.MeasureText(new(elements), FontType.TowerCab, DisplaySettings.StatusTextFontSize);
+        var textSize = mDisplayContext.Engine.MeasureText(elements, FontType.TowerCab, DisplaySettings.StatusTextFontSize);
         var height = textSize.Height;
         var loc = new Point(PADDING, DisplaySettings.StatusTextAtTop ? PADDING : (mDisplayContext.Size.Height - height) - PADDING);
         var rendered = 0;
@@ -183,7 +183,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
         {
             // Text sits 0.1 in front of the background band, which is drawn at the element's own
             // depth.
-            mDisplayContext.Engine.RenderText(new(elements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
+            mDisplayContext.Engine.RenderText(new TextBlock(elements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
             rendered++;
 
 
@@ -200,7 +200,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
 
         if (commandElements.Count > 0)
         {
-            mDisplayContext.Engine.RenderText(new(commandElements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
+            mDisplayContext.Engine.RenderText(new TextBlock(commandElements), loc, mZCoord + 0.1f, FontType.TowerCab, DisplaySettings.StatusTextFontSize, false);
             rendered++;
         }
 

@@ -1,3 +1,4 @@
+using GeoJSON.Text;
 using GeoJSON.Text.Feature;
 using GeoJSON.Text.Geometry;
 using System;
@@ -11,6 +12,7 @@ using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.Ui.Extensions;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable;
+using Polygon = GeoJSON.Text.Geometry.Polygon;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Elements;
 

@@ -1,12 +1,18 @@
 namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Elements;
 
+/// <summary>
+/// CheckingForUpdate is first, so it is the default status.
+/// </summary>
 public enum ImageDownloadStatus
 {
     CheckingForUpdate,
     UpdateAvailable,
     CurrentVersion,
     Downloading,
-    Unfinished
+    Unfinished,
+    Available,
+    NotFound,
+    Failed,
 }
 
 public static class ImageDownloadStatusExtensions

@@ -4,12 +4,10 @@ using Quamerio.Nas.Render.Engine;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 
-public class TowerCabDisplaySettings : DisplaySettings, IEngineSettings
+public class TowerCabDisplaySettings : FacilitySpecificDisplaySettings, IEngineSettings
 {
     public override DisplayType DisplayType => DisplayType.TowerCab;
     public double MaxDepth => 10;
-
-    public string FacilityId { get; set; } = "";
 
     /// <summary>
     /// Null until the display first opens; the context then centers the view on the tower.

@@ -1,9 +1,6 @@
 using System.Drawing;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Quamerio.Nas.Crc.Messaging;
-using Quamerio.Nas.Crc.Ui.Models.Tag;
 using Quamerio.Nas.Crc.Ui.ViewModels;
-using Quamerio.Nas.Crc.Ui.Views.Dialogs;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 
