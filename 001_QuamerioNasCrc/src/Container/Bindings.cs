@@ -84,6 +84,10 @@ public partial class Bindings : NinjectModule
         LoadToolWindowBindings();
         Bind<IVcsKeyboardReader>().To<VcsKeyboardReader>().InSingletonScope();
         Bind<IVcsStarsKeyboardReader>().To<VcsStarsKeyboardReader>().InSingletonScope();
+
+        // Tower cab
+        Bind<Ui.Displays.TowerCab.Elements.IBackgroundImageDownloader>().To<Ui.Displays.TowerCab.Elements.BackgroundImageDownloader>().InSingletonScope();
+        Bind<Ui.Displays.TowerCab.Elements.IDisplayElementFactory>().ToFactory();
     }
 
     /// <summary>
