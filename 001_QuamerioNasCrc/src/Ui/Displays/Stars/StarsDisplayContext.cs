@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using Serilog;
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Common.Time;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;

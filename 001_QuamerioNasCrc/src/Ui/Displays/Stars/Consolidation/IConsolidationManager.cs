@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.AspNetCore.SignalR.Client;
-using Quamerio.Nas.Crc.Contracts;
-using Quamerio.Nas.Crc.Services;
 using Quamerio.Nas.Crc.Ui.Extensions;
-using Quamerio.NasCrc.Messaging;
-using Quamerio.NasCrc.Messaging.Stars;
-using Quamerio.Nas.Messaging;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Consolidation;

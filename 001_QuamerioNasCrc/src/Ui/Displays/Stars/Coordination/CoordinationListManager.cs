@@ -13,7 +13,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tcps;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Data.Facilities;
-using Quamerio.Nas.Data.Facilities.Extensions;
 using Quamerio.Nas.Messaging.Entities;
 using SoundEvent = Quamerio.Nas.Crc.Ui.Sounds.SoundEvent;
 

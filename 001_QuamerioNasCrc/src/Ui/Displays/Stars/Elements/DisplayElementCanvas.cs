@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Avalonia.Input;
-using CRC.Utils;
+using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Render.Stars;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 using Quamerio.Nas.Crc.Weather;

@@ -9,8 +9,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.ShortTermConflicts;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Utils;
-using Quamerio.Nas.Crc.Utils.Extensions;
-using Quamerio.Nas.Crc.Utils.SmartStructs;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Data;
 using Quamerio.Nas.Data.Facilities;

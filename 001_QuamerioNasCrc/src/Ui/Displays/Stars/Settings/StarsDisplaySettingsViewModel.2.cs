@@ -1,10 +1,8 @@
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Quamerio.Nas.Crc.Configuration;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.ViewModels;
-using Quamerio.Nas.Crc.Ui.Views.Dialogs;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 

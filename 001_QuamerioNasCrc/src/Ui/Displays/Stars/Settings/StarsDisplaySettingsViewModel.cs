@@ -13,7 +13,6 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Commands;
-using Quamerio.Nas.Crc.Ui.DisplaySettings;
 using Quamerio.Nas.Crc.Ui.ViewModels;
 using Quamerio.Nas.Crc.Ui.Windows;
 using Quamerio.Nas.Data.Facilities;
