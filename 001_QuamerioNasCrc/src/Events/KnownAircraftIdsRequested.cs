@@ -1,4 +1,3 @@
-using Quamerio.Nas.Crc.Serialization;
 
 namespace Quamerio.Nas.Crc.Events;
 

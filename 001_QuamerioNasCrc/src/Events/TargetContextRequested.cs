@@ -1,5 +1,4 @@
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Serialization;
 
 namespace Quamerio.Nas.Crc.Events;
 

@@ -47,13 +47,13 @@ public static class DraggableDataBlockHelper
     // Any direction not listed falls to π/4.
     return dir switch
     {
-      LeaderDirection.North => Math.PI / 2,
-      LeaderDirection.East => 0,
-      LeaderDirection.SouthEast => 7 * Math.PI / 4,
-      LeaderDirection.South => 3 * Math.PI / 2,
-      LeaderDirection.SouthWest => 5 * Math.PI / 4,
-      LeaderDirection.West => Math.PI,
-      LeaderDirection.NorthWest => 3 * Math.PI / 4,
+      LeaderDirection.N => Math.PI / 2,
+      LeaderDirection.E => 0,
+      LeaderDirection.SE => 7 * Math.PI / 4,
+      LeaderDirection.S => 3 * Math.PI / 2,
+      LeaderDirection.SW => 5 * Math.PI / 4,
+      LeaderDirection.W => Math.PI,
+      LeaderDirection.NW => 3 * Math.PI / 4,
       _ => Math.PI / 4
     };
   }

@@ -15,6 +15,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tcps;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine;
@@ -506,7 +507,7 @@ public class StarsDisplayContext : IDisposable
 
     public LeaderDirection GetLeaderDirection(string tcpString)
     {
-        return mLeaderDirectionByTcp.GetValueOrDefault(tcpString, LeaderDirection.None);
+        return mLeaderDirectionByTcp.GetValueOrDefault(tcpString, LeaderDirection.Default);
     }
 
     public void ClearTcpLeaderDirections()

@@ -6,6 +6,7 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Exceptions;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Crda;
 

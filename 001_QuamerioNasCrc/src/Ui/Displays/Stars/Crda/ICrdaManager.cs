@@ -1,5 +1,6 @@
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Crda;
 

@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Crda;
 
@@ -13,5 +14,5 @@ public class RpcRunwayStatus
     /// <summary>
     /// A new runway status starts with leader direction M until SetCrdaLeaderDirection changes it.
     /// </summary>
-    public LeaderDirection LeaderDirection { get; set; } = LeaderDirection.M;
+    public LeaderDirection LeaderDirection { get; set; } = LeaderDirection.Default;
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Input;

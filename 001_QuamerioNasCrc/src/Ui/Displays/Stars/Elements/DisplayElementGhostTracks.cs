@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Crda;
@@ -12,6 +13,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
@@ -125,10 +127,10 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
 
             // The runway status direction comes first, then the runway default, then the tracked
             // leader direction from the preference set.
-            LeaderDirection ld = status.LeaderDirection == LeaderDirection.None
-                ? track.RpcRunway.DefaultLeaderDirection == LeaderDirection.None
+            LeaderDirection ld = status.LeaderDirection == LeaderDirection.Default
+                ? (LeaderDirection)track.RpcRunway.DefaultLeaderDirection == LeaderDirection.Default
                     ? CurrentPrefSet.LeaderDirTracked
-                    : track.RpcRunway.DefaultLeaderDirection
+                    : (LeaderDirection)track.RpcRunway.DefaultLeaderDirection
                 : status.LeaderDirection;
 
             List<TextFragment> fragments = new();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Common.GroundTargets;

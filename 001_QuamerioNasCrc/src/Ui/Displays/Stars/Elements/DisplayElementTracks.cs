@@ -4,14 +4,17 @@ using Quamerio.Nas.Crc.NasData;
 using System;
 using System.Collections.Generic;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.ShortTermConflicts;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Common;
+using StarsTpaType = Quamerio.Nas.Messaging.Entities.StarsTpaType;
 using Quamerio.Nas.Data;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Messaging.Entities;
@@ -408,21 +411,21 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             {
                 switch (track.RemoteTpaType)
                 {
-                    case StarsTpaType.AtpaMview:
+                    case StarsTpaType.AtpaMonitorCone:
                         // && binds tighter than ||, so a track-level monitor flag of true draws
                         // the cone even when the preference is off.
                         if (CurrentPrefSet.DisplayTpaMonitorCones && CanShowTpaMonitorCone(track) || track.DisplayTpaMonitorCones == true)
                             DrawAtpaCone(track, registeredTpaColor);
                         break;
 
-                    case StarsTpaType.AtpaAlert:
+                    case StarsTpaType.AtpaWarningCone:
                         // A track flag of null falls back to the preference. Only an explicit
                         // false hides the cone.
                         if (CurrentPrefSet.DisplayTpaAlertCones && (track.DisplayTpaAlertCones == null || track.DisplayTpaAlertCones == true))
                             DrawAtpaCone(track, cautionTpaColor);
                         break;
 
-                    case StarsTpaType.AtpaReducedSep:
+                    case StarsTpaType.AtpaAlertCone:
                         if (CurrentPrefSet.DisplayTpaAlertCones && (track.DisplayTpaAlertCones == null || track.DisplayTpaAlertCones == true))
                             DrawAtpaCone(track, alertRemoteTpaColor);
                         break;
@@ -436,7 +439,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
                 case StarsTpaType.Cone:
                     // The local TPA cone is suppressed while a remote TPA type is active, so the
                     // two cones never stack.
-                    if(track.RemoteTpaType == StarsTpaType.Unknown)
+                    if(track.RemoteTpaType == StarsTpaType.None)
                         DrawTpaCone(track, registeredTpaColor);
                     break;
             }
@@ -1228,9 +1231,9 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
                 {
                     string separationString = new($"{separation:N2}  ");
                     var separationColor = fullColorBrightness;
-                    if (track.RemoteTpaType == StarsTpaType.AtpaAlert)
+                    if (track.RemoteTpaType == StarsTpaType.AtpaWarningCone)
                         separationColor = cautionTpaColor;
-                    if (track.RemoteTpaType == StarsTpaType.AtpaReducedSep)
+                    if (track.RemoteTpaType == StarsTpaType.AtpaAlertCone)
                         separationColor = alertRemoteTpaColor;
                     fourthLine.AddValue(separationString, separationColor);
                 }

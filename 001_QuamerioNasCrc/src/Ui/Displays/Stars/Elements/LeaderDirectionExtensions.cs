@@ -17,14 +17,14 @@ public static class LeaderDirectionExtensions
     public static int LeaderStartDistance(this LeaderDirection dir) =>
         dir switch
         {
-            LeaderDirection.North => 7,
-            LeaderDirection.NorthEast => 10,
-            LeaderDirection.East => 7,
-            LeaderDirection.SouthEast => 10,
-            LeaderDirection.South => 7,
-            LeaderDirection.SouthWest => 10,
-            LeaderDirection.West => 7,
-            LeaderDirection.NorthWest => 10,
+            LeaderDirection.N => 7,
+            LeaderDirection.NE => 10,
+            LeaderDirection.E => 7,
+            LeaderDirection.SE => 10,
+            LeaderDirection.S => 7,
+            LeaderDirection.SW => 10,
+            LeaderDirection.W => 7,
+            LeaderDirection.NW => 10,
             _ => throw new NotSupportedException($"Unsupported leader direction: {dir}")
         };
 
@@ -35,14 +35,14 @@ public static class LeaderDirectionExtensions
     public static PointF JRingOffsetFactors(this LeaderDirection dir) =>
         dir switch
         {
-            LeaderDirection.North => new PointF(-0.5f, 1.0f),
-            LeaderDirection.NorthEast => new PointF(0.0f, 1.0f),
-            LeaderDirection.East => new PointF(0.0f, 0.5f),
-            LeaderDirection.SouthEast => new PointF(0.0f, 0.0f),
-            LeaderDirection.South => new PointF(-0.5f, 0.0f),
-            LeaderDirection.SouthWest => new PointF(-1.0f, 0.0f),
-            LeaderDirection.West => new PointF(-1.0f, 0.5f),
-            LeaderDirection.NorthWest => new PointF(-1.0f, 1.0f),
+            LeaderDirection.N => new PointF(-0.5f, 1.0f),
+            LeaderDirection.NE => new PointF(0.0f, 1.0f),
+            LeaderDirection.E => new PointF(0.0f, 0.5f),
+            LeaderDirection.SE => new PointF(0.0f, 0.0f),
+            LeaderDirection.S => new PointF(-0.5f, 0.0f),
+            LeaderDirection.SW => new PointF(-1.0f, 0.0f),
+            LeaderDirection.W => new PointF(-1.0f, 0.5f),
+            LeaderDirection.NW => new PointF(-1.0f, 1.0f),
             _ => throw new NotSupportedException($"Unsupported leader direction: {dir}")
         };
 
@@ -53,14 +53,14 @@ public static class LeaderDirectionExtensions
     public static Point JRingOffsets(this LeaderDirection dir) =>
         dir switch
         {
-            LeaderDirection.North => new Point(0, 2),
-            LeaderDirection.NorthEast => new Point(2, 0),
-            LeaderDirection.East => new Point(4, 0),
-            LeaderDirection.SouthEast => new Point(2, 0),
-            LeaderDirection.South => new Point(0, -2),
-            LeaderDirection.SouthWest => new Point(-2, 0),
-            LeaderDirection.West => new Point(-4, 0),
-            LeaderDirection.NorthWest => new Point(-2, 0),
+            LeaderDirection.N => new Point(0, 2),
+            LeaderDirection.NE => new Point(2, 0),
+            LeaderDirection.E => new Point(4, 0),
+            LeaderDirection.SE => new Point(2, 0),
+            LeaderDirection.S => new Point(0, -2),
+            LeaderDirection.SW => new Point(-2, 0),
+            LeaderDirection.W => new Point(-4, 0),
+            LeaderDirection.NW => new Point(-2, 0),
             _ => throw new NotSupportedException($"Unsupported leader direction: {dir}")
         };
 }

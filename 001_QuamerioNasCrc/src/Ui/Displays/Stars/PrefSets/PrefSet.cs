@@ -42,11 +42,11 @@ public class PrefSet
 
     public int RangeRingSpacing { get; set; } = 5;
 
-    public LeaderDirection LeaderDirTracked { get; set; } = LeaderDirection.North;
+    public LeaderDirection LeaderDirTracked { get; set; } = LeaderDirection.N;
 
-    public LeaderDirection LeaderDirAssociated { get; set; } = LeaderDirection.North;
+    public LeaderDirection LeaderDirAssociated { get; set; } = LeaderDirection.N;
 
-    public LeaderDirection LeaderDirUnassociated { get; set; } = LeaderDirection.North;
+    public LeaderDirection LeaderDirUnassociated { get; set; } = LeaderDirection.N;
 
     public int LeaderLength { get; set; } = 2;
 

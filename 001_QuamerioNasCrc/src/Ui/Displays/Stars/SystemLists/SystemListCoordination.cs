@@ -24,7 +24,7 @@ public class SystemListCoordination : SystemList, IDisplayElement
         mList = list;
     }
     
-    private Common.Tcp OurTcp => mDisplayContext.OurTcp!;
+    private Quamerio.Nas.Common.Tcp OurTcp => mDisplayContext.OurTcp!;
     
     public SystemListConfiguration? Config { get; set; }
 

@@ -1,4 +1,5 @@
 using Quamerio.Nas.Common;
+using StarsTpaType = Quamerio.Nas.Messaging.Entities.StarsTpaType;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
 

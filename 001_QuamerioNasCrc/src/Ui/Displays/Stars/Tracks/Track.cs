@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Quamerio.Nas.Common;
+using StarsTpaType = Quamerio.Nas.Messaging.Entities.StarsTpaType;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
@@ -35,7 +36,7 @@ public class Track
         // The count starts at 1 because constructing the track counts as its first update.
         UpdateCount = 1;
         UpdatedAt = DateTime.UtcNow;
-        AssignedLeaderDirection = LeaderDirection.Auto;
+        AssignedLeaderDirection = LeaderDirection.Default;
     }
 
     #region Backing Dto Props
