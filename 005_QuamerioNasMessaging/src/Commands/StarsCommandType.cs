@@ -24,5 +24,14 @@ public enum StarsCommandType
     ConflictAlert,
     TrackReposition,
     Weather,
-    Coordination
+    Coordination,
+    IntensityControl,
+    TargetControl,
+    CharacterBrightness,
+    Altimeter,
+    FreeText,
+    ReleaseRequestB,
+    DisplayAtpa,
+    VisualPath,
+    ReverseDirection
 }

@@ -10,5 +10,8 @@ public enum StarsCoordinationStatus
     Acknowledged,
     Recalled,
     DepartureExpirationWarning,
-    VoidUnacknowledged
+    VoidUnacknowledged,
+    Released,
+    Amended,
+    Transfer
 }

@@ -13,7 +13,7 @@ public static class BrightnessCategoryExtensions
         BrightnessCategory.Bkc or
             BrightnessCategory.Mpa or
             BrightnessCategory.Mpb or
-            BrightnessCategory.Rbl or
+            BrightnessCategory.Rr or
             BrightnessCategory.Wx => 5,
         _ => 0
     };

@@ -140,7 +140,7 @@ public partial class StarsDisplay : UserControl, IDisposable, IClipsMouse
     /// Applies the same negated magnetic variation as at load, because the area change may change
     /// the variation.
     /// </summary>
-    public void HandleEvent(StarsAreaChanged _) => mEngine?.SetRotation(Settings, DisplayContext.MagVar.Negate());
+    public void HandleEvent(StarsAreaChanged _) => mEngine?.SetRotation(Settings, -DisplayContext.MagVar);
 
     /// <summary>
     /// The load sequence runs when the engine's OpenGL context is ready, not on the control's
@@ -156,7 +156,7 @@ public partial class StarsDisplay : UserControl, IDisposable, IClipsMouse
         // The engine is published on the context before elements initialize, so their Initialize
         // can use it.
         DisplayContext.Engine = mEngine;
-        mEngine.SetRotation(Settings, DisplayContext.MagVar.Negate());
+        mEngine.SetRotation(Settings, -DisplayContext.MagVar);
 
         EventBus.Register(this, Settings.EventScope);
 

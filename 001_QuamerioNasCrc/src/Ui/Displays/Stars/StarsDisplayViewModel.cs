@@ -114,6 +114,15 @@ public partial class StarsDisplayViewModel : IDisplayViewModel, IClipsMouse, IPo
         DisplayContext.SetRange(bookmark.Range);
     }
 
+    /// <summary>
+    /// The tab shows the facility and the position this display is on.
+    /// </summary>
+    private void SetHeaderText()
+    {
+        HeaderText = $"{DisplayContext.PhysicalFacility.Id} {DisplayContext.Position.Name}";
+        HeaderTextChanged?.Invoke(this, EventArgs.Empty);
+    }
+
     public void SetView(IDisposable view)
     {
         mView = view;

@@ -108,11 +108,7 @@ public class ConsolidationManager : IConsolidationManager
             // 2 and three children in subset 2 give "2*".
             if (subsetLists[subset].Count == tcps.Count(t => t.Subset == subset))
             { // if we are printing an entire subset, then we can print that entire subset broadly (*0)
-                var broadTcp = new Tcp
-                {
-                    Subset = subset,
-                    SectorId = "*"
-                };
+                var broadTcp = new Tcp(subset, "*", null!, null);
                 condensedTcpList.Add(broadTcp);
             }
             else

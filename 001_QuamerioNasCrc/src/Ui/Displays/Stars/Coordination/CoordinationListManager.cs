@@ -94,7 +94,7 @@ public class CoordinationListManager : ICoordinationListManager
         coordinationList.Items.Map(item =>
         {
             oldItems.Add(new CoordinationListItem(new StarsCoordinationListItemDto( item.Id,item.AircraftId, 
-                item.Status, item.Message, item.ExpireTime, item.OriginTcp, item.EntryFix), item.LineNumber));
+                item.Status, item.Message, item.ExpireTime, item.OriginTcp, item.EntryFix, false), item.LineNumber));
         });
         
         coordinationList.Items.Clear();

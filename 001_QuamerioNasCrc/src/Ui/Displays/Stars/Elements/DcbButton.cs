@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
@@ -201,14 +202,14 @@ public class DcbButton(DcbButtonType behavior, double minValue, double maxValue,
 
     public void Render(Rectangle bounds, DisplayEngine engine, double zCoord, int fontSize, int brightness)
     {
-        Color backColor = (IsPushed ? sPushedBackColor : sBackColor).ApplyColorBrightness(brightness);
+        Color backColor = RenderUtils.ApplyColorBrightness(IsPushed ? sPushedBackColor : sBackColor, brightness);
         if (Behavior == DcbButtonType.Weather && IsAvailable)
         {
-            backColor = (IsPushed ? sWeatherAvailableSelected : sWeatherAvailable).ApplyColorBrightness(brightness);
+            backColor = RenderUtils.ApplyColorBrightness(IsPushed ? sWeatherAvailableSelected : sWeatherAvailable, brightness);
         }
-        Color highlightColor = sHighlightColor.ApplyColorBrightness(brightness);
-        Color shadowColor = sShadowColor.ApplyColorBrightness(brightness);
-        Color textColor = (mHovering && !IsDimmed && IsEnabled ? sHoverColor : sForeColor).ApplyColorBrightness(brightness);
+        Color highlightColor = RenderUtils.ApplyColorBrightness(sHighlightColor, brightness);
+        Color shadowColor = RenderUtils.ApplyColorBrightness(sShadowColor, brightness);
+        Color textColor = RenderUtils.ApplyColorBrightness(mHovering && !IsDimmed && IsEnabled ? sHoverColor : sForeColor, brightness);
         // Disabled buttons dim only the text; dimmed buttons dim text, face and bevel, each
         // channel times 0.45, e.g. 200 to 90.
         if (IsDimmed || !IsEnabled)
@@ -271,7 +272,7 @@ public class DcbButton(DcbButtonType behavior, double minValue, double maxValue,
         {
             string line = labels[lineIdx].Truncate(maxDisplayLength);
 
-            Size size = engine.MeasureText(line, FontType.Asdcb, fontSize);
+            Size size = engine.MeasureText(line, FontType.Stars, fontSize);
             int heightAdj = size.Height / 2;
 
             int uY;
@@ -305,7 +306,7 @@ public class DcbButton(DcbButtonType behavior, double minValue, double maxValue,
                 // Pushed text shifts one pixel down-right to follow the pressed bevel.
                 drawPoint.Offset(1, 1);
             }
-            engine.RenderText(line, textColor, drawPoint, zCoord, FontType.Asdcb, fontSize);
+            engine.RenderText(line, textColor, drawPoint, zCoord, FontType.Stars, fontSize);
         }
     }
 }

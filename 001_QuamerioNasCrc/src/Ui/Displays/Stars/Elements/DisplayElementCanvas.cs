@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Avalonia.Input;
 using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
-using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;

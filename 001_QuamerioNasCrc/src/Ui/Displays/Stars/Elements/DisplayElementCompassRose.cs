@@ -82,7 +82,7 @@ public class DisplayElementCompassRose : IDisplayElement
             UpdateCache();
         }
 
-        var color = sColor.ApplyColorBrightness(mDisplayContext.Settings.CurrentPrefSet.BrightnessCmp);
+        var color = RenderUtils.ApplyColorBrightness(sColor, mDisplayContext.Settings.CurrentPrefSet.BrightnessCmp);
         mDisplayContext.Engine.RenderQuad(mDisplayContext.NonDcbRenderArea, mZCoord, Color.Empty, color);
 
         foreach (var hashMark in mHashMarks)

@@ -36,7 +36,7 @@ public class DisplayElementCrdaDiagrams : IDisplayElement
         if (mDisplayContext.Settings.CurrentPrefSet.BrightnessTls == 0)
             return;
 
-        var color = sColor.ApplyColorBrightness(mDisplayContext.Settings.CurrentPrefSet.BrightnessTls);
+        var color = RenderUtils.ApplyColorBrightness(sColor, mDisplayContext.Settings.CurrentPrefSet.BrightnessTls);
         var loc = mDisplayContext.RadarFacility;
 
         foreach (var rpc in loc.StarsConfiguration.Rpcs)

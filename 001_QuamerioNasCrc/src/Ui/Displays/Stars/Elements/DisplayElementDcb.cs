@@ -803,6 +803,217 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
     #region Button Handling
 
     /// <summary>
+    ///     Creates every DCB button with its label, spinner range and handlers.
+    /// </summary>
+    private void CreateButtons()
+    {
+        CreateButton(DcbButtonKey.Shift, "SHIFT");
+        CreateButton(DcbButtonKey.DoneLarge, "DONE");
+        CreateButton(DcbButtonKey.DoneSmall, "DONE");
+        mButtons[DcbButtonKey.Shift].Click += ButtonShift_Click;
+        mButtons[DcbButtonKey.DoneLarge].Click += ButtonDone_Click;
+        mButtons[DcbButtonKey.DoneSmall].Click += ButtonDone_Click;
+
+        // Main menu
+        CreateSpinner(DcbButtonKey.MainRange, "RANGE\n%value%", 0.125, 256, 1, DcbFunction.Range, ButtonMainRange_Spinning);
+        CreateButton(DcbButtonKey.MainPlaceCntr, "PLACE\nCNTR");
+        CreateButton(DcbButtonKey.MainOffCntr, "OFF\nCNTR");
+        mButtons[DcbButtonKey.MainOffCntr].Toggled += ButtonMainOffCntr_Toggled;
+        CreateSpinner(DcbButtonKey.MainRrSpacing, "RR\n%value%", 2, 20, 1, DcbFunction.RangeRingSpacing, (_, e) =>
+        {
+            CurrentPrefSet.RangeRingSpacing = (int)e.NewValue;
+            EventBus.Publish(this, RangeRingsChanged.Instance, EventScope);
+        });
+        CreateButton(DcbButtonKey.MainPlaceRr, "PLACE\nRR");
+        CreateButton(DcbButtonKey.MainRrCntr, "RR\nCNTR");
+        mButtons[DcbButtonKey.MainRrCntr].Toggled += ButtonMainRrCntr_Toggled;
+        CreateMenuButton(DcbButtonKey.MainMaps, "MAPS", DcbMenu.Maps);
+        for (int i = 0; i < MAIN_MENU_MAP_COUNT; i++)
+        {
+            CreateButton(DcbButtonKey.MainMap1 + i);
+            mButtons[DcbButtonKey.MainMap1 + i].Toggled += ButtonMapsMap_Toggled;
+        }
+
+        for (int i = 0; i < 6; i++)
+        {
+            CreateButton(DcbButtonKey.MainWx1 + i, $"WX{i + 1}", i + 1);
+            mButtons[DcbButtonKey.MainWx1 + i].Toggled += ButtonWx_Toggled;
+        }
+
+        CreateMenuButton(DcbButtonKey.MainBrite, "BRITE", DcbMenu.Brite);
+        CreateSpinner(DcbButtonKey.MainLdrDir, "LDR DIR", 1, 9, 1, null, (_, e) =>
+        {
+            // The keypad centre (5) is not a direction, so the spinner steps over it.
+            if ((int)e.NewValue == (int)LeaderDirection.Default)
+            {
+                e.NewValue += e.NewValue > e.CurrentValue ? 1 : -1;
+            }
+
+            CurrentPrefSet.LeaderDirTracked = (LeaderDirection)(int)e.NewValue;
+            EventBus.Publish(this, LeaderSettingsChanged.Instance, EventScope);
+            mDisplayContext.Engine.UpdateDisplay();
+        });
+        mButtons[DcbButtonKey.MainLdrDir].FormatButtonLabel += ButtonMainLdrDir_FormatButtonLabel;
+        CreateSpinner(DcbButtonKey.MainLdr, "LDR\n%value%", 0, 7, 1, DcbFunction.LeaderLength, ButtonMainLdr_Spinning);
+        CreateMenuButton(DcbButtonKey.MainCharSize, "CHAR\nSIZE", DcbMenu.CharSize);
+        CreateButton(DcbButtonKey.MainMode, "MODE\nFSL");
+        CreateMenuButton(DcbButtonKey.MainPref, "PREF", DcbMenu.Pref);
+        CreateButton(DcbButtonKey.MainSite, "SITE\nMULTI");
+        CreateMenuButton(DcbButtonKey.MainSsaFilter, "SSA\nFILTER", DcbMenu.SsaFilter);
+        CreateMenuButton(DcbButtonKey.MainGiTextFilter, "GI TEXT\nFILTER", DcbMenu.GiTextFilter);
+
+        // Aux menu
+        CreateSpinner(DcbButtonKey.AuxVol, "VOL\n%value%", 1, 10, 1, null, null);
+        CreateSpinner(DcbButtonKey.AuxHistoryLength, "HISTORY\n%value%", 0, 10, 1, null, ButtonAuxHistory_Spinning);
+        CreateSpinner(DcbButtonKey.AuxHistoryRate, "H_RATE\n%value%", 0, 5, 1, null, null);
+        CreateButton(DcbButtonKey.AuxCursorHome, "CURSOR\nHOME");
+        CreateSpinner(DcbButtonKey.AuxCsrSpd, "CSR SPD\n%value%", 1, 5, 1, null, null);
+        CreateButton(DcbButtonKey.AuxMapUncor, "MAP\nUNCOR");
+        CreateButton(DcbButtonKey.AuxUncor, "UNCOR");
+        CreateButton(DcbButtonKey.AuxBeaconMode2, "BEACON\nMODE-2");
+        CreateButton(DcbButtonKey.AuxRtqc, "RTQC");
+        CreateButton(DcbButtonKey.AuxMcp, "MCP");
+        CreateButton(DcbButtonKey.AuxDcbTop, "DCB\nTOP", DcbLocation.Top);
+        CreateButton(DcbButtonKey.AuxDcbLeft, "DCB\nLEFT", DcbLocation.Left);
+        CreateButton(DcbButtonKey.AuxDcbRight, "DCB\nRIGHT", DcbLocation.Right);
+        CreateButton(DcbButtonKey.AuxDcbBottom, "DCB\nBOTTOM", DcbLocation.Bottom);
+        foreach (var key in new[] { DcbButtonKey.AuxDcbTop, DcbButtonKey.AuxDcbLeft, DcbButtonKey.AuxDcbRight, DcbButtonKey.AuxDcbBottom })
+        {
+            mButtons[key].Toggled += DcbLocationButton_Toggled;
+        }
+
+        CreateSpinner(DcbButtonKey.AuxPtlLnth, "PTL\nLNTH", 0, 5, 0.5, null, ButtonAuxPtlLnth_Spinning);
+        mButtons[DcbButtonKey.AuxPtlLnth].FormatButtonLabel += ButtonAuxPtlLnth_FormatButtonLabel;
+        CreateButton(DcbButtonKey.AuxPtlOwn, "PTL OWN");
+        mButtons[DcbButtonKey.AuxPtlOwn].Toggled += ButtonAuxPtlOwn_Toggled;
+        CreateButton(DcbButtonKey.AuxPtlAll, "PTL ALL");
+        mButtons[DcbButtonKey.AuxPtlAll].Toggled += ButtonAuxPtlAll_Toggled;
+        CreateButton(DcbButtonKey.AuxDwellOn, "DWELL\nON");
+        CreateMenuButton(DcbButtonKey.AuxTpaAtpa, "TPA/\nATPA", DcbMenu.Atpa);
+        CreateButton(DcbButtonKey.AuxTsas, "TSAS");
+        CreateButton(DcbButtonKey.AuxTimeLine, "TIME\nLINE");
+
+        // MAPS submenu
+        CreateButton(DcbButtonKey.MapsClrAll, "CLR ALL");
+        mButtons[DcbButtonKey.MapsClrAll].Click += ButtonMapsClearAll_Click;
+        for (int i = 0; i < MAPS_SUBMENU_MAP_COUNT; i++)
+        {
+            CreateButton(DcbButtonKey.MapsMap1 + i);
+            mButtons[DcbButtonKey.MapsMap1 + i].Toggled += ButtonMapsMap_Toggled;
+        }
+
+        CreateButton(DcbButtonKey.MapsGeoMaps, "GEO\nMAPS");
+        CreateButton(DcbButtonKey.MapsCurrent, "CURRENT");
+        mButtons[DcbButtonKey.MapsGeoMaps].Toggled += ButtonMapsList_Toggled;
+        mButtons[DcbButtonKey.MapsCurrent].Toggled += ButtonMapsList_Toggled;
+
+        // BRITE submenu; the keys run in BrightnessCategory order
+        for (var key = DcbButtonKey.BriteDcb; key <= DcbButtonKey.BriteWxc; key++)
+        {
+            var category = (BrightnessCategory)(key - DcbButtonKey.BriteDcb);
+            CreateButton(key, category.ToString().ToUpper() + " %value%", 0, category.Minimum(), 100, 5, category);
+            mButtons[key].Click += SpinnerButton_Click;
+            mButtons[key].Spinning += ButtonBrite_Spinning;
+        }
+
+        // CHAR SIZE submenu
+        CreateSpinner(DcbButtonKey.CharSizeDataBlocks, "DATA\nBLOCKS\n%value%", 0, 5, 1, null, ButtonCharSizeDataBlocks_Spinning);
+        CreateSpinner(DcbButtonKey.CharSizeLists, "LISTS\n%value%", 0, 5, 1, null, ButtonCharSizeLists_Spinning);
+        CreateSpinner(DcbButtonKey.CharSizeDcb, "DCB\n%value%", 0, 2, 1, null, ButtonCharSizeDcb_Spinning);
+        CreateSpinner(DcbButtonKey.CharSizeTools, "TOOLS\n%value%", 0, 5, 1, null, ButtonCharSizeTools_Spinning);
+        CreateSpinner(DcbButtonKey.CharSizePos, "POS\n%value%", 0, 5, 1, null, ButtonCharSizePos_Spinning);
+
+        // PREF submenu
+        for (var key = DcbButtonKey.PrefSlot1; key <= DcbButtonKey.PrefSlot32; key++)
+        {
+            CreateButton(key);
+            mButtons[key].Click += ButtonPref_Click;
+        }
+
+        CreateButton(DcbButtonKey.PrefDefault, "DEFAULT");
+        CreateButton(DcbButtonKey.PrefFsstars, "FSSTARS");
+        CreateButton(DcbButtonKey.PrefRestore, "RESTORE");
+        CreateButton(DcbButtonKey.PrefSave, "SAVE");
+        CreateButton(DcbButtonKey.PrefChgPin, "CHG PIN");
+        CreateButton(DcbButtonKey.PrefSaveAs, "SAVE AS");
+        CreateButton(DcbButtonKey.PrefDelete, "DELETE");
+        mButtons[DcbButtonKey.PrefDefault].Click += ButtonPrefDefault_Click;
+        mButtons[DcbButtonKey.PrefRestore].Click += ButtonPrefRestore_Click;
+        mButtons[DcbButtonKey.PrefSave].Click += ButtonPrefSave_Click;
+        mButtons[DcbButtonKey.PrefSaveAs].Click += ButtonPrefSaveAs_Click;
+        mButtons[DcbButtonKey.PrefDelete].Click += ButtonPrefDelete_Click;
+
+        // SSA FILTER submenu
+        (DcbButtonKey Key, string Text, SsaFields Field)[] ssaButtons =
+        [
+            (DcbButtonKey.SsaFilterAll, "ALL", SsaFields.All), (DcbButtonKey.SsaFilterWx, "WX", SsaFields.Weather),
+            (DcbButtonKey.SsaFilterTime, "TIME", SsaFields.Time), (DcbButtonKey.SsaFilterAltstg, "ALTSTG", SsaFields.AltimeterSetting),
+            (DcbButtonKey.SsaFilterStatus, "STATUS", SsaFields.ServiceLevelStatus), (DcbButtonKey.SsaFilterPlan, "PLAN", SsaFields.SectorPlan),
+            (DcbButtonKey.SsaFilterRadar, "RADAR", SsaFields.RadarSite), (DcbButtonKey.SsaFilterCodes, "CODES", SsaFields.BeaconCodes),
+            (DcbButtonKey.SsaFilterSpc, "SPC", SsaFields.SpcCodes), (DcbButtonKey.SsaFilterSysOff, "SYS OFF", SsaFields.SystemOff),
+            (DcbButtonKey.SsaFilterRange, "RANGE", SsaFields.Range), (DcbButtonKey.SsaFilterPtl, "PTL", SsaFields.PtlLength),
+            (DcbButtonKey.SsaFilterAltFil, "ALT FIL", SsaFields.AltitudeFilters), (DcbButtonKey.SsaFilterNasIf, "NAS I/F", SsaFields.NasLinkStatus),
+            (DcbButtonKey.SsaFilterAirport, "AIRPORT", SsaFields.AirportInfo), (DcbButtonKey.SsaFilterOpMode, "OP MODE", SsaFields.ModeOfOperation),
+            (DcbButtonKey.SsaFilterTt, "TT", SsaFields.TestTargets), (DcbButtonKey.SsaFilterWxHist, "WX HIST", SsaFields.WeatherHistory),
+            (DcbButtonKey.SsaFilterQl, "QL", SsaFields.QuickLook), (DcbButtonKey.SsaFilterTwOff, "TW OFF", SsaFields.TwOff),
+            (DcbButtonKey.SsaFilterConCpl, "CON/CPL", SsaFields.KeyboardConsolidation), (DcbButtonKey.SsaFilterOffInd, "OFF IND", SsaFields.KeyboardOff),
+            (DcbButtonKey.SsaFilterCrda, "CRDA", SsaFields.Crda),
+        ];
+        foreach (var (key, text, field) in ssaButtons)
+        {
+            CreateButton(key, text, field);
+            mButtons[key].Toggled += ButtonSsaFilter_Toggled;
+        }
+
+        // GI TEXT FILTER submenu
+        for (int i = 0; i < 10; i++)
+        {
+            var key = DcbButtonKey.GiTextFilterMain + i;
+            CreateButton(key, i == 0 ? "MAIN" : $"GI {i}", (GiTextLines)(1 << i));
+            mButtons[key].Toggled += (sender, _) =>
+            {
+                var btn = (DcbButton)sender!;
+                var line = (GiTextLines)btn.Tag!;
+                CurrentPrefSet.VisibleGiTextLines = btn.IsPushed
+                    ? CurrentPrefSet.VisibleGiTextLines.Set(line)
+                    : CurrentPrefSet.VisibleGiTextLines.Clear(line);
+                mDisplayContext.Engine.UpdateDisplay();
+            };
+        }
+
+        // ATPA submenu
+        CreateButton(DcbButtonKey.AtpaMileage, "ATPA\nMILEAGE\n%value%");
+        CreateButton(DcbButtonKey.AtpaIntrailDistance, "INTRAIL\nDIST\n%value%");
+        CreateButton(DcbButtonKey.AtpaAlertCones, "ALERT\nCONES\n%value%");
+        CreateButton(DcbButtonKey.AtpaMonitorCones, "MONITOR\nCONES\n%value%");
+        mButtons[DcbButtonKey.AtpaMileage].Toggled += AtpaMileage_Toggled;
+        mButtons[DcbButtonKey.AtpaIntrailDistance].Toggled += AtpaIntrailDistance_Toggled;
+        mButtons[DcbButtonKey.AtpaAlertCones].Toggled += AtpaAlertCones_Toggled;
+        mButtons[DcbButtonKey.AtpaMonitorCones].Toggled += AtpaMonitorCones_Toggled;
+    }
+
+    private void CreateMenuButton(DcbButtonKey key, string text, DcbMenu menu)
+    {
+        CreateButton(key, text, menu);
+        mButtons[key].Click += ButtonChangeMenu_Click;
+    }
+
+    /// <summary>
+    ///     Creates a spinner; one tagged with a <see cref="DcbFunction"/> publishes its completion when spun.
+    /// </summary>
+    private void CreateSpinner(DcbButtonKey key, string text, double minValue, double maxValue, double increment,
+        DcbFunction? function, EventHandler<SpinningEventArgs>? spinning)
+    {
+        CreateButton(key, text, minValue, minValue, maxValue, increment, function);
+        mButtons[key].Click += SpinnerButton_Click;
+        mButtons[key].Spun += SpinnerButton_Spun;
+        if (spinning != null)
+        {
+            mButtons[key].Spinning += spinning;
+        }
+    }
+
+    /// <summary>
     ///     Creates a DCB button and hooks up its mouse capture events.
     /// </summary>
     private void CreateButton(DcbButtonKey key, string text)
@@ -1438,7 +1649,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
         // Make sure we have a free slot first
         if (mPrefSetManager.LoadAll().Count < MAPS_SUBMENU_MAP_COUNT)
         {
-            mInputManager.StartCommand(Messaging.Commands.StarsCommandType.PrefSetSave);
+            mInputManager.StartCommand(Messaging.Commands.StarsCommandType.SavePrefSetAs);
         }
         else
         {

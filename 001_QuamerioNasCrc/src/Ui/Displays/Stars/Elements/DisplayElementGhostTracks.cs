@@ -98,7 +98,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
 
             Color dbColor = RenderUtils.ApplyColorBrightness(sColorDataBlock, CurrentPrefSet.BrightnessOth);
             // The symbol is centred on the target using its measured size.
-            Size symbolSize = Engine.MeasureText(track.PositionSymbol, FontType.FullDatablock, CurrentPrefSet.CharSizePositionSymbols);
+            Size symbolSize = Engine.MeasureText(track.PositionSymbol, FontType.Stars, CurrentPrefSet.CharSizePositionSymbols);
 
             // Drawn one pixel higher in the outline font and then again one pixel lower in the
             // normal font, so the black copy shows as a border.
@@ -110,7 +110,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                               sColorOutline,
                               symbolLoc,
                               mZCoord,
-                              FontType.FullDatablock3,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizePositionSymbols);
 
             // Draw the symbol on top
@@ -120,7 +120,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                               dbColor,
                               symbolLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizePositionSymbols);
 
             RpcRunwayStatus status = mCrdaManager.GetRpcRunwayStatus(track.RpcRunway);
@@ -136,7 +136,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             List<TextFragment> fragments = new();
 
             // Half a character height is used to centre the first row on the leader end.
-            int lineHeight = Engine.GetCharSize(FontType.FullDatablock, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
+            int lineHeight = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
 
             // Row 0
             // -----------
@@ -216,8 +216,8 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             // of the leader end.
             if (ld.IsLeftSideStars())
             {
-                fragments.RightJustify();
-                int maxLen = Engine.MeasureText(fragments, FontType.FullDatablock, CurrentPrefSet.CharSizeDataBlocks, LINE_SPACING).Width;
+                TextJustifier.RightJustify(fragments);
+                int maxLen = Engine.MeasureText(fragments, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks, LINE_SPACING).Width;
                 dbLoc = new Point(ptLL.X - 2 - maxLen, ptLL.Y - lineHeight - 1);
             }
             else
@@ -230,7 +230,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             Engine.RenderText(textBlock,
                               dbLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizeDataBlocks);
         }
 

@@ -158,7 +158,6 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                 target.Location,
                 (float)target.TrueHeading,
                 scaleFactor: scale,
-                preserveScreenSpace: true,
                 options: new PolygonRenderOptions(
                     Color: color));
         }
@@ -208,7 +207,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                 false,
                 true));
 
-            var size = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.FullDatablock, DATA_BLOCK_FONT_SIZE);
+            var size = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.Stars, DATA_BLOCK_FONT_SIZE);
 
             // The offset is applied to the aircraft screen point and marks the centre of the
             // block.
@@ -255,7 +254,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             Engine.RenderText(new TextBlock(fragments, LINE_SPACING),
                               renderLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               DATA_BLOCK_FONT_SIZE);
         }
 

@@ -79,7 +79,7 @@ public class DisplayElementMinimumSeparationData : IDisplayElement
         var anchor = new Point(p1.X + (p2.X - p1.X) / 2, p1.Y + (p2.Y - p1.Y) / 2);
 
         var line1 = $"{Data.Distance:0.00} NM";
-        var line1dim = Engine.MeasureText(line1, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+        var line1dim = Engine.MeasureText(line1, FontType.Stars, CurrentPrefSet.CharSizeTools);
 
         if (Data.Converging)
         {
@@ -90,24 +90,24 @@ public class DisplayElementMinimumSeparationData : IDisplayElement
             // Background box and text sit slightly in front of the lines (+.01, +.02) so the label
             // covers them.
             Engine.RenderQuad(rect, mZCoord + .01, sColorBackground, color, 1);
-            Engine.RenderText(line1, color, blockStart, mZCoord + .02, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+            Engine.RenderText(line1, color, blockStart, mZCoord + .02, FontType.Stars, CurrentPrefSet.CharSizeTools);
 
             // This glyph of the radar tag font is drawn centered on each closest-approach point as
             // its marker.
             const char plus = '\u0010';
             var plus1str = plus.ToString();
-            var plus1dim = Engine.MeasureText(plus1str, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+            var plus1dim = Engine.MeasureText(plus1str, FontType.Stars, CurrentPrefSet.CharSizeTools);
             var plus1start = new Point(p1.X, p1.Y);
             plus1start.Offset(-(plus1dim.Width / 2), -(plus1dim.Height / 2));
             var plus2start = new Point(p2.X, p2.Y);
             plus2start.Offset(-(plus1dim.Width / 2), -(plus1dim.Height / 2));
-            Engine.RenderText(plus1str, color, plus1start, mZCoord, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
-            Engine.RenderText(plus1str, color, plus2start, mZCoord, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+            Engine.RenderText(plus1str, color, plus1start, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeTools);
+            Engine.RenderText(plus1str, color, plus2start, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeTools);
         }
         else
         {
             var line2 = "NO XING";
-            var line2dim = Engine.MeasureText(line2, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+            var line2dim = Engine.MeasureText(line2, FontType.Stars, CurrentPrefSet.CharSizeTools);
 
             // "NO XING" sits above the anchor and the distance below it, with a 2 px gap on each
             // side, so the total height adds 4.
@@ -125,8 +125,8 @@ public class DisplayElementMinimumSeparationData : IDisplayElement
             rect.Inflate(2, 2);
 
             Engine.RenderQuad(rect, mZCoord + .01, sColorBackground, color, 1);
-            Engine.RenderText(line2, color, line2start, mZCoord + .02, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
-            Engine.RenderText(line1, color, line1start, mZCoord + .02, FontType.RadarTags, CurrentPrefSet.CharSizeTools);
+            Engine.RenderText(line2, color, line2start, mZCoord + .02, FontType.Stars, CurrentPrefSet.CharSizeTools);
+            Engine.RenderText(line1, color, line1start, mZCoord + .02, FontType.Stars, CurrentPrefSet.CharSizeTools);
         }
     }
 }

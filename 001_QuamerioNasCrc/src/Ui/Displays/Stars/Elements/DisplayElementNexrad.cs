@@ -177,7 +177,7 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
                 Engine.Deconstruct(oldPolygon);
             mPolygons.Remove(level);
             if (geometry != null)
-                mPolygons[level] = Engine.ConstructPolygon(geometry, mZCoord, sFillTile: mPixels, sTileSize: mImageSize);
+                mPolygons[level] = Engine.ConstructPolygon(geometry, mZCoord, pixels: mPixels, imageSize: mImageSize);
         }
     }
 
@@ -213,7 +213,7 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
             StarsColorSet.Dod => HIGH_COLOR_DOD,
             _ => throw new ApplicationException($"Unsupported STARS color set: {mDisplayContext.Position.StarsConfiguration.ColorSet}")
         };
-        var stippleColor = Color.White.ApplyColorBrightness(CurrentPrefSet.BrightnessWxc);
+        var stippleColor = RenderUtils.ApplyColorBrightness(Color.White, CurrentPrefSet.BrightnessWxc);
 
         // The flag is cleared before the request, so an update event during the build schedules
         // one more refresh.
@@ -228,7 +228,7 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
 
         if (DisplaySettings.ShowWx1 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel1) is { } p1)
         {
-            Color sFillColor = color1.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color sFillColor = RenderUtils.ApplyColorBrightness(color1, CurrentPrefSet.BrightnessWx);
             Engine.Render(p1, new PolygonRenderOptions(sFillColor));
         }
 
@@ -237,63 +237,63 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
         // brightness.
         if (DisplaySettings.ShowWx2 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel2) is { } p2)
         {
-            Color fillColor = color1.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color fillColor = RenderUtils.ApplyColorBrightness(color1, CurrentPrefSet.BrightnessWx);
             Engine.Render(
                 p2,
                 new PolygonRenderOptions(
-                    FillColor: fillColor,
-                    FillShader: Shader.Texture,
+                    Color: fillColor,
+                    Shader: Shader.TiledTextured,
                     ShaderUniforms: new Dictionary<ShaderUniform, object>
                     {
                         { ShaderUniform.Color, fillColor },
-                        { ShaderUniform.Scale, TILE_SCALE },
-                        { ShaderUniform.Background, stippleColor }
+                        { ShaderUniform.TileScale, TILE_SCALE },
+                        { ShaderUniform.ContrastColor, stippleColor }
                     }
                 )
             );
         }
         if (DisplaySettings.ShowWx3 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel3) is { } p3)
         {
-            Color sFillColor = color2.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color sFillColor = RenderUtils.ApplyColorBrightness(color2, CurrentPrefSet.BrightnessWx);
             Engine.Render(p3, new PolygonRenderOptions(sFillColor));
         }
 
         if (DisplaySettings.ShowWx4 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel4) is { } p4)
         {
-            Color fillColor = color2.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color fillColor = RenderUtils.ApplyColorBrightness(color2, CurrentPrefSet.BrightnessWx);
             Engine.Render(
                 p4,
                 new PolygonRenderOptions(
-                    FillColor: fillColor,
-                    FillShader: Shader.Texture,
+                    Color: fillColor,
+                    Shader: Shader.TiledTextured,
                     ShaderUniforms: new Dictionary<ShaderUniform, object>
                     {
                         { ShaderUniform.Color, fillColor },
-                        { ShaderUniform.Scale, TILE_SCALE },
-                        { ShaderUniform.Background, stippleColor }
+                        { ShaderUniform.TileScale, TILE_SCALE },
+                        { ShaderUniform.ContrastColor, stippleColor }
                     }
                 )
             );
         }
         if (DisplaySettings.ShowWx5 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel5) is { } p5)
         {
-            Color sFillColor = color3.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color sFillColor = RenderUtils.ApplyColorBrightness(color3, CurrentPrefSet.BrightnessWx);
             Engine.Render(p5, new PolygonRenderOptions(sFillColor));
         }
 
         if (DisplaySettings.ShowWx6 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel6) is { } p6)
         {
-            Color fillColor = color3.ApplyColorBrightness(CurrentPrefSet.BrightnessWx);
+            Color fillColor = RenderUtils.ApplyColorBrightness(color3, CurrentPrefSet.BrightnessWx);
             Engine.Render(
                 p6,
                 new PolygonRenderOptions(
-                    FillColor: fillColor,
-                    FillShader: Shader.Texture,
+                    Color: fillColor,
+                    Shader: Shader.TiledTextured,
                     ShaderUniforms: new Dictionary<ShaderUniform, object>
                     {
                         { ShaderUniform.Color, fillColor },
-                        { ShaderUniform.Scale, TILE_SCALE },
-                        { ShaderUniform.Background, stippleColor }
+                        { ShaderUniform.TileScale, TILE_SCALE },
+                        { ShaderUniform.ContrastColor, stippleColor }
                     }
                 )
             );

@@ -70,7 +70,7 @@ public class DisplayElementPreviewArea : IDisplayElement
                     bright = true;
                 }
 
-                block.AddFragment(new(prompt, color, bright: bright));
+                block.AddFragment(new(prompt, color));
 
                 if (!string.IsNullOrEmpty(rest))
                 {
@@ -102,11 +102,11 @@ public class DisplayElementPreviewArea : IDisplayElement
             return;
         }
 
-        var textDims = mDisplayContext.Engine.MeasureText(block, FontType.GlobalFontSettings, CurrentPrefSet.CharSizeDataBlocks);
+        var textDims = mDisplayContext.Engine.MeasureText(block, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         // The measured size is passed in so the anchor helper can place the block relative to its
         // preference-set location.
         var location = AnchoredDisplayElementHelper.GetRenderLocation(CurrentPrefSet.PreviewAreaLocation, textDims, mDisplayContext);
 
-        mDisplayContext.Engine.RenderText(block, location, mZCoord, FontType.GlobalFontSettings, CurrentPrefSet.CharSizeDataBlocks);
+        mDisplayContext.Engine.RenderText(block, location, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
     }
 }

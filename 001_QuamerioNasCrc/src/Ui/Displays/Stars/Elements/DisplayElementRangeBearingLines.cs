@@ -135,6 +135,6 @@ public class DisplayElementRangeBearingLines : IDisplayElement
         var screenPos = mDisplayContext.Engine.GeoPointToPoint(position2);
         // The label sits 9 pixels right of the second endpoint.
         screenPos.Offset(9, 0);
-        mDisplayContext.Engine.RenderText(bld.ToString(), color, screenPos, mZCoord, FontType.GlobalFontSettings, CurrentPrefSet.CharSizeTools);
+        mDisplayContext.Engine.RenderText(bld.ToString(), color, screenPos, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeTools);
     }
 }

@@ -31,7 +31,7 @@ public class DisplayElementRangeRings : IDisplayElement, IDisposable
     /// </summary>
     public Task Initialize()
     {
-        mUnitRing = mDisplayContext.Engine.ConstructLineStrip(RenderUtils.GenerateRegularPolygonGeoPoints(80), mZCoord);
+        mUnitRing = mDisplayContext.Engine.ConstructLineStrip(RenderUtils.GenerateRegularPolygonGeoPoints(80, 1), mZCoord);
 
         return Task.CompletedTask;
     }

@@ -57,8 +57,8 @@ public class DisplayElementScopeMarkers : IDisplayElement, IDisposable
 
         foreach (var name in DisplaySettings.VisibleMarkers)
         {
-            Common.GeoPoint? location = null;
-            var symbol = SymbolStyle.Star;
+            Quamerio.Nas.Common.GeoPoint? location = null;
+            var symbol = SymbolStyle.Airport;
 
             // Fixes are matched nearest to the display center, so a shared identifier resolves to
             // the closest one.
@@ -70,9 +70,9 @@ public class DisplayElementScopeMarkers : IDisplayElement, IDisposable
                 // other length gives VOR.
                 symbol = fix.Id.Length switch
                 {
-                    2 => SymbolStyle.NDB,
-                    5 => SymbolStyle.Fix,
-                    _ => SymbolStyle.VOR
+                    2 => SymbolStyle.Ndb,
+                    5 => SymbolStyle.OtherWaypoints,
+                    _ => SymbolStyle.Vor
                 };
             }
             else

@@ -207,8 +207,8 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         // position change, so an unsupported set breaks both.
         mColorTpaGraphics = mDisplayContext.Position.StarsConfiguration.ColorSet switch
         {
-            StarsColorSet.StarsP1 => Color.FromArgb(90, 180, 255),
-            StarsColorSet.StarsP2 or StarsColorSet.StarsP3 => Color.White,
+            StarsColorSet.Tcw => Color.FromArgb(90, 180, 255),
+            StarsColorSet.Tdw or StarsColorSet.Dod => Color.White,
             _ => throw new ApplicationException($"Unsupported STARS color set: {mDisplayContext.Position.StarsConfiguration.ColorSet}")
         };
     }
@@ -256,14 +256,14 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
 
         // Special-purpose-code blocks get a higher z so they sit above ordinary blocks where they
         // overlap.
-        Engine.RenderText(mDataBlocks, mZCoord + DATABLOCK_Z_OFFSET, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
-        Engine.RenderText(mSpcDataBlocks, mZCoord + SPC_DATABLOCK_Z_OFFSET, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        Engine.RenderText(mDataBlocks, mZCoord + DATABLOCK_Z_OFFSET, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
+        Engine.RenderText(mSpcDataBlocks, mZCoord + SPC_DATABLOCK_Z_OFFSET, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
 
         // We need to render the outline symbols separately, under the other symbols
-        Engine.RenderSymbol(mPositionSymbolOutlines, mZCoord + DATABLOCK_Z_OFFSET - .01, FontType.PositionSymbols, CurrentPrefSet.CharSizePositionSymbols);
+        Engine.RenderSymbol(mPositionSymbolOutlines, mZCoord + DATABLOCK_Z_OFFSET - .01, FontType.StarsOutline, CurrentPrefSet.CharSizePositionSymbols);
         // Outlines are drawn in the position-symbol font and the fills in the TPA font. Both draw
         // the same character code.
-        Engine.RenderSymbol(mPositionSymbols, mZCoord + DATABLOCK_Z_OFFSET, FontType.Tpa, CurrentPrefSet.CharSizePositionSymbols);
+        Engine.RenderSymbol(mPositionSymbols, mZCoord + DATABLOCK_Z_OFFSET, FontType.Stars, CurrentPrefSet.CharSizePositionSymbols);
     }
 
     private readonly Dictionary<string, TrackMetadata> mTrackMetadata = [];
@@ -453,8 +453,8 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             track.Location,
             0,
             track.TpaSize,
-            renderOptions: new LineStripRenderOptions(
-                color: color
+            options: new LineStripRenderOptions(
+                Color: color
             )
         );
 
@@ -466,10 +466,10 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         var metadata = mTrackMetadata[track.Id];
         // The label is placed on the ring opposite the leader line, so it does not collide with
         // the data block. The TPA size is divided by 60 before being passed to AddVector.
-        var labelLocation = mDisplayContext.Engine.GeoPointToPoint(track.Location.AddVector(track.TpaSize / 60.0, ((double)metadata.LeaderDirection.GetHeading()).ReciprocalHeading(), mScaleFactor, mDisplayContext.MagVar));
+        var labelLocation = mDisplayContext.Engine.GeoPointToPoint(track.Location.AddVector(track.TpaSize / 60.0, NavCalc.ReciprocalHeading(metadata.LeaderDirection.GetHeading()), mScaleFactor, mDisplayContext.MagVar));
 
         var text = track.TpaSize.ToString();
-        var fieldSize = Engine.MeasureText(text, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        var fieldSize = Engine.MeasureText(text, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         var leaderLetterFieldMultipliers = metadata.LeaderDirection.JRingOffsetFactors();
         var leaderLetterFieldOffset = metadata.LeaderDirection.JRingOffsets();
         var location = new Point(
@@ -482,7 +482,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             color,
             location,
             mZCoord + TPA_LABEL_Z_OFFSET,
-            FontType.Tpa,
+            FontType.Stars,
             CurrentPrefSet.CharSizeDataBlocks
         );
     }
@@ -495,8 +495,8 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         }
 
         // Calculate the end points of the radial lines for the cone using a 4 degree cone spread
-        var coneP1 = track.Location.AddVector(track.TpaSize / 60.0, (track.GroundTrack.Value + 2).NormalizeHeading(), mScaleFactor);
-        var coneP2 = track.Location.AddVector(track.TpaSize / 60.0, (track.GroundTrack.Value - 2).NormalizeHeading(), mScaleFactor);
+        var coneP1 = track.Location.AddVector(track.TpaSize / 60.0, NavCalc.NormalizeHeading(track.GroundTrack.Value + 2), mScaleFactor);
+        var coneP2 = track.Location.AddVector(track.TpaSize / 60.0, NavCalc.NormalizeHeading(track.GroundTrack.Value - 2), mScaleFactor);
 
         // Render cone radials
         List<GeoPoint> points = [track.Location, coneP1, coneP2];
@@ -510,7 +510,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         // Find midpoint for label location
         var labelLocation = mDisplayContext.Engine.GeoPointToPoint(track.Location.AddVector(track.TpaSize / 60.0 / 2, (double)track.GroundTrack, mScaleFactor));
         var text = track.TpaSize.ToString();
-        var fieldSize = Engine.MeasureText(text, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        var fieldSize = Engine.MeasureText(text, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         var location = new Point(
             labelLocation.X - (fieldSize.Width / 2),
             labelLocation.Y - (fieldSize.Height / 2)
@@ -519,14 +519,14 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         // A black quad just under the label hides the cone lines behind the text. It is 6 px
         // larger than the text and starts 2 px up and left of it.
         var maskRect = new Rectangle(location.X - 2, location.Y - 2, fieldSize.Width + 6, fieldSize.Height + 6);
-        Engine.RenderQuad(maskRect, mZCoord + TPA_LABEL_MASK_Z_OFFSET, Color.Black, outlineColor: Color.Empty);
+        Engine.RenderQuad(maskRect, mZCoord + TPA_LABEL_MASK_Z_OFFSET, Color.Black, borderColor: Color.Empty);
 
         Engine.RenderText(
             text,
             color,
             location,
             mZCoord + TPA_LABEL_Z_OFFSET,
-            FontType.Tpa,
+            FontType.Stars,
             CurrentPrefSet.CharSizeDataBlocks
         );
     }
@@ -548,14 +548,14 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         if (target == null)
             return;
 
-        var bearingToTarget = track.Location.BearingBetween(target.Location, mScaleFactor);
+        var bearingToTarget = NavCalc.BearingBetween(track.Location, target.Location, mScaleFactor);
 
         // Calculate the end points of the radial lines for the cone using a 4 degree cone spread
-        var coneP1 = track.Location.AddVector(allowedSeparation / 60.0, (bearingToTarget + 2).NormalizeHeading(), mScaleFactor);
+        var coneP1 = track.Location.AddVector(allowedSeparation / 60.0, NavCalc.NormalizeHeading(bearingToTarget + 2), mScaleFactor);
         // A middle radial is added along the exact bearing to the target, so this cone has three
         // edges where the TPA cone has two.
-        var coneMid = track.Location.AddVector(allowedSeparation / 60.0, bearingToTarget.NormalizeHeading(), mScaleFactor);
-        var coneP2 = track.Location.AddVector(allowedSeparation / 60.0, (bearingToTarget - 2).NormalizeHeading(), mScaleFactor);
+        var coneMid = track.Location.AddVector(allowedSeparation / 60.0, NavCalc.NormalizeHeading(bearingToTarget), mScaleFactor);
+        var coneP2 = track.Location.AddVector(allowedSeparation / 60.0, NavCalc.NormalizeHeading(bearingToTarget - 2), mScaleFactor);
 
         // Render cone radials
         List<GeoPoint> points = [track.Location, coneP1, coneMid, coneP2];
@@ -572,21 +572,21 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         // Find midpoint for label location
         var labelLocation = mDisplayContext.Engine.GeoPointToPoint(track.Location.AddVector((double)track.AtpaAllowedSeparation / 60.0 / 2, bearingToTarget, mScaleFactor));
         var text = track.AtpaAllowedSeparation.Value.ToString();
-        var fieldSize = Engine.MeasureText(text, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        var fieldSize = Engine.MeasureText(text, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         var location = new Point(
             labelLocation.X - (fieldSize.Width / 2),
             labelLocation.Y - (fieldSize.Height / 2)
         );
 
         var maskRect = new Rectangle(location.X - 2, location.Y - 2, fieldSize.Width + 6, fieldSize.Height + 6);
-        Engine.RenderQuad(maskRect, mZCoord + TPA_LABEL_MASK_Z_OFFSET, Color.Black, outlineColor: Color.Empty);
+        Engine.RenderQuad(maskRect, mZCoord + TPA_LABEL_MASK_Z_OFFSET, Color.Black, borderColor: Color.Empty);
 
         Engine.RenderText(
             text,
             color,
             location,
             mZCoord + TPA_LABEL_Z_OFFSET,
-            FontType.Tpa,
+            FontType.Stars,
             CurrentPrefSet.CharSizeDataBlocks
         );
     }
@@ -670,7 +670,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
 
         var brightness = track.IsHighlighted ? CurrentPrefSet.BrightnessFdb : CurrentPrefSet.BrightnessLdb;
         var color = RenderUtils.ApplyColorBrightness(track.IsHighlighted ? sColorHighlightedDataBlock : sColorUnownedDataBlock, brightness);
-        var charSize = Engine.GetCharSize(FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        var charSize = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         var lineSpacing = GetLineSpacing();
         int leaderEndPointMod = charSize.Height / 2;
 
@@ -694,13 +694,13 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
                 if (!metadata.SpcAcked && mIsBlinkOff)
                     spcColor = RenderUtils.ApplyColorBrightness(spcColor, 25);
 
-                symbols.Add(new($"{(hasRenderedSpc ? "/" : "")}{spc}", spcColor, blink: false));
+                symbols.Add(new($"{(hasRenderedSpc ? "/" : "")}{spc}", spcColor));
                 hasRenderedSpc = true;
             }
 
             // The empty line break ends the code row, so the rest of the block starts on the next
             // line.
-            symbols.Add(new("", Color.Black, lineBreak: true));
+            symbols.Add(new("", Color.Black, addNewLineToEnd: true));
 
             // preface spcs
             leaderEndPointMod += lineSpacing + charSize.Height;
@@ -713,27 +713,27 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             {
                 // No line break here when WHO or ID follows, so that tag joins the beacon code's
                 // row.
-                symbols.Add(new(track.BeaconCode.Value.ToString("0000"), color, lineBreak: !whoIndicator && !track.IsIdenting));
+                symbols.Add(new(track.BeaconCode.Value.ToString("0000"), color, addNewLineToEnd: !whoIndicator && !track.IsIdenting));
             }
         }
 
         if (whoIndicator)
         {
-            symbols.Add(new("WHO", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, lineBreak: true));
+            symbols.Add(new("WHO", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, addNewLineToEnd: true));
         }
         else if (track.IsIdenting)
         {
-            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, lineBreak: true));
+            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, addNewLineToEnd: true));
         }
 
         // Trim removes the trailing space when the speed is hidden, which leaves only the altitude
         // field.
         var groundSpeedFormatted = $"{beaconCodeField} {(showGroundSpeed ? groundSpeed.ToString("00") : "")}";
-        symbols.Add(new(groundSpeedFormatted.Trim(), color, lineBreak: true));
+        symbols.Add(new(groundSpeedFormatted.Trim(), color, addNewLineToEnd: true));
 
         if (mBeaconReadoutEnabled && track.IsAdsb)
         {
-            symbols.Add(new(track.AircraftId, color, lineBreak: true));
+            symbols.Add(new(track.AircraftId, color, addNewLineToEnd: true));
         }
 
         // Add the data block
@@ -764,7 +764,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             if (metadata.LeaderDirection.IsLeftSideStars())
             {
                 TextJustifier.RightJustify(symbols);
-                var lineWidth = Engine.MeasureText(symbols, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
+                var lineWidth = Engine.MeasureText(symbols, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
                 var location = new Point(leaderEnd.X - 2 - lineWidth, leaderEnd.Y - leaderEndPointMod - 1);
                 var textElement = TextElement.Create(symbols, location, lineSpacing);
                 if (isSpcData)
@@ -962,12 +962,12 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         var color = RenderUtils.ApplyColorBrightness(track.IsHighlighted ? sColorHighlightedDataBlock : sColorUnownedDataBlock, brightness);
 
         List<TextFragment> symbols = [
-            new(displayString, color, lineBreak: !track.IsIdenting),
+            new(displayString, color, addNewLineToEnd: !track.IsIdenting),
         ];
 
         if (track.IsIdenting)
         {
-            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, lineBreak: true));
+            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(color, 25) : color, addNewLineToEnd: true));
         }
 
         var ldrStartDistance = metadata.LeaderDirection.LeaderStartDistance();
@@ -987,15 +987,15 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
 
             if (ldrLength > 0)
             {
-                Engine.RenderLine(leaderStart, leaderEnd, mZCoord + LEADER_LINE_Z_OFFSET, color, 1, lineStyle: LineStyle.Solid, arrowEnd: false);
+                Engine.RenderLine(leaderStart, leaderEnd, mZCoord + LEADER_LINE_Z_OFFSET, color, 1, style: LineStyle.Solid);
             }
 
-            var offset = Engine.GetCharSize(FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
+            var offset = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
 
             if (metadata.LeaderDirection.IsLeftSideStars())
             {
                 TextJustifier.RightJustify(symbols);
-                int lineWidth = Engine.MeasureText(symbols, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
+                int lineWidth = Engine.MeasureText(symbols, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
                 var location = new Point(leaderEnd.X - 2 - lineWidth, leaderEnd.Y - offset - 1);
                 mDataBlocks.Add(TextElement.Create(symbols, location, lineSpacing)); ;
             }
@@ -1326,7 +1326,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         bool renderedFourthLine = !string.IsNullOrEmpty(fourthLine.ValueForSharePhase(blinkIdOff).value.Trim()) || !string.IsNullOrEmpty(scratchpadTwoField.Trim());
 
         List<TextFragment> symbols = [];
-        var charSize = Engine.GetCharSize(FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks);
+        var charSize = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
         var lineSpacing = GetLineSpacing();
 
         var rowEndPointMod = charSize.Height / 2;
@@ -1348,7 +1348,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
                 hasRenderedSpc = true;
             }
 
-            symbols.Add(new("", Color.Black, lineBreak: true));
+            symbols.Add(new("", Color.Black, addNewLineToEnd: true));
 
             // preface spcs
             rowEndPointMod += lineSpacing + charSize.Height;
@@ -1359,7 +1359,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             aircraftIdField = aircraftIdField.Trim();
         }
 
-        symbols.Add(new(aircraftIdField, fullColorBrightness, lineBreak: !renderedLs));
+        symbols.Add(new(aircraftIdField, fullColorBrightness, addNewLineToEnd: !renderedLs));
 
         if (renderedLs)
         {
@@ -1369,14 +1369,14 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             if (!isHandoffBlinking && pointoutBlink && mIsBlinkOff)
                 ls = RenderUtils.ApplyColorBrightness(ls, 25);
 
-            symbols.Add(new(pointout, ls, lineBreak: true));
+            symbols.Add(new(pointout, ls, addNewLineToEnd: true));
         }
 
-        symbols.Add(new(symbol, fullColorBrightness, lineBreak: !track.IsIdenting));
+        symbols.Add(new(symbol, fullColorBrightness, addNewLineToEnd: !track.IsIdenting));
 
         if (track.IsIdenting)
         {
-            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(fullColorBrightness, 25) : fullColorBrightness, lineBreak: true));
+            symbols.Add(new("ID", mIsBlinkOff ? RenderUtils.ApplyColorBrightness(fullColorBrightness, 25) : fullColorBrightness, addNewLineToEnd: true));
         }
 
         if (renderedFourthLine)
@@ -1384,7 +1384,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             var fourthLineRetreived = fourthLine.ValueForSharePhase(blinkIdOff);
             symbols.Add(new(fourthLineRetreived.value, fourthLineRetreived.color));
 
-            symbols.Add(new(scratchpadTwoField, !isHandoffBlinking && isSecondLineBlinking && mIsBlinkOff ? RenderUtils.ApplyColorBrightness(fullColorBrightness, 25) : fullColorBrightness, lineBreak: true));
+            symbols.Add(new(scratchpadTwoField, !isHandoffBlinking && isSecondLineBlinking && mIsBlinkOff ? RenderUtils.ApplyColorBrightness(fullColorBrightness, 25) : fullColorBrightness, addNewLineToEnd: true));
         }
 
         var ldrStartDistance = metadata.LeaderDirection.LeaderStartDistance();
@@ -1409,7 +1409,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             if (metadata.LeaderDirection.IsLeftSideStars())
             {
                 TextJustifier.RightJustify(symbols);
-                int lineWidth = Engine.MeasureText(symbols, FontType.Tpa, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
+                int lineWidth = Engine.MeasureText(symbols, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks, lineSpacing).Width;
                 var location = new Point(leaderEnd.X - 2 - lineWidth, leaderEnd.Y - rowEndPointMod - 1);
                 var textElement = TextElement.Create(symbols, location, lineSpacing);
                 if (isSpcData)
@@ -1522,7 +1522,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         {
             // A short-term conflict always adds the conflict code, which makes the block a
             // special-purpose-code block.
-            spc = spc.Set(StarsSpecialPurposeCodes.LimitedDataBlock);
+            spc = spc.Set(StarsSpecialPurposeCodes.CA);
             if (!conflictStatus.HasFlag(ConflictStatus.Acknowledged))
             {
                 spcAcked = false;
@@ -1627,7 +1627,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
 
     private char DetermineUnownedPositionSymbol(Track track)
     {
-        if (track.TransponderMode.HasFlag(TransponderMode.Mode3))
+        if (track.TransponderMode.HasFlag(TransponderMode.A))
         {
             if (Area.UseVfrPositionSymbol && track.IsSquawkingVfr)
                 return (char)StarsPositionSymbol.V;

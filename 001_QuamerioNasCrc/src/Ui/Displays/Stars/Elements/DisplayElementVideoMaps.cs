@@ -85,17 +85,17 @@ public class DisplayElementVideoMaps : IDisplayElement
         // Any colour set other than these three throws, which also happens during construction.
         mColorA = mDisplayContext.Position.StarsConfiguration.ColorSet switch
         {
-            StarsColorSet.Normal => Color.FromArgb(140, 140, 140),
-            StarsColorSet.EramVfr => Color.Yellow,
-            StarsColorSet.EramIfr => Color.Cyan,
+            StarsColorSet.Tcw => Color.FromArgb(140, 140, 140),
+            StarsColorSet.Tdw => Color.Yellow,
+            StarsColorSet.Dod => Color.Cyan,
             _ => throw new ApplicationException($"Unsupported STARS color set: {mDisplayContext.Position.StarsConfiguration.ColorSet}")
         };
 
         mColorB = mDisplayContext.Position.StarsConfiguration.ColorSet switch
         {
-            StarsColorSet.Normal => Color.FromArgb(140, 140, 140),
-            StarsColorSet.EramVfr => Color.Yellow,
-            StarsColorSet.EramIfr => Color.Cyan,
+            StarsColorSet.Tcw => Color.FromArgb(140, 140, 140),
+            StarsColorSet.Tdw => Color.Yellow,
+            StarsColorSet.Dod => Color.Cyan,
             _ => throw new ApplicationException($"Unsupported STARS color set: {mDisplayContext.Position.StarsConfiguration.ColorSet}")
         };
     }
@@ -134,7 +134,7 @@ public class DisplayElementVideoMaps : IDisplayElement
     private void Render(StarsMapBrightnessCategory category, int brightness)
     {
         var baseColor = category == StarsMapBrightnessCategory.A ? mColorA : mColorB;
-        var color = baseColor.ApplyColorBrightness(brightness);
+        var color = RenderUtils.ApplyColorBrightness(baseColor, brightness);
 
         // Non-TDM only video maps
         if (mLines[category].TryGetValue(false, out var lineStrip))
@@ -160,7 +160,7 @@ public class DisplayElementVideoMaps : IDisplayElement
                 // label up; an offset of (4, 6) moves the label 4 pixels right and 6 up.
                 location.Offset(text.XOffset, -text.YOffset);
 
-                Engine.RenderText(new TextBlock(fragments, TEXT_LINE_SPACING), location, mZCoord, FontType.TimesNewRoman12, text.Size);
+                Engine.RenderText(new TextBlock(fragments, TEXT_LINE_SPACING), location, mZCoord, FontType.Stars, text.Size);
             }
         }
     }

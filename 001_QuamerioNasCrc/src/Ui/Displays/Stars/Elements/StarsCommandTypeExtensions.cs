@@ -13,8 +13,8 @@ public static class StarsCommandTypeExtensions
         return commandType switch
         {
             StarsCommandType.SavePrefSetAs => ["SAVE AS", "PREF SET NAME"],
-            StarsCommandType.Minimum => ["MIN"],
-            StarsCommandType.Map => ["MAP"],
+            StarsCommandType.MinimumSeparation => ["MIN"],
+            StarsCommandType.Maps => ["MAP"],
             StarsCommandType.IntensityControl => ["IC"],
             StarsCommandType.TargetControl => ["TC"],
             StarsCommandType.CharacterBrightness => ["LLL"],
@@ -24,9 +24,9 @@ public static class StarsCommandTypeExtensions
             StarsCommandType.DisplayAtpa => ["DA"],
             StarsCommandType.VisualPath => ["VP"],
             StarsCommandType.Range => ["RANGE"],
-            StarsCommandType.CollisionAlert => ["CA"],
-            StarsCommandType.Preferences => ["PREF"],
-            StarsCommandType.RangeRing => ["RP"],
+            StarsCommandType.ConflictAlert => ["CA"],
+            StarsCommandType.PrefSet => ["PREF"],
+            StarsCommandType.RangeRingSpacing => ["RP"],
             StarsCommandType.Weather => ["WX"],
             StarsCommandType.ReverseDirection => ["RD"],
             _ => [],

@@ -100,7 +100,7 @@ public class GroundTargetRepository : IGroundTargetRepository, IDisposable
         }
 
         // Only reached when no earlier handler supplied a context.
-        evt.Context = new TargetContext(target.AircraftId, target.Location, target.TrueGroundTrack);
+        evt.Context = new TargetContext(target.AircraftId, target.Location, target.TrueGroundTrack, null, null, null);
     }
 
     private void ReceiveTarget(GroundTargetDto dto, bool isNonCriticalUpdate)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Serilog;
+using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Elements;
@@ -296,19 +297,20 @@ public class PrefSetRepository : IPrefSetRepository
 
             // Unmatched TCPs are collected first and removed after the loop, because a List cannot
             // be changed while foreach is enumerating it.
-            var deletedTcps = new List<Common.Tcp>();
+            var deletedTcps = new List<Tcp>();
 
             // Each TCP is matched on Subset and SectorId and takes that entry's Id. TCPs with no
             // match are dropped. If StarsConfiguration is null, every TCP is dropped.
-            foreach (var tcp in prefSet.QuickLookedTcps)
+            for (int i = 0; i < prefSet.QuickLookedTcps.Count; i++)
             {
+                var tcp = prefSet.QuickLookedTcps[i];
                 var localTcp = facility.StarsConfiguration?.Tcps.Find(t =>
                     t.Subset == tcp.Subset &&
                     t.SectorId == tcp.SectorId);
 
                 if (localTcp != null)
                 {
-                    tcp.Id = localTcp.Id;
+                    prefSet.QuickLookedTcps[i] = tcp with { Id = localTcp.Id };
                 }
                 else
                 {
@@ -320,8 +322,9 @@ public class PrefSetRepository : IPrefSetRepository
 
             deletedTcps.Clear();
 
-            foreach (var tcp in prefSet.QuickLookedTcpsPlus)
+            for (int i = 0; i < prefSet.QuickLookedTcpsPlus.Count; i++)
             {
+                var tcp = prefSet.QuickLookedTcpsPlus[i];
                 // Entries that already have an Id are kept without being looked up or checked.
                 if (tcp.Id != null)
                 {
@@ -334,7 +337,7 @@ public class PrefSetRepository : IPrefSetRepository
 
                 if (localTcp != null)
                 {
-                    tcp.Id = localTcp.Id;
+                    prefSet.QuickLookedTcpsPlus[i] = tcp with { Id = localTcp.Id };
                 }
                 else
                 {

@@ -38,15 +38,15 @@ public class ScopeMarkerWaypoint : IScopeMarker
 
         var location = Engine.GeoPointToPoint(mLocation);
 
-        Engine.RenderSymbol((int)mSymbolStyle, location, z, FontType.Radar, color);
+        Engine.RenderSymbol((int)mSymbolStyle, location, z, FontType.Stars, color);
 
         var textLocation = location;
         // The label is moved 7 units sideways from the symbol and by half the character height of
         // the equipment font, e.g. a 14-unit-high character gives a vertical shift of 7, so the
         // text sits beside the symbol rather than on top of it.
-        var offset = Engine.GetCharSize(FontType.Equipment).Height / 2;
+        var offset = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeTools).Height / 2;
         textLocation.Offset(7, -offset);
 
-        Engine.RenderText(mId, color, textLocation, z, FontType.Equipment);
+        Engine.RenderText(mId, color, textLocation, z, FontType.Stars, CurrentPrefSet.CharSizeTools);
     }
 }

@@ -107,7 +107,7 @@ public class StarsDisplaySettingsViewModel : IViewCloser, INotifyPropertyChanged
         {
             mSessionManager.CurrentSession.PrimaryFacility.GetDescendentFacilities()
                 .Prepend(mSessionManager.CurrentSession.PrimaryFacility)
-                .Where(f => f.IsValidForDisplayType(DisplayType.Common))
+                .Where(f => f.IsValidForDisplayType(DisplayType.Stars))
                 .OrderBy(f => f.SortOrder()).ThenBy(f => f.Id)
                 .ToList()
                 .ForEach(f => Facilities.Add(new FacilityViewModel(f)));

@@ -56,18 +56,18 @@ public abstract class SystemList
         // An empty title adds no line, so the first item moves up to the title's place.
         if (!string.IsNullOrEmpty(mTitle)) {
             listBlock.AddLine(mTitle,
-                StarsDisplay.ColorListTitle.ApplyColorBrightness(mBrightness));
+                RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListTitle, mBrightness));
         }
 
-        var colorText = StarsDisplay.ColorListText.ApplyColorBrightness(mBrightness);
+        var colorText = RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListText, mBrightness);
         listBlock.AddLines(mLines, colorText);
 
-        var textSize = mDisplayContext.Engine.MeasureText(listBlock, FontType.Tdm, CurrentPrefSet.CharSizeLists);
+        var textSize = mDisplayContext.Engine.MeasureText(listBlock, FontType.Stars, CurrentPrefSet.CharSizeLists);
         // The anchored location is resolved against the measured size, so measuring must come
         // after all lines are added.
-        var calculatedLocation = anchoredLocation.GetRenderLocation(textSize, mDisplayContext);
+        var calculatedLocation = AnchoredDisplayElementHelper.GetRenderLocation(anchoredLocation, textSize, mDisplayContext);
         
-        mDisplayContext.Engine.RenderText(listBlock, calculatedLocation, mZCoord, FontType.Tdm, CurrentPrefSet.CharSizeLists);
+        mDisplayContext.Engine.RenderText(listBlock, calculatedLocation, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeLists);
     }
 
     /// <summary>

@@ -33,14 +33,14 @@ public class SystemListCoordination : SystemList, IDisplayElement
     /// </summary>
     private void SetColors(bool isBlinkOff)
     {
-        mColorListMsgUnsent = StarsDisplay.ColorListText.ApplyColorBrightness(mBrightness);
-        mColorListMsgAck = StarsDisplay.ColorCaution.ApplyColorBrightness(mBrightness);
+        mColorListMsgUnsent = RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListText, mBrightness);
+        mColorListMsgAck = RenderUtils.ApplyColorBrightness(StarsDisplay.ColorCaution, mBrightness);
 
         if (isBlinkOff) {
             // The blink-off phase dims the colors to 25 percent of themselves instead of hiding
             // the line.
-            mColorListMsgUnack = mColorListMsgUnsent.ApplyColorBrightness(25);
-            mColorListMsgUnackCaution = mColorListMsgAck.ApplyColorBrightness(25);
+            mColorListMsgUnack = RenderUtils.ApplyColorBrightness(mColorListMsgUnsent, 25);
+            mColorListMsgUnackCaution = RenderUtils.ApplyColorBrightness(mColorListMsgAck, 25);
         }
         else {
             mColorListMsgUnack = mColorListMsgUnsent;
@@ -77,8 +77,8 @@ public class SystemListCoordination : SystemList, IDisplayElement
         if (!showTitle) {
             // A shown title is replaced by the configured one; otherwise it stays empty and takes
             // no line.
-            if (mList.StarsListConfiguration.ShowTitle == StarsListDisplayCondition.Always ||
-                mList.StarsListConfiguration.ShowTitle == StarsListDisplayCondition.WhenNotEmpty && mList.HasVisibleItems())
+            if (mList.StarsListConfiguration.ShowTitle == StarsListDisplayCondition.AlwaysDisplay ||
+                mList.StarsListConfiguration.ShowTitle == StarsListDisplayCondition.DisplayIfEntries && mList.HasVisibleItems())
             {
                 showTitle = true;
             }
@@ -105,14 +105,14 @@ public class SystemListCoordination : SystemList, IDisplayElement
         // render the title
         if (!string.IsNullOrEmpty(mTitle)) {
             listBlock.AddLine(mTitle,
-                StarsDisplay.ColorListTitle.ApplyColorBrightness(mBrightness));
+                RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListTitle, mBrightness));
         }
 
         // The MORE line counts visible items and only appears when ShowMore is set.
         if (mList.NumberOfVisibleItems() > mList.StarsListConfiguration.NumberOfEntries && mList.StarsListConfiguration.ShowMore) {
             listBlock.AddLine(
                 $"MORE: {mList.StarsListConfiguration.NumberOfEntries}/{mList.NumberOfVisibleItems()}",
-                StarsDisplay.ColorListTitle.ApplyColorBrightness(mBrightness));
+                RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListTitle, mBrightness));
         }
 
         // render the coordination messages
@@ -145,7 +145,7 @@ public class SystemListCoordination : SystemList, IDisplayElement
                     // A leading "+" marks acknowledged and amended items; a recalled item shows
                     // RECALL in place of its message.
                     var completeMessage =
-                        $"{time}{lineNumberString}{(coordination.Status == StarsCoordinationStatus.Acknowledged || coordination.Status == StarsCoordinationStatus.Amended ? "+" : " ")}{aircraftId} {coordination.AircraftType} {coordination.BeaconCode} {coordination.AircraftCategory} {coordination.ExitFix} {(coordination.Status == StarsCoordinationStatus.Recall ? "RECALL" : coordination.Message)}";
+                        $"{time}{lineNumberString}{(coordination.Status == StarsCoordinationStatus.Acknowledged || coordination.Status == StarsCoordinationStatus.Amended ? "+" : " ")}{aircraftId} {coordination.AircraftType} {coordination.BeaconCode} {coordination.AircraftCategory} {coordination.ExitFix} {(coordination.Status == StarsCoordinationStatus.Recalled ? "RECALL" : coordination.Message)}";
 
                     // Unacknowledged, recall and transfer items blink with the unack color;
                     // amended items blink in the caution color.
@@ -154,7 +154,7 @@ public class SystemListCoordination : SystemList, IDisplayElement
                         StarsCoordinationStatus.Unsent => mColorListMsgUnsent,
                         StarsCoordinationStatus.Unacknowledged => mColorListMsgUnack,
                         StarsCoordinationStatus.Acknowledged => mColorListMsgAck,
-                        StarsCoordinationStatus.Recall => mColorListMsgUnack,
+                        StarsCoordinationStatus.Recalled => mColorListMsgUnack,
                         StarsCoordinationStatus.Amended => mColorListMsgUnackCaution,
                         StarsCoordinationStatus.Transfer => mColorListMsgUnack,
                         _ => mColorListMsgUnsent
@@ -165,9 +165,9 @@ public class SystemListCoordination : SystemList, IDisplayElement
             }
         }
 
-        var textSize = mDisplayContext.Engine.MeasureText(listBlock, FontType.Tdm, CurrentPrefSet.CharSizeLists);
-        var calculatedLocation = Config.Location.GetRenderLocation(textSize, mDisplayContext);
+        var textSize = mDisplayContext.Engine.MeasureText(listBlock, FontType.Stars, CurrentPrefSet.CharSizeLists);
+        var calculatedLocation = AnchoredDisplayElementHelper.GetRenderLocation(Config.Location, textSize, mDisplayContext);
         
-        mDisplayContext.Engine.RenderText(listBlock, calculatedLocation, mZCoord, FontType.Tdm, CurrentPrefSet.CharSizeLists);
+        mDisplayContext.Engine.RenderText(listBlock, calculatedLocation, mZCoord, FontType.Stars, CurrentPrefSet.CharSizeLists);
     }
 }

@@ -39,7 +39,7 @@ public class SystemListCrda : SystemList, IDisplayElement
             // The first letter of the mode marks an active pair, e.g. a mode starting with L gives
             // "L1"; inactive pairs show a blank and no TCP.
             mLines.Add(
-                $"{(mode == CrdaMode.Inactive ? " " : mode.ToString().Substring(0, 1))}{lineNumber} {rpc.AirportId} {rpc.MasterRunway.RunwayId + "/" + rpc.SlaveRunway.RunwayId,-7} {(mode == CrdaMode.Inactive ? "" : mDisplayContext.OurTcp!.ToString())}");
+                $"{(mode == CrdaMode.Disabled ? " " : mode.ToString().Substring(0, 1))}{lineNumber} {rpc.AirportId} {rpc.MasterRunway.RunwayId + "/" + rpc.SlaveRunway.RunwayId,-7} {(mode == CrdaMode.Disabled ? "" : mDisplayContext.OurTcp!.ToString())}");
 
             // Numbers count only listed pairs, so skipped airports leave no gaps.
             lineNumber++;

@@ -135,9 +135,9 @@ public class Track
     /// A coasting track is never correlated, even when it is supported.
     /// </summary>
     public bool IsCorrelated => !IsUnsupported && !IsCoasting;
-    public bool IsCoasting => CoastPhase != StarsCoastPhase.Phase0;
+    public bool IsCoasting => CoastPhase != StarsCoastPhase.None;
     public bool IsCoastPhase2 => CoastPhase == StarsCoastPhase.Phase2;
-    public bool IsIdenting => TransponderMode.HasFlag(TransponderMode.Ident);
+    public bool IsIdenting => TransponderMode.HasFlag(TransponderMode.Identing);
     /// <summary>
     /// True only for beacon code 1200; a null code gives false.
     /// </summary>

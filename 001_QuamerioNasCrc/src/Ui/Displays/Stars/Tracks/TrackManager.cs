@@ -623,7 +623,7 @@ public partial class TrackManager : ITrackManager, IDisposable {
             assignedLeaderDirection ?? track.AssignedLeaderDirection,
             isQueriedUntil ?? track.IsQueriedUntil,
             wasPreviouslyOwned ?? track.WasPreviouslyOwned,
-            tpaType ?? track.TpaType,
+            (Quamerio.Nas.Common.StarsTpaType)(tpaType ?? track.TpaType),
             tpaSize ?? track.TpaSize,
             track.IsRecentlyAcceptedIncomingPointout);
         await mNetworkClient.Hub.UpdateStarsSharedTrackState(command);
