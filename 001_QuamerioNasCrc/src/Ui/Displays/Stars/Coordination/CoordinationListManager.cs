@@ -13,7 +13,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Tcps;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Data.Facilities;
-using Quamerio.Nas.Data.Facilities.Extensions;
 using Quamerio.Nas.Messaging.Entities;
 using SoundEvent = Quamerio.Nas.Crc.Ui.Sounds.SoundEvent;
 
@@ -95,7 +94,7 @@ public class CoordinationListManager : ICoordinationListManager
         coordinationList.Items.Map(item =>
         {
             oldItems.Add(new CoordinationListItem(new StarsCoordinationListItemDto( item.Id,item.AircraftId, 
-                item.Status, item.Message, item.ExpireTime, item.OriginTcp, item.EntryFix), item.LineNumber));
+                item.Status, item.Message, item.ExpireTime, item.OriginTcp, item.EntryFix, false), item.LineNumber));
         });
         
         coordinationList.Items.Clear();

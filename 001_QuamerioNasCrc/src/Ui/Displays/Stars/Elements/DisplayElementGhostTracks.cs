@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Crda;
@@ -12,6 +13,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
@@ -96,7 +98,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
 
             Color dbColor = RenderUtils.ApplyColorBrightness(sColorDataBlock, CurrentPrefSet.BrightnessOth);
             // The symbol is centred on the target using its measured size.
-            Size symbolSize = Engine.MeasureText(track.PositionSymbol, FontType.FullDatablock, CurrentPrefSet.CharSizePositionSymbols);
+            Size symbolSize = Engine.MeasureText(track.PositionSymbol, FontType.Stars, CurrentPrefSet.CharSizePositionSymbols);
 
             // Drawn one pixel higher in the outline font and then again one pixel lower in the
             // normal font, so the black copy shows as a border.
@@ -108,7 +110,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                               sColorOutline,
                               symbolLoc,
                               mZCoord,
-                              FontType.FullDatablock3,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizePositionSymbols);
 
             // Draw the symbol on top
@@ -118,23 +120,23 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                               dbColor,
                               symbolLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizePositionSymbols);
 
             RpcRunwayStatus status = mCrdaManager.GetRpcRunwayStatus(track.RpcRunway);
 
             // The runway status direction comes first, then the runway default, then the tracked
             // leader direction from the preference set.
-            LeaderDirection ld = status.LeaderDirection == LeaderDirection.None
-                ? track.RpcRunway.DefaultLeaderDirection == LeaderDirection.None
+            LeaderDirection ld = status.LeaderDirection == LeaderDirection.Default
+                ? (LeaderDirection)track.RpcRunway.DefaultLeaderDirection == LeaderDirection.Default
                     ? CurrentPrefSet.LeaderDirTracked
-                    : track.RpcRunway.DefaultLeaderDirection
+                    : (LeaderDirection)track.RpcRunway.DefaultLeaderDirection
                 : status.LeaderDirection;
 
             List<TextFragment> fragments = new();
 
             // Half a character height is used to centre the first row on the leader end.
-            int lineHeight = Engine.GetCharSize(FontType.FullDatablock, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
+            int lineHeight = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks).Height / 2;
 
             // Row 0
             // -----------
@@ -214,8 +216,8 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             // of the leader end.
             if (ld.IsLeftSideStars())
             {
-                fragments.RightJustify();
-                int maxLen = Engine.MeasureText(fragments, FontType.FullDatablock, CurrentPrefSet.CharSizeDataBlocks, LINE_SPACING).Width;
+                TextJustifier.RightJustify(fragments);
+                int maxLen = Engine.MeasureText(fragments, FontType.Stars, CurrentPrefSet.CharSizeDataBlocks, LINE_SPACING).Width;
                 dbLoc = new Point(ptLL.X - 2 - maxLen, ptLL.Y - lineHeight - 1);
             }
             else
@@ -228,7 +230,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             Engine.RenderText(textBlock,
                               dbLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               CurrentPrefSet.CharSizeDataBlocks);
         }
 

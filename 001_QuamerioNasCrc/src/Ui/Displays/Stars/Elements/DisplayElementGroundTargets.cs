@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Stars.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Common.GroundTargets;
@@ -157,7 +158,6 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                 target.Location,
                 (float)target.TrueHeading,
                 scaleFactor: scale,
-                preserveScreenSpace: true,
                 options: new PolygonRenderOptions(
                     Color: color));
         }
@@ -207,7 +207,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
                 false,
                 true));
 
-            var size = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.FullDatablock, DATA_BLOCK_FONT_SIZE);
+            var size = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.Stars, DATA_BLOCK_FONT_SIZE);
 
             // The offset is applied to the aircraft screen point and marks the centre of the
             // block.
@@ -254,7 +254,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
             Engine.RenderText(new TextBlock(fragments, LINE_SPACING),
                               renderLoc,
                               mZCoord,
-                              FontType.FullDatablock,
+                              FontType.Stars,
                               DATA_BLOCK_FONT_SIZE);
         }
 

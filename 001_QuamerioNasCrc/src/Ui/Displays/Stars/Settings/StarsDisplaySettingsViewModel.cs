@@ -13,7 +13,6 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Commands;
-using Quamerio.Nas.Crc.Ui.DisplaySettings;
 using Quamerio.Nas.Crc.Ui.ViewModels;
 using Quamerio.Nas.Crc.Ui.Windows;
 using Quamerio.Nas.Data.Facilities;
@@ -108,7 +107,7 @@ public class StarsDisplaySettingsViewModel : IViewCloser, INotifyPropertyChanged
         {
             mSessionManager.CurrentSession.PrimaryFacility.GetDescendentFacilities()
                 .Prepend(mSessionManager.CurrentSession.PrimaryFacility)
-                .Where(f => f.IsValidForDisplayType(DisplayType.Common))
+                .Where(f => f.IsValidForDisplayType(DisplayType.Stars))
                 .OrderBy(f => f.SortOrder()).ThenBy(f => f.Id)
                 .ToList()
                 .ForEach(f => Facilities.Add(new FacilityViewModel(f)));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Quamerio.Nas.Common;
+using StarsTpaType = Quamerio.Nas.Messaging.Entities.StarsTpaType;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Tracks;
@@ -35,7 +36,7 @@ public class Track
         // The count starts at 1 because constructing the track counts as its first update.
         UpdateCount = 1;
         UpdatedAt = DateTime.UtcNow;
-        AssignedLeaderDirection = LeaderDirection.Auto;
+        AssignedLeaderDirection = LeaderDirection.Default;
     }
 
     #region Backing Dto Props
@@ -134,9 +135,9 @@ public class Track
     /// A coasting track is never correlated, even when it is supported.
     /// </summary>
     public bool IsCorrelated => !IsUnsupported && !IsCoasting;
-    public bool IsCoasting => CoastPhase != StarsCoastPhase.Phase0;
+    public bool IsCoasting => CoastPhase != StarsCoastPhase.None;
     public bool IsCoastPhase2 => CoastPhase == StarsCoastPhase.Phase2;
-    public bool IsIdenting => TransponderMode.HasFlag(TransponderMode.Ident);
+    public bool IsIdenting => TransponderMode.HasFlag(TransponderMode.Identing);
     /// <summary>
     /// True only for beacon code 1200; a null code gives false.
     /// </summary>

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Serilog;
 using Quamerio.Nas.Common;
+using StarsTpaType = Quamerio.Nas.Messaging.Entities.StarsTpaType;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.Networking;
@@ -16,6 +17,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Stars.Input;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
@@ -621,7 +623,7 @@ public partial class TrackManager : ITrackManager, IDisposable {
             assignedLeaderDirection ?? track.AssignedLeaderDirection,
             isQueriedUntil ?? track.IsQueriedUntil,
             wasPreviouslyOwned ?? track.WasPreviouslyOwned,
-            tpaType ?? track.TpaType,
+            (Quamerio.Nas.Common.StarsTpaType)(tpaType ?? track.TpaType),
             tpaSize ?? track.TpaSize,
             track.IsRecentlyAcceptedIncomingPointout);
         await mNetworkClient.Hub.UpdateStarsSharedTrackState(command);
