@@ -34,6 +34,7 @@ namespace Quamerio.Nas.Messaging.Entities;
 [Union(25, typeof(SaabSaidTrackDto))]
 [Union(26, typeof(SaabSaidTempDataDto))]
 [Union(27, typeof(SaabSaidTempDataPresetDto))]
+[Union(28, typeof(AsdexAlertDto))]
 public interface IEntity
 {
 }

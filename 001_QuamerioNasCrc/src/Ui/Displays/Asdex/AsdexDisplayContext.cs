@@ -5,15 +5,12 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Common.Extensions;
-using Quamerio.Nas.Crc.Airspace;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Targets;
-using Quamerio.Nas.Crc.Ui.Vm;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.Navigation;
 

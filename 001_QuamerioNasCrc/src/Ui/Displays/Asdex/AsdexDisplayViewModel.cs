@@ -7,8 +7,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
-using Quamerio.Nas.Crc.Ui.Vm;
-using Quamerio.Nas.Data.Coordinates;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Asdex;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
@@ -14,7 +15,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 /// <summary>
 ///     A window element that manages the panning state of a window.
 /// </summary>
-public class WindowElementCanvas : WindowElement, IInputSink, ICursorChanger
+public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, ICursorChanger
 {
     private readonly IInputManager mInputManager;
 

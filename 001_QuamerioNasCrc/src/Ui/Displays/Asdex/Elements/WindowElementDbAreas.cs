@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.IInputManager;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;

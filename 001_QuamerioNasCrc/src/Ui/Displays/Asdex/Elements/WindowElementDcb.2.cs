@@ -16,38 +16,6 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 
 public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSink, ICursorChanger
 {
-	private AsdexDisplayContext mDisplayContext;
-	private GeneralSettings mGeneralSettings;
-	private IAsdexTrackRepository mTrackRepository;
-	private INetworkClient mNetworkClient;
-	private IInputManager mInputManager;
-	private IAsdexTempDataRepository mTempDataRepository;
-	private IAsdexTempDataPresetRepository mTempDataPresetRepository;
-	private IAsdexSafetyLogicConfigurationRepository mSafetyLogicConfigurationRepository;
-	private IAsdexAuralAlertManager mAuralAlertManager;
-	private IAsdexUndoManager mUndoManager;
-	private IPrefSetManager mPrefSetManager;
-	/// <summary>
-	/// Every button is stored with the menu it belongs to. Within one menu, buttons keep the order
-	/// in which they are added below, and vacant entries take a slot in that order just like real
-	/// ones. Inserting, removing or reordering a line shifts every later button of that menu. The
-	/// same function can appear in several menus, so a search by function alone may find more than
-	/// one entry.
-	/// </summary>
-	private List<(DcbMenu, DcbButton)> mDcbButtons = [];
-	private List<PrefSet> mPrefSets = [];
-	private Rectangle mDcbBounds;
-	private Rectangle mCurrentMenuBounds;
-	/// <summary>
-	/// Constructed stopped with a 2000 ms first period; it ticks only once something enables it.
-	/// AutoReset keeps it firing until it is stopped. Elapsed runs on a thread-pool thread, not the
-	/// UI thread, so anything it touches is written off the UI thread.
-	/// </summary>
-	private System.Timers.Timer mTimeshareTimer { get; } = new System.Timers.Timer() { Interval = 2000, AutoReset = true };
-	/// <summary>
-	/// Pref page number is one-based and starts on the first page, the 1-16 slots.
-	/// </summary>
-	private int mPrefPage = 1;
 	/// <summary>
 	/// Builds every menu page up front. Buttons for all pages live in one list for the lifetime of
 	/// the element, and switching page only changes which entries are used, not the list itself.
@@ -91,37 +59,37 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
 		// RANGE, MAP RPOS and ROTATE are repeated on the Tools page with the same functions. A
 		// change to how one of these functions behaves affects both pages.
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.RangeDec, ["RANGE"], true)));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.Recenter, ["MAP", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.Range, ["RANGE"], true)));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.MapReposition, ["MAP", "RPOS"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.Rotate, ["ROTATE"], false)));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.Undo, ["UNDO"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.Default, ["DEFAULT"])));
 		// The second label line is a single space. It keeps PREF as a two-line label whose second
 		// line starts out blank.
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Pref, ["PREF", " "])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Prefs, ["PREF", " "])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DayNite, [], "DAY", "NITE")));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Brightness, ["BRITE"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.CharSize, ["CHAR", "SIZE"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.SafetyLogic, ["SAFETY", "LOGIC", "LIMITED"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Tools, ["TOOLS"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Vector, ["VECTOR"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.VectorOnOff, ["VECTOR"])));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.VectorLength, ["VECTOR"], true)));
 		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.TempData, ["TEMP", "DATA"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.LdrLng, ["LDR LNG"], true)));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local101To188, ["LOCAL", "101-188"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local189To276, ["LOCAL", "189-276"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DbArea, ["DB", "AREA"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DbEdit, ["DB EDIT"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.LeaderLength, ["LDR LNG"], true)));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local1, ["LOCAL", "101-188"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local2, ["LOCAL", "189-276"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DataBlockArea, ["DB", "AREA"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DataBlockEdit, ["DB EDIT"])));
 		// DB, DCB, MLAT OFF, ASR OFF and OPER MODE are repeated at the end of OperMode with the
 		// same functions.
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Db, ["DB"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.InitCtrl, ["INIT", "CNTL"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TrkSusp, ["TRK", "SUSP"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TermCntl, ["TERM", "CNTL"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Dcb, ["DCB"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbErrorButton(DcbFunction.Mlat, ["MLAT", "OFF"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbErrorButton(DcbFunction.Asr, ["ASR", "OFF"])));
-		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.OperMode, ["OPER", "MODE"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DataBlocksOnOff, ["DB"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.InitControl, ["INIT", "CNTL"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TrackSuspend, ["TRK", "SUSP"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TermControl, ["TERM", "CNTL"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DcbOnOff, ["DCB"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbErrorButton(DcbFunction.MlatOff, ["MLAT", "OFF"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbErrorButton(DcbFunction.AsrOff, ["ASR", "OFF"])));
+		mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.OperationalMode, ["OPER", "MODE"])));
 		// Sixteen pref slots numbered 1 to 16 per page. The 1-16 and 17-32 buttons select the
 		// page, so the slots cover 32 pref sets across 2 pages of 16.
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbPrefButton(DcbFunction.Pref, 1)));
@@ -142,27 +110,27 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbPrefButton(DcbFunction.Pref, 16)));
 
 		// These buttons select the pref page, not a single pref set.
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.Pref1To16, ["1-16"])));
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.Pref17To32, ["17-32"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefsPage1, ["1-16"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefsPage2, ["17-32"])));
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Default, ["DEFAULT"])));
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Undo, ["UNDO"])));
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.OpInits, ["OP INITS", "<>"])));
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.SaveAs, ["SAVE AS"])));
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Modify, ["MODIFY"])));
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.ChgPin, ["CHG", "PIN"])));
-		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Delete, ["DELETE"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.SavePref, ["SAVE AS"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.ModifyPref, ["MODIFY"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.ChangePin, ["CHG", "PIN"])));
+		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.DeletePref, ["DELETE"])));
 		mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
 		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.HoldBars, ["HOLD BARS"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.MvmentArea, ["MVMENT", "AREA"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.Bakgnd, ["BAKGND"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.Track, ["TRACK"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.DataBlocks, ["DATA", "BLOCKS"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.LDBReadout, ["LISTS"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapAreas, ["TEMP MAP", "AREAS"], true)));
-		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapText, ["TEMP MAP", "TEXT"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.HoldBarsBrightness, ["HOLD BARS"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.MovementAreasBrightness, ["MVMENT", "AREA"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.BackgroundBrightness, ["BAKGND"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TrackBrightness, ["TRACK"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DATA", "BLOCKS"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.ListsBrightness, ["LISTS"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapAreasBrightness, ["TEMP MAP", "AREAS"], true)));
+		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapTextBrightness, ["TEMP MAP", "TEXT"], true)));
 		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.DcbBrightness, ["DCB"], true)));
 		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.Brightness, CreateDcbVacantButton()));
@@ -172,11 +140,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DataBlock, ["DATA", "BLOCK"], true)));
-		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DcbSize, ["DCB"], true)));
-		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.Coast, ["COAST", "SUSPEND"], true)));
-		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.TempDataSize, ["TEMP DATA"], true)));
-		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.Preview, ["PREVIEW", "AREA"], true)));
+		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DATA", "BLOCK"], true)));
+		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DcbCharSize, ["DCB"], true)));
+		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.CoastSuspendCharSize, ["COAST", "SUSPEND"], true)));
+		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.TempDataCharSize, ["TEMP DATA"], true)));
+		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.PreviewAreaCharSize, ["PREVIEW", "AREA"], true)));
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
@@ -189,13 +157,13 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
 		// With an empty label list, the two strings are the labels for the two toggle states.
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbCat, ["CAT"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbScratchPad, ["SCRATCH", "PAD"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
@@ -203,25 +171,25 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
 
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.RangeDec, ["RANGE"], true)));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.Recenter, ["MAP", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.Range, ["RANGE"], true)));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.MapReposition, ["MAP", "RPOS"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.Rotate, ["ROTATE"], false)));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.NewWindow, ["NEW", "WINDOW"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.ResizeWindow, ["RESIZE", "WINDOW"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DeleteWindow, ["DELETE", "WINDOW"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.WindowRpos, ["WINDOW", "RPOS"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.History, ["HISTORY"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.HistoryLength, ["HISTORY"], true)));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CoastDisplay, ["COAST"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.CoastRpos, ["COAST", "RPOS"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.PreviewRpos, ["PREVIEW", "RPOS"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.CsrSpd, ["CSR SPD"], true)));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CsrHome, ["CSR", "HOME"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.WindowReposition, ["WINDOW", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.HistoryOnOff, ["HISTORY"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.History, ["HISTORY"], true)));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CoastOnOff, ["COAST"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.CoastReposition, ["COAST", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.PreviewReposition, ["PREVIEW", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.CursorSpeed, ["CSR SPD"], true)));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CursorHomeOnOff, ["CSR", "HOME"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbTop, ["DCB", "TOP"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbLeft, ["DCB", "LEFT"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbRight, ["DCB", "RIGHT"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbBottom, ["DCB", "BOTTOM"])));
-		mDcbButtons.Add((DcbMenu.Tools, CreateDcbMenuButton(DcbFunction.ChgPwd, ["CHG", "PWD"])));
+		mDcbButtons.Add((DcbMenu.Tools, CreateDcbMenuButton(DcbFunction.ChangePassword, ["CHG", "PWD"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbMenuButton(DcbFunction.PlayBack, ["PLAY", "BACK"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.Tools, CreateDcbVacantButton()));
@@ -229,14 +197,14 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbMenuButton(DcbFunction.ClosedRwy, ["CLOSED", "RWY"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbMenuButton(DcbFunction.ClosedRunway, ["CLOSED", "RWY"])));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempData, ["STORED", "GLOBAL", "TEMP", "DATA"])));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineClosedArea, ["DEFINE", "CLOSED", "AREA"])));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineRestrArea, ["DEFINE", "RESTR", "AREA"])));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineText, ["DEFINE", "TEXT"])));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.ShowHiddenData, ["SHOW", "HIDDEN", "DATA"])));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.HideData, ["HIDE", "DATA"])));
-		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DeleteGlobal, ["DELETE", "GLOBAL"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineRestrictedArea, ["DEFINE", "RESTR", "AREA"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineTempText, ["DEFINE", "TEXT"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.ShowHiddenTempData, ["SHOW", "HIDDEN", "DATA"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.HideTempData, ["HIDE", "DATA"])));
+		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DeleteGlobalTempData, ["DELETE", "GLOBAL"])));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
@@ -248,25 +216,25 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 			mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbPrefButton(DcbFunction.TempDataPreset, i)));
 		}
 
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset1To22, ["1-22"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset1To44, ["1-44"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset23To44, ["23-44"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset45To66, ["45-66"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset45To88, ["45-88"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPreset67To88, ["67-88"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage1, ["1-22"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPages1and2, ["1-44"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage2, ["23-44"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage3, ["45-66"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPages3and4, ["45-88"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage4, ["67-88"])));
 		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.SaveTempDataPreset, ["SAVE"])));
-		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.DeletePreset, ["DELETE", "PRESET"])));
+		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.DeleteTempDataPreset, ["DELETE", "PRESET"])));
 		mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineTraitArea, ["DEFINE", "TRAIT", "AREA"])));
-		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineOffArea, ["DEFINE", "OFF", "AREA"])));
-		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.ModifyTraitArea, ["MODIFY", "TRAIT", "AREA"])));
-		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteAllAreas, ["DELETE", "ALL", "AREAS"])));
-		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteOneArea, ["DELETE", "ONE", "AREA"])));
+		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineDbTraitArea, ["DEFINE", "TRAIT", "AREA"])));
+		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineDbOffArea, ["DEFINE", "OFF", "AREA"])));
+		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.ModifyDbTraitArea, ["MODIFY", "TRAIT", "AREA"])));
+		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteAllDbAreas, ["DELETE", "ALL", "AREAS"])));
+		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteOneDbArea, ["DELETE", "ONE", "AREA"])));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
@@ -278,20 +246,20 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		// DefineTraitArea and ModifyTraitArea share this list of functions with DbEdit. The same
 		// DcbFunction values are used, so toggling one affects the button on each of these pages.
 		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbCat, ["CAT"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchPad, ["SCRATCH", "PAD"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
 		// DB SIZE and DB BRITE reuse the DataBlock and DataBlocks functions from the CharSize and
 		// Brightness pages under different labels.
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlock, ["DB SIZE"], true)));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlocks, ["DB BRITE"], true)));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbVector, ["VECTOR"])));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbLdrLng, ["LDR LNG"], true)));
-		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbLdrDir, ["LDR DIR"], true)));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DB SIZE"], true)));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DB BRITE"], true)));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAreaVectorOnOff, ["VECTOR"])));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderLength, ["LDR LNG"], true)));
+		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderDirection, ["LDR DIR"], true)));
 		mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
 		// This vacant button still belongs to DefineTraitArea; the menu tag decides membership,
@@ -300,18 +268,18 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbCat, ["CAT"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchPad, ["SCRATCH", "PAD"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlock, ["DB SIZE"], true)));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlocks, ["DB BRITE"], true)));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbVector, ["VECTOR"])));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbLdrLng, ["LDR LNG"], true)));
-		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbLdrDir, ["LDR DIR"], true)));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DB SIZE"], true)));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DB BRITE"], true)));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAreaVectorOnOff, ["VECTOR"])));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderLength, ["LDR LNG"], true)));
+		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderDirection, ["LDR DIR"], true)));
 		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
 		// This vacant button belongs to ModifyTraitArea, giving it the same 16-entry layout as
@@ -319,15 +287,15 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbVacantButton()));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.ClosedRwy, ["CLOSED", "RWY"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.Rwy, ["RWY", "CONFIG"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.TowerCfg, ["TOWER", "CONFIG"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.ArrAlert, ["ARR", "ALERTS"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.TrackAlert, ["TRACK", "ALERT", "INHIB"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.AllTracksEnable, ["ALL", "TRACKS", "ENABLE"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.AlertRpos, ["ALERT", "RPOS"])));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbValueButton(DcbFunction.Vol, ["VOL"], true)));
-		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.VolTest, ["VOL", "TEST"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.ClosedRunway, ["CLOSED", "RWY"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.RunwayConfig, ["RWY", "CONFIG"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.TowerConfig, ["TOWER", "CONFIG"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbMenuButton(DcbFunction.ArrivalAlerts, ["ARR", "ALERTS"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.TrackAlertInhibit, ["TRACK", "ALERT", "INHIB"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.AllTracksEnableAlerts, ["ALL", "TRACKS", "ENABLE"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.AlertReposition, ["ALERT", "RPOS"])));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbValueButton(DcbFunction.Volume, ["VOL"], true)));
+		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.VolumeTest, ["VOL", "TEST"])));
 		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbVacantButton()));
 		mDcbButtons.Add((DcbMenu.SafetyLogic, CreateDcbVacantButton()));
@@ -347,9 +315,9 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 			mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbPrefButton(DcbFunction.RunwayConfigPreset, i)));
 		}
 
-		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfig1To20, ["1-20"])));
-		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfig21To40, ["21-40"])));
-		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfig41To60, ["41-60"])));
+		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfigPresetsPage1, ["1-20"])));
+		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfigPresetsPage2, ["21-40"])));
+		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbMenuButton(DcbFunction.RunwayConfigPresetsPage3, ["41-60"])));
 		mDcbButtons.Add((DcbMenu.RunwayConfig, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
 		// This vacant button belongs to RunwayConfig, so the page has 1 vacant, 20 presets, 3 page
@@ -369,46 +337,13 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 		mDcbButtons.Add((DcbMenu.TowerConfig, CreateDcbVacantButton()));
 
 		// OperMode holds only these four entries, with no Done and no vacant padding.
-		mDcbButtons.Add((DcbMenu.OperMode, CreateDcbToggleButton(DcbFunction.Dcb, ["DCB"])));
-		mDcbButtons.Add((DcbMenu.OperMode, CreateDcbErrorButton(DcbFunction.Mlat, ["MLAT", "OFF"])));
-		mDcbButtons.Add((DcbMenu.OperMode, CreateDcbErrorButton(DcbFunction.Asr, ["ASR", "OFF"])));
-		mDcbButtons.Add((DcbMenu.OperMode, CreateDcbMenuButton(DcbFunction.OperMode, ["OPER", "MODE"])));
+		mDcbButtons.Add((DcbMenu.Off, CreateDcbToggleButton(DcbFunction.DcbOnOff, ["DCB"])));
+		mDcbButtons.Add((DcbMenu.Off, CreateDcbErrorButton(DcbFunction.MlatOff, ["MLAT", "OFF"])));
+		mDcbButtons.Add((DcbMenu.Off, CreateDcbErrorButton(DcbFunction.AsrOff, ["ASR", "OFF"])));
+		mDcbButtons.Add((DcbMenu.Off, CreateDcbMenuButton(DcbFunction.OperationalMode, ["OPER", "MODE"])));
 
 		// Registration comes last, after every menu list is filled, so any event arriving through
 		// this scope sees the complete button set.
-		this.Register(DisplaySettings.EventScope);
-	}
-
-	private void TimeshareTimer_Tick(object? sender, ElapsedEventArgs e) {
-		// The period is reloaded from settings on every tick, so the fixed 2000 ms applies only to
-		// the first tick. A changed setting takes effect one tick late, because the new value is
-		// set only after the previous period has elapsed.
-		mTimeshareTimer.Interval = mGeneralSettings.CatArrTimeshareInterval;
-		// Four-phase cycle: Cat, then CatFadeOut, then Arr, then ArrFadeOut, then back to Cat.
-		// Each tick advances exactly one phase and returns. With a 2000 ms interval each phase
-		// shows for 2 s and a full cycle takes 8 s. A state outside these four is left unchanged,
-		// so the cycle never starts from it.
-		if (mDisplayContext.CatArrTimeshareState == TimeshareState.Cat) {
-			mDisplayContext.CatArrTimeshareState = TimeshareState.CatFadeOut;
-			return;
-		}
-
-		// These checks must stay separate early returns. Checking the state again after setting it
-		// in the same tick would skip a phase, so Cat would jump straight to Arr.
-		if (mDisplayContext.CatArrTimeshareState == TimeshareState.CatFadeOut) {
-			mDisplayContext.CatArrTimeshareState = TimeshareState.Arr;
-			return;
-		}
-
-		if (mDisplayContext.CatArrTimeshareState == TimeshareState.Arr) {
-			mDisplayContext.CatArrTimeshareState = TimeshareState.ArrFadeOut;
-			return;
-		}
-
-		// Closing the cycle here means the label alternates indefinitely while the timer runs.
-		if (mDisplayContext.CatArrTimeshareState == TimeshareState.ArrFadeOut) {
-			mDisplayContext.CatArrTimeshareState = TimeshareState.Cat;
-			return;
-		}
+		EventBus.Register(this, DisplaySettings.EventScope);
 	}
 }

@@ -265,6 +265,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
     private void TimeshareTimer_Tick(object sender, EventArgs e)
     {
+        mTimeshareTimer.Interval = mGeneralSettings.CatArrTimeshareInterval;
         // Cycles 0,1,2,3,0... The increment and modulo are separate, so the field briefly holds 4
         // between the two statements; the modulo keeps the stored value in 0..3 for
         // ButtonIsVisible.

@@ -1,8 +1,6 @@
 using System.Drawing;
 using Avalonia.Input;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Facilities;
-using Quamerio.Nas.Crc.Instance;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.Commands;

@@ -1,12 +1,10 @@
 using Avalonia.Input;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Ui.Displays.Asdex.Configuration;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.TempData;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Messaging.Entities;
-using Position = Quamerio.Nas.Crc.Ui.Displays.Asdex.Configuration.Position;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 

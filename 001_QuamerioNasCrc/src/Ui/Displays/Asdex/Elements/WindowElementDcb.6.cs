@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Reactive.Linq;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;

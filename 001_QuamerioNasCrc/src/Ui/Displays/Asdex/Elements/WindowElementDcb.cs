@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
-using System.Timers;
+using Timer = System.Timers.Timer;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
@@ -42,8 +42,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     /// Each button is paired with the menu it belongs to, so one list can hold the buttons of every
     /// menu.
     /// </summary>
-    private readonly List<(DcbMenu Menu, DcbButton Button)> mDcbButtons;
-    private readonly List<PrefSet> mPrefSets;
+    private readonly List<(DcbMenu Menu, DcbButton Button)> mDcbButtons = [];
+    private readonly List<PrefSet> mPrefSets = [];
 
     private Rectangle mDcbBounds;
     private Rectangle mCurrentMenuBounds;
@@ -51,9 +51,9 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     private Size mOffSize;
     public Size Size { get; private set; }
 
-    private readonly Timer mTimeshareTimer;
+    private readonly Timer mTimeshareTimer = new() { Interval = 2000, AutoReset = true };
     private int mTimeshareCycle = 0;
-    private int mPrefPage;
+    private int mPrefPage = 1;
     private int mPreviousValue;
     private bool mRepositionCursor;
 

@@ -1,3 +1,4 @@
+using System.Drawing;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.Commands;

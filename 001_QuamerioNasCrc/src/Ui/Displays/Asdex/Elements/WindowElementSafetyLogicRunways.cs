@@ -1,6 +1,5 @@
 using System.Drawing;
 
-using Quamerio.Nas.Common.Extensions;
 
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.SafetyLogic;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Targets;

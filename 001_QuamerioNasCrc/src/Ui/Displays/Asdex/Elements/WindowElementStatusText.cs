@@ -1,4 +1,3 @@
-using Quamerio.Nas.Common.Extensions;
 
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;

@@ -23,6 +23,7 @@ using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Render.Engine;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using RequestFlightPlanCommand = Quamerio.Nas.Crc.Commands.RequestFlightPlan.Command;
 using SendRadioMessageCommand = Quamerio.Nas.Crc.Commands.SendRadioMessage.Command;
 using SetVoiceTypeCommand = Quamerio.Nas.Crc.Commands.SetVoiceType.Command;

@@ -5,21 +5,12 @@ using Quamerio.Nas.Crc.Ui.Dialogs;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 
-public class AsdexDisplaySettingsDialog : DialogWindow
+public partial class AsdexDisplaySettingsDialog : DialogWindow
 {
     public AsdexDisplaySettingsDialog(AsdexDisplaySettingsViewModel viewModel)
     {
         InitializeComponent();
         // Set after the XAML loads, so the compiled bindings attach to this view model.
         DataContext = viewModel;
-    }
-
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }
