@@ -92,8 +92,8 @@ public class AsdexDisplayContext
         if (!Configuration.RunwayConfigurations.Exists(c => c.Id == "limited"))
             Configuration.RunwayConfigurations.Add(new AsdexRunwayConfiguration());
 
-        // The starting menu depends on the DCB-off setting: Rwy when it is off, PosRel otherwise.
-        DcbMenu = Settings.DcbOff ? DcbMenu.Rwy : DcbMenu.PosRel;
+        // The starting menu depends on the DCB-off setting: Off when it is off, Main otherwise.
+        DcbMenu = Settings.DcbOff ? Elements.DcbMenu.Off : Elements.DcbMenu.Main;
 
         // A preference set with no windows gets one default window centred on the airport, using
         // the profile's default rotation and zoom range.

@@ -1,3 +1,4 @@
+using Quamerio.Nas.Render.Engine.Renderable.Text;
 using System.Drawing;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
 using Quamerio.Nas.Render.Engine;
@@ -105,7 +106,7 @@ public class DcbButton
         var sizes = new List<Size>();
         foreach (var line in Lines)
         {
-            var size = Engine.MeasureText(line, fontSize: fontSize);
+            var size = Engine.MeasureText(line, FontType.Asdex, fontSize);
             sizes.Add(size);
             rendersSize += size.Height;
         }
@@ -128,7 +129,8 @@ public class DcbButton
                 color,
                 textPos,
                 z,
-                fontSize: fontSize);
+                FontType.Asdex,
+                fontSize);
         }
     }
 }

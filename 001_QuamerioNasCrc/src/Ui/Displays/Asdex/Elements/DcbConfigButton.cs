@@ -58,15 +58,15 @@ public class DcbConfigButton : DcbButton
         // With both labels the value reads "ON/OFF"; with only OnLabel it is shown alone and
         // always highlighted.
         var valueString = OffLabel != null ? $"{OnLabel}/{OffLabel}" : OnLabel;
-        var labelSize = Engine.MeasureText(Label, fontSize: fontSize);
-        var valueSize = Engine.MeasureText(valueString, fontSize: fontSize);
+        var labelSize = Engine.MeasureText(Label, FontType.Asdex, fontSize);
+        var valueSize = Engine.MeasureText(valueString, FontType.Asdex, fontSize);
         var rendersSize = labelSize.Height + LINE_SPACING + valueSize.Height;
         var yOff = (Bounds.Height - rendersSize) / 2;
         var color = RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness);
         var textPos = new Point(
             Bounds.X + (Bounds.Width - labelSize.Width) / 2,
             Bounds.Y + yOff);
-        Engine.RenderText(Label, color, textPos, z, fontSize: fontSize);
+        Engine.RenderText(Label, color, textPos, z, FontType.Asdex, fontSize);
 
         List<TextFragment> fragments;
         if (OffLabel != null)
@@ -100,6 +100,6 @@ public class DcbConfigButton : DcbButton
         textPos = new Point(
             Bounds.X + (Bounds.Width - valueSize.Width) / 2,
             Bounds.Y + yOff + labelSize.Height + LINE_SPACING);
-        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), textPos, z, fontSize: fontSize);
+        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), textPos, z, FontType.Asdex, fontSize);
     }
 }

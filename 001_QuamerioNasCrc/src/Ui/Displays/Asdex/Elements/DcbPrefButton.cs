@@ -1,3 +1,4 @@
+using Quamerio.Nas.Render.Engine.Renderable.Text;
 using System.Drawing;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
 using Quamerio.Nas.Render.Engine.Utils;
@@ -61,14 +62,14 @@ public class DcbPrefButton : DcbButton
             prefString = $"{OperatingInitials}{ActualPrefNumber:D2}";
         }
 
-        var prefSize = Engine.MeasureText(prefString, fontSize: fontSize);
+        var prefSize = Engine.MeasureText(prefString, FontType.Asdex, fontSize);
         var sizes = new List<Size> { prefSize };
         var rendersSize = prefSize.Height;
         // With a null PrefName a single space is measured and drawn, so the number keeps its
         // two-line position.
         if (!mCenterSingleLine || PrefName != null)
         {
-            var nameSize = Engine.MeasureText(PrefName ?? " ", fontSize: fontSize);
+            var nameSize = Engine.MeasureText(PrefName ?? " ", FontType.Asdex, fontSize);
             sizes.Add(nameSize);
             rendersSize += LINE_SPACING + nameSize.Height;
         }
@@ -82,14 +83,14 @@ public class DcbPrefButton : DcbButton
         var textPos = new Point(
             Bounds.X + (Bounds.Width - sizes[0].Width) / 2,
             Bounds.Y + yOff);
-        Engine.RenderText(prefString, color, textPos, z, fontSize: fontSize);
+        Engine.RenderText(prefString, color, textPos, z, FontType.Asdex, fontSize);
 
         if (!mCenterSingleLine || PrefName != null)
         {
             textPos = new Point(
                 Bounds.X + (Bounds.Width - sizes[1].Width) / 2,
                 Bounds.Y + yOff + sizes[0].Height + LINE_SPACING);
-            Engine.RenderText(PrefName ?? " ", color, textPos, z, fontSize: fontSize);
+            Engine.RenderText(PrefName ?? " ", color, textPos, z, FontType.Asdex, fontSize);
         }
     }
 }

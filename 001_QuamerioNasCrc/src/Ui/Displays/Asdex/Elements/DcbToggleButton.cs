@@ -53,11 +53,11 @@ public class DcbToggleButton : DcbButton
         // value line.
         for (var i = 0; i < Lines.Count; i++)
         {
-            sizes.Add(Engine.MeasureText(Lines[i], fontSize: fontSize));
+            sizes.Add(Engine.MeasureText(Lines[i], FontType.Asdex, fontSize));
             rendersSize += sizes[i].Height + LINE_SPACING;
         }
 
-        sizes.Add(Engine.MeasureText(valueString, fontSize: fontSize));
+        sizes.Add(Engine.MeasureText(valueString, FontType.Asdex, fontSize));
         rendersSize += sizes[^1].Height;
 
         var yOff = (Bounds.Height - rendersSize) / 2;
@@ -67,7 +67,7 @@ public class DcbToggleButton : DcbButton
             var textPos = new Point(
                 Bounds.X + (Bounds.Width - sizes[i].Width) / 2,
                 Bounds.Y + yOff + sizes.Take(i).Sum(l => l.Height) + i * LINE_SPACING);
-            Engine.RenderText(Lines[i], color, textPos, z, fontSize: fontSize);
+            Engine.RenderText(Lines[i], color, textPos, z, FontType.Asdex, fontSize);
         }
 
         // The value line sits below all label lines and their spacings; with no label lines it
@@ -82,6 +82,6 @@ public class DcbToggleButton : DcbButton
             new("/", RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness)),
             new(OffLabel!, RenderUtils.ApplyColorBrightness(On ? PrimaryTextColor : sColorDcbHighlight, brightness))
         ];
-        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), textPosition, z, fontSize: fontSize);
+        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), textPosition, z, FontType.Asdex, fontSize);
     }
 }

@@ -135,7 +135,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
         }
 
         // Only dwelling tracks can be highlighted; hovering any other spot clears the selection.
-        foreach ((Rectangle r, AsdexTrack t) in mTrackBounds.Where(t => t.Item2.Status == AsdexTrackStatus.Dwell))
+        foreach ((Rectangle r, AsdexTrack t) in mTrackBounds.Where(t => t.Item2.Status == AsdexTrackStatus.Dropped))
         {
             if (r.Contains(e.Location))
             {
@@ -176,7 +176,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
             return true;
         }
 
-        foreach ((Rectangle r, _) in mTrackBounds.Where(t => t.Item2.Status == AsdexTrackStatus.Dwell))
+        foreach ((Rectangle r, _) in mTrackBounds.Where(t => t.Item2.Status == AsdexTrackStatus.Dropped))
         {
             if (r.Contains(e.Location))
             {
@@ -207,7 +207,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
         Color dwellColor = Quamerio.Nas.Render.Engine.Utils.RenderUtils.ApplyColorBrightness(sColorDwell, CurrentPrefSet.ListsBrightness, 20);
         DateTime time = DateTime.UtcNow;
         int fontSize = CurrentPrefSet.CoastSuspendCharSize;
-        var charSize = Engine.GetCharSize(FontType.SystemAllSmall, fontSize);
+        var charSize = Engine.GetCharSize(FontType.Asdex, fontSize);
         var pos = CurrentPrefSet.CoastListLocation.GetLocation(mWindowManager.DisplaySize);
         List<TextFragment> header =
         [
@@ -215,11 +215,11 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
             new TextFragment(time.ToString("HHmm/ss", CultureInfo.InvariantCulture).PadLeft(12), textColor, default, null, false, false),
         ];
         // The header is two 12-character right-padded lines: the date and the time with seconds.
-        Engine.RenderText(new TextBlock(header, 5), pos, mZCoord + 0.1, FontType.SystemAllSmall, fontSize, true);
+        Engine.RenderText(new TextBlock(header, 5), pos, mZCoord + 0.1, FontType.Asdex, fontSize, true);
 
         mHeaderBounds = new Rectangle(
             pos,
-            new Size(Engine.MeasureText(header[0].Text, FontType.SystemAllSmall, fontSize).Width, (int)((charSize.Height * 2.8) + 5)));
+            new Size(Engine.MeasureText(header[0].Text, FontType.Asdex, fontSize).Width, (int)((charSize.Height * 2.8) + 5)));
 
         mTrackBounds.Clear();
         // Coasting tracks come first, then dwelling, then suspended, each with the latest
@@ -229,11 +229,11 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
             .OrderByDescending(t => t.CoastTimeout)
             .ToList();
         tracks.AddRange(mTrackRepository.GetAll()
-            .Where(t => t.Status == AsdexTrackStatus.Dwell)
+            .Where(t => t.Status == AsdexTrackStatus.Dropped)
             .OrderByDescending(t => t.CoastTimeout));
         tracks.AddRange(
             mTrackRepository.GetAll()
-                .Where(t => t.Status == AsdexTrackStatus.Suspend)
+                .Where(t => t.Status == AsdexTrackStatus.Suspended)
                 .OrderByDescending(t => t.CoastTimeout));
 
         int currentY = mHeaderBounds.Y + mHeaderBounds.Height;
@@ -250,7 +250,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
         }
 
         // Row bounds use a fixed 15-space width, whatever the text length.
-        int width = Engine.MeasureText(new string(' ', 15), FontType.SystemAllSmall, fontSize).Width;
+        int width = Engine.MeasureText(new string(' ', 15), FontType.Asdex, fontSize).Width;
         foreach (AsdexTrack track in tracks
                      .Skip(mOffset * itemCount)
                      .Take(itemCount))
@@ -261,10 +261,10 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
             string text = $"{GetEntryChar(track)} {track.CoastListId,-3} {callsign,-8}";
             // Only the selected track that is dwelling is drawn in the dwell color.
             Color color = track.AircraftId == mDisplayContext.SelectedIcon?.AircraftId
-                       && track.Status == AsdexTrackStatus.Dwell
+                       && track.Status == AsdexTrackStatus.Dropped
                 ? dwellColor
                 : textColor;
-            Engine.RenderText(text, color, new Point(pos.X, Convert.ToInt32(currentY)), mZCoord + 0.1, FontType.SystemAllSmall, fontSize, true);
+            Engine.RenderText(text, color, new Point(pos.X, Convert.ToInt32(currentY)), mZCoord + 0.1, FontType.Asdex, fontSize, true);
 
             var bounds = new Rectangle(pos.X, currentY, width, charSize.Height);
             mTrackBounds.Add((bounds, track));
@@ -278,12 +278,12 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
 
         // render down-arrow
         mDownArrowBounds = Rectangle.Empty;
-        Size arrowSize = Engine.GetCharSize(FontType.Eram, 1);
+        Size arrowSize = charSize;
         // The down arrow appears only when tracks remain past the current page.
         if (((mOffset * itemCount) + itemCount) < tracks.Count)
         {
             var downArrowPos = new Point(pos.X + mBounds.Width - charSize.Width, currentY - arrowSize.Height);
-            Engine.RenderText(EramChar.DownArrow.ToCharString(), textColor, downArrowPos, mZCoord, FontType.Eram, 1, true);
+            Engine.RenderTriangle(new RectangleF(downArrowPos, arrowSize), mZCoord, textColor, 180);
             mDownArrowBounds = new Rectangle(downArrowPos, arrowSize);
         }
 
@@ -292,7 +292,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
         if (mOffset != 0)
         {
             var upArrowPos = new Point(pos.X + mBounds.Width - charSize.Width, mHeaderBounds.Y + mHeaderBounds.Height);
-            Engine.RenderText(EramChar.UpArrow.ToCharString(), textColor, upArrowPos, mZCoord, FontType.Eram, 1, true);
+            Engine.RenderTriangle(new RectangleF(upArrowPos, arrowSize), mZCoord, textColor);
             mUpArrowBounds = new Rectangle(upArrowPos, arrowSize);
         }
     }
@@ -302,8 +302,8 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     /// </summary>
     private static string GetEntryChar(AsdexTrack track) => track.Status switch
     {
-        AsdexTrackStatus.Suspend => "D",
-        AsdexTrackStatus.Dwell => "S",
+        AsdexTrackStatus.Suspended => "D",
+        AsdexTrackStatus.Dropped => "S",
         _ => "C"
     };
 }

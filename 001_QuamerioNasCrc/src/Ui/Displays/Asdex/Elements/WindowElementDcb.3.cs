@@ -44,7 +44,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     /// </summary>
     private DcbConfigButton CreateDcbConfigButton(DcbFunction function, int id, string onLabel, string offLabel = null)
     {
-        return new(function, id, onLabel, offLabel, mDisplayContext, mWindow);
+        return new(function, [], mDisplayContext, mWindow) { Id = id, OnLabel = onLabel, OffLabel = offLabel };
     }
 
     private DcbMenuButton CreateDcbMenuButton(DcbFunction function, List<string> lines)
@@ -59,7 +59,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
     private DcbPrefButton CreateDcbPrefButton(DcbFunction function, int prefNumber)
     {
-        return new(function, prefNumber, mDisplayContext, mWindow);
+        return new(function, [], mDisplayContext, mWindow) { PrefNumber = prefNumber };
     }
 
     /// <summary>

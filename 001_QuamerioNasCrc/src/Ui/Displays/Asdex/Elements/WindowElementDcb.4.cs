@@ -144,7 +144,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                 // Temp data presets page by 22 per page, which differs from the 16 used for pref
                 // buttons.
                 tempDataButton.PrefNumberOffset = (mPrefPage - 1) * 22;
-                var tempDataPreset = mTempDataPresetRepository.GetAll().FirstOrDefault(p => p.Index == tempDataButton.ActualPrefNumber);
+                var tempDataPreset = mTempDataPresetRepository.GetAll().FirstOrDefault(p => p.Id == tempDataButton.ActualPrefNumber);
                 if (tempDataPreset != null)
                 {
                     tempDataButton.PrefName = tempDataPreset.Name;
@@ -316,7 +316,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     /// </summary>
     private void CalculateSizes(int charSize)
     {
-        var fontHeight = Engine.GetCharSize(FontType.FixedWidth, charSize).Height;
+        var fontHeight = Engine.GetCharSize(FontType.Asdex, charSize).Height;
         // Two text lines plus 9 pixels of padding per button row. Buttons are three ranks wide.
         var verticalRank = fontHeight * 2 + 9;
         mButtonSize = new Size(verticalRank * 3, verticalRank);
@@ -519,7 +519,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
             return true;
         }
 
-        var newCursorType = mInputManager.IsMouseClipped ? CursorType.Crosshair : CursorType.Arrow;
+        var newCursorType = mInputManager.IsMouseClipped ? CursorType.Captured : CursorType.Dcb;
         if (mWindowManager.CurrentCursorType != newCursorType)
         {
             EventBus.Publish(this, new AsdexCursorChangeRequested(newCursorType), DisplaySettings.EventScope);

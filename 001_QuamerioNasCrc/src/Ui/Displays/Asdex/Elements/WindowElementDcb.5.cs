@@ -330,7 +330,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                     mUndoManager.ClearStoredSetting();
                     // The test tone is played before the command is set. The undo store is cleared
                     // because this action has nothing to undo.
-                    mAuralAlertManager.Play([AsdexAuralAlert.VolumeTest]);
+                    mAuralAlertManager.Play([AsdexAuralAlert.TestMessage]);
                     mInputManager.SetCommand(AsdexCommandType.VolumeTest);
                     return true;
                 case DcbFunction.Tools:
@@ -619,7 +619,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
                     return true;
                 case DcbFunction.VectorLength:
-                    HandleValueButtonClicked(button, AsdexCommandType.VectorLength);
+                    HandleValueButtonClicked(button, AsdexCommandType.VectorLength, AsdexCommandType.None);
                     return true;
                 case DcbFunction.LeaderLength:
                     HandleValueButtonClicked(button, AsdexCommandType.LeaderLength, AsdexCommandType.None, ActiveWindowSettings.LeaderLength);

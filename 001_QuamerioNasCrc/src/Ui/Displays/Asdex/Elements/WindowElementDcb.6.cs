@@ -9,6 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Data.Facilities;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Render;
 using Quamerio.Nas.Render.Engine;

@@ -58,7 +58,7 @@ public class WindowElementPreviewArea : WindowElementListBase
                 lineFragments.Add(new TextFragment($"{position.Name}:{string.Join(",", position.RunwayIds)}", textColor));
             }
 
-            Engine.RenderText(new TextBlock(lineFragments), rect, mZCoord + 0.1, FontType.Primary, CurrentPrefSet.PreviewAreaCharSize);
+            Engine.RenderText(new TextBlock(lineFragments), rect, mZCoord + 0.1, FontType.Asdex, CurrentPrefSet.PreviewAreaCharSize);
             return;
         }
 
@@ -127,14 +127,14 @@ public class WindowElementPreviewArea : WindowElementListBase
         if (topLines.Count > 0)
         {
             // Draw the preview area text on the screen
-            Engine.RenderText(new TextBlock(topLines, LINE_SPACING), rect, mZCoord + 0.1, FontType.Primary, CurrentPrefSet.PreviewAreaCharSize);
+            Engine.RenderText(new TextBlock(topLines, LINE_SPACING), rect, mZCoord + 0.1, FontType.Asdex, CurrentPrefSet.PreviewAreaCharSize);
         }
 
         // Visualize where the cursor is
         if (mInputManager.Command.ShowCursor)
         {
-            var fontSize = Engine.GetCharSize(FontType.Primary, CurrentPrefSet.PreviewAreaCharSize);
-            var padding = Engine.GetFontSpacing(FontType.Primary, CurrentPrefSet.PreviewAreaCharSize);
+            var fontSize = Engine.GetCharSize(FontType.Asdex, CurrentPrefSet.PreviewAreaCharSize);
+            var padding = Engine.GetFontSpacing(FontType.Asdex, CurrentPrefSet.PreviewAreaCharSize);
             // Column N begins after N character widths and N-1 gaps, and the row counts from the
             // header and inhibit lines in startingLine.
             var startingPoint = new Point(
@@ -147,8 +147,7 @@ public class WindowElementPreviewArea : WindowElementListBase
                 endPoint,
                 mZCoord,
                 textColor,
-                1,
-                absolutePosition: true
+                1
             );
         }
 

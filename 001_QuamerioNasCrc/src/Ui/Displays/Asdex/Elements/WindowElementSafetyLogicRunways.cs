@@ -112,7 +112,7 @@ public class WindowElementSafetyLogicRunways : WindowElement, IDisplayElement
         var color = RenderUtils.ApplyColorBrightness(sColorHoldBar, WindowSettings.HoldBarsBrightness, 20);
 
         // Bars whose status is None are not drawn.
-        foreach (var bar in mAsdexHoldBarsRepository.GetAll().Where(b => b.Status != HoldBarStatus.None))
+        foreach (var bar in mAsdexHoldBarsRepository.GetAll().Where(b => b.Status != AsdexHoldBarStatus.Suppressed))
         {
             Engine.RenderLineStrip(bar.Points, mZCoord, color);
         }

@@ -166,7 +166,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
                 : new TextFragment((mMetar.Wind + "   " + mMetar.GetAltimeterString(true)).Trim(), metarColor, default, null, false, false));
 
         var block = new TextBlock(textFragments);
-        var stringSize = Engine.MeasureText(block, FontType.Primary, DisplaySettings.StatusTextFontSize);
+        var stringSize = Engine.MeasureText(block, FontType.Asdex, DisplaySettings.StatusTextFontSize);
         var baseWindowHeight = stringSize.Height;
 
         // If the DCB is on the left, move the text over so there is no overlap
@@ -180,7 +180,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
         Point displayPoint = new(startX, startY);
 
         // Visualize the text itself.
-        Engine.RenderText(block, displayPoint, mZCoord + 0.1f, FontType.Primary, DisplaySettings.StatusTextFontSize);
+        Engine.RenderText(block, displayPoint, mZCoord + 0.1f, FontType.Asdex, DisplaySettings.StatusTextFontSize);
 
         var boundaryHeight = (PADDING*2) + baseWindowHeight;
         // The hit box spans the full display width, not just the text, so a click anywhere in the

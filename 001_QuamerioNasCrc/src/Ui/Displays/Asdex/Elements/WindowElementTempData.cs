@@ -526,19 +526,19 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
                 text.GetDbTraits(mWindow.Id)?.LeaderDirection ??
                 WindowSettings.LeaderDirection)
         {
-            case LeaderDirection.North: angle = 360; break;
-            case LeaderDirection.Center: case LeaderDirection.NorthEast: angle = 45; break;
-            case LeaderDirection.East: angle = 90; break;
-            case LeaderDirection.SouthEast: angle = 135; break;
-            case LeaderDirection.South: angle = 180; break;
-            case LeaderDirection.SouthWest: preventOverlap = true; angle = 225; break;
-            case LeaderDirection.West: preventOverlap = true; angle = 270; break;
-            case LeaderDirection.NorthWest: preventOverlap = true; angle = 315; break;
+            case LeaderDirection.N: angle = 360; break;
+            case LeaderDirection.Default: case LeaderDirection.NE: angle = 45; break;
+            case LeaderDirection.E: angle = 90; break;
+            case LeaderDirection.SE: angle = 135; break;
+            case LeaderDirection.S: angle = 180; break;
+            case LeaderDirection.SW: preventOverlap = true; angle = 225; break;
+            case LeaderDirection.W: preventOverlap = true; angle = 270; break;
+            case LeaderDirection.NW: preventOverlap = true; angle = 315; break;
         }
 
         var fragments = new List<TextFragment>();
         var charSize = WindowSettings.TempDataCharSize;
-        var heightPixels = Engine.GetCharSize(FontType.Tags, charSize).Height;
+        var heightPixels = Engine.GetCharSize(FontType.Asdex, charSize).Height;
         // The data-block area brightness replaces the window temp text brightness when the text
         // lies in such an area.
         var color = RenderUtils.ApplyColorBrightness(text.IsHighlighted ? sColorHighlight : sColorText, text.GetDbTraits(mWindow.Id)?.DataBlocksBrightness ?? WindowSettings.TempMapTextBrightness, 20);
@@ -550,8 +550,8 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         }
 
         var dataChar = text.GetDbTraits(mWindow.Id)?.DataBlocksCharSize ?? WindowSettings.TempDataCharSize;
-        var width1 = Engine.MeasureText(text.Line1, FontType.Tags, dataChar).Width;
-        var width2 = Engine.MeasureText(text.Line2, FontType.Tags, dataChar).Width;
+        var width1 = Engine.MeasureText(text.Line1, FontType.Asdex, dataChar).Width;
+        var width2 = Engine.MeasureText(text.Line2, FontType.Asdex, dataChar).Width;
         var maxWidth = Math.Max(width1, width2);
         var widestLinePreferFirst = width1 >= width2 ? 1 : 2;
         var widestLinePreferSecond = width2 >= width1 ? 2 : 1;
@@ -581,12 +581,12 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
             // the widest line. Example: height 10 and a wider second line gives (10 + 2) * (-1 +
             // 2) = 12 pixels. NorthWest breaks ties toward line 2, and the other directions break
             // ties toward line 1.
-            step = stepSize * (margin + (text.GetLeaderDirection(mWindow.Id) == LeaderDirection.NorthWest ? widestLinePreferSecond : widestLinePreferFirst));
+            step = stepSize * (margin + (text.GetLeaderDirection(mWindow.Id) == LeaderDirection.NW ? widestLinePreferSecond : widestLinePreferFirst));
         }
         
         // Text on west-facing leaders is drawn right-aligned, ending 2 pixels left of the leader
         // tip. Text on other leaders starts 2 pixels right of the tip.
-        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), new Point(lastPoint.X + (preventOverlap ? -2 - maxWidth : 2), lastPoint.Y - heightPixels / 2 - step), TextZCoord, FontType.Tags, charSize);
+        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), new Point(lastPoint.X + (preventOverlap ? -2 - maxWidth : 2), lastPoint.Y - heightPixels / 2 - step), TextZCoord, FontType.Asdex, charSize);
     }
 
     private void DrawTextAnchor(TempText text)
@@ -677,7 +677,7 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         // 100) % 50 = 20, so the rotation is -20.
         var distort = (4 * point.Y + point.X) % 50;
             
-        Engine.Render(polygon, new PolygonRenderOptions(color, Shader.Cross, new Dictionary<ShaderUniform, object> { [ShaderUniform.Cross3Rotation] = -distort }));
+        Engine.Render(polygon, new PolygonRenderOptions(color, Shader.AsdexTempArea, new Dictionary<ShaderUniform, object> { [ShaderUniform.Cross3Rotation] = -distort }));
     }
 
     /// <summary>

@@ -46,6 +46,7 @@ public interface IInputManager : IClipsMouse
     /// </summary>
     public void CaptureMouse(Rectangle bounds);
     public void ReleaseMouse();
+    public void RestoreMouseCapture();
     public void SetCommand(AsdexCommandType newCommandType, string response);
     /// <summary>
     /// fromAccelerator marks commands started by a shortcut rather than the control bar. entries

@@ -605,9 +605,9 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
     {
         return commandType switch
         {
-            AsdexCommandType.Range => new StoredSetting(SettingType.Range, ActiveWindowSettings.Range, ActiveWindow.Id),
+            AsdexCommandType.Range => new StoredSetting(SettingType.Range, (int)ActiveWindowSettings.Range, ActiveWindow.Id),
             AsdexCommandType.MapReposition => new StoredSetting(SettingType.MapReposition, ActiveWindowSettings.Center, ActiveWindow.Id),
-            AsdexCommandType.Rotate => new StoredSetting(SettingType.Rotation, ActiveWindowSettings.Rotation, ActiveWindow.Id),
+            AsdexCommandType.Rotate => new StoredSetting(SettingType.Rotation, (int)ActiveWindowSettings.Rotation, ActiveWindow.Id),
             AsdexCommandType.HoldBarsBrightness => new StoredSetting(SettingType.HoldBarsBrightness, ActiveWindowSettings.HoldBarsBrightness, ActiveWindow.Id),
             AsdexCommandType.MovementAreasBrightness => new StoredSetting(SettingType.MovementAreasBrightness, ActiveWindowSettings.MovementAreasBrightness, ActiveWindow.Id),
             AsdexCommandType.BackgroundBrightness => new StoredSetting(SettingType.BackgroundBrightness, ActiveWindowSettings.BackgroundBrightness, ActiveWindow.Id),
@@ -623,9 +623,9 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             AsdexCommandType.TempDataCharSize => new StoredSetting(SettingType.TempDataCharSize, ActiveWindowSettings.TempDataCharSize, ActiveWindow.Id),
             AsdexCommandType.PreviewAreaCharSize => new StoredSetting(SettingType.PreviewAreaCharSize, CurrentPrefSet.PreviewAreaCharSize, ActiveWindow.Id),
             AsdexCommandType.Volume => new StoredSetting(SettingType.Volume, DisplaySettings.Volume, ActiveWindow.Id),
-            AsdexCommandType.ToolsRange => new StoredSetting(SettingType.Range, ActiveWindowSettings.Range, ActiveWindow.Id),
+            AsdexCommandType.ToolsRange => new StoredSetting(SettingType.Range, (int)ActiveWindowSettings.Range, ActiveWindow.Id),
             AsdexCommandType.ToolsMapReposition => new StoredSetting(SettingType.MapReposition, ActiveWindowSettings.Center, ActiveWindow.Id),
-            AsdexCommandType.ToolsRotate => new StoredSetting(SettingType.Rotation, ActiveWindowSettings.Rotation, ActiveWindow.Id),
+            AsdexCommandType.ToolsRotate => new StoredSetting(SettingType.Rotation, (int)ActiveWindowSettings.Rotation, ActiveWindow.Id),
             AsdexCommandType.History => new StoredSetting(SettingType.HistoryLength, ActiveWindowSettings.HistoryLength, ActiveWindow.Id),
             AsdexCommandType.VectorLength => new StoredSetting(SettingType.VectorLength, CurrentPrefSet.VectorLength, ActiveWindow.Id),
             AsdexCommandType.LeaderLength => new StoredSetting(SettingType.LeaderLength, ActiveWindowSettings.LeaderLength, ActiveWindow.Id),
@@ -661,7 +661,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 
         switch (Command.MouseCapture)
         {
-            case MouseCaptureType.None:
+            case MouseCaptureType.Released:
                 break;
             case MouseCaptureType.Dcb:
                 CaptureMouse(mDcbMenuBounds);
@@ -1454,7 +1454,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
                 }
 
                 mUndoManager.ClearStoredSetting();
-                mAuralAlertManager.Play([AsdexAuralAlert.VerifyVoiceType]);
+                mAuralAlertManager.Play([AsdexAuralAlert.TestMessage]);
                 SetCommand(Command.PreviousCommand);
                 break;
 
@@ -1519,6 +1519,20 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
         }
     }
 
+    private void ProcessRange()
+    {
+        if (!int.TryParse(Command.FirstEntry, out var range)
+            || range < DisplayType.Asdex.MinRange() || range > DisplayType.Asdex.MaxRange())
+        {
+            SetCommand(Command.PreviousCommand, "INVALID ENTRY");
+            return;
+        }
+
+        mUndoManager.SetStoredSetting(SettingType.Range, (int)ActiveWindowSettings.Range);
+        ActiveWindow.Engine.SetRange(ActiveWindowSettings, range);
+        SetCommand(Command.PreviousCommand);
+    }
+
     private void ProcessRotate()
     {
         if (!int.TryParse(Command.FirstEntry, out var rotation))
@@ -1534,7 +1548,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             return;
         }
 
-        mUndoManager.SetStoredSetting(SettingType.Rotation, ActiveWindow.Settings.Rotation);
+        mUndoManager.SetStoredSetting(SettingType.Rotation, (int)ActiveWindow.Settings.Rotation);
         ActiveWindow.Engine.SetRotation(ActiveWindowSettings, rotation);
         SetCommand(Command.PreviousCommand);
     }

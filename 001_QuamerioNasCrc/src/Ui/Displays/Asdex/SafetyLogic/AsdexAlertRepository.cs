@@ -44,7 +44,7 @@ public class AsdexAlertRepository : IAsdexAlertRepository, IDisposable
             .SubscribeToEntities<AsdexAlertDto>(
                 Topic.AsdexAlerts(mDisplayContext.Facility.Id),
                 ReceiveAlert, 
-                deleteHandler: DeleteAlert);
+                deleteAction: DeleteAlert);
     }
 
     public void HandleEvent(Disconnected _)

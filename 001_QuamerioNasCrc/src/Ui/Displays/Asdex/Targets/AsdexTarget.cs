@@ -19,7 +19,7 @@ public class AsdexTarget : ISelectableIcon
     public double TrueHeading { get; private set; }
     public double? TrueGroundTrack { get; private set; }
     public int GroundSpeed { get; private set; }
-    public bool AlertsInhibited { get; private set; }
+    public bool AlertsInhibited { get; set; }
 
     public void Update(AsdexTargetDto dto)
     {

@@ -525,7 +525,7 @@ public class AsdexWindow : IDisposable
             // Cursor changers run only when the active command sets no cursor. FirstOrDefault is
             // used for its side effect: it stops at the first changer that returns true, and the
             // result is discarded.
-            if (mInputManager.Command.CursorType == CursorType.None)
+            if (mInputManager.Command.CursorType == CursorTypeOverride.None)
             {
                 GetCursorChangers()
                     .FirstOrDefault(c => c.HandleMouseMove(mouse));
