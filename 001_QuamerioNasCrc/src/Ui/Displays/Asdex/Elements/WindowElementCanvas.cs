@@ -97,7 +97,7 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
                     && e.KeyModifiers.HasFlag(KeyModifiers.Control))
                 {
                     GeoPoint clickLoc = Engine.PointToGeoPoint(e.Location);
-                    CRC.Utils.Clipboard.Get()?.SetTextAsync($"{clickLoc.Lat:F5}, {clickLoc.Lon:F5}");
+                    Clipboard.Get()?.SetTextAsync($"{clickLoc.Lat:F5}, {clickLoc.Lon:F5}");
                 }
                 else if (!mPanning)
                 {
