@@ -1,7 +1,7 @@
 namespace Quamerio.Nas.Crc.Events;
 
 /// <summary>
-/// Asks a display to draw again; sent in the display's own scope.
+/// Asks the display of the scope to draw a new frame.
 /// </summary>
 public sealed class DisplayUpdateRequested : IScopedEvent
 {
