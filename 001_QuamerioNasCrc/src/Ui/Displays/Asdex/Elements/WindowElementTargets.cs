@@ -5,7 +5,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Asdex.SafetyLogic;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
 using Quamerio.Nas.Crc.Utils;
-using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
 using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.IInputManager;
@@ -132,7 +131,18 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         var direction = track.GetLeaderDirection(mWindow.Id) ?? traits?.LeaderDirection ?? WindowSettings.LeaderDirection;
         var leaderLength = (traits?.LeaderLength ?? WindowSettings.LeaderLength) * 15;
         var start = Engine.GeoPointToPoint(location);
-        NavCalc.GetDeltas(leaderLength == 0 ? 10 : leaderLength, direction.GetHeading(), out var dx, out var dy);
+        var heading = direction switch
+        {
+            LeaderDirection.NE or LeaderDirection.Default => 45,
+            LeaderDirection.E => 90,
+            LeaderDirection.SE => 135,
+            LeaderDirection.S => 180,
+            LeaderDirection.SW => 225,
+            LeaderDirection.W => 270,
+            LeaderDirection.NW => 315,
+            _ => 360
+        };
+        NavCalc.GetDeltas(leaderLength == 0 ? 10 : leaderLength, heading, out var dx, out var dy);
         var end = new Point(start.X + (int)dx, start.Y - (int)dy);
         if (leaderLength > 0)
         {
