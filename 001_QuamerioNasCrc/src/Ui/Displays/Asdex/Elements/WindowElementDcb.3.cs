@@ -44,7 +44,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     /// </summary>
     private DcbConfigButton CreateDcbConfigButton(DcbFunction function, int id, string onLabel, string offLabel = null)
     {
-        return new(function, id, onLabel, offLabel, mDisplayContext, mWindow);
+        return new(function, [], mDisplayContext, mWindow) { Id = id, OnLabel = onLabel, OffLabel = offLabel };
     }
 
     private DcbMenuButton CreateDcbMenuButton(DcbFunction function, List<string> lines)
@@ -59,7 +59,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
     private DcbPrefButton CreateDcbPrefButton(DcbFunction function, int prefNumber)
     {
-        return new(function, prefNumber, mDisplayContext, mWindow);
+        return new(function, [], mDisplayContext, mWindow) { PrefNumber = prefNumber };
     }
 
     /// <summary>
@@ -265,6 +265,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
     private void TimeshareTimer_Tick(object sender, EventArgs e)
     {
+        mTimeshareTimer.Interval = mGeneralSettings.CatArrTimeshareInterval;
         // Cycles 0,1,2,3,0... The increment and modulo are separate, so the field briefly holds 4
         // between the two statements; the modulo keeps the stored value in 0..3 for
         // ButtonIsVisible.

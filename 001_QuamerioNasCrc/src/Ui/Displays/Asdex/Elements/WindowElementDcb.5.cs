@@ -1,12 +1,10 @@
 using Avalonia.Input;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Ui.Displays.Asdex.Configuration;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.TempData;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Messaging.Entities;
-using Position = Quamerio.Nas.Crc.Ui.Displays.Asdex.Configuration.Position;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 
@@ -332,7 +330,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                     mUndoManager.ClearStoredSetting();
                     // The test tone is played before the command is set. The undo store is cleared
                     // because this action has nothing to undo.
-                    mAuralAlertManager.Play([AsdexAuralAlert.VolumeTest]);
+                    mAuralAlertManager.Play([AsdexAuralAlert.TestMessage]);
                     mInputManager.SetCommand(AsdexCommandType.VolumeTest);
                     return true;
                 case DcbFunction.Tools:
@@ -621,7 +619,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
                     return true;
                 case DcbFunction.VectorLength:
-                    HandleValueButtonClicked(button, AsdexCommandType.VectorLength);
+                    HandleValueButtonClicked(button, AsdexCommandType.VectorLength, AsdexCommandType.None);
                     return true;
                 case DcbFunction.LeaderLength:
                     HandleValueButtonClicked(button, AsdexCommandType.LeaderLength, AsdexCommandType.None, ActiveWindowSettings.LeaderLength);

@@ -1,6 +1,5 @@
 using System.Drawing;
 
-using Quamerio.Nas.Common.Extensions;
 
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.SafetyLogic;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Targets;
@@ -113,7 +112,7 @@ public class WindowElementSafetyLogicRunways : WindowElement, IDisplayElement
         var color = RenderUtils.ApplyColorBrightness(sColorHoldBar, WindowSettings.HoldBarsBrightness, 20);
 
         // Bars whose status is None are not drawn.
-        foreach (var bar in mAsdexHoldBarsRepository.GetAll().Where(b => b.Status != HoldBarStatus.None))
+        foreach (var bar in mAsdexHoldBarsRepository.GetAll().Where(b => b.Status != AsdexHoldBarStatus.Suppressed))
         {
             Engine.RenderLineStrip(bar.Points, mZCoord, color);
         }
