@@ -35,7 +35,7 @@ namespace Quamerio.Nas.Messaging.Entities;
 [Union(26, typeof(SaabSaidTempDataDto))]
 [Union(27, typeof(SaabSaidTempDataPresetDto))]
 [Union(28, typeof(TowerCabAircraftDto))]
-[Union(28, typeof(AsdexAlertDto))]
+[Union(29, typeof(AsdexAlertDto))]
 public interface IEntity
 {
 }
