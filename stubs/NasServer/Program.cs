@@ -1,7 +1,9 @@
 // Stands in for the network's servers: the NAS configuration, the status/METAR service, the data API
 // (ARTCC summaries and data), aliases, video maps, nav data, aircraft specs/CWT and the client's
-// update feed, all served from the small hand-made files under data/.
+// update feed, all served from the small hand-made files under data/; and the client hub at
+// /hubs/client with its UDP endpoint on the same port.
 using System.Text.Json;
+using NasServer.Hubs;
 using ProtoBuf;
 using Quamerio.Nas.Data.Navigation;
 
@@ -16,6 +18,9 @@ if (builder.Configuration["urls"] is null)
 {
     builder.WebHost.UseUrls("http://127.0.0.1:5080");
 }
+
+builder.Services.AddSignalR().AddMessagePackProtocol();
+builder.Services.AddSingleton<NetworkState>();
 
 var app = builder.Build();
 var dataPath = Path.Combine(AppContext.BaseDirectory, "data");
@@ -34,6 +39,8 @@ app.MapGet("/aircraft-specs", () => ServeFile("aircraft-specs.json", JSON));
 app.MapGet("/aircraft-cwt", () => ServeFile("aircraft-cwt.json", JSON));
 // Velopack's web source asks for releases.{channel}.json; an empty feed means no newer version.
 app.MapGet("/releases.{channel}.json", () => Results.Text("{\"Assets\":[]}", JSON));
+app.MapHub<ClientHub>("/hubs/client");
+app.Lifetime.ApplicationStarted.Register(() => UdpEndpoint.Start(app.Urls, app.Lifetime.ApplicationStopping));
 
 app.Run();
 

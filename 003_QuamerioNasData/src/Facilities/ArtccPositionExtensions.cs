@@ -20,9 +20,6 @@ public static class ArtccPositionExtensions
         return (null, null);
     }
 
-    public static Facility? FindFacility(this Artcc artcc, string facilityId) =>
-        Walk(artcc.Facility).FirstOrDefault(f => f.Id == facilityId);
-
     /// <summary>
     /// The radar facility that serves a facility: the facility itself when it is an ARTCC or a
     /// TRACON, else the nearest parent that is one.
