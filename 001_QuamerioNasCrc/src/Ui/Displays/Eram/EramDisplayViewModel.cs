@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Ninject.Infrastructure.Disposal;
-using Quamerio.Nas.Common.Profiles.Displays.Files;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Images;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;

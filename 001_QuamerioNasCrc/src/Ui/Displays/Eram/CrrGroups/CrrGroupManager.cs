@@ -1,11 +1,9 @@
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Events.EventArgs;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
-using Quamerio.Nas.Crc.Ui.UserControls.Radio.Transmissions;
 using Quamerio.Nas.Messaging;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;

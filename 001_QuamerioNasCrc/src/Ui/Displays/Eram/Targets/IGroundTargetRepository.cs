@@ -4,8 +4,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Quamerio.Nas.Crc.Ui.Displays.Common.GroundTargets;
 using Quamerio.Nas.Messaging.Entities;
-using Quamerio.Nas.Messaging.Events;
-using Quamerio.Nas.Messaging.Uplinks;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 

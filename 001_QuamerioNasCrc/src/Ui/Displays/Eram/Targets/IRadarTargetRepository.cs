@@ -3,8 +3,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Quamerio.Nas.Messaging.Entities;
-using Quamerio.Nas.Messaging.Events;
-using Quamerio.Nas.Messaging.Uplinks;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 

@@ -1,5 +1,4 @@
 using Avalonia.Input;
-using Quamerio.Nas.Common.Utils;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;

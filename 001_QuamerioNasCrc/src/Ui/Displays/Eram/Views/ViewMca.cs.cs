@@ -4,7 +4,6 @@ using System.Linq;
 using Avalonia.Input;
 using System.Text;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Modules.VideoMapModule;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;

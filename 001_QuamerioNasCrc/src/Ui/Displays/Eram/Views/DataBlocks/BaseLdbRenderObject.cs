@@ -9,7 +9,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.Profiles;
-using Quamerio.Nas.Data.Facilities.EramObjects;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using static Quamerio.Nas.Common.EramSpecialPurposeCodeExtensions;

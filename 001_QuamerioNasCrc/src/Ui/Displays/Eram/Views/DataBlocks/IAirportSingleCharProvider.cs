@@ -1,5 +1,4 @@
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Crc.Ui.Displays.Common.Geography;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Messaging.Entities;
 

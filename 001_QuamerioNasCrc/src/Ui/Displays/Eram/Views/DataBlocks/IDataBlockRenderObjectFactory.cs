@@ -1,9 +1,7 @@
 using Ninject;
 using Ninject.Parameters;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Hosts;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus;
-using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 

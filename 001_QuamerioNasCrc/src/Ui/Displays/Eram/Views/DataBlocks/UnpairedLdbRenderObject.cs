@@ -1,11 +1,9 @@
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks.FieldParsing;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Crc.FlightPlans;

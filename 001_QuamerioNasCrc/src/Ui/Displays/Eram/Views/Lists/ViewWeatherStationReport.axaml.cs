@@ -1,11 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Input;
-using Quamerio.Nas.Crc.Models.Weather;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Models;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Windows;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.WindowStack;
 using Quamerio.Nas.Crc.Weather;
-using Quamerio.Nas.Data.Facilities.EramObjects;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 

@@ -1,6 +1,5 @@
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.StateMachine.Contexts;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.MenuElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Lists;

@@ -7,7 +7,6 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
-using Quamerio.Nas.Data.Facilities.Arfs;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable;

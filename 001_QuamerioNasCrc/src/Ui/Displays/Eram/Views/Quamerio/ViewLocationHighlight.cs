@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Scope;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Quamerio;

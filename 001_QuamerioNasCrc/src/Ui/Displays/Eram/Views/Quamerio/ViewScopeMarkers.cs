@@ -5,7 +5,6 @@ using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.ScopeMarkers;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Scope;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Data.VideoMaps;
 

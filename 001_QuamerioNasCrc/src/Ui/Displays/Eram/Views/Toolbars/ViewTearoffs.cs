@@ -10,7 +10,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 using Quamerio.Nas.Crc.Ui.Sounds;
-using Quamerio.Nas.Crc.Ui.Utils;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Data.VideoMaps;
 

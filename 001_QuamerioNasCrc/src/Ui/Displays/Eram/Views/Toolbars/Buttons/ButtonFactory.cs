@@ -1,4 +1,3 @@
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Presets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 

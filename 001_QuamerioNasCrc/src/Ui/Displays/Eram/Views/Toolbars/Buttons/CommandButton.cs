@@ -1,6 +1,5 @@
 using Avalonia.Input;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Controls;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;

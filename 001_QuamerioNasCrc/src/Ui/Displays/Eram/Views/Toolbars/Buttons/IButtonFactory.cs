@@ -1,6 +1,5 @@
 using Ninject;
 using Ninject.Parameters;
-using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 

@@ -1,7 +1,6 @@
 using Ninject;
 using Ninject.Parameters;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
-using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 

@@ -5,9 +5,7 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Menus;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Menus.ToolbarControl;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
-using Quamerio.Nas.Crc.Ui.Rendering;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 

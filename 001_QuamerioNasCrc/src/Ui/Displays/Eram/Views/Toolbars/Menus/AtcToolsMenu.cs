@@ -1,4 +1,3 @@
-using Quamerio.Nas.Crc.Ui.Displays.Eram.ViewModels;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Menus;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.ViewModels;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 using Quamerio.Nas.Data.Facilities;
 
