@@ -111,13 +111,13 @@ public class StyleManager: IStyleManager
     /// Maps a CRR colour to one of four precomputed styles. Any value other than Green, Coral or
     /// Yellow, including one added to the enum later, falls back to the White style.
     /// </summary>
-    public Style FdbRdbCrrField(Common.CrrColor color)
+    public Style FdbRdbCrrField(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mFdbRdbCrrFieldGreen,
-            Common.CrrColor.Coral => mFdbRdbCrrFieldCoral,
-            Common.CrrColor.Yellow => mFdbRdbCrrFieldYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mFdbRdbCrrFieldGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mFdbRdbCrrFieldCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mFdbRdbCrrFieldYellow,
             _ => mFdbRdbCrrFieldWhite
         };
     }
@@ -129,13 +129,13 @@ public class StyleManager: IStyleManager
     /// <summary>
     /// The same colour mapping as FdbRdbCrrField. Unrecognised values give the White header.
     /// </summary>
-    public Style CrrViewSdlgHeader(Common.CrrColor color)
+    public Style CrrViewSdlgHeader(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mCrrViewSdlgHeaderGreen,
-            Common.CrrColor.Coral => mCrrViewSdlgHeaderCoral,
-            Common.CrrColor.Yellow => mCrrViewSdlgHeaderYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mCrrViewSdlgHeaderGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mCrrViewSdlgHeaderCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mCrrViewSdlgHeaderYellow,
             _ => mCrrViewSdlgHeaderWhite
         };
     }
@@ -144,13 +144,13 @@ public class StyleManager: IStyleManager
     /// The inverted variant of CrrViewSdlgHeader: the group colour becomes the background and the
     /// text is black. Unrecognised values fall back to White.
     /// </summary>
-    public Style CrrViewSdlgHeaderWithSelectionEmphasis(Common.CrrColor color)
+    public Style CrrViewSdlgHeaderWithSelectionEmphasis(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mCrrViewSdlgHeaderWithSelectionEmphasisGreen,
-            Common.CrrColor.Coral => mCrrViewSdlgHeaderWithSelectionEmphasisCoral,
-            Common.CrrColor.Yellow => mCrrViewSdlgHeaderWithSelectionEmphasisYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mCrrViewSdlgHeaderWithSelectionEmphasisGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mCrrViewSdlgHeaderWithSelectionEmphasisCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mCrrViewSdlgHeaderWithSelectionEmphasisYellow,
             _ => mCrrViewSdlgHeaderWithSelectionEmphasisWhite
         };
     }
@@ -161,13 +161,13 @@ public class StyleManager: IStyleManager
     /// <summary>
     /// Unrecognised colours fall back to the White panel label.
     /// </summary>
-    public Style CrrViewSdlgPanelLabel(Common.CrrColor color)
+    public Style CrrViewSdlgPanelLabel(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mCrrViewSdlgPanelLabelGreen,
-            Common.CrrColor.Coral => mCrrViewSdlgPanelLabelCoral,
-            Common.CrrColor.Yellow => mCrrViewSdlgPanelLabelYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mCrrViewSdlgPanelLabelGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mCrrViewSdlgPanelLabelCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mCrrViewSdlgPanelLabelYellow,
             _ => mCrrViewSdlgPanelLabelWhite
         };
     }
@@ -176,13 +176,13 @@ public class StyleManager: IStyleManager
     /// Unlike the CRR view labels, these use the fixed FontSize.Three rather than a derived size.
     /// Unrecognised colours give White.
     /// </summary>
-    public Style SdlgLabelOnDisplay(Common.CrrColor color)
+    public Style SdlgLabelOnDisplay(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mSdlgLabelOnDisplayGreen,
-            Common.CrrColor.Coral => mSdlgLabelOnDisplayCoral,
-            Common.CrrColor.Yellow => mSdlgLabelOnDisplayYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mSdlgLabelOnDisplayGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mSdlgLabelOnDisplayCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mSdlgLabelOnDisplayYellow,
             _ => mSdlgLabelOnDisplayWhite
         };
     }
@@ -202,13 +202,13 @@ public class StyleManager: IStyleManager
     /// <summary>
     /// Unrecognised colours fall back to the White pick area.
     /// </summary>
-    public Style CrrViewMenuColorPickArea(Common.CrrColor color)
+    public Style CrrViewMenuColorPickArea(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mCrrViewMenuColorPickAreaGreen,
-            Common.CrrColor.Coral => mCrrViewMenuColorPickAreaCoral,
-            Common.CrrColor.Yellow => mCrrViewMenuColorPickAreaYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mCrrViewMenuColorPickAreaGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mCrrViewMenuColorPickAreaCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mCrrViewMenuColorPickAreaYellow,
             _ => mCrrViewMenuColorPickAreaWhite
         };
     }
@@ -229,13 +229,13 @@ public class StyleManager: IStyleManager
     /// <summary>
     /// Unrecognised colours fall back to the White group label.
     /// </summary>
-    public Style CrrViewMenuGroupLabel(Common.CrrColor color)
+    public Style CrrViewMenuGroupLabel(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mCrrViewMenuGroupLabelGreen,
-            Common.CrrColor.Coral => mCrrViewMenuGroupLabelCoral,
-            Common.CrrColor.Yellow => mCrrViewMenuGroupLabelYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mCrrViewMenuGroupLabelGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mCrrViewMenuGroupLabelCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mCrrViewMenuGroupLabelYellow,
             _ => mCrrViewMenuGroupLabelWhite
         };
     }
@@ -269,13 +269,13 @@ public class StyleManager: IStyleManager
     /// The Dwell-emphasised counterpart of FdbRdbCrrField, with the same White fallback for
     /// unrecognised colours.
     /// </summary>
-    public Style FdbWithEmphasisRdbCrrField(Common.CrrColor color)
+    public Style FdbWithEmphasisRdbCrrField(global::Quamerio.Nas.Common.CrrColor color)
     {
         return color switch
         {
-            Common.CrrColor.Green => mFdbWithEmphasisRdbCrrFieldGreen,
-            Common.CrrColor.Coral => mFdbWithEmphasisRdbCrrFieldCoral,
-            Common.CrrColor.Yellow => mFdbWithEmphasisRdbCrrFieldYellow,
+            global::Quamerio.Nas.Common.CrrColor.Green => mFdbWithEmphasisRdbCrrFieldGreen,
+            global::Quamerio.Nas.Common.CrrColor.Coral => mFdbWithEmphasisRdbCrrFieldCoral,
+            global::Quamerio.Nas.Common.CrrColor.Yellow => mFdbWithEmphasisRdbCrrFieldYellow,
             _ => mFdbWithEmphasisRdbCrrFieldWhite
         };
     }

@@ -1,3 +1,5 @@
+using System.Drawing;
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
@@ -11,6 +13,13 @@ public abstract class LocatedViewBase : ViewBase
     protected readonly List<DrawAnchoredLocation> mLocationOptions;
     protected Node mRoot;
     protected Rectangle mViewBoundingBox;
+
+    protected LocatedViewBase(EramDisplayContext displayContext, IStyleManager styleManager, Node rootNode)
+        : base(displayContext, styleManager)
+    {
+        mRoot = rootNode;
+        mLocationOptions = [];
+    }
 
     protected abstract DisplayPrecedenceManager.DisplayPrecedence DisplayPrecedence { get; }
 

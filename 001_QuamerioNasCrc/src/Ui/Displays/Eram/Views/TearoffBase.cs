@@ -7,6 +7,12 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
 /// </summary>
 public abstract class TearoffBase
 {
+    protected TearoffBase(AnchoredLocation? location)
+    {
+        Id = Guid.NewGuid().ToString();
+        Location = location;
+    }
+
     public string Id { get; init; }
 
     public AnchoredLocation? Location { get; set; }

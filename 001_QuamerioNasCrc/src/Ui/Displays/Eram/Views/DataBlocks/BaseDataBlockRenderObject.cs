@@ -146,7 +146,7 @@ public abstract class BaseDataBlockRenderObject
     /// Classifies the reported altitude against the assigned one; DoesNotExist when nothing is
     /// reported, InConformance when no altitude is assigned.
     /// </summary>
-    private static VerticalConformance GetVerticalConformance(ReportedAltitude? reportedAltitude, bool hasReachedAltitude, Common.ParsedAltitude altitude)
+    private static VerticalConformance GetVerticalConformance(ReportedAltitude? reportedAltitude, bool hasReachedAltitude, global::Quamerio.Nas.Common.ParsedAltitude altitude)
     {
         if (reportedAltitude == null)
         {

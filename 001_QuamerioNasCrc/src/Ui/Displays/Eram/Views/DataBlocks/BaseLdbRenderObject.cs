@@ -73,7 +73,7 @@ public abstract class BaseLdbRenderObject : BaseDataBlockRenderObject
         AnchorLocation = Engine.GeoPointToPoint(target.Location);
 
         mTargetSymbolType = target.SymbolType;
-        mIsWest = dataBlock.LeaderDirection == Common.LeaderDirection.West;
+        mIsWest = dataBlock.LeaderDirection == global::Quamerio.Nas.Common.LeaderDirection.W;
 
         beaconCode = target.BeaconCode;
 

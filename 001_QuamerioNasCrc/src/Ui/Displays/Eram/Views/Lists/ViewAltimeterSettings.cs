@@ -227,7 +227,7 @@ public class ViewAltimeterSettings : ViewListBase, IDisposable
         }
     }
 
-    static string GetObservationTime(Common.Metar metar, out bool isStale, out bool isTooOld)
+    static string GetObservationTime(global::Quamerio.Nas.Common.Metar metar, out bool isStale, out bool isTooOld)
     {
         isStale = false;
         isTooOld = false;

@@ -1,0 +1,8 @@
+namespace Quamerio.Nas.Crc.Events;
+
+public sealed class ActiveGeoMapChanged : IScopedEvent
+{
+    private ActiveGeoMapChanged() { }
+
+    public static ActiveGeoMapChanged Instance { get; } = new();
+}

@@ -1,0 +1,3 @@
+namespace Quamerio.Nas.Crc.Events;
+
+public record EramTrackDeleted(string AircraftId) : IScopedEvent;

@@ -1,0 +1,3 @@
+namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
+
+public class InputElementChar(char character) : InputElement(character);
