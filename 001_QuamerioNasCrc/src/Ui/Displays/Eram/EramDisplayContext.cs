@@ -8,6 +8,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Render.Engine;
 using ArtccExtensions = Quamerio.Nas.Data.Facilities.ArtccExtensions;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram;
 

@@ -8,6 +8,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Crc.Utils;
+using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
 

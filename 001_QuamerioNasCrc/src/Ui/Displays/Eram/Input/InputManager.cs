@@ -29,6 +29,7 @@ using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using EramPositionTypeDto = Quamerio.Nas.Messaging.Commands.EramPositionType;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
  
 #pragma warning disable CS0067
  

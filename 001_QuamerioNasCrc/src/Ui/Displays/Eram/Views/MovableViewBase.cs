@@ -5,7 +5,8 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Crc.Utils;
-using GCursor = Quamerio.Nas.Crc.Ui.Displays.Eram.Utils.Cursor;
+using GCursor = Quamerio.Nas.Crc.Ui.GCursor;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
 

@@ -68,7 +68,7 @@ public class ViewRadarTargetHistories : IView
         foreach (var group in groups)
         {
             var style = GetStyle(group.Key);
-            Engine.RenderSymbol((int)group.Key, group.Value, DisplayPrecedenceManager.DisplayPrecedence.TargetHistories.GetZIndex(DisplaySettings), FontType.EramBold, style.ForegroundColor);
+            Engine.RenderSymbol((int)group.Key, group.Value, DisplayPrecedenceManager.DisplayPrecedence.TargetHistories.GetZIndex(DisplaySettings), FontType.EramTargetSymbols, style.ForegroundColor);
         }
     }
 

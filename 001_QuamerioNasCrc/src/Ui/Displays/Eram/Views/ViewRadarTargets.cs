@@ -13,6 +13,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Messaging.Entities;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Eram.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
 
@@ -84,7 +85,7 @@ public class ViewRadarTargets : IView, IEramInputSink
             var style = GetTargetSymbolStyle(symbolType, mStyles);
             Engine.RenderSymbol((int) symbolType, locations, 
                 DisplayPrecedenceManager.DisplayPrecedence.Targets.GetZIndex(DisplaySettings),
-                global::Quamerio.Nas.Render.Engine.Renderable.Text.FontType.Symbols, style.ForegroundColor, fontRelativeSize: 1);
+                global::Quamerio.Nas.Render.Engine.Renderable.Text.FontType.EramTargetSymbols, style.ForegroundColor, fontSize: 1);
         }
     }
 

@@ -48,10 +48,10 @@ public class ViewRouteLines(
             
             // Origin
             Engine.RenderSymbol((int) EramNavaidType.RapidTransition, originLocation,
-                ZIndex, FontType.Filter, terminalStyle.ForegroundColor, fontRelativeSize: terminalStyle.FontSize);
+                ZIndex, FontType.EramGeomapSymbols, terminalStyle.ForegroundColor, fontSize: terminalStyle.FontSize);
             Engine.RenderText(routeLine.AircraftId, styleManager.RouteDisplayAircraftIdentification.ForegroundColor, 
                 Engine.GeoPointToPoint(originLocation), ZIndex, 
-                FontType.Console, styleManager.RouteDisplayAircraftIdentification.FontSize, false);
+                FontType.EramText, styleManager.RouteDisplayAircraftIdentification.FontSize, false);
 
             // A route drawn to its destination ends in a star; a truncated route ends in a square
             // instead.
@@ -59,7 +59,7 @@ public class ViewRouteLines(
             {
                 // Termination
                 Engine.RenderSymbol((int) EramNavaidType.Star, terminationLocation, ZIndex,
-                    FontType.Filter, styleManager.RouteDisplayTerminationSymbol.ForegroundColor, fontRelativeSize: 4);
+                    FontType.EramGeomapSymbols, styleManager.RouteDisplayTerminationSymbol.ForegroundColor, fontSize: 4);
             }
             else
             {

@@ -505,8 +505,8 @@ public abstract class BaseDataBlockRenderObject
 
     protected Rectangle GetRectangle(Point fieldsAnchor, int row, int col, int rowSpan, int colSpan, int fontSize)
     {
-        var charSize = Engine.GetCharSize(FontType.Eram, fontSize);
-        var charAdvance = Engine.GetCharAdvance(FontType.Eram, fontSize);
+        var charSize = Engine.GetCharSize(FontType.EramText, fontSize);
+        var charAdvance = Engine.GetCharAdvance(FontType.EramText, fontSize);
 
         int x = fieldsAnchor.X;
         int y = fieldsAnchor.Y;
@@ -518,7 +518,7 @@ public abstract class BaseDataBlockRenderObject
 
         // Width comes from measuring blank text so it matches the font's actual advance for that
         // many columns.
-        var w = Engine.MeasureText(new string(' ', colSpan), FontType.Eram, fontSize).Width;
+        var w = Engine.MeasureText(new string(' ', colSpan), FontType.EramText, fontSize).Width;
         var h = (rowSpan * charSize.Height) + ((rowSpan - 1) * LINE_SPACING);
 
         return new(x, y, w, h);

@@ -128,8 +128,8 @@ public abstract class BaseLdbRenderObject : BaseDataBlockRenderObject
     protected Point GetFieldsAnchor(Style fieldsStyle)
     {
         var style = ViewRadarTargets.GetTargetSymbolStyle(mTargetSymbolType, mStyles);
-        var symbolSize = Engine.GetSymbolSize(FontType.ArtccHighSymbols, style.FontSize);
-        var fieldsCharSize = Engine.GetCharSize(FontType.Eram, fieldsStyle.FontSize);
+        var symbolSize = Engine.GetSymbolSize(FontType.EramTargetSymbols, style.FontSize);
+        var fieldsCharSize = Engine.GetCharSize(FontType.EramText, fieldsStyle.FontSize);
         // Places the first line so it ends at the symbol's vertical middle, rounding half heights
         // up.
         int yOffset = (int)Math.Ceiling(symbolSize.Height / 2.0) - fieldsCharSize.Height;
@@ -141,7 +141,7 @@ public abstract class BaseLdbRenderObject : BaseDataBlockRenderObject
             // Only lines 1 and 2 are measured, so a longer line 3 can extend toward the symbol
             // when the block faces west.
             string longestLine = mLine1.Length >= mLine2.Length ? mLine1 : mLine2;
-            int lineWidth = Engine.MeasureText(longestLine, FontType.Eram, fieldsStyle.FontSize).Width;
+            int lineWidth = Engine.MeasureText(longestLine, FontType.EramText, fieldsStyle.FontSize).Width;
             // A west leader moves the text fully left of the symbol by the line width plus a gap.
             xOffset -= lineWidth + WEST_OFFSET;
         }

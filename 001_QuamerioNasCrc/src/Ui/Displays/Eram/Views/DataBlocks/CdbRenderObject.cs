@@ -187,9 +187,9 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
 
         //Calculate x position of text.
 
-        var blockSize = Engine.MeasureText(textBlock, FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
-        var firstLineSize = Engine.MeasureText(mLine1, FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
-        var lineHeight = Engine.GetCharSize(FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize).Height;
+        var blockSize = Engine.MeasureText(textBlock, FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
+        var firstLineSize = Engine.MeasureText(mLine1, FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
+        var lineHeight = Engine.GetCharSize(FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize).Height;
 
         //Calculate line points.
 
@@ -216,7 +216,7 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
             textBlock,
             textPosition,
             zIndex,
-            FontType.Primary,
+            FontType.EramText,
             fieldAStyle.FontSize);
 
         if (Cdb.DwellDisplayed)
@@ -242,6 +242,6 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
     {
         var trackStyle = Cdb.DwellDisplayed ? mStyles.CdbWithEmphasisTrackSymbols : mStyles.CdbTrackSymbols;
 
-        Engine.RenderSymbol(1, AnchorLocation, zIndex, FontType.Tertiary, trackStyle.ForegroundColor, 1);
+        Engine.RenderSymbol(1, AnchorLocation, zIndex, FontType.EramPositionSymbols, trackStyle.ForegroundColor, 1);
     }
 }

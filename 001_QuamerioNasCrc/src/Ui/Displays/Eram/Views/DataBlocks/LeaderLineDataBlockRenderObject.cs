@@ -8,6 +8,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Crc.FlightPlans;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 

@@ -156,7 +156,7 @@ public class PairedLdbRenderObject : BaseLdbRenderObject
         var zIndex = GetDisplayPrecedence().GetZIndex(DisplaySettings);
 
         // Render fields
-        Engine.RenderText(tb, fieldsAnchor, zIndex, FontType.DataBlock, style.FontSize, false);
+        Engine.RenderText(tb, fieldsAnchor, zIndex, FontType.EramText, style.FontSize, false);
         if (mRvsmIndicatorCol is not null)
         {
             RenderNonRvsmIndicator(fieldsAnchor, style.FontSize, (int)mRvsmIndicatorCol, zIndex, PairedLdb.DwellDisplayed);

@@ -98,7 +98,7 @@ public class RdbRenderObject : BaseDataBlockRenderObject
         // The side for the distance comes from the leader direction, leader length and the offset
         // setting.
         var direction = RdbOrientation.Get(Fdb.LeaderDirection, Fdb.LeaderLength, DisplaySettings.RdbOffset);
-        var size = Engine.MeasureText(mCrrDistance, FontType.DataBlock, style.FontSize);
+        var size = Engine.MeasureText(mCrrDistance, FontType.EramText, style.FontSize);
 
         // Above the anchor the text height is subtracted so the text's bottom edge sits at the
         // offset; below, the top edge does.
@@ -130,7 +130,7 @@ public class RdbRenderObject : BaseDataBlockRenderObject
 
         Engine.RenderText(mCrrDistance, style.ForegroundColor,
             new Point(AnchorLocation.X + offset.X, AnchorLocation.Y + offset.Y), 
-            zIndex, FontType.DataBlock, style.FontSize, false);
+            zIndex, FontType.EramText, style.FontSize, false);
     }
 
     private DisplayPrecedenceManager.DisplayPrecedence GetDisplayPrecedence()

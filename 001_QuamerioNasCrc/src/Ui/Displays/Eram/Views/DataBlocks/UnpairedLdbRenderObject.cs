@@ -119,6 +119,6 @@ public class UnpairedLdbRenderObject : BaseLdbRenderObject
         // Same 3 px shift as the paired block, so both kinds line up the same way.
         fieldsAnchor.Offset(3, 0);
 
-        Engine.RenderText(tb, fieldsAnchor, GetDisplayPrecedence().GetZIndex(DisplaySettings), FontType.DataBlock, style.FontSize, false);
+        Engine.RenderText(tb, fieldsAnchor, GetDisplayPrecedence().GetZIndex(DisplaySettings), FontType.EramText, style.FontSize, false);
     }
 }

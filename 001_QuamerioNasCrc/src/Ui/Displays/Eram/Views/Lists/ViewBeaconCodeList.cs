@@ -7,6 +7,9 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Scroll;
 using Quamerio.Nas.Crc.Ui.Sounds;
+using Quamerio.Nas.Crc.FlightPlans;
+using Quamerio.Nas.Crc.Profiles;
+using Quamerio.Nas.Crc.Sessions;
 using Padding = Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes.Padding;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Lists;

@@ -9,7 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Scroll;
 using Quamerio.Nas.Crc.Ui.Sounds;
-using static Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DisplayPrecedenceManager;
+using static Quamerio.Nas.Crc.Ui.Displays.Eram.DisplayPrecedenceManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Lists;
 

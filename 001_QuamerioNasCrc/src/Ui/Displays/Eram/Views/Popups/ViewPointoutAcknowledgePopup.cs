@@ -14,6 +14,8 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.HeaderElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Utils;
+using Quamerio.Nas.Messaging.Entities;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Eram.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Popups;
 

@@ -57,14 +57,14 @@ public class ViewAsrSites : IView, IDisposable
         {
             Engine.RenderAtGeoPoint(mRangeRing, site.Location, 0d, site.Range, true,
                 new LineStripRenderOptions(sColor));
-            Engine.RenderSymbol(5, site.Location, ZIndex, FontType.Filter, sColor, fontRelativeSize: 1);
+            Engine.RenderSymbol(5, site.Location, ZIndex, FontType.EramGeomapSymbols, sColor, fontSize: 1);
                 
             var labelLocation = Engine.GeoPointToPoint(site.Location);
             // The label is shifted 7 pixels right and 2 down so it does not sit on the site
             // symbol.
             labelLocation.Offset(7, 2);
                 
-            Engine.RenderText(site.AsrId, sColor, labelLocation, ZIndex, FontType.Console, relativeFontSize: 0, false);
+            Engine.RenderText(site.AsrId, sColor, labelLocation, ZIndex, FontType.EramText, fontSize: 0, false);
         }
     }
     

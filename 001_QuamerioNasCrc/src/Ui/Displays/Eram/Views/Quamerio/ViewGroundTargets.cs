@@ -17,6 +17,7 @@ using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Eram.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Quamerio;
 
@@ -149,7 +150,7 @@ public class ViewGroundTargets : IView, IEramInputSink, IClipsMouse
         tslashContent.Append(target.TypeCode);
         fragments.Add(new TextFragment(tslashContent.ToString().Trim(), mStyles.GroundDataBlocks.ForegroundColor, default, null, false, true));
 
-        var textSize = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.BitStreamVerySmall, mStyles.GroundDataBlocks.FontSize);
+        var textSize = Engine.MeasureText(new TextBlock(fragments, LINE_SPACING), FontType.EramText, mStyles.GroundDataBlocks.FontSize);
          
         var dataBlockScreenLocation = target.ScreenLocation;
         dataBlockScreenLocation.Offset(target.DataBlockOffset);
@@ -182,7 +183,7 @@ public class ViewGroundTargets : IView, IEramInputSink, IClipsMouse
 
         Engine.RenderText(new TextBlock(fragments, LINE_SPACING), dataBlockOrigin,
             DisplayPrecedenceManager.DisplayPrecedence.GroundDataBlocks.GetZIndex(DisplaySettings),
-            FontType.BitStreamVerySmall, mStyles.GroundDataBlocks.FontSize);
+            FontType.EramText, mStyles.GroundDataBlocks.FontSize);
     }
     
     private GroundTarget GetClickedTargetByLocation(Point loc)

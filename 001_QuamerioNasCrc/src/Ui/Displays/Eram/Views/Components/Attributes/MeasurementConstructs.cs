@@ -1,6 +1,7 @@
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 
@@ -186,7 +187,7 @@ public class HorizontalMeasurement
         
         // Example: advance 8 px, raw 2.5, add 1 gives (int)(20.0) + 1 = 21 px. An explicit font
         // size wins over the style's.
-        mCalculatedPixelValue = (int) (engine.GetCharAdvance(FontType.Iosevka, (int)fontSize) * mRawValue) + mAddPixels;
+        mCalculatedPixelValue = (int) (engine.GetCharAdvance(FontType.EramText, (int)fontSize) * mRawValue) + mAddPixels;
     }
 }
 
@@ -242,7 +243,7 @@ public class VerticalMeasurement
         var lineCount = Math.Max(0, (int)Math.Ceiling(mRawValue) - 1);
 
         // Example: char height 12, raw 2, spacing 3 gives 24 + 3 + 0 = 27 px.
-        mCalculatedPixelValue = (int)(engine.GetCharSize(FontType.Iosevka, (int)fontSize).Height * mRawValue)
+        mCalculatedPixelValue = (int)(engine.GetCharSize(FontType.EramText, (int)fontSize).Height * mRawValue)
                                 + mLineSpacing * lineCount
                                 + mAddPixels;
     }

@@ -35,7 +35,7 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
 
     public override void Calculate(Render.Engine.DisplayEngine engine)
     {
-        var charSize = engine.GetCharSize(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
+        var charSize = engine.GetCharSize(FontType.EramText, FONT_SIZE);
         // The column gap is half a character width, so with 10-pixel characters each row gets a
         // gap of 5 pixels.
         mRows.ForEach(r => r.Gap = (int)(COLUMN_SEPARATION_CHARS * charSize.Width));
@@ -105,8 +105,8 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
 
         public override void Calculate(Render.Engine.DisplayEngine engine)
         {
-            var charSize = engine.GetCharSize(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
-            var charAdvance = engine.GetCharAdvance(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
+            var charSize = engine.GetCharSize(FontType.EramText, FONT_SIZE);
+            var charAdvance = engine.GetCharAdvance(FontType.EramText, FONT_SIZE);
             // Each swatch is at least 4.25 character advances wide, so an advance of 8 gives 34
             // pixels.
             MinWidth = new HorizontalMeasurement((int)(4.25 * charAdvance));

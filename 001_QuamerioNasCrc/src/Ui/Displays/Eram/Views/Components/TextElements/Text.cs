@@ -110,7 +110,7 @@ public class Text : Node
         // The box is drawn before the text so the text lies on top of its background.
         RenderCircumscription(engine, zIndex);
 
-        engine.RenderText(mTextBlock, textBlockLocation, zIndex + ZIndex, FontType.Normal, GetFontSize());
+        engine.RenderText(mTextBlock, textBlockLocation, zIndex + ZIndex, FontType.EramText, GetFontSize());
     }
 
     private void RenderCircumscription(DisplayEngine engine, double zIndex)
@@ -241,7 +241,7 @@ public class Text : Node
     {
         base.Calculate(engine);
 
-        mTextSize = engine.MeasureText(mTextBlock, FontType.Normal, GetFontSize());
+        mTextSize = engine.MeasureText(mTextBlock, FontType.EramText, GetFontSize());
         CalculateSize(mTextSize.Width, mTextSize.Height);
     }
 

@@ -8,6 +8,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.FdbMenuElements;
 using Quamerio.Nas.Crc.Ui.Sounds;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Eram.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks.FdbMenus;
 

@@ -4,7 +4,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 using Quamerio.Nas.Crc.Utils;
-using Color = Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Style.Color;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons
 {
