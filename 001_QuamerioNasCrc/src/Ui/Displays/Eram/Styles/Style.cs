@@ -36,6 +36,16 @@ public class Style
 
     public int FontSize { get; private set; }
 
+    public Style(EramColor foregroundColor, Bcg foregroundBcg, FontSize? fontSize = null)
+        : this(foregroundColor, null, foregroundBcg, null, null, null, fontSize)
+    {
+    }
+
+    public Style(EramColor foregroundColor, Bcg foregroundBcg, List<BcgModifier> foregroundBcgModifiers, FontSize? fontSize = null)
+        : this(foregroundColor, null, foregroundBcg, null, foregroundBcgModifiers, null, fontSize)
+    {
+    }
+
     public Style(EramColor foregroundColor, EramColor backgroundColor, Bcg foregroundBcg, Bcg backgroundBcg, FontSize? fontSize = null)
         : this(
             foregroundColor, backgroundColor, foregroundBcg, backgroundBcg, null, null,

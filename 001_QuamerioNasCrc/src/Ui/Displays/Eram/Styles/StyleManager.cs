@@ -614,9 +614,9 @@ public class StyleManager: IStyleManager
         AltitudeLimitsSettingInputText = new Style(EramColor.White, Bcg.Text, FontSize.Toolbar);
         AltitudeLimitsSettingInputBorder = new Style(EramColor.White, Bcg.Border);
         AltitudeLimitsSettingInputError = new Style(EramColor.Yellow, Bcg.Text, FontSize.Toolbar);
-        NexradLowIntensity = new Style(EramColor.Nexrad1, Bcg.Nexrad1);
-        NexradMediumIntensity = new Style(EramColor.Nexrad2, Bcg.Nexrad1);
-        NexradHighIntensity = new Style(EramColor.Nexrad2, Bcg.Nexrad1);
+        NexradLowIntensity = new Style(EramColor.NexradBlue, Bcg.Nexrad);
+        NexradMediumIntensity = new Style(EramColor.NexradCyan, Bcg.Nexrad);
+        NexradHighIntensity = new Style(EramColor.NexradCyan, Bcg.Nexrad);
 
         FdbDataSelectableHsfIndicatorLiaIndicator =
             new Style(EramColor.Yellow, Bcg.Fdb, FontSize.Fdb);
@@ -658,7 +658,7 @@ public class StyleManager: IStyleManager
         FdbNonRvsmIndicator =
             new Style(EramColor.Coral, Bcg.Fdb, [BcgModifier.C24]);
         FdbPortalFence =
-            new Style(EramColor.Gray, Bcg.PortalFence);
+            new Style(EramColor.Gray, Bcg.Fence);
 
         FdbSatCommIndicator =
             new Style(EramColor.White, Bcg.SatComm, FontSize.Fdb);
@@ -724,7 +724,7 @@ public class StyleManager: IStyleManager
         CrrViewScrollBarsEmphasized =
             new Style(EramColor.White, Bcg.Derived);
         CrrViewScrollBarsDeemphasized =
-            new Style(EramColor.Gray4, Bcg.Derived);
+            new Style(EramColor.DarkGray, Bcg.Derived);
         CrrViewCursorSelectionEmphasis =
             new Style(EramColor.White, Bcg.Cursor);
         CrrViewMenuTitleClosePickAreas =
@@ -762,13 +762,13 @@ public class StyleManager: IStyleManager
         // The emphasised range pick areas swap to the bright colour variants and to the Emphasis
         // brightness group.
         CrrViewMenuRangeColorPickAreaEmphasisGreen =
-            new Style(EramColor.BrightGreen, Bcg.Emphasis);
+            new Style(EramColor.SystemGreen, Bcg.Text);
         CrrViewMenuRangeColorPickAreaEmphasisCoral =
-            new Style(EramColor.BrightCoral, Bcg.Emphasis);
+            new Style(EramColor.BrightCoral, Bcg.Text);
         CrrViewMenuRangeColorPickAreaEmphasisWhite =
-            new Style(EramColor.BrightWhite, Bcg.Emphasis);
+            new Style(EramColor.SystemWhite, Bcg.Text);
         CrrViewMenuRangeColorPickAreaEmphasisYellow =
-            new Style(EramColor.BrightYellow, Bcg.Emphasis);
+            new Style(EramColor.SystemYellow, Bcg.Text);
         mCrrViewMenuGroupLabelGreen =
             new Style(EramColor.Green, EramColor.Black, Bcg.Derived, null, null, null, FontSize.Two);
         mCrrViewMenuGroupLabelCoral =
@@ -828,7 +828,7 @@ public class StyleManager: IStyleManager
         FdbWithEmphasisNonRvsmIndicator =
             new Style(EramColor.Coral, Bcg.Fdb, [BcgModifier.Dwell, BcgModifier.C24]);
         FdbWithEmphasisPortalFence =
-            new Style(EramColor.Gray, Bcg.PortalFence, [BcgModifier.Dwell]);
+            new Style(EramColor.Gray, Bcg.Fence, [BcgModifier.Dwell]);
 
         // The Dwell-emphasised CRR field variants. They are private, so they are reached only
         // through FdbWithEmphasisRdbCrrField.
@@ -983,7 +983,7 @@ public class StyleManager: IStyleManager
         McaViewScrollBarsEmphasized =
             new Style(EramColor.White, Bcg.Derived);
         McaViewScrollBarsDeemphasized =
-            new Style(EramColor.Gray4, Bcg.Derived);
+            new Style(EramColor.DarkGray, Bcg.Derived);
         McaViewCursorEmphasis =
             new Style(EramColor.White, Bcg.Cursor);
         McaViewMenuBrightnessPickArea =
@@ -1110,7 +1110,7 @@ public class StyleManager: IStyleManager
         ButtonControlPickAreaBorder =
             new Style(EramColor.White, Bcg.Border);
         ButtonExpansionOutline =
-            new Style(EramColor.EramDatablock, Bcg.Border);
+            new Style(EramColor.Yellow, Bcg.Border);
         ButtonMoveFrame =
             new Style(EramColor.White, Bcg.Cursor);
         CommandButtonActiveOutline =
@@ -1179,7 +1179,7 @@ public class StyleManager: IStyleManager
         Toolbar =
             new Style(null, EramColor.Gray, null, Bcg.Toolbar);
         ToolbarInteriorBorder =
-            new Style(EramColor.White, Bcg.InteriorBorder);
+            new Style(EramColor.White, Bcg.ToolbarBorder);
         ToolbarSelectionEmphasis =
             new Style(EramColor.Green, Bcg.Cursor);
         ToolbarFontSizeButtonPickAreaDeemphasized =
@@ -1199,25 +1199,25 @@ public class StyleManager: IStyleManager
         // Cursor selection on point-out bodies uses the Highlight group with Dwell, keeping the
         // initiator, receiver or acknowledged colour.
         PointOutAcknowledgePopUpBodyWithInitiatorCursorSelectionEmphasis =
-            new Style(EramColor.Yellow, Bcg.Highlight, [BcgModifier.Dwell]);
+            new Style(EramColor.Yellow, Bcg.Text, [BcgModifier.Dwell]);
         PointOutAcknowledgePopUpBodyWithReceiverEmphasis =
             new Style(EramColor.Cyan, EramColor.Black, Bcg.Text, null, null, null, FontSize.Two);
         PointOutAcknowledgePopUpBodyWithReceiverCursorSelectionEmphasis =
-            new Style(EramColor.Cyan, Bcg.Highlight, [BcgModifier.Dwell]);
+            new Style(EramColor.Cyan, Bcg.Text, [BcgModifier.Dwell]);
         PointOutAcknowledgePopUpBodyWithAcknowledgedEmphasis =
             new Style(EramColor.White, EramColor.Black, Bcg.Text, null, null, null, FontSize.Two);
         PointOutAcknowledgePopUpBodyWithAcknowledgedCursorSelectionEmphasis =
-            new Style(EramColor.White, Bcg.Highlight, [BcgModifier.Dwell]);
+            new Style(EramColor.White, Bcg.Text, [BcgModifier.Dwell]);
         FdbMenuCursorSelectionEmphasis =
             new Style(EramColor.White, Bcg.Cursor);
         FdbMenuPickAreaBackground =
             new Style(EramColor.White, EramColor.Gray, Bcg.Text, Bcg.Button, FontSize.Two);
         FdbMenuScrollDownDeemphasized =
-            new Style(EramColor.Gray, Bcg.Highlight);
+            new Style(EramColor.Gray, Bcg.Text);
         FdbMenuInvalid =
             new Style(EramColor.LightGray, Bcg.Text, FontSize.Two);
         FdbMenuScrollDownEmphasized =
-            new Style(EramColor.White, Bcg.Highlight);
+            new Style(EramColor.White, Bcg.Text);
         FdbMenuCurrentValue =
             new Style(EramColor.White, EramColor.Black, Bcg.Text, null, null, null, FontSize.Two);
         FdbMenuInputError =
@@ -1230,12 +1230,12 @@ public class StyleManager: IStyleManager
         GroundDataBlocks =
             new Style(EramColor.Yellow, Bcg.Fdb, FontSize.Zero);
         GroundTargets =
-            new Style(EramColor.White, Bcg.Ground);
+            new Style(EramColor.White, Bcg.PairedTarget);
         // Heavy ground targets differ from other ground targets only in colour.
         GroundHeavyTargets =
-            new Style(EramColor.C28, Bcg.Ground);
+            new Style(EramColor.Cyan, Bcg.PairedTarget);
         ScopeMarkerWaypoints =
-            new Style(EramColor.Green, Bcg.Highlight);
+            new Style(EramColor.Green, Bcg.Text);
         ScopeMarkerLocations =
             new Style(EramColor.Green, Bcg.Cursor);
         ScopeMarkerCenterlines =

@@ -7,45 +7,44 @@ public static class ButtonTypeExtensions
 {
     public static bool IsMapFilter(this ButtonType buttonType)
     {
-        // Map filter buttons must stay a contiguous run of enum values from AllMaps to
-        // HighCountry; inserting an unrelated member inside that run would turn it into a map
+        // Map filter buttons must stay a contiguous run of enum values from Filter1 to
+        // Filter40; inserting an unrelated member inside that run would turn it into a map
         // filter.
-        return buttonType is >= ButtonType.AllMaps and <= ButtonType.HighCountry;
+        return buttonType is >= ButtonType.Filter1 and <= ButtonType.Filter40;
     }
 
     public static MapFilters ToMapFilter(this ButtonType buttonType)
     {
-        // The offset is one-based, so AllMaps becomes 1 and the next member 2, before ToMapFilter
+        // The offset is one-based, so Filter1 becomes 1 and the next member 2, before ToMapFilter
         // converts the number.
-        var index = buttonType - ButtonType.AllMaps + 1;
+        var index = buttonType - ButtonType.Filter1 + 1;
         return index.ToMapFilter();
     }
 
     public static bool IsRadarFilter(this ButtonType buttonType)
     {
-        // Radar filter buttons must stay contiguous from RadarFilterNwsPrecipitation to
-        // RadarFilterRcagLow.
-        return buttonType is >= ButtonType.RadarFilterNwsPrecipitation and <= ButtonType.RadarFilterRcagLow;
+        // Radar filter buttons must stay contiguous from AllLdbsFilter to EcmStrobeLinesFilter.
+        return buttonType is >= ButtonType.AllLdbsFilter and <= ButtonType.EcmStrobeLinesFilter;
     }
 
     public static RadarFilters ToRadarFilter(this ButtonType buttonType)
     {
-        // One-based like the map filters: RadarFilterNwsPrecipitation gives 1.
-        var index = buttonType - ButtonType.RadarFilterNwsPrecipitation + 1;
+        // One-based like the map filters: AllLdbsFilter gives 1.
+        var index = buttonType - ButtonType.AllLdbsFilter + 1;
         return index.ToRadarFilter();
     }
 
     public static bool IsDbFieldFilter(this ButtonType buttonType)
     {
-        // Database field filter buttons must stay contiguous from DbFieldSecondaryScratchpad to
-        // DbFieldAtcAlert.
-        return buttonType is >= ButtonType.DbFieldSecondaryScratchpad and <= ButtonType.DbFieldAtcAlert;
+        // Database field filter buttons must stay contiguous from NonRvsmIndicatorDisplay to
+        // DelayRdbDisplay.
+        return buttonType is >= ButtonType.NonRvsmIndicatorDisplay and <= ButtonType.DelayRdbDisplay;
     }
 
     public static DbFieldFilters ToDbFieldFilter(this ButtonType buttonType)
     {
-        // One-based: DbFieldSecondaryScratchpad gives 1.
-        var index = buttonType - ButtonType.DbFieldSecondaryScratchpad + 1;
+        // One-based: NonRvsmIndicatorDisplay gives 1.
+        var index = buttonType - ButtonType.NonRvsmIndicatorDisplay + 1;
         return index.ToDbFieldFilter();
     }
 
@@ -54,10 +53,10 @@ public static class ButtonTypeExtensions
         // Brightness covers NonAdsbBrightness alone plus two enum ranges; with "is" patterns,
         // "and" binds tighter than "or", so each pair of bounds forms one range.
         return buttonType is ButtonType.NonAdsbBrightness
-            or >= ButtonType.MapBorderBrightnessFree
-            and <= ButtonType.CpdlcMenuFontOutraged
-            or >= ButtonType.PairedTargetHistoryBrightness
-            and <= ButtonType.AdsbAssignedHeadingBrightness;
+            or >= ButtonType.BackgroundBrightness
+            and <= ButtonType.OutageBrightness
+            or >= ButtonType.MapBcg1
+            and <= ButtonType.MapBcg40;
     }
 
     /// <summary>
@@ -71,43 +70,43 @@ public static class ButtonTypeExtensions
             return Bcg.NonAdsb;
         }
 
-        // The second brightness range maps onto Bcg from 23 upward, so
-        // PairedTargetHistoryBrightness gives Bcg 23 and the member after it gives 24.
-        if (buttonType is >= ButtonType.PairedTargetHistoryBrightness and <= ButtonType.AdsbAssignedHeadingBrightness)
+        // The second brightness range maps onto Bcg from 23 upward, so MapBcg1 gives Bcg 23
+        // (MapGroup1) and the member after it gives 24.
+        if (buttonType is >= ButtonType.MapBcg1 and <= ButtonType.MapBcg40)
         {
             const int index = 23;
-            var offset = buttonType - ButtonType.PairedTargetHistoryBrightness;
+            var offset = buttonType - ButtonType.MapBcg1;
             return (Bcg)(index + (int)offset);
         }
 
-        // Everything else counts from MapBorderBrightnessFree as Bcg 0. A type outside the
+        // Everything else counts from BackgroundBrightness as Bcg 0. A type outside the
         // brightness ranges still gets a cast value here, so callers check IsBrightness first.
-        var position = buttonType - ButtonType.MapBorderBrightnessFree;
+        var position = buttonType - ButtonType.BackgroundBrightness;
         return (Bcg)position;
     }
 
     public static bool IsBrightnessModifier(this ButtonType buttonType)
     {
-        return buttonType is >= ButtonType.FreeBrightness and <= ButtonType.OutrageBrightness;
+        return buttonType is >= ButtonType.SelectLdbBrightness and <= ButtonType.DwellBrightness;
     }
 
     public static BcgModifier ToBcgModifier(this ButtonType buttonType)
     {
-        // FreeBrightness is BcgModifier 0, and the order of the range must match BcgModifier.
-        var position = buttonType - ButtonType.FreeBrightness;
+        // SelectLdbBrightness is BcgModifier 0, and the order of the range must match BcgModifier.
+        var position = buttonType - ButtonType.SelectLdbBrightness;
         return (BcgModifier)position;
     }
 
     public static bool IsFontSize(this ButtonType buttonType)
     {
-        return buttonType is >= ButtonType.Fdb4thLineFontSize and <= ButtonType.OutageFontSize;
+        return buttonType is >= ButtonType.FdbFontSize and <= ButtonType.FdbPortalFontSize;
     }
 
     public static FontSize ToFontSize(this ButtonType buttonType)
     {
-        // Zero-based: Fdb4thLineFontSize is FontSize 0. The FontSize order must follow the enum
-        // range, ending at OutageFontSize.
-        var index = buttonType - ButtonType.Fdb4thLineFontSize;
+        // Zero-based: FdbFontSize is FontSize 0. The FontSize order must follow the enum
+        // range, ending at FdbPortalFontSize.
+        var index = buttonType - ButtonType.FdbFontSize;
         return (FontSize)index;
     }
 
