@@ -6,7 +6,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.GeoMaps;
 public class SymbolElement : BaseElement
 {
     public GeoPoint Location { get; set; }
-    public SymbolStyle Style { get; set; } = SymbolStyle.DtToExtend;
+    public SymbolStyle Style { get; set; } = SymbolStyle.OtherWaypoints;
     /// <summary>
     /// Defaults to 1; the loader always sets it from the feature or its defaults.
     /// </summary>

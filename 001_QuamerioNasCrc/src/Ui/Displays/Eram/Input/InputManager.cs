@@ -1098,7 +1098,7 @@ public partial class InputManager : IInputManager, IDisposable
 
         // QD ###B### sets altitude limits. For example, "050B180" gives low 50 and high 180. Any
         // other single parameter is treated as an altimeter request.
-        if (parameters[0].IsMatch(@"^(\d\d\d)B(\d\d\d)$", out var match))
+        if (RegexUtils.IsMatch(parameters[0], @"^(\d\d\d)B(\d\d\d)$", out var match))
         {
             // QD ###b### will set the targets altitude to ### minimum and ### maximum
             AltitudeBlock altitudeLimits = new(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));

@@ -1239,7 +1239,7 @@ public class StyleManager: IStyleManager
         ScopeMarkerLocations =
             new Style(EramColor.Green, Bcg.Cursor);
         ScopeMarkerCenterlines =
-            new Style(EramColor.White, Bcg.Centerline);
+            new Style(EramColor.White, Bcg.Text);
         // The settings must be stored before Calculate runs, because Calculate reads
         // mDisplaySettings for every style. It also has to come after every Style assignment
         // above. A Style assigned after the Calculate call would stay uncomputed until the first

@@ -13,16 +13,16 @@ internal static class TargetSymbolTypeExtensions
     /// </summary>
     /// <returns></returns>
     public static bool IsPaired(this EramTargetSymbolType type) => type
-            is EramTargetSymbolType.PrimaryPaired
-            or EramTargetSymbolType.SecondaryPaired
-            or EramTargetSymbolType.BeaconPaired;
+            is EramTargetSymbolType.CorrelatedPrimary
+            or EramTargetSymbolType.CorrelatedBeacon
+            or EramTargetSymbolType.ReducedSeparation;
 
     /// <summary>
     /// Returns whether this target is a primary radar target.
     /// </summary>
     /// <returns></returns>
     public static bool IsPrimary(this EramTargetSymbolType type) => type
-            is EramTargetSymbolType.Primary
-            or EramTargetSymbolType.PrimaryUnpaired
-            or EramTargetSymbolType.PrimaryPaired;
+            is EramTargetSymbolType.UncorrelatedPrimaryStrong
+            or EramTargetSymbolType.UncorrelatedPrimaryWeak
+            or EramTargetSymbolType.CorrelatedPrimary;
 }

@@ -96,7 +96,7 @@ public class Track
 
     public List<string> OnFrequencySectorIds { get; set; } = [];
     
-    public bool IsCoasting => Status == EramTrackStatus.Coast;
+    public bool IsCoasting => Status == EramTrackStatus.Coasting;
     public bool IsFrozen => Status == EramTrackStatus.Frozen;
 
     /// <summary>

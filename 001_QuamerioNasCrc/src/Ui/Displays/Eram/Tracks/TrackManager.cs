@@ -177,7 +177,7 @@ public class TrackManager : ITrackManager, IDisposable
         dto.Location != track.Location ||
         dto.GroundSpeed != track.GroundSpeed ||
         dto.GroundTrack is not null &&
-        !Nas.Common.Utils.DEquals(dto.GroundTrack.GetValueOrDefault(), track.GroundTrack);
+        !Nas.Common.Utils.DEquals(dto.GroundTrack.GetValueOrDefault(), track.GroundTrack ?? double.NaN);
 
     protected virtual void Dispose(bool disposing)
     {

@@ -51,7 +51,7 @@ public abstract class MovableViewBase : LocatedViewBase, IEramInputSink, IClipsM
             return false;
 
         // stop the mouse at the edge of the display if we're in moving mode
-        if (mIsMoving && precedence == PickPrecedenceManager.PickPrecedence.OutsidePickRange)
+        if (mIsMoving && precedence == PickPrecedenceManager.PickPrecedence.CapturedInput)
         {
             // While moving, motion outside the pick range is consumed and only triggers a redraw
             // so the move frame follows the mouse.
@@ -69,7 +69,7 @@ public abstract class MovableViewBase : LocatedViewBase, IEramInputSink, IClipsM
             return false;
 
         // if we are in moving mode, and have received a mouse down in move range, set the location
-        if (mIsMoving && precedence == PickPrecedenceManager.PickPrecedence.OutsidePickRange)
+        if (mIsMoving && precedence == PickPrecedenceManager.PickPrecedence.CapturedInput)
         {
             // if not the main or inner click
             if (!e.Button.IsTbpOrTbe())

@@ -15,6 +15,7 @@ using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Serilog;
 using Nito.AsyncEx;
+using TextElement = Quamerio.Nas.Crc.Ui.Displays.Eram.GeoMaps.TextElement;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
 
@@ -126,14 +127,14 @@ public class ViewGeoMaps : IView, IDisposable
                 foreach (var s in symbols.GroupBy(s => new { s.Style, s.Size }))
                 {
                     Engine.RenderSymbol(GetSymbol(s.Key.Style), [.. s.Select(s => s.Location)], ZIndex,
-                        symbolColor: symb.ForegroundColor, symbolSize: s.Key.Size);
+                        FontType.EramGeomapSymbols, symb.ForegroundColor, fontSize: s.Key.Size);
                 }
 
                 foreach (var t in text)
                 {
                     // Opaque text gets the situation display background behind it, so it stays
                     // readable over lines.
-                    var textFragments = t.Lines.Select(l => new TextFragment(l, textStyle.ForegroundColor, t.Opaque ? mStyles.SituationDisplayBackground.BackgroundColor : default, Underline: t.Underline)).ToList();
+                    var textFragments = t.Lines.Select(l => new TextFragment(l, textStyle.ForegroundColor, t.Opaque ? mStyles.SituationDisplayBackground.BackgroundColor : default, underlined: t.Underline)).ToList();
                     var pt = Engine.GeoPointToPoint(t.Location);
                     // The Y offset is negated because screen Y grows downward, while a positive
                     // offset moves text up.
@@ -298,9 +299,9 @@ public class ViewGeoMaps : IView, IDisposable
 
     private static int GetSymbol(SymbolStyle symbolStyle)
     {
-        // SmallPlus maps to engine symbol 15. Every other style passes its enum value straight
-        // through.
-        if (symbolStyle == SymbolStyle.SmallPlus)
+        // OtherWaypoints (a small plus) maps to engine symbol 15. Every other style passes its
+        // enum value straight through.
+        if (symbolStyle == SymbolStyle.OtherWaypoints)
         {
             return 15;
         }

@@ -121,11 +121,11 @@ public class ViewNexrad : IView, IDisposable
                 Engine.Render(polygon2,
                     new PolygonRenderOptions(mStyles.NexradMediumIntensity.ForegroundColor)
                     {
-                        Shader = Shader.PolygonCheckerboard,
+                        Shader = Shader.Checkered,
                         ShaderUniforms = new Dictionary<ShaderUniform, object>
                         {
                             {ShaderUniform.Offset, new Vector2(-offset.X % (HEAVY_CHECKER_WIDTH * 2), offset.Y % (HEAVY_CHECKER_WIDTH * 2))},
-                            {ShaderUniform.Size, HEAVY_CHECKER_WIDTH}
+                            {ShaderUniform.CheckerWidth, HEAVY_CHECKER_WIDTH}
                         }
                     });
             }

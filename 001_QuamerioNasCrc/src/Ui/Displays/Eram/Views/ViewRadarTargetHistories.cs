@@ -78,9 +78,9 @@ public class ViewRadarTargetHistories : IView
         // style.
         return type switch
         {
-            EramTargetSymbolType.UnassociatedPrimaryPushed => mStyles.UnpairedPrimaryTargetHistories,
-            EramTargetSymbolType.UnassociatedPrimarySelected => mStyles.UnpairedPrimaryTargetHistories,
-            EramTargetSymbolType.AssociatedPrimary => mStyles.PairedPrimaryTargetHistories,
+            EramTargetSymbolType.UncorrelatedPrimaryStrong => mStyles.UnpairedPrimaryTargetHistories,
+            EramTargetSymbolType.UncorrelatedPrimaryWeak => mStyles.UnpairedPrimaryTargetHistories,
+            EramTargetSymbolType.CorrelatedPrimary => mStyles.PairedPrimaryTargetHistories,
             _ => mStyles.BeaconTargetHistories
         };
     }

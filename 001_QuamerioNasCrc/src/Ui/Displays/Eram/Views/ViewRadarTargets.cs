@@ -96,13 +96,13 @@ public class ViewRadarTargets : IView, IEramInputSink
     {
         return type switch
         {
-            EramTargetSymbolType.ReducedSeparationBeacon => styles.ReducedSeparationBeaconTargetSymbol,
-            EramTargetSymbolType.VfrBeacon => styles.VfrBeaconTargetSymbol,
-            EramTargetSymbolType.MciBeacon => styles.MciBeaconTargetSymbol,
-            EramTargetSymbolType.SpiBeacon => styles.SpiBeaconTargetSymbol,
-            EramTargetSymbolType.PairedPrimary => styles.PairedPrimaryTargetSymbols,
-            EramTargetSymbolType.PairedBeacon => styles.PairedBeaconTargetSymbol,
-            EramTargetSymbolType.UnpairedMciAlertIneligibleBeacon => styles
+            EramTargetSymbolType.ReducedSeparation => styles.ReducedSeparationBeaconTargetSymbol,
+            EramTargetSymbolType.Vfr => styles.VfrBeaconTargetSymbol,
+            EramTargetSymbolType.Mci => styles.MciBeaconTargetSymbol,
+            EramTargetSymbolType.IdentingBeacon => styles.SpiBeaconTargetSymbol,
+            EramTargetSymbolType.CorrelatedPrimary => styles.PairedPrimaryTargetSymbols,
+            EramTargetSymbolType.CorrelatedBeacon => styles.PairedBeaconTargetSymbol,
+            EramTargetSymbolType.UncorrelatedBeacon => styles
                 .UnpairedMciAlertIneligibleBeaconTargetSymbol,
             _ => styles.UnpairedPrimaryTargetSymbols,
         };
@@ -114,7 +114,7 @@ public class ViewRadarTargets : IView, IEramInputSink
         // A target counts here if any of its data blocks is a full data block or has a conflict
         // status other than None, and then it is always shown whatever the radar filters say.
         var isUnassociated = mDataBlockRepository.GetByAircraftId(target.AircraftId).Any(
-            d => d.ConflictStatus != EramConflictStatus.None || d is Fdb);
+            d => d.ConflictStatus != EramConflictStatus.NoConflict || d is Fdb);
         
         var showBasedOnFilters =
                 (DisplaySettings.RadarFilters.HasFlag(RadarFilters.AllPrimary) && target.SymbolType.IsPrimary()) ||

@@ -47,7 +47,7 @@ public class ViewRouteLines(
             var terminationLocation = routeLine.Points[^1];
             
             // Origin
-            Engine.RenderSymbol((int) EramNavaidType.RapidTransition, originLocation,
+            Engine.RenderSymbol((int) SymbolStyle.FlightPlanPosition, originLocation,
                 ZIndex, FontType.EramGeomapSymbols, terminalStyle.ForegroundColor, fontSize: terminalStyle.FontSize);
             Engine.RenderText(routeLine.AircraftId, styleManager.RouteDisplayAircraftIdentification.ForegroundColor, 
                 Engine.GeoPointToPoint(originLocation), ZIndex, 
@@ -58,7 +58,7 @@ public class ViewRouteLines(
             if (routeLine.IsToTermination)
             {
                 // Termination
-                Engine.RenderSymbol((int) EramNavaidType.Star, terminationLocation, ZIndex,
+                Engine.RenderSymbol((int) SymbolStyle.RouteTermination, terminationLocation, ZIndex,
                     FontType.EramGeomapSymbols, styleManager.RouteDisplayTerminationSymbol.ForegroundColor, fontSize: 4);
             }
             else

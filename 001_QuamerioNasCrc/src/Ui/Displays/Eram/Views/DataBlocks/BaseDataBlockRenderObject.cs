@@ -488,7 +488,7 @@ public abstract class BaseDataBlockRenderObject
             zIndex,
             GetConflictColor(style, blinkOn),
             VELOCITY_THICKNESS,
-            isDashed ? LineStyle.Dashed : LineStyle.Solid);
+            isDashed ? LineStyle.ShortDashed : LineStyle.Solid);
     }
 
     protected void RenderNonRvsmIndicator(Point fieldsAnchor, int fontSize, int column, double zIndex, bool isUserEmphasized = false, bool blinkOn = false)
@@ -526,7 +526,7 @@ public abstract class BaseDataBlockRenderObject
 
     protected Color GetConflictColor(Style style, bool blinkOn)
     {
-        if (DataBlock.ConflictStatus != EramConflictStatus.Conflict)
+        if (DataBlock.ConflictStatus == EramConflictStatus.NoConflict)
         {
             return style.ForegroundColor;
         }

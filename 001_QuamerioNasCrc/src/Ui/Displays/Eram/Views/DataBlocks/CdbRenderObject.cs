@@ -9,6 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
+using FacilityLeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 
@@ -166,8 +167,8 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
         // the block width and the leader-line anchoring the same in both phases.
         var fragments = new List<TextFragment>(2)
         {
-            new(blinkOn ? mLine1 : new string(' ', mLine1.Length), fieldAStyle.ForegroundColor, leaderLine: true),
-            new (mLine2, fieldAStyle.ForegroundColor, leaderLine: true)
+            new(blinkOn ? mLine1 : new string(' ', mLine1.Length), fieldAStyle.ForegroundColor, addNewLineToEnd: true),
+            new (mLine2, fieldAStyle.ForegroundColor, addNewLineToEnd: true)
         };
 
         // Line 3 is added only when it has content, so a block with no beacon line measures two
@@ -197,12 +198,12 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
 
         //Render the line.
 
-        Engine.RenderLine(point1, point2, zIndex, fieldAStyle.ForegroundColor, style: showLimitSymbol ? LineStyle.DashSegmented : LineStyle.Solid);
+        Engine.RenderLine(point1, point2, zIndex, fieldAStyle.ForegroundColor, style: showLimitSymbol ? LineStyle.LongDashed : LineStyle.Solid);
 
         //Calculate the text position.
 
         var textPosition = new Point(
-            point2.X + (Cdb.LeaderDirection.IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
+            point2.X + (((FacilityLeaderDirection)Cdb.LeaderDirection).IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
             point2.Y - lineHeight);
 
         //Calculate bounding boxes and render text

@@ -263,7 +263,7 @@ public class ViewAltimeterSettings : ViewListBase, IDisposable
             notTornOffStyle: mStyles.AltimeterSettingsViewTearOffNotTornOff,
             tornOffStyle: mStyles.AltimeterSettingsViewTearOffTornOff,
             borderStyle: mStyles.AltimeterSettingsViewBorder,
-            cursorSelectionColorStyle: mStyles.AltimeterSettingsViewCursorSelection
+            cursorStyle: mStyles.AltimeterSettingsViewCursorSelection
         );
         entryWrapper.Children.Add(tearoff);
 
@@ -278,29 +278,25 @@ public class ViewAltimeterSettings : ViewListBase, IDisposable
         var spaceText = new EramTextFragment(" ", mStyles.AltimeterSettingsViewEntry);
         var visibleText = new List<EramTextFragment>(5)
         {
-            new(altimeter.DisplayedStationId.PadRight(5), mStyles.AltimeterSettingsViewEntry, SelectedStyle: mStyles.AltimeterSettingsViewEntrySelected),
+            new(altimeter.DisplayedStationId.PadRight(5), mStyles.AltimeterSettingsViewEntry, selectionEmphasisStyle: mStyles.AltimeterSettingsViewEntrySelected),
             spaceText,
             new(
                 altimeter.ObservationTime,
-                mStyles.AltimeterSettingsViewEntry,
-                SelectedStyle: mStyles.AltimeterSettingsViewEntrySelected,
-                ConditionalStyle: mStyles.AltimeterSettingsViewTimeAttention,
-                UseConditionalStyle: altimeter.IsStale
+                altimeter.IsStale ? mStyles.AltimeterSettingsViewTimeAttention : mStyles.AltimeterSettingsViewEntry,
+                selectionEmphasisStyle: mStyles.AltimeterSettingsViewEntrySelected
             ),
             spaceText,
             new(
                 altimeter.AltimeterSetting,
-                mStyles.AltimeterSettingsViewEntry,
-                SelectedStyle: mStyles.AltimeterSettingsViewEntrySelected,
-                ConditionalStyle: mStyles.AltimeterSettingsViewBelow2992Attention,
-                UseConditionalStyle: altimeter.IsBelow2992
+                altimeter.IsBelow2992 ? mStyles.AltimeterSettingsViewBelow2992Attention : mStyles.AltimeterSettingsViewEntry,
+                selectionEmphasisStyle: mStyles.AltimeterSettingsViewEntrySelected
             ),
         };
         var text = new Text(visibleText, 0)
         {
             CircumscriptionCursorEmphasisStyle = mStyles.AltimeterSettingsViewCursorSelection,
-            Padding = new Padding(Bottom: 1, Style: mStyles.AltimeterSettingsViewEntry),
-            Margin = new Margin(Left: -1, Style: mStyles.AltimeterSettingsViewEntry, Right: 16),
+            Padding = new Padding(0, 0, 1, 0, mStyles.AltimeterSettingsViewEntry),
+            Margin = new Margin(0, 16, 0, -1, mStyles.AltimeterSettingsViewEntry),
         };
         // The pick action captures this entry's station id and text, so the delete prompt targets
         // the row that was clicked.
@@ -330,7 +326,7 @@ public class ViewAltimeterSettings : ViewListBase, IDisposable
                 mEntriesWrapper.Children.Add(currentLine);
                 // Every column after the first gets a one-unit bottom padding; the first uses
                 // none.
-                currentLine = new Column { Padding = new Padding(Bottom: 1, Style: mStyles.AltimeterSettingsViewEntry), Gap = ENTRY_SPACING };
+                currentLine = new Column { Padding = new Padding(0, 0, 1, 0, mStyles.AltimeterSettingsViewEntry), Gap = ENTRY_SPACING };
             }
 
             // Filling stops once the configured number of columns is full. Any remaining entries

@@ -181,7 +181,7 @@ public class ViewBeaconCodeList : ViewListBase {
         return new Text(
             new EramTextFragment(
                 FormatCodeString(code, isManual), mStyles.BeaconCodeViewBodyEntry,
-                emphasisStyle: mStyles.BeaconCodeViewBodyEntryWithEmphasis
+                selectionEmphasisStyle: mStyles.BeaconCodeViewBodyEntryWithEmphasis
             )
         ) {
             CircumscriptionCursorEmphasisStyle = mStyles.BeaconCodeViewCursorSelectionEmphasis,

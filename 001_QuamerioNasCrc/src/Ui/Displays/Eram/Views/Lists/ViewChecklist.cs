@@ -152,7 +152,7 @@ public class ViewChecklist : ViewListBase
     private Text BuildEntry(string entry, int padding)
     {
         var text = new Text(new EramTextFragment(entry.PadRight(padding), mStyles.CheckListViewEntryInactive,
-            null, mStyles.CheckListViewEntryActive), null)
+            null, mStyles.CheckListViewEntryActive))
         {
             CircumscriptionCursorEmphasisStyle = mStyles.CursorSelectionEmphasis
         };

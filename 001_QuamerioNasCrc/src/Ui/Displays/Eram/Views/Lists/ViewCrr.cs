@@ -515,7 +515,7 @@ public class ViewCrr : ViewListBase, IDisposable
         text.IsSelected = true;
         mSelectedGroupLabel = groupLabel;
         var hasAircraft = mDataBlockRepository.GetAll().OfType<Fdb>().Any(d => d.CrrGroup == groupLabel);
-        EventBus.Publish(this, new PopupRequested(hasAircraft ? PopupType.DeleteCrrGroupAC : PopupType.DeleteCrrGroup, text, [groupLabel]), EventScope);
+        EventBus.Publish(this, new PopupRequested(hasAircraft ? PopupType.DeleteAllFlightsInCrrGroup : PopupType.DeleteCrrGroup, text, [groupLabel]), EventScope);
     }
 
     private void HandleAircraftEntryClicked(string aircraftId, Text text)

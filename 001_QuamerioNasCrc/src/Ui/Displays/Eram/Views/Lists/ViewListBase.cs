@@ -231,7 +231,7 @@ public abstract class ViewListBase : MovableViewBase, IDisposable
         }
 
         // Mouse Highlighting happens on the StartInput precedence, and shouldn't count as really handling anything
-        if (precedence == PickPrecedenceManager.PickPrecedence.StartInput || precedence == PickPrecedenceManager.PickPrecedence.None)
+        if (precedence == PickPrecedenceManager.PickPrecedence.StartInput || precedence == PickPrecedenceManager.PickPrecedence.CapturedInput)
         {
             mMousePos = e.Location;
             GetMouseEventNodes().ForEach(n => n.HandleMouseMove(e, PickPrecedenceManager.PickPrecedence.StartInput));

@@ -225,11 +225,11 @@ public class ViewWeatherStationReport : ViewListBase
         var separator = new EramTextFragment(" ", mStyles.AltimeterSettingsViewEntry);
         return
         [
-            new (metar.DisplayedStationId.PadRight(5), mStyles.WeatherStationReportViewEntry, EmphasizedAppearanceStyle: mStyles.WeatherStationReportViewEntryEmphasized),
+            new (metar.DisplayedStationId.PadRight(5), mStyles.WeatherStationReportViewEntry, selectionEmphasisStyle: mStyles.WeatherStationReportViewEntryEmphasized),
             separator,
-            new (metar.ObservationTime, mStyles.WeatherStationReportViewEntry, EmphasizedAppearanceStyle: mStyles.WeatherStationReportViewEntryEmphasized, AttentionStyle: mStyles.WeatherStationReportViewTimeAttention, Attention: metar.IsStale),
+            new (metar.ObservationTime, metar.IsStale ? mStyles.WeatherStationReportViewTimeAttention : mStyles.WeatherStationReportViewEntry, selectionEmphasisStyle: mStyles.WeatherStationReportViewEntryEmphasized),
             separator,
-            new (metar.Metar, mStyles.WeatherStationReportViewEntry, EmphasizedAppearanceStyle: mStyles.WeatherStationReportViewEntryEmphasized),
+            new (metar.Metar, mStyles.WeatherStationReportViewEntry, selectionEmphasisStyle: mStyles.WeatherStationReportViewEntryEmphasized),
         ];
     }
 

@@ -55,7 +55,7 @@ public class ViewScopeMarkers : IView, IDisposable
         {
 
             GeoPoint location = null;
-            var symbolStyle = SymbolStyle.None;
+            var symbolStyle = SymbolStyle.Airport;
 
             // Fixes win over airports with the same id; the match closest to the display centre is
             // used.
@@ -67,16 +67,16 @@ public class ViewScopeMarkers : IView, IDisposable
                 // VOR symbol, and any other length gives a user-defined symbol.
                 symbolStyle = fix.Id.Length switch
                 {
-                    2 => SymbolStyle.LobSquare,
+                    2 => SymbolStyle.Ndb,
                     5 => SymbolStyle.Vor,
-                    _ => SymbolStyle.UserObjectDefined
+                    _ => SymbolStyle.OtherWaypoints
                 };
             }
             else
             {
                 var airport = mNavDataRepository.GetAirport(markerId);
 
-                // Airport markers keep SymbolStyle.None; an id that matches neither a fix nor an
+                // Airport markers keep SymbolStyle.Airport; an id that matches neither a fix nor an
                 // airport is skipped.
                 location = airport?.Location;
             }

@@ -77,7 +77,7 @@ public class ViewToolbars
         // The move-up area is kept in the layout but hidden, so it still takes its space while
         // only the move-down area is drawn and handled.
         var moveUpPickArea = new MoveUpDownPickArea(
-            top: true,
+            isUp: true,
             mStyles.HorizontalToolbarMoveUpPickArea,
             mStyles.HorizontalToolbarMoveUpPickAreaBorder,
             mStyles.ToolbarCursorSelectionEmphasisBox)
@@ -88,7 +88,7 @@ public class ViewToolbars
         moveUpDownPickAreaWrapper.Children.Add(moveUpPickArea);
 
         mMoveDownPickArea = new MoveUpDownPickArea(
-            top: false,
+            isUp: false,
             mStyles.HorizontalToolbarMoveDownPickArea,
             mStyles.HorizontalToolbarMoveDownPickAreaBorder,
             mStyles.ToolbarCursorSelectionEmphasisBox);

@@ -11,6 +11,13 @@ public class MenuColorIncDecPickArea : MenuIncDecPickArea
 {
     private readonly Func<CrrColor, Styles.Style> mStyleFunction;
 
+    public MenuColorIncDecPickArea(string label, int widthChars, Func<CrrColor, Styles.Style> styleFunction, Styles.Style borderStyle,
+        Styles.Style cursorEmphasisStyle, Input.IAutoRepeatManager? autoRepeatManager = null)
+        : base(label, widthChars, styleFunction(default), borderStyle, cursorEmphasisStyle, autoRepeatManager)
+    {
+        mStyleFunction = styleFunction;
+    }
+
     public void SetSelectedColor(CrrColor color)
     {
         Style = mStyleFunction.Invoke(color);

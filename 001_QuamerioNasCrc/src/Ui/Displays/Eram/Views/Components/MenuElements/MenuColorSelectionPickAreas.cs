@@ -25,6 +25,29 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
     private readonly List<Row> mRows;
     private readonly Action<CrrColor> mPickAction;
 
+    public MenuColorSelectionPickAreas(int widthChars, Style green, Style coral, Style white, Style yellow, Style emphasisGreen,
+        Style emphasisCoral, Style emphasisWhite, Style emphasisYellow, Style borderStyle, Style cursorEmphasisStyle, Action<CrrColor> pickAction)
+        : base(widthChars, borderStyle, borderStyle, cursorEmphasisStyle)
+    {
+        mPickAction = pickAction;
+        mColorPickAreas = new()
+        {
+            [CrrColor.Green] = new ColorPickArea(green, emphasisGreen, cursorEmphasisStyle),
+            [CrrColor.Coral] = new ColorPickArea(coral, emphasisCoral, cursorEmphasisStyle),
+            [CrrColor.White] = new ColorPickArea(white, emphasisWhite, cursorEmphasisStyle),
+            [CrrColor.Yellow] = new ColorPickArea(yellow, emphasisYellow, cursorEmphasisStyle),
+        };
+
+        // Two rows of two swatches: green and coral above white and yellow.
+        mRows = [new Row(), new Row()];
+        mRows[0].Children.AddRange([mColorPickAreas[CrrColor.Green], mColorPickAreas[CrrColor.Coral]]);
+        mRows[1].Children.AddRange([mColorPickAreas[CrrColor.White], mColorPickAreas[CrrColor.Yellow]]);
+
+        var grid = new Column { Gap = Y_PADDING, Padding = new Padding(Y_PADDING, 0, Y_PADDING, 0), WidthGrow = 1, HorizontalAlignment = HorizontalAlignment.Center };
+        grid.Children.AddRange(mRows);
+        Children.Add(grid);
+    }
+
     public void SetSelectedColor(CrrColor color)
     {
         foreach (var kv in mColorPickAreas)
@@ -76,7 +99,7 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
         private readonly Style mEmphasizedStyle;
         private readonly Style mCursorStyle;
 
-        public ColorPickArea(Style style, Style emphasizedStyle, Style cursorEmphasisStyle) : base(style)
+        public ColorPickArea(Style style, Style emphasizedStyle, Style cursorEmphasisStyle) : base(style, 0, 0)
         {
             Style = style;
             mEmphasizedStyle = emphasizedStyle;

@@ -2,6 +2,7 @@ using Avalonia.Input;
 using System;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Utils;
 

@@ -60,6 +60,11 @@ public class Text : Node
         GenerateTextBlock();
     }
 
+    public Text(EramTextFragment textFragment, int lineSpacing = 0, int? overrideFontSize = null)
+        : this([textFragment], lineSpacing, overrideFontSize)
+    {
+    }
+
     public Text(string text, Style style, int? overrideFontSize = null) : this(
         [new EramTextFragment(text, style)],
         overrideFontSize: overrideFontSize)

@@ -244,7 +244,7 @@ public class ViewAltitudeMenu : BaseFdbMenu
             {
                 mSelectedAltitude = new AltitudeValuePickArea(
                     current,
-                    isCurrentAltitude: true,
+                    isSelected: true,
                     isInterim,
                     isLocalInterim,
                     isProcedure,
@@ -259,7 +259,7 @@ public class ViewAltitudeMenu : BaseFdbMenu
 
             var value = new AltitudeValuePickArea(
                 i,
-                isCurrentAltitude: current == i,
+                isSelected: current == i,
                 isInterim,
                 isLocalInterim,
                 isProcedure,
@@ -286,7 +286,7 @@ public class ViewAltitudeMenu : BaseFdbMenu
         {
             mSelectedAltitude = new AltitudeValuePickArea(
                 current,
-                isCurrentAltitude: true,
+                isSelected: true,
                 isInterim,
                 isLocalInterim,
                 isProcedure,

@@ -2,6 +2,7 @@ using System;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Utils;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
@@ -13,6 +14,13 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons;
 public class IncDecButton : ButtonBase
 {
     private readonly IAutoRepeatManager mAutoRepeatManager;
+
+    public IncDecButton(ButtonType type, int subLevel, TearoffBase tearoff, IStyleManager styles, EramDisplayContext displayContext,
+        IAutoRepeatManager autoRepeatManager)
+        : base(type, subLevel, tearoff, styles.IncDecButtonPickArea, styles.IncDecButtonPickAreaBorder, styles, displayContext)
+    {
+        mAutoRepeatManager = autoRepeatManager;
+    }
 
     protected override Action<bool> PickAction => HandlePick;
     public override void Populate()

@@ -30,7 +30,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons
         {
             // The cut corner is the visual cue for press-and-hold; its style follows the active
             // state in Populate.
-            mCutCorner = new Triangle(mStyles.PressHoldButtonCutCornerInactive, CUT_CORNER_WIDTH, CUT_CORNER_WIDTH, orthogonalFlip: true)
+            mCutCorner = new Triangle(mStyles.PressHoldButtonCutCornerInactive, CUT_CORNER_WIDTH, CUT_CORNER_WIDTH)
             {
                 Position = Position.Absolute,
                 AbsoluteHorizontalAlignment = HorizontalAlignment.Right,

@@ -2,6 +2,7 @@ using Avalonia.Input;
 using System.Text.RegularExpressions;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
+using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes;
@@ -155,7 +156,7 @@ public partial class AltitudeLimitsMenu
 
   private static bool ValidateAltitudeBlock(string altitude)
   {
-    if (!altitude.IsMatch(AltitudeBlockRegex(), out var match))
+    if (!RegexUtils.IsMatch(altitude, AltitudeBlockRegex(), out var match))
     {
       return false;
     }

@@ -6,12 +6,12 @@ public class GeomapMenu : MenuBase
 {
     public GeomapMenu(EramDisplayContext displayContext, IButtonFactory buttonFactory) : base(displayContext, buttonFactory)
     {
-        // Depends on ButtonType.Map1 through Map1+39 being consecutive enum values.
+        // Depends on ButtonType.Filter1 through Filter1+39 being consecutive enum values.
         for (var i = 0; i < 40; i++)
         {
             // Button 0-9 goes to column 0, 10-19 to column 1, 20-29 to column 0 again and 30-39 to
             // column 1. Each row is i % 10, so two pages of 20 share the same cells.
-            AddButton((ButtonType)((int)ButtonType.Map1 + i), i / 10 % 2 == 0 ? 0 : 1, i % 10);
+            AddButton((ButtonType)((int)ButtonType.Filter1 + i), i / 10 % 2 == 0 ? 0 : 1, i % 10);
         }
     }
 

@@ -9,11 +9,11 @@ public class MapBrightnessMenu : MenuBase
 {
     public MapBrightnessMenu(EramDisplayContext displayContext, IButtonFactory buttonFactory) : base(displayContext, buttonFactory)
     {
-        // Uses the same two-page, 20-per-page layout as GeomapMenu. Depends on Mapb1+i being
+        // Uses the same two-page, 20-per-page layout as GeomapMenu. Depends on MapBcg1+i being
         // consecutive enum values.
         for (var i = 0; i < 40; i++)
         {
-            AddButton((ButtonType)((int)ButtonType.Mapb1 + i), i / 10 % 2 == 0 ? 0 : 1, i % 10);
+            AddButton((ButtonType)((int)ButtonType.MapBcg1 + i), i / 10 % 2 == 0 ? 0 : 1, i % 10);
         }
 
         LoadGeoMap();
