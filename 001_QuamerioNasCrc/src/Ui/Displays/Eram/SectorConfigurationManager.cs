@@ -80,7 +80,7 @@ public class SectorConfigurationManager : ISectorConfigurationManager, IDisposab
         mSubscription = await mEntitySubscriptionManager.SubscribeToEntities<EramSectorConfigurationDto>(
             Topic.EramSectorConfiguration(mSessionManager.CurrentSession.Artcc.Facility.Id, mSessionManager.CurrentSession.PrimaryPosition.EramConfiguration.SectorId),
             ReceiveSectorConfiguration,
-            subscription: mSubscription);
+            replaceOrReuse: mSubscription);
     }
 
     /// <summary>

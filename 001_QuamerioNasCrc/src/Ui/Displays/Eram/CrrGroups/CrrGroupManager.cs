@@ -140,11 +140,11 @@ public class CrrGroupManager : IDisposable, ICrrGroupManager
       return;
     }
 
-    mSubscription = await mEntitySubscriptionManager.SubscribeToEntities(
+    mSubscription = await mEntitySubscriptionManager.SubscribeToEntities<EramCrrGroupDto>(
       Topic.EramCrrGroups(mSessionManager.CurrentSession.Artcc.Facility.Id, mSessionManager.CurrentSession.PrimaryPosition.EramConfiguration.SectorId),
       ReceiveCrrGroup,
-      deleted: DeleteCrrGroup,
-      old: mSubscription);
+      deleteAction: DeleteCrrGroup,
+      replaceOrReuse: mSubscription);
   }
 
   private void ReceiveCrrGroup(EramCrrGroupDto crrGroup) => mRepository.Add(crrGroup);

@@ -65,8 +65,8 @@ public class DataBlockRepository : IDataBlockRepository, IDisposable
         mSubscription = await mEntitySubscriptionManager.SubscribeToEntities<EramDataBlockDto>(
             Topic.EramDataBlocks(mSessionManager.CurrentSession.Artcc.Facility.Id, mSessionManager.CurrentSession.PrimaryPosition.EramConfiguration.SectorId),
             ReceiveDataBlock,
-            deleteHandler: DeleteDataBlock,
-            existingSubscription: mSubscription);
+            deleteAction: DeleteDataBlock,
+            replaceOrReuse: mSubscription);
     }
 
     private void ReceiveDataBlock(EramDataBlockDto dto)

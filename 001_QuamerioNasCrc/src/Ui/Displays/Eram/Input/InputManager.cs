@@ -13,6 +13,7 @@ using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Common.GroundTargets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
@@ -24,6 +25,7 @@ using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Crc.Weather;
+using Quamerio.Nas.Data.Eram;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Commands;
@@ -44,8 +46,7 @@ public partial class InputManager : IInputManager, IDisposable
     /// </summary>
     private static readonly List<RdbOffset> sRdbOffsets =
     [
-        RdbOffset.None, RdbOffset.IndicatorBeforeCallsign, RdbOffset.IndicatorAfterCallsign,
-        RdbOffset.DoubleIndicatorBeforeCallsign, RdbOffset.DoubleIndicatorAfterCallsign
+        RdbOffset.D45, RdbOffset.D90, RdbOffset.D135, RdbOffset.D180, RdbOffset.D225, RdbOffset.D270, RdbOffset.D315
     ];
  
     private bool mIsDisposed;
@@ -605,7 +606,7 @@ public partial class InputManager : IInputManager, IDisposable
         var track = mTrackRepository.Get(dataBlock.AircraftId);
         if (track is not null)
         {
-            mMcaManager.InsertElement(InputElementPick.Create(track, isFlightStrip: dataBlock is Fdb));
+            mMcaManager.InsertElement(InputElementPick.Create(track, isFdb: dataBlock is Fdb));
         }
  
         if (isTbe)
@@ -664,7 +665,7 @@ public partial class InputManager : IInputManager, IDisposable
                 mMcaManager.InsertElement(new InputElementChar(c));
             }
             mMcaManager.InsertElement(new InputElementChar(' '));
-            mMcaManager.InsertElement(InputElementPick.Create(track, isFlightStrip: true));
+            mMcaManager.InsertElement(InputElementPick.Create(track, isFdb: true));
             await ProcessMessage(addToHistory: false);
  
             // The pointout message above is sent with addToHistory false. This stores a text-only
@@ -924,7 +925,7 @@ public partial class InputManager : IInputManager, IDisposable
             default:
                 // Dot commands not handled locally go to the dot command processor. Each result it
                 // yields is dispatched on the command bus.
-                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new Command(result)));
+                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new Commands.SendRadioMessage.Command(result)));
                 break;
         }
     }
@@ -951,7 +952,7 @@ public partial class InputManager : IInputManager, IDisposable
     private void CycleRdbOffset()
     {
         // IndexOf returns -1 when the current offset is not in the list, which wraps to index 0
-        // (None). From the last entry, (4 + 1) % 5 = 0 also returns to None.
+        // (D45). From the last entry, (6 + 1) % 7 = 0 also returns to D45.
         int previousOffsetIndex = sRdbOffsets.IndexOf(DisplaySettings.RdbOffset);
         int nextOffsetIndex = (previousOffsetIndex + 1) % sRdbOffsets.Count;
         DisplaySettings.RdbOffset = sRdbOffsets[nextOffsetIndex];
@@ -1075,7 +1076,7 @@ public partial class InputManager : IInputManager, IDisposable
         var inputDir = (LeaderDirection)int.Parse(input);
         if (mVcsKeyboardReader.IsEramKeyboardPresent || mGeneralSettings.InvertNumericKeypadEram)
         {
-            return inputDir.Invert();
+            return (LeaderDirection)((global::Quamerio.Nas.Data.Facilities.LeaderDirection)inputDir).Invert();
         }
         
         return inputDir;

@@ -35,7 +35,7 @@ public class RadarTargetHistoryRepository : IRadarTargetHistoryRepository
     {
         // History entries are keyed by facility ID, not by ARTCC ID. Adds and updates share one
         // handler because each simply overwrites the entry.
-        mSubscription = await mEntitySubscriptionManager.SubscribeToEntities(
+        mSubscription = await mEntitySubscriptionManager.SubscribeToEntities<EramTargetHistoryEntryDto>(
             Topic.EramTargetHistories(mSessionManager.CurrentSession.Artcc.Facility.Id),
             ReceiveEntry,
             ReceiveEntry,

@@ -140,7 +140,7 @@ public class ViewGeoMaps : IView, IDisposable
                     // offset moves text up.
                     pt.Offset(t.XOffset, -t.YOffset);
 
-                    Engine.RenderText(new TextBlock(textFragments, TEXT_LINE_SPACING), pt, ZIndex, size: t.Size);
+                    Engine.RenderText(new TextBlock(textFragments, TEXT_LINE_SPACING), pt, ZIndex, FontType.EramText, t.Size);
                 }
             }
         }

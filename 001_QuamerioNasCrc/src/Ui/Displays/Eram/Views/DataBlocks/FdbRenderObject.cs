@@ -7,6 +7,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
+using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;

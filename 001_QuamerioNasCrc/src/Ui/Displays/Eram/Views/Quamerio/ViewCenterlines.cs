@@ -14,12 +14,6 @@ using Quamerio.Nas.Render.Engine.Renderable.Text;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Quamerio;
 
-/// <summary>
-/// Airport and runway identifiers together key a centerline, since runway ids alone can repeat
-/// across airports.
-/// </summary>
-public record CenterlineInfo(string AirportId, string RunwayId);
-
 public class ViewCenterlines : IView
 {
     private readonly EramDisplayContext mDisplayContext;
