@@ -40,3 +40,12 @@ public sealed class ToolWindowPushRequested : IGlobalEvent
 
     public static ToolWindowPushRequested Instance { get; } = new();
 }
+
+public sealed class MessagesAreaSettingsChanged : IGlobalEvent
+{
+    // force singleton
+    private MessagesAreaSettingsChanged()
+    { }
+
+    public static MessagesAreaSettingsChanged Instance { get; } = new();
+}
