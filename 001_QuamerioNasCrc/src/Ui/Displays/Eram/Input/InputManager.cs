@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Avalonia.Input;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
+using Quamerio.Nas.Crc.Commands;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.NasData;
@@ -925,7 +926,7 @@ public partial class InputManager : IInputManager, IDisposable
             default:
                 // Dot commands not handled locally go to the dot command processor. Each result it
                 // yields is dispatched on the command bus.
-                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new Commands.SendRadioMessage.Command(result)));
+                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new SendRadioMessage.Command(result)));
                 break;
         }
     }
@@ -1088,7 +1089,7 @@ public partial class InputManager : IInputManager, IDisposable
         RequireParameterCount(parameters, 1);
 
         // SR ACID will retrieve a specific flight plan
-        await mCommandBus.Handle(new Commands.RequestFlightPlan.Command(parameters[0].ToUpper()));
+        await mCommandBus.Handle(new RequestFlightPlan.Command(parameters[0].ToUpper()));
 
         return true;
     }

@@ -26,9 +26,6 @@ public class EramDisplaySettings : FacilitySpecificDisplaySettings, IEngineSetti
     public double Rotation { get; set; }
     public bool TopDownModeEnabled { get; set; }
 
-    [JsonIgnore]
-    public bool IsPrimary => !IsSecondary;
-
     public List<EramDisplayBookmark> Bookmarks { get; set; } = [];
 
     public string? ActiveGeoMap { get; set; }
