@@ -12,7 +12,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 /// <summary>
 /// ERAM implementation of <see cref="IGroundTargetRepository"/>.
 /// </summary>
-public class GroundTargetRepository : IGroundTargetRepository
+public class GroundTargetRepository : IGroundTargetRepository, IDisposable
 {
     private bool mIsDisposed;
     private EntitySubscription? mSubscription;

@@ -9,7 +9,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 /// <summary>
 /// ERAM implementation of <see cref="IRadarTargetHistoryRepository"/>.
 /// </summary>
-public class RadarTargetHistoryRepository : IRadarTargetHistoryRepository
+public class RadarTargetHistoryRepository : IRadarTargetHistoryRepository, IDisposable
 {
     private bool mIsDisposed;
     private EntitySubscription? mSubscription;

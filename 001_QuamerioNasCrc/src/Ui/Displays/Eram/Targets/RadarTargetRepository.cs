@@ -11,7 +11,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 /// <summary>
 /// ERAM implementation of <see cref="IRadarTargetRepository"/>.
 /// </summary>
-public class RadarTargetRepository : IRadarTargetRepository
+public class RadarTargetRepository : IRadarTargetRepository, IDisposable
 {
     private bool mIsDisposed;
     private EntitySubscription? mSubscription;
