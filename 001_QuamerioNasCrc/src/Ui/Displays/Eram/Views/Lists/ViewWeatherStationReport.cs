@@ -178,7 +178,7 @@ public class ViewWeatherStationReport : ViewListBase
         metar = metar[..Math.Min(MAX_METAR_LENGTH, metar.Length)];
     }
 
-    private static string GetObservationTime(Metar metar, out bool isStale, out bool isTooOld)
+    private static string GetObservationTime(global::Quamerio.Nas.Common.Metar metar, out bool isStale, out bool isTooOld)
     {
         isStale = false;
         isTooOld = false;
