@@ -58,6 +58,7 @@ public class EramDisplaySettings : FacilitySpecificDisplaySettings, IEngineSetti
     public List<string> VisibleMarkers { get; set; } = [];
     public bool ShowAsrSites { get; set; }
     public List<CenterlineInfo> VisibleCenterlines { get; set; } = [];
+    [JsonIgnore]
     public Dictionary<CenterlineInfo, bool> ShowCenterlines { get; set; } = [];
     public Color CenterlineRgb { get; set; } = Color.White;
 
