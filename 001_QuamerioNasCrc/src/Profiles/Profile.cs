@@ -55,6 +55,7 @@ public class Profile
     public FlightPlanEditorSettings FlightPlanEditorSettings { get; } = new FlightPlanEditorSettings();
     public MessagesAreaSettings MessagesAreaSettings { get; } = new MessagesAreaSettings();
     public VoiceSwitchSettings VoiceSwitchSettings { get; } = new VoiceSwitchSettings();
+    public Ui.Displays.Eram.Input.EramProfileConfiguration EramConfiguration { get; set; } = new();
 
     public List<ProfileBookmark> Bookmarks { get; } = new List<ProfileBookmark>();
 

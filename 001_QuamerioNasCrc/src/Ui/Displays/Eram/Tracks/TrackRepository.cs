@@ -70,7 +70,7 @@ public class TrackRepository : ITrackRepository, IDisposable
     else
     {
       evt.Context = new TargetContext(track.AircraftId, track.Location, track.GroundTrack, track.Altitude * 100,
-        proposedAltitude * 100);
+        proposedAltitude * 100, null);
     }
   }
 
