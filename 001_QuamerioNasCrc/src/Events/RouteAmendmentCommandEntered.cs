@@ -1,4 +1,4 @@
-using Quamerio.Nas.Crc.Serialization;
+
 
 namespace Quamerio.Nas.Crc.Events;
 

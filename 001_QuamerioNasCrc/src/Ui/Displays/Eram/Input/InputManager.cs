@@ -7,13 +7,14 @@ using System.Threading.Tasks;
 using Avalonia.Input;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Commands.SendRadioMessage;
+using Quamerio.Nas.Crc.Commands;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.FlightPlans;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Common.GroundTargets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
@@ -25,12 +26,13 @@ using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Ui.Sounds;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Crc.Weather;
+using Quamerio.Nas.Data.Eram;
 using Quamerio.Nas.Data.Facilities;
-using Quamerio.Nas.Data.FileTypes.Internal;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using EramPositionTypeDto = Quamerio.Nas.Messaging.Commands.EramPositionType;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
  
 #pragma warning disable CS0067
  
@@ -45,8 +47,7 @@ public partial class InputManager : IInputManager, IDisposable
     /// </summary>
     private static readonly List<RdbOffset> sRdbOffsets =
     [
-        RdbOffset.None, RdbOffset.IndicatorBeforeCallsign, RdbOffset.IndicatorAfterCallsign,
-        RdbOffset.DoubleIndicatorBeforeCallsign, RdbOffset.DoubleIndicatorAfterCallsign
+        RdbOffset.D45, RdbOffset.D90, RdbOffset.D135, RdbOffset.D180, RdbOffset.D225, RdbOffset.D270, RdbOffset.D315
     ];
  
     private bool mIsDisposed;
@@ -606,7 +607,7 @@ public partial class InputManager : IInputManager, IDisposable
         var track = mTrackRepository.Get(dataBlock.AircraftId);
         if (track is not null)
         {
-            mMcaManager.InsertElement(InputElementPick.Create(track, isFlightStrip: dataBlock is Fdb));
+            mMcaManager.InsertElement(InputElementPick.Create(track, isFdb: dataBlock is Fdb));
         }
  
         if (isTbe)
@@ -665,7 +666,7 @@ public partial class InputManager : IInputManager, IDisposable
                 mMcaManager.InsertElement(new InputElementChar(c));
             }
             mMcaManager.InsertElement(new InputElementChar(' '));
-            mMcaManager.InsertElement(InputElementPick.Create(track, isFlightStrip: true));
+            mMcaManager.InsertElement(InputElementPick.Create(track, isFdb: true));
             await ProcessMessage(addToHistory: false);
  
             // The pointout message above is sent with addToHistory false. This stores a text-only
@@ -925,7 +926,7 @@ public partial class InputManager : IInputManager, IDisposable
             default:
                 // Dot commands not handled locally go to the dot command processor. Each result it
                 // yields is dispatched on the command bus.
-                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new Command(result)));
+                await mDotCommandProcessor.Process(rawMessage, result => mCommandBus.Handle(new SendRadioMessage.Command(result)));
                 break;
         }
     }
@@ -952,7 +953,7 @@ public partial class InputManager : IInputManager, IDisposable
     private void CycleRdbOffset()
     {
         // IndexOf returns -1 when the current offset is not in the list, which wraps to index 0
-        // (None). From the last entry, (4 + 1) % 5 = 0 also returns to None.
+        // (D45). From the last entry, (6 + 1) % 7 = 0 also returns to D45.
         int previousOffsetIndex = sRdbOffsets.IndexOf(DisplaySettings.RdbOffset);
         int nextOffsetIndex = (previousOffsetIndex + 1) % sRdbOffsets.Count;
         DisplaySettings.RdbOffset = sRdbOffsets[nextOffsetIndex];
@@ -1076,7 +1077,7 @@ public partial class InputManager : IInputManager, IDisposable
         var inputDir = (LeaderDirection)int.Parse(input);
         if (mVcsKeyboardReader.IsEramKeyboardPresent || mGeneralSettings.InvertNumericKeypadEram)
         {
-            return inputDir.Invert();
+            return (LeaderDirection)((global::Quamerio.Nas.Data.Facilities.LeaderDirection)inputDir).Invert();
         }
         
         return inputDir;
@@ -1088,7 +1089,7 @@ public partial class InputManager : IInputManager, IDisposable
         RequireParameterCount(parameters, 1);
 
         // SR ACID will retrieve a specific flight plan
-        await mCommandBus.Handle(new Commands.RequestFlightPlan.Command(parameters[0].ToUpper()));
+        await mCommandBus.Handle(new RequestFlightPlan.Command(parameters[0].ToUpper()));
 
         return true;
     }
@@ -1099,7 +1100,7 @@ public partial class InputManager : IInputManager, IDisposable
 
         // QD ###B### sets altitude limits. For example, "050B180" gives low 50 and high 180. Any
         // other single parameter is treated as an altimeter request.
-        if (parameters[0].IsMatch(@"^(\d\d\d)B(\d\d\d)$", out var match))
+        if (RegexUtils.IsMatch(parameters[0], @"^(\d\d\d)B(\d\d\d)$", out var match))
         {
             // QD ###b### will set the targets altitude to ### minimum and ### maximum
             AltitudeBlock altitudeLimits = new(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));

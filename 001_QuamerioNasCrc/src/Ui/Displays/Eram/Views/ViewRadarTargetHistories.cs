@@ -68,7 +68,7 @@ public class ViewRadarTargetHistories : IView
         foreach (var group in groups)
         {
             var style = GetStyle(group.Key);
-            Engine.RenderSymbol((int)group.Key, group.Value, DisplayPrecedenceManager.DisplayPrecedence.TargetHistories.GetZIndex(DisplaySettings), FontType.EramBold, style.ForegroundColor);
+            Engine.RenderSymbol((int)group.Key, group.Value, DisplayPrecedenceManager.DisplayPrecedence.TargetHistories.GetZIndex(DisplaySettings), FontType.EramTargetSymbols, style.ForegroundColor);
         }
     }
 
@@ -78,9 +78,9 @@ public class ViewRadarTargetHistories : IView
         // style.
         return type switch
         {
-            EramTargetSymbolType.UnassociatedPrimaryPushed => mStyles.UnpairedPrimaryTargetHistories,
-            EramTargetSymbolType.UnassociatedPrimarySelected => mStyles.UnpairedPrimaryTargetHistories,
-            EramTargetSymbolType.AssociatedPrimary => mStyles.PairedPrimaryTargetHistories,
+            EramTargetSymbolType.UncorrelatedPrimaryStrong => mStyles.UnpairedPrimaryTargetHistories,
+            EramTargetSymbolType.UncorrelatedPrimaryWeak => mStyles.UnpairedPrimaryTargetHistories,
+            EramTargetSymbolType.CorrelatedPrimary => mStyles.PairedPrimaryTargetHistories,
             _ => mStyles.BeaconTargetHistories
         };
     }

@@ -13,6 +13,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Messaging.Entities;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.Eram.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views;
 
@@ -84,7 +85,7 @@ public class ViewRadarTargets : IView, IEramInputSink
             var style = GetTargetSymbolStyle(symbolType, mStyles);
             Engine.RenderSymbol((int) symbolType, locations, 
                 DisplayPrecedenceManager.DisplayPrecedence.Targets.GetZIndex(DisplaySettings),
-                global::Quamerio.Nas.Render.Engine.Renderable.Text.FontType.Symbols, style.ForegroundColor, fontRelativeSize: 1);
+                global::Quamerio.Nas.Render.Engine.Renderable.Text.FontType.EramTargetSymbols, style.ForegroundColor, fontSize: 1);
         }
     }
 
@@ -95,13 +96,13 @@ public class ViewRadarTargets : IView, IEramInputSink
     {
         return type switch
         {
-            EramTargetSymbolType.ReducedSeparationBeacon => styles.ReducedSeparationBeaconTargetSymbol,
-            EramTargetSymbolType.VfrBeacon => styles.VfrBeaconTargetSymbol,
-            EramTargetSymbolType.MciBeacon => styles.MciBeaconTargetSymbol,
-            EramTargetSymbolType.SpiBeacon => styles.SpiBeaconTargetSymbol,
-            EramTargetSymbolType.PairedPrimary => styles.PairedPrimaryTargetSymbols,
-            EramTargetSymbolType.PairedBeacon => styles.PairedBeaconTargetSymbol,
-            EramTargetSymbolType.UnpairedMciAlertIneligibleBeacon => styles
+            EramTargetSymbolType.ReducedSeparation => styles.ReducedSeparationBeaconTargetSymbol,
+            EramTargetSymbolType.Vfr => styles.VfrBeaconTargetSymbol,
+            EramTargetSymbolType.Mci => styles.MciBeaconTargetSymbol,
+            EramTargetSymbolType.IdentingBeacon => styles.SpiBeaconTargetSymbol,
+            EramTargetSymbolType.CorrelatedPrimary => styles.PairedPrimaryTargetSymbols,
+            EramTargetSymbolType.CorrelatedBeacon => styles.PairedBeaconTargetSymbol,
+            EramTargetSymbolType.UncorrelatedBeacon => styles
                 .UnpairedMciAlertIneligibleBeaconTargetSymbol,
             _ => styles.UnpairedPrimaryTargetSymbols,
         };
@@ -113,7 +114,7 @@ public class ViewRadarTargets : IView, IEramInputSink
         // A target counts here if any of its data blocks is a full data block or has a conflict
         // status other than None, and then it is always shown whatever the radar filters say.
         var isUnassociated = mDataBlockRepository.GetByAircraftId(target.AircraftId).Any(
-            d => d.ConflictStatus != EramConflictStatus.None || d is Fdb);
+            d => d.ConflictStatus != EramConflictStatus.NoConflict || d is Fdb);
         
         var showBasedOnFilters =
                 (DisplaySettings.RadarFilters.HasFlag(RadarFilters.AllPrimary) && target.SymbolType.IsPrimary()) ||

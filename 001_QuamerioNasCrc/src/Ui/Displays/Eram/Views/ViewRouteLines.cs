@@ -47,19 +47,19 @@ public class ViewRouteLines(
             var terminationLocation = routeLine.Points[^1];
             
             // Origin
-            Engine.RenderSymbol((int) EramNavaidType.RapidTransition, originLocation,
-                ZIndex, FontType.Filter, terminalStyle.ForegroundColor, fontRelativeSize: terminalStyle.FontSize);
+            Engine.RenderSymbol((int) SymbolStyle.FlightPlanPosition, originLocation,
+                ZIndex, FontType.EramGeomapSymbols, terminalStyle.ForegroundColor, fontSize: terminalStyle.FontSize);
             Engine.RenderText(routeLine.AircraftId, styleManager.RouteDisplayAircraftIdentification.ForegroundColor, 
                 Engine.GeoPointToPoint(originLocation), ZIndex, 
-                FontType.Console, styleManager.RouteDisplayAircraftIdentification.FontSize, false);
+                FontType.EramText, styleManager.RouteDisplayAircraftIdentification.FontSize, false);
 
             // A route drawn to its destination ends in a star; a truncated route ends in a square
             // instead.
             if (routeLine.IsToTermination)
             {
                 // Termination
-                Engine.RenderSymbol((int) EramNavaidType.Star, terminationLocation, ZIndex,
-                    FontType.Filter, styleManager.RouteDisplayTerminationSymbol.ForegroundColor, fontRelativeSize: 4);
+                Engine.RenderSymbol((int) SymbolStyle.RouteTermination, terminationLocation, ZIndex,
+                    FontType.EramGeomapSymbols, styleManager.RouteDisplayTerminationSymbol.ForegroundColor, fontSize: 4);
             }
             else
             {

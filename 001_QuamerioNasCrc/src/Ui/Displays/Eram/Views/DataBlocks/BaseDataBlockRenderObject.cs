@@ -146,7 +146,7 @@ public abstract class BaseDataBlockRenderObject
     /// Classifies the reported altitude against the assigned one; DoesNotExist when nothing is
     /// reported, InConformance when no altitude is assigned.
     /// </summary>
-    private static VerticalConformance GetVerticalConformance(ReportedAltitude? reportedAltitude, bool hasReachedAltitude, Common.ParsedAltitude altitude)
+    private static VerticalConformance GetVerticalConformance(ReportedAltitude? reportedAltitude, bool hasReachedAltitude, global::Quamerio.Nas.Common.ParsedAltitude altitude)
     {
         if (reportedAltitude == null)
         {
@@ -488,7 +488,7 @@ public abstract class BaseDataBlockRenderObject
             zIndex,
             GetConflictColor(style, blinkOn),
             VELOCITY_THICKNESS,
-            isDashed ? LineStyle.Dashed : LineStyle.Solid);
+            isDashed ? LineStyle.ShortDashed : LineStyle.Solid);
     }
 
     protected void RenderNonRvsmIndicator(Point fieldsAnchor, int fontSize, int column, double zIndex, bool isUserEmphasized = false, bool blinkOn = false)
@@ -505,8 +505,8 @@ public abstract class BaseDataBlockRenderObject
 
     protected Rectangle GetRectangle(Point fieldsAnchor, int row, int col, int rowSpan, int colSpan, int fontSize)
     {
-        var charSize = Engine.GetCharSize(FontType.Eram, fontSize);
-        var charAdvance = Engine.GetCharAdvance(FontType.Eram, fontSize);
+        var charSize = Engine.GetCharSize(FontType.EramText, fontSize);
+        var charAdvance = Engine.GetCharAdvance(FontType.EramText, fontSize);
 
         int x = fieldsAnchor.X;
         int y = fieldsAnchor.Y;
@@ -518,7 +518,7 @@ public abstract class BaseDataBlockRenderObject
 
         // Width comes from measuring blank text so it matches the font's actual advance for that
         // many columns.
-        var w = Engine.MeasureText(new string(' ', colSpan), FontType.Eram, fontSize).Width;
+        var w = Engine.MeasureText(new string(' ', colSpan), FontType.EramText, fontSize).Width;
         var h = (rowSpan * charSize.Height) + ((rowSpan - 1) * LINE_SPACING);
 
         return new(x, y, w, h);
@@ -526,7 +526,7 @@ public abstract class BaseDataBlockRenderObject
 
     protected Color GetConflictColor(Style style, bool blinkOn)
     {
-        if (DataBlock.ConflictStatus != EramConflictStatus.Conflict)
+        if (DataBlock.ConflictStatus == EramConflictStatus.NoConflict)
         {
             return style.ForegroundColor;
         }

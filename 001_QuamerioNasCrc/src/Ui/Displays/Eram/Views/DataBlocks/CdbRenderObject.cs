@@ -9,6 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
+using FacilityLeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 
@@ -166,8 +167,8 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
         // the block width and the leader-line anchoring the same in both phases.
         var fragments = new List<TextFragment>(2)
         {
-            new(blinkOn ? mLine1 : new string(' ', mLine1.Length), fieldAStyle.ForegroundColor, leaderLine: true),
-            new (mLine2, fieldAStyle.ForegroundColor, leaderLine: true)
+            new(blinkOn ? mLine1 : new string(' ', mLine1.Length), fieldAStyle.ForegroundColor, addNewLineToEnd: true),
+            new (mLine2, fieldAStyle.ForegroundColor, addNewLineToEnd: true)
         };
 
         // Line 3 is added only when it has content, so a block with no beacon line measures two
@@ -187,9 +188,9 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
 
         //Calculate x position of text.
 
-        var blockSize = Engine.MeasureText(textBlock, FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
-        var firstLineSize = Engine.MeasureText(mLine1, FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
-        var lineHeight = Engine.GetCharSize(FontType.Primary, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize).Height;
+        var blockSize = Engine.MeasureText(textBlock, FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
+        var firstLineSize = Engine.MeasureText(mLine1, FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize);
+        var lineHeight = Engine.GetCharSize(FontType.EramText, mStyles.FdbDataSelectableHsfIndicatorLiaIndicator.FontSize).Height;
 
         //Calculate line points.
 
@@ -197,12 +198,12 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
 
         //Render the line.
 
-        Engine.RenderLine(point1, point2, zIndex, fieldAStyle.ForegroundColor, style: showLimitSymbol ? LineStyle.DashSegmented : LineStyle.Solid);
+        Engine.RenderLine(point1, point2, zIndex, fieldAStyle.ForegroundColor, style: showLimitSymbol ? LineStyle.LongDashed : LineStyle.Solid);
 
         //Calculate the text position.
 
         var textPosition = new Point(
-            point2.X + (Cdb.LeaderDirection.IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
+            point2.X + (((FacilityLeaderDirection)Cdb.LeaderDirection).IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
             point2.Y - lineHeight);
 
         //Calculate bounding boxes and render text
@@ -216,7 +217,7 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
             textBlock,
             textPosition,
             zIndex,
-            FontType.Primary,
+            FontType.EramText,
             fieldAStyle.FontSize);
 
         if (Cdb.DwellDisplayed)
@@ -242,6 +243,6 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
     {
         var trackStyle = Cdb.DwellDisplayed ? mStyles.CdbWithEmphasisTrackSymbols : mStyles.CdbTrackSymbols;
 
-        Engine.RenderSymbol(1, AnchorLocation, zIndex, FontType.Tertiary, trackStyle.ForegroundColor, 1);
+        Engine.RenderSymbol(1, AnchorLocation, zIndex, FontType.EramPositionSymbols, trackStyle.ForegroundColor, 1);
     }
 }

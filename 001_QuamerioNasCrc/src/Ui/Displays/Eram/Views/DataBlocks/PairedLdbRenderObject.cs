@@ -2,11 +2,9 @@ using System;
 using System.Drawing;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks.FieldParsing;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Crc.FlightPlans;
@@ -158,7 +156,7 @@ public class PairedLdbRenderObject : BaseLdbRenderObject
         var zIndex = GetDisplayPrecedence().GetZIndex(DisplaySettings);
 
         // Render fields
-        Engine.RenderText(tb, fieldsAnchor, zIndex, FontType.DataBlock, style.FontSize, false);
+        Engine.RenderText(tb, fieldsAnchor, zIndex, FontType.EramText, style.FontSize, false);
         if (mRvsmIndicatorCol is not null)
         {
             RenderNonRvsmIndicator(fieldsAnchor, style.FontSize, (int)mRvsmIndicatorCol, zIndex, PairedLdb.DwellDisplayed);

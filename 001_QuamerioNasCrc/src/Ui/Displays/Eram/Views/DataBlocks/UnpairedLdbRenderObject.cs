@@ -1,11 +1,9 @@
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Styles;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
-using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks.FieldParsing;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Crc.FlightPlans;
@@ -121,6 +119,6 @@ public class UnpairedLdbRenderObject : BaseLdbRenderObject
         // Same 3 px shift as the paired block, so both kinds line up the same way.
         fieldsAnchor.Offset(3, 0);
 
-        Engine.RenderText(tb, fieldsAnchor, GetDisplayPrecedence().GetZIndex(DisplaySettings), FontType.DataBlock, style.FontSize, false);
+        Engine.RenderText(tb, fieldsAnchor, GetDisplayPrecedence().GetZIndex(DisplaySettings), FontType.EramText, style.FontSize, false);
     }
 }

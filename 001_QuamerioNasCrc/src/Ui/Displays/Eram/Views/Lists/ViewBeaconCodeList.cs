@@ -7,6 +7,9 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Scroll;
 using Quamerio.Nas.Crc.Ui.Sounds;
+using Quamerio.Nas.Crc.FlightPlans;
+using Quamerio.Nas.Crc.Profiles;
+using Quamerio.Nas.Crc.Sessions;
 using Padding = Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.Attributes.Padding;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Lists;
@@ -178,7 +181,7 @@ public class ViewBeaconCodeList : ViewListBase {
         return new Text(
             new EramTextFragment(
                 FormatCodeString(code, isManual), mStyles.BeaconCodeViewBodyEntry,
-                emphasisStyle: mStyles.BeaconCodeViewBodyEntryWithEmphasis
+                selectionEmphasisStyle: mStyles.BeaconCodeViewBodyEntryWithEmphasis
             )
         ) {
             CircumscriptionCursorEmphasisStyle = mStyles.BeaconCodeViewCursorSelectionEmphasis,

@@ -9,7 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Components.TextElements;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Scroll;
 using Quamerio.Nas.Crc.Ui.Sounds;
-using static Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DisplayPrecedenceManager;
+using static Quamerio.Nas.Crc.Ui.Displays.Eram.DisplayPrecedenceManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Lists;
 
@@ -152,7 +152,7 @@ public class ViewChecklist : ViewListBase
     private Text BuildEntry(string entry, int padding)
     {
         var text = new Text(new EramTextFragment(entry.PadRight(padding), mStyles.CheckListViewEntryInactive,
-            null, mStyles.CheckListViewEntryActive), null)
+            null, mStyles.CheckListViewEntryActive))
         {
             CircumscriptionCursorEmphasisStyle = mStyles.CursorSelectionEmphasis
         };

@@ -7,19 +7,12 @@ using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.DataBlocks;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Eram.Targets;
-using Quamerio.Nas.Data.Facilities.Arfs;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Quamerio;
-
-/// <summary>
-/// Airport and runway identifiers together key a centerline, since runway ids alone can repeat
-/// across airports.
-/// </summary>
-public record CenterlineInfo(string AirportId, string RunwayId);
 
 public class ViewCenterlines : IView
 {

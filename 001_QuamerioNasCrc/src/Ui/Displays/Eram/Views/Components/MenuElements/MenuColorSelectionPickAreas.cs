@@ -25,6 +25,29 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
     private readonly List<Row> mRows;
     private readonly Action<CrrColor> mPickAction;
 
+    public MenuColorSelectionPickAreas(int widthChars, Style green, Style coral, Style white, Style yellow, Style emphasisGreen,
+        Style emphasisCoral, Style emphasisWhite, Style emphasisYellow, Style borderStyle, Style cursorEmphasisStyle, Action<CrrColor> pickAction)
+        : base(widthChars, borderStyle, borderStyle, cursorEmphasisStyle)
+    {
+        mPickAction = pickAction;
+        mColorPickAreas = new()
+        {
+            [CrrColor.Green] = new ColorPickArea(green, emphasisGreen, cursorEmphasisStyle),
+            [CrrColor.Coral] = new ColorPickArea(coral, emphasisCoral, cursorEmphasisStyle),
+            [CrrColor.White] = new ColorPickArea(white, emphasisWhite, cursorEmphasisStyle),
+            [CrrColor.Yellow] = new ColorPickArea(yellow, emphasisYellow, cursorEmphasisStyle),
+        };
+
+        // Two rows of two swatches: green and coral above white and yellow.
+        mRows = [new Row(), new Row()];
+        mRows[0].Children.AddRange([mColorPickAreas[CrrColor.Green], mColorPickAreas[CrrColor.Coral]]);
+        mRows[1].Children.AddRange([mColorPickAreas[CrrColor.White], mColorPickAreas[CrrColor.Yellow]]);
+
+        var grid = new Column { Gap = Y_PADDING, Padding = new Padding(Y_PADDING, 0, Y_PADDING, 0), WidthGrow = 1, HorizontalAlignment = HorizontalAlignment.Center };
+        grid.Children.AddRange(mRows);
+        Children.Add(grid);
+    }
+
     public void SetSelectedColor(CrrColor color)
     {
         foreach (var kv in mColorPickAreas)
@@ -35,7 +58,7 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
 
     public override void Calculate(Render.Engine.DisplayEngine engine)
     {
-        var charSize = engine.GetCharSize(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
+        var charSize = engine.GetCharSize(FontType.EramText, FONT_SIZE);
         // The column gap is half a character width, so with 10-pixel characters each row gets a
         // gap of 5 pixels.
         mRows.ForEach(r => r.Gap = (int)(COLUMN_SEPARATION_CHARS * charSize.Width));
@@ -76,7 +99,7 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
         private readonly Style mEmphasizedStyle;
         private readonly Style mCursorStyle;
 
-        public ColorPickArea(Style style, Style emphasizedStyle, Style cursorEmphasisStyle) : base(style)
+        public ColorPickArea(Style style, Style emphasizedStyle, Style cursorEmphasisStyle) : base(style, 0, 0)
         {
             Style = style;
             mEmphasizedStyle = emphasizedStyle;
@@ -105,8 +128,8 @@ public class MenuColorSelectionPickAreas : MenuPickAreaBase
 
         public override void Calculate(Render.Engine.DisplayEngine engine)
         {
-            var charSize = engine.GetCharSize(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
-            var charAdvance = engine.GetCharAdvance(FontType.ArtccHighAltitudeHighResolution, FONT_SIZE);
+            var charSize = engine.GetCharSize(FontType.EramText, FONT_SIZE);
+            var charAdvance = engine.GetCharAdvance(FontType.EramText, FONT_SIZE);
             // Each swatch is at least 4.25 character advances wide, so an advance of 8 gives 34
             // pixels.
             MinWidth = new HorizontalMeasurement((int)(4.25 * charAdvance));
