@@ -12,5 +12,8 @@ public enum SaabSaidTrackStatus
     Coasting,
     CoastingVisible,
     Dropped,
-    Suspended
+    Suspended,
+    Dwell,
+    Nil,
+    NewlyCorrelated
 }

@@ -4,10 +4,8 @@ using Avalonia.Interactivity;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.NasData;
-using Quamerio.Nas.Crc.ScopeCommon.Events;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
-using Quamerio.Nas.Data.Common;
 using Quamerio.Nas.Data.Facilities.Said.Saab;
 using Quamerio.Nas.Data.Navigation;
 

@@ -7,7 +7,6 @@ using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
-using Quamerio.Nas.Data.Common;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.Facilities.Said.Saab;
 using Quamerio.Nas.Data.Navigation;
@@ -222,8 +221,8 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid
                 throw new InvalidProfileException("SaabConfiguration is null.");
             }
 
-            // With the DCB off, the menu starts at FDB instead of None.
-            DcbMenu = Settings.DcbOff ? DcbMenu.FDB : DcbMenu.None;
+            // With the DCB off, the menu starts at Off instead of Main.
+            DcbMenu = Settings.DcbOff ? DcbMenu.Off : DcbMenu.Main;
 
             // This runs only when the current preference set has no windows, and existing windows
             // are never replaced. The new window is added to the settings object passed in, so it

@@ -63,8 +63,7 @@ public class DcbButton(
 
     public virtual void Render(double z, int fontSize, int brightness)
     {
-        Color backgroundColor = (IsDepressed ? sColorDcbDepressed : sColorDcbButton)
-            .ApplyColorBrightness(brightness);
+        Color backgroundColor = RenderUtils.ApplyColorBrightness((IsDepressed ? sColorDcbDepressed : sColorDcbButton), brightness);
         RenderBackground(backgroundColor, z);
         // Text sits 0.01 beyond the background's z, so the two never share a depth.
         RenderText(z + 0.01, fontSize, brightness);
@@ -96,7 +95,7 @@ public class DcbButton(
         List<Size> textSizes = [];
         foreach (string line in Lines)
         {
-            Size textSize = Engine.MeasureText(line, FontType.DcbButton, fontSize);
+            Size textSize = Engine.MeasureText(line, FontType.SaabSaid, fontSize);
             textSizes.Add(textSize);
             totalTextHeight += textSize.Height;
         }
@@ -105,8 +104,7 @@ public class DcbButton(
         totalTextHeight += (Lines.Count - 1) * LINE_SPACING;
 
         // An override wins, then the active highlight, then hover or normal colour.
-        Color color = (colorOverride ?? (IsActive ? sColorDcbHighlight : PrimaryTextColor))
-            .ApplyColorBrightness(brightness);
+        Color color = RenderUtils.ApplyColorBrightness((colorOverride ?? (IsActive ? sColorDcbHighlight : PrimaryTextColor)), brightness);
 
         // Integer centring, e.g. height 40 and text 28 give an offset of 6. Text taller than the
         // bounds gives a negative offset.
@@ -116,7 +114,7 @@ public class DcbButton(
             Point point = new(
                 Bounds.X + (Bounds.Width - textSizes[i].Width) / 2,
                 Bounds.Y + vOffset + textSizes.Take(i).Sum(l => l.Height) + i * LINE_SPACING);
-            Engine.RenderText(Lines[i], color, point, z, FontType.DcbButton, fontSize);
+            Engine.RenderText(Lines[i], color, point, z, FontType.SaabSaid, fontSize);
         }
     }
 

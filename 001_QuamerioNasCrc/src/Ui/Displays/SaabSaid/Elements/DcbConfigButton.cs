@@ -51,16 +51,16 @@ public class DcbConfigButton(
         // highlighted.
         string states = OffLabel != null ? $"{OnLabel}/{OffLabel}" : OnLabel!;
 
-        Size labelSize = Engine.MeasureText(Label, FontType.DcbButton, fontSize);
-        Size valueSize = Engine.MeasureText(states, FontType.DcbButton, fontSize);
+        Size labelSize = Engine.MeasureText(Label, FontType.SaabSaid, fontSize);
+        Size valueSize = Engine.MeasureText(states, FontType.SaabSaid, fontSize);
 
         // For example, 12 + 4 + 12 = 28 px, centred like the base button.
         int totalHeight = labelSize.Height + LINE_SPACING + valueSize.Height;
         int vOffset = (Bounds.Height - totalHeight) / 2;
 
-        Color primaryColor = PrimaryTextColor.ApplyColorBrightness(brightness);
+        Color primaryColor = RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness);
         Engine.RenderText(Label, primaryColor,
-            new Point(Bounds.X + (Bounds.Width - labelSize.Width) / 2, Bounds.Y + vOffset), z, FontType.DcbButton,
+            new Point(Bounds.X + (Bounds.Width - labelSize.Width) / 2, Bounds.Y + vOffset), z, FontType.SaabSaid,
             fontSize);
 
         Point point = new(
@@ -70,12 +70,12 @@ public class DcbConfigButton(
         List<TextFragment> fragments = OffLabel != null
             ? [
                 new TextFragment(OnLabel!,
-                    (On ? DcbButton.sColorDcbHighlight : PrimaryTextColor).ApplyColorBrightness(brightness)),
-                new TextFragment("/", PrimaryTextColor.ApplyColorBrightness(brightness)),
+                    RenderUtils.ApplyColorBrightness((On ? DcbButton.sColorDcbHighlight : PrimaryTextColor), brightness)),
+                new TextFragment("/", RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness)),
                 new TextFragment(OffLabel,
-                    (On ? PrimaryTextColor : DcbButton.sColorDcbHighlight).ApplyColorBrightness(brightness))
+                    RenderUtils.ApplyColorBrightness((On ? PrimaryTextColor : DcbButton.sColorDcbHighlight), brightness))
             ]
-            : [new TextFragment(OnLabel!, DcbButton.sColorDcbHighlight.ApplyColorBrightness(brightness))];
-        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), point, z, FontType.DcbButton, fontSize);
+            : [new TextFragment(OnLabel!, RenderUtils.ApplyColorBrightness(DcbButton.sColorDcbHighlight, brightness))];
+        Engine.RenderText(new TextBlock(fragments, LINE_SPACING), point, z, FontType.SaabSaid, fontSize);
     }
 }

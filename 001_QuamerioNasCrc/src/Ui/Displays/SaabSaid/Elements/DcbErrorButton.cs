@@ -22,7 +22,7 @@ public class DcbErrorButton(
 
     public override void Render(double z, int fontSize, int brightness)
     {
-        RenderBackground(sColorDcbErrorButton.ApplyColorBrightness(brightness), z);
+        RenderBackground(RenderUtils.ApplyColorBrightness(sColorDcbErrorButton, brightness), z);
         RenderText(z + 0.01, fontSize, brightness);
     }
 }

@@ -69,6 +69,7 @@ public enum DcbFunction
     TempDataCharSize,
     PreviewAreaCharSize,
     ToolsRange,
+    ToolsRotate,
     RangeRingsOnOff,
     RangeRingsScale,
     NewWindow,

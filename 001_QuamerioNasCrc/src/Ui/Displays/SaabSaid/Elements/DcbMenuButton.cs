@@ -17,7 +17,7 @@ public class DcbMenuButton(
     /// </summary>
     public override void Render(double z, int fontSize, int brightness)
     {
-        RenderBackground((IsDepressed ? sColorDcbDepressed : sColorDcbMenuButton).ApplyColorBrightness(brightness),
+        RenderBackground(RenderUtils.ApplyColorBrightness((IsDepressed ? sColorDcbDepressed : sColorDcbMenuButton), brightness),
             z);
         RenderText(z + 0.01, fontSize, brightness);
     }

@@ -55,14 +55,14 @@ public class DcbPrefButton(
             prefNumber = $"{OperatingInitials}{ActualPrefNumber:D2}";
         }
 
-        Size prefNumberSize = Engine.MeasureText(prefNumber, FontType.DcbButton, fontSize);
+        Size prefNumberSize = Engine.MeasureText(prefNumber, FontType.SaabSaid, fontSize);
         List<Size> textSizes = [prefNumberSize];
         int totalTextHeight = prefNumberSize.Height;
         // A second line is reserved unless centring is requested and there is no name. " " keeps
         // the layout the same while the name is unset.
         if (!mCenterSingleLine || PrefName is not null)
         {
-            Size prefNameSize = Engine.MeasureText(PrefName ?? " ", FontType.DcbButton, fontSize);
+            Size prefNameSize = Engine.MeasureText(PrefName ?? " ", FontType.SaabSaid, fontSize);
             textSizes.Add(prefNameSize);
             totalTextHeight += LINE_SPACING + prefNameSize.Height;
         }
@@ -70,19 +70,19 @@ public class DcbPrefButton(
         Color baseColor = PrefIsActive ? DcbButton.sColorDcbHighlight : PrimaryTextColor;
         // Hover overrides the active highlight here, unlike the base button where active wins.
         // colorOverride is not used.
-        Color color = (IsHovering ? DcbButton.sColorDcbTextHover : baseColor).ApplyColorBrightness(brightness);
+        Color color = RenderUtils.ApplyColorBrightness((IsHovering ? DcbButton.sColorDcbTextHover : baseColor), brightness);
         int vOffset = (Bounds.Height - totalTextHeight) / 2;
         Point point = new(
             Bounds.X + (Bounds.Width - textSizes[0].Width) / 2,
             Bounds.Y + vOffset);
-        Engine.RenderText(prefNumber, color, point, z, FontType.DcbButton, fontSize);
+        Engine.RenderText(prefNumber, color, point, z, FontType.SaabSaid, fontSize);
 
         if (!mCenterSingleLine || PrefName is not null)
         {
             point = new Point(
                 Bounds.X + (Bounds.Width - textSizes[1].Width) / 2,
                 Bounds.Y + vOffset + textSizes[0].Height + LINE_SPACING);
-            Engine.RenderText(PrefName ?? " ", color, point, z, FontType.DcbButton, fontSize);
+            Engine.RenderText(PrefName ?? " ", color, point, z, FontType.SaabSaid, fontSize);
         }
     }
 }

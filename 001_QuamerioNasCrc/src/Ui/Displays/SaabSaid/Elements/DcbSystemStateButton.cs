@@ -29,7 +29,6 @@ public class DcbSystemStateButton : DcbButton
         EventBus.Register(this);
     }
 
-    [EventHandler]
     public void HandleEvent(ConnectionStateChanged evt) => UpdateText();
 
     protected override void RenderText(double z, int fontSize, int brightness, Color? colorOverride = null)

@@ -63,7 +63,7 @@ public class DcbToggleButton : DcbButton
         int totalHeightNeeded = 0;
         for (int i = 0; i < Lines.Count; i++)
         {
-            var lineSize = Engine.MeasureText(Lines[i], DcbFont, fontSize);
+            var lineSize = Engine.MeasureText(Lines[i], FontType.SaabSaid, fontSize);
             textSizes.Add(lineSize);
             // Each text line takes its height plus a 4-pixel gap, and the toggle line below gets
             // no gap; two 10-high lines and a 10-high toggle need 14+14+10 = 38.
@@ -71,7 +71,7 @@ public class DcbToggleButton : DcbButton
         }
 
         // Calculate the size of the toggle line.
-        var toggleLineSize = Engine.MeasureText(toggleString, DcbFont, fontSize);
+        var toggleLineSize = Engine.MeasureText(toggleString, FontType.SaabSaid, fontSize);
         textSizes.Add(toggleLineSize);
         totalHeightNeeded += toggleLineSize.Height;
 
@@ -82,7 +82,7 @@ public class DcbToggleButton : DcbButton
         var yPos = (bounds.Height - totalHeightNeeded) / 2;
 
         // Get the color to use based on the brightness.
-        var color = PrimaryTextColor.ApplyColorBrightness(brightness);
+        var color = RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness);
 
         // Render the lines not containing the toggle strings.
         for (int i = 0; i < Lines.Count; ++i)
@@ -91,7 +91,7 @@ public class DcbToggleButton : DcbButton
             // The Y position adds the heights of the lines above plus 4 per line, which repeats
             // the spacing used when measuring.
             var pointToRenderAt = new Point(bounds.X + (bounds.Width - textSizes[i].Width) / 2, bounds.Y + yPos + textSizes.Take(i).Sum(l => l.Height) + (i * 4));
-            Engine.RenderText(Lines[i], color, pointToRenderAt, z, DcbFont, fontSize, true);
+            Engine.RenderText(Lines[i], color, pointToRenderAt, z, FontType.SaabSaid, fontSize, true);
         }
 
         // Render the toggle line.
@@ -103,10 +103,10 @@ public class DcbToggleButton : DcbButton
         // the primary color.
         List<TextFragment> toggleFragments =
         [
-            new(OnLabel, (On ? sColorDcbHighlight : PrimaryTextColor).ApplyColorBrightness(brightness), default, null),
-            new("/", PrimaryTextColor.ApplyColorBrightness(brightness), default, null),
-            new(OffLabel, (On ? PrimaryTextColor : sColorDcbHighlight).ApplyColorBrightness(brightness), default, null),
+            new(OnLabel, RenderUtils.ApplyColorBrightness((On ? sColorDcbHighlight : PrimaryTextColor), brightness), default, null),
+            new("/", RenderUtils.ApplyColorBrightness(PrimaryTextColor, brightness), default, null),
+            new(OffLabel, RenderUtils.ApplyColorBrightness((On ? PrimaryTextColor : sColorDcbHighlight), brightness), default, null),
         ];
-        Engine.RenderText(new TextBlock(toggleFragments), pointToRenderToggleAt, z, DcbFont, fontSize, centerVertically: true);
+        Engine.RenderText(new TextBlock(toggleFragments), pointToRenderToggleAt, z, FontType.SaabSaid, fontSize, renderToMainScreen: true);
     }
 }

@@ -3,7 +3,6 @@ using Ninject.Extensions.Factory;
 using Ninject.Parameters;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
-using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 

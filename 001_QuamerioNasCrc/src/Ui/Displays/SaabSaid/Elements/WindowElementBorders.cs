@@ -8,6 +8,7 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Crc.Utils;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
 {

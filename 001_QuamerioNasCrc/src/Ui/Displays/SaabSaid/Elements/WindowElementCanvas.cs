@@ -1,4 +1,3 @@
-using CRC.Utils;
 using System;
 using System.Drawing;
 using Quamerio.Nas.Common;
@@ -69,9 +68,9 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
         {
           mWindowManager.SetActiveWindow(mWindow.Id);
           if (e.KeyModifiers == Avalonia.Input.KeyModifiers.Shift)
-            mInputManager.SetCommand(SaabSaidCommandType.ResizeWindow, isManual: true);
+            mInputManager.SetCommand(SaabSaidCommandType.ResizeWindow, fromAccelerator: true);
           else
-            mInputManager.SetCommand(SaabSaidCommandType.WindowReposition, isManual: true);
+            mInputManager.SetCommand(SaabSaidCommandType.WindowReposition, fromAccelerator: true);
         }
         break;
       case Avalonia.Input.MouseButton.Right:
@@ -80,7 +79,7 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
         if (e.KeyModifiers.HasFlag(Avalonia.Input.KeyModifiers.Control) && e.KeyModifiers.HasFlag(Avalonia.Input.KeyModifiers.Alt) && e.KeyModifiers.HasFlag(Avalonia.Input.KeyModifiers.Shift))
         {
           var pt = Engine.PointToGeoPoint(e.Location);
-          CRC.Utils.Clipboard.Get()?.SetTextAsync($"{pt.Lat:F5}, {pt.Lon:F5}");
+          Clipboard.Get()?.SetTextAsync($"{pt.Lat:F5}, {pt.Lon:F5}");
         }
         else if (!mPanning)
         {
@@ -178,7 +177,7 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
   /// <inheritdoc />
   bool ICursorChanger.HandleMouseMove(CRCMouseEventArgs e)
   {
-    if (mWindowManager.CurrentCursorType != CursorType.None)
+    if (mWindowManager.CurrentCursorType != CursorType.Scope)
       EventBus.Publish(this, new SaabSaidCursorChangeRequested(CursorType.Scope), DisplaySettings.EventScope);
 
     return true;

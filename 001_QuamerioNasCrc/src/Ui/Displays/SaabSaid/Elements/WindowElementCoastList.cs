@@ -182,7 +182,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
 
     var coastLocation = CurrentPrefSet.CoastListLocation.GetLocation(mWindowManager.DisplaySize);
     int charSize = CurrentPrefSet.CoastSuspendCharSize;
-    var paddedCharSize = Engine.GetCharSize(FontType.EramForeignSet, charSize);
+    var paddedCharSize = Engine.GetCharSize(FontType.EramText, charSize);
 
     // Create a text block for the time
     List<TextFragment> timebox =
@@ -191,10 +191,10 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
       new TextFragment(utc.ToString("HHmm/ss", CultureInfo.InvariantCulture).PadLeft(12), colorText, Color.Empty, null, false, false),
     ];
 
-    Engine.RenderText(new TextBlock(timebox, LINE_SPACING), coastLocation, mZCoord + 0.1, FontType.EramForeignSet, charSize, true);
+    Engine.RenderText(new TextBlock(timebox, LINE_SPACING), coastLocation, mZCoord + 0.1, FontType.EramText, charSize, true);
     // The header hit area is 2.8 character heights plus one line gap, measured against the
     // 12-character padded date line.
-    mHeaderBounds = new Rectangle(coastLocation, new Size(Engine.MeasureText(timebox[0].Text, FontType.EramForeignSet, charSize).Width, (int)(paddedCharSize.Height * 2.8 + LINE_SPACING)));
+    mHeaderBounds = new Rectangle(coastLocation, new Size(Engine.MeasureText(timebox[0].Text, FontType.EramText, charSize).Width, (int)(paddedCharSize.Height * 2.8 + LINE_SPACING)));
     mTrackBounds.Clear();
 
     // Get coasting tracks in TI order
@@ -215,7 +215,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     while (mOffset > 0 && mOffset * maxRows >= coastTracks.Count)
       mOffset--;
 
-    int width = Engine.MeasureText(new string(' ', 15), FontType.EramForeignSet, charSize).Width;
+    int width = Engine.MeasureText(new string(' ', 15), FontType.EramText, charSize).Width;
     // Row rectangles are rebuilt on every render, so hit testing always matches the rows shown
     // last.
     foreach (var track in coastTracks.Skip(mOffset * maxRows).Take(maxRows))
@@ -225,7 +225,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
       var text = $"{GetEntryChar(track)} {track.CoastListId,-3} {(!string.IsNullOrWhiteSpace(track.Callsign) ? track.Callsign : track.BeaconCode?.ToString("0000") ?? "NO DATA"),-8}";
       // Only a suspended track that matches the selected icon is drawn in the dwell color.
       var textColor = track.AircraftId == mDisplayContext.SelectedIcon?.AircraftId && track.Status == SaabSaidTrackStatus.Suspended ? colorDwell : colorText;
-      Engine.RenderText(text, textColor, new Point(coastLocation.X, Convert.ToInt32(y)), mZCoord + 0.1, FontType.EramForeignSet, charSize, true);
+      Engine.RenderText(text, textColor, new Point(coastLocation.X, Convert.ToInt32(y)), mZCoord + 0.1, FontType.EramText, charSize, true);
 
       var bounds = new Rectangle(coastLocation.X, y, width, paddedCharSize.Height);
       mTrackBounds.Add((bounds, track));
@@ -240,13 +240,13 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
 
     // down arrow
     mDownArrowBounds = Rectangle.Empty;
-    var arrowSize = Engine.GetCharSize(FontType.ButtonSymbols, 1);
+    var arrowSize = Engine.GetCharSize(FontType.EramText, 1);
     // The down arrow appears only when tracks remain beyond the current page. It is placed one
     // character in from the right edge, against the last row.
     if (mOffset * maxRows + maxRows < coastTracks.Count)
     {
       var arrowCoords = new Point(coastLocation.X + mBounds.Width - paddedCharSize.Width, y - arrowSize.Height);
-      Engine.RenderText(EramChar.DownArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.ButtonSymbols, 1, true);
+      Engine.RenderText(EramChar.DownArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
       mDownArrowBounds = new Rectangle(arrowCoords, arrowSize);
     }
 
@@ -256,7 +256,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     if (mOffset != 0)
     {
       var arrowCoords = new Point(coastLocation.X + mBounds.Width - paddedCharSize.Width, mHeaderBounds.Y + mHeaderBounds.Height);
-      Engine.RenderText(EramChar.UpArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.ButtonSymbols, 1, true);
+      Engine.RenderText(EramChar.UpArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
       mUpArrowBounds = new Rectangle(arrowCoords, arrowSize);
     }
   }

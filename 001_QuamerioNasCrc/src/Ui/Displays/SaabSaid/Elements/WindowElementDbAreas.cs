@@ -11,6 +11,7 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Avalonia.Input;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 public class WindowElementDbAreas : WindowElement, IDisplayElement, IInputSink, ICursorChanger
@@ -248,8 +249,8 @@ public class WindowElementDbAreas : WindowElement, IDisplayElement, IInputSink, 
                 {
                     if (mInputManager.Command.Type == SaabSaidCommandType.DeleteOneDbArea || !dpArea.Traits.DataBlocksOff)
                     {
-                        if (mWindowManager.CurrentCursorType != Ui.CursorType.Select)
-                            EventBus.Publish(this, new SaabSaidCursorChangeRequested(Ui.CursorType.Select), DisplaySettings.EventScope);
+                        if (mWindowManager.CurrentCursorType != CursorType.Select)
+                            EventBus.Publish(this, new SaabSaidCursorChangeRequested(CursorType.Select), DisplaySettings.EventScope);
                         
                         return true;
                     }

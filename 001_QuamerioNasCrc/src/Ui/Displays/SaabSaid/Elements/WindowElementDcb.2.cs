@@ -60,36 +60,36 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         // Main row. The order of the calls below sets the order of the buttons in the row, so
         // insert new buttons where they should appear.
         mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.Range, ["RANGE"], true)));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.MapRepos, ["MAP", "RPOS"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.MapReposition, ["MAP", "RPOS"])));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.Rotate, ["ROTATE"], false)));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.Undo, ["UNDO"])));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.Default, ["DEFAULT"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.PrefMenu, ["PREF", " "])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Prefs, ["PREF", " "])));
         // The label list is empty because this toggle shows one of its two state texts, DAY or
         // NITE, in place of a fixed caption.
         mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DayNite, [], "DAY", "NITE")));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.BriteMenu, ["BRITE"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.CharSizeMenu, ["CHAR", "SIZE"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Brightness, ["BRITE"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.CharSize, ["CHAR", "SIZE"])));
         // This is a menu button with the Vacant function, not a CreateDcbVacantButton placeholder.
         // The two kinds are kept apart here and must not be swapped.
         mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Vacant, [])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.ToolsMenu, ["TOOLS"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Vector, ["VECTOR"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Tools, ["TOOLS"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.VectorOnOff, ["VECTOR"])));
         // VECTOR appears twice in a row: the toggle at 58 switches vectors on and off, and this
         // value button sets their length.
         mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.VectorLength, ["VECTOR"], true)));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.TempDataMenu, ["TEMP DATA"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.TempData, ["TEMP DATA"])));
 
         mDcbButtons.Add((DcbMenu.Main, CreateDcbValueButton(DcbFunction.LeaderLength, ["LDR LNG"], true)));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local101To188, ["LOCAL", "101-188"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local189To276, ["LOCAL", "189-276"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DbAreaMenu, ["DB", "AREA"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DbEditMenu, ["DB EDIT"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Db, ["DB"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local1, ["LOCAL", "101-188"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.Local2, ["LOCAL", "189-276"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DataBlockArea, ["DB", "AREA"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbMenuButton(DcbFunction.DataBlockEdit, ["DB EDIT"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DataBlocksOnOff, ["DB"])));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.InitControl, ["INIT", "CNTL"])));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TrackSuspend, ["TRK", "SUSP"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TerminateControl, ["TERM", "CNTL"])));
-        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.Dcb, ["DCB"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbButton(DcbFunction.TermControl, ["TERM", "CNTL"])));
+        mDcbButtons.Add((DcbMenu.Main, CreateDcbToggleButton(DcbFunction.DcbOnOff, ["DCB"])));
         mDcbButtons.Add((DcbMenu.Main, CreateDcbSystemStateButton()));
 
         // Sixteen slots per preference page. The number passed is the slot within the page, not a
@@ -114,15 +114,15 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbPrefButton(DcbFunction.Pref, 16)));
         // The two page buttons switch which half of the preference sets the slots above show. They
         // change mPrefPage and do not open a separate menu.
-        mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefPage1To16, ["1-16"])));
-        mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefPage17To32, ["17-32"])));
+        mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefsPage1, ["1-16"])));
+        mDcbButtons.Add((DcbMenu.Pref, CreateDcbMenuButton(DcbFunction.PrefsPage2, ["17-32"])));
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Default, ["DEFAULT"])));
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Undo, ["UNDO"])));
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.OpInits, ["OP INITS", "<>"])));
-        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.SaveAs, ["SAVE AS"])));
-        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Modify, ["MODIFY"])));
+        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.SavePref, ["SAVE AS"])));
+        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.ModifyPref, ["MODIFY"])));
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.ChangePin, ["CHG", "PIN"])));
-        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Delete, ["DELETE"])));
+        mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.DeletePref, ["DELETE"])));
         mDcbButtons.Add((DcbMenu.Pref, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
         // Vacant placeholders pad this submenu so that its real buttons sit in the same positions
@@ -132,10 +132,10 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         // The brightness entries all use value buttons, so each one is adjusted in place rather
         // than switched on and off.
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.HoldBarsBrightness, ["HOLD BARS"], true)));
-        mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.MovementAreaBrightness, ["MVMENT", "AREA"], true)));
+        mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.MovementAreasBrightness, ["MVMENT", "AREA"], true)));
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.BackgroundBrightness, ["BAKGND"], true)));
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TrackBrightness, ["TRACK"], true)));
-        mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.DataBlockBrightness, ["DATA", "BLOCKS"], true)));
+        mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DATA", "BLOCKS"], true)));
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.ListsBrightness, ["LISTS"], true)));
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapAreasBrightness, ["TEMP MAP", "AREAS"], true)));
         mDcbButtons.Add((DcbMenu.Brightness, CreateDcbValueButton(DcbFunction.TempMapTextBrightness, ["TEMP MAP", "TEXT"], true)));
@@ -152,11 +152,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
         // This DATA BLOCK size is the same DataBlockSize function used by the trait area menus at
         // 247 and 265, where it carries a shorter label.
-        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DataBlockSize, ["DATA", "BLOCK"], true)));
-        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DcbSize, ["DCB"], true)));
-        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.CoastSuspendSize, ["COAST", "SUSPEND"], true)));
-        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.TempDataSize, ["TEMP DATA"], true)));
-        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.PreviewAreaSize, ["PREVIEW", "AREA"], true)));
+        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DATA", "BLOCK"], true)));
+        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.DcbCharSize, ["DCB"], true)));
+        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.CoastSuspendCharSize, ["COAST", "SUSPEND"], true)));
+        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.TempDataCharSize, ["TEMP DATA"], true)));
+        mDcbButtons.Add((DcbMenu.CharSize, CreateDcbValueButton(DcbFunction.PreviewAreaCharSize, ["PREVIEW", "AREA"], true)));
         mDcbButtons.Add((DcbMenu.CharSize, CreateDcbButton(DcbFunction.Done, ["DONE"])));
         mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.CharSize, CreateDcbVacantButton()));
@@ -169,13 +169,13 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
         // FULL/PART takes the same empty label list as DAY/NITE and shows its state text instead.
         mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbCategory, ["CAT"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbScratchpad, ["SCRATCH", "PAD"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+        mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
         mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbButton(DcbFunction.Done, ["DONE"])));
         mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DbEdit, CreateDcbVacantButton()));
@@ -185,22 +185,22 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         // The Tools menu repeats MapRepos and Rotate from the main row. Both buttons use the same
         // functions, so they act on one shared setting.
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.ToolsRange, ["RANGE"], true)));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.RangeRings, ["RNG RNG"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.RangeRingScale, ["RNG RING", "SCALE"], true)));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.MapRepos, ["MAP", "RPOS"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.RangeRingsOnOff, ["RNG RNG"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.RangeRingsScale, ["RNG RING", "SCALE"], true)));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.MapReposition, ["MAP", "RPOS"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.Rotate, ["ROTATE"], false)));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.NewWindow, ["NEW", "WINDOW"])));
 
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.ResizeWindow, ["RESIZE", "WINDOW"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DeleteWindow, ["DELETE", "WINDOW"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.WindowRepos, ["WINDOW", "RPOS"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.History, ["HISTORY"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.HistoryLength, ["HISTORY"], true)));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.Coast, ["COAST"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.CoastRepos, ["COAST", "RPOS"])));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.PreviewRepos, ["PREVIEW", "RPOS"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.WindowReposition, ["WINDOW", "RPOS"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.HistoryOnOff, ["HISTORY"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.History, ["HISTORY"], true)));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CoastOnOff, ["COAST"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.CoastReposition, ["COAST", "RPOS"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.PreviewReposition, ["PREVIEW", "RPOS"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbValueButton(DcbFunction.CursorSpeed, ["CSR SPD"], true)));
-        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CursorHome, ["CSR", "HOME"])));
+        mDcbButtons.Add((DcbMenu.Tools, CreateDcbToggleButton(DcbFunction.CursorHomeOnOff, ["CSR", "HOME"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbTop, ["DCB", "TOP"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbLeft, ["DCB", "LEFT"])));
         mDcbButtons.Add((DcbMenu.Tools, CreateDcbButton(DcbFunction.DcbRight, ["DCB", "RIGHT"])));
@@ -218,13 +218,13 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
         // Four label lines, the most of any button here. The drawing code has to fit up to four
         // lines of text.
-        mDcbButtons.Add((DcbMenu.TempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataMenu, ["STORED", "GLOBAL", "TEMP", "DATA"])));
+        mDcbButtons.Add((DcbMenu.TempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempData, ["STORED", "GLOBAL", "TEMP", "DATA"])));
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineClosedArea, ["DEFINE", "CLOSED", "AREA"])));
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineRestrictedArea, ["DEFINE", "RESTR", "AREA"])));
-        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineText, ["DEFINE", "TEXT"])));
-        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.ShowHiddenData, ["SHOW", "HIDDEN", "DATA"])));
-        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.HideData, ["HIDE", "DATA"])));
-        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DeleteGlobal, ["DELETE", "GLOBAL"])));
+        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DefineTempText, ["DEFINE", "TEXT"])));
+        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.ShowHiddenTempData, ["SHOW", "HIDDEN", "DATA"])));
+        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.HideTempData, ["HIDE", "DATA"])));
+        mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.DeleteGlobalTempData, ["DELETE", "GLOBAL"])));
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbButton(DcbFunction.Done, ["DONE"])));
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.TempData, CreateDcbVacantButton()));
@@ -256,12 +256,12 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         // The range buttons come in single-page ranges (1-22, 23-44, 45-66, 67-88) and double
         // ranges (1-44, 45-88). They are kept in this order so that each double range sits beside
         // the two pages it covers.
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets1To22, ["1-22"])));
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets1To44, ["1-44"])));
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets23To44, ["23-44"])));
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets45To66, ["45-66"])));
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets45To88, ["45-88"])));
-        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.TempDataPresets67To88, ["67-88"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage1, ["1-22"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPages1and2, ["1-44"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage2, ["23-44"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage3, ["45-66"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPages3and4, ["45-88"])));
+        mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbMenuButton(DcbFunction.StoredGlobalTempDataPage4, ["67-88"])));
         mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.SaveTempDataPreset, ["SAVE"])));
         mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.DeleteTempDataPreset, ["DELETE", "PRESET"])));
         mDcbButtons.Add((DcbMenu.StoredGlobalTempData, CreateDcbButton(DcbFunction.Done, ["DONE"])));
@@ -272,11 +272,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
-        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineTraitArea, ["DEFINE", "TRAIT", "AREA"])));
-        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineOffArea, ["DEFINE", "OFF", "AREA"])));
-        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.ModifyTraitArea, ["MODIFY", "TRAIT", "AREA"])));
-        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteAllAreas, ["DELETE", "ALL", "AREAS"])));
-        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteOneArea, ["DELETE", "ONE", "AREA"])));
+        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineDbTraitArea, ["DEFINE", "TRAIT", "AREA"])));
+        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DefineDbOffArea, ["DEFINE", "OFF", "AREA"])));
+        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.ModifyDbTraitArea, ["MODIFY", "TRAIT", "AREA"])));
+        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteAllDbAreas, ["DELETE", "ALL", "AREAS"])));
+        mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.DeleteOneDbArea, ["DELETE", "ONE", "AREA"])));
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DbArea, CreateDcbVacantButton()));
@@ -288,20 +288,20 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbCategory, ["CAT"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpad, ["SCRATCH", "PAD"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
         // The data block size and brightness functions are shared with the CharSize and Brightness
         // menus. Only the label differs here.
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlockSize, ["DB SIZE"], true)));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlockBrightness, ["DB BRITE"], true)));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.TraitAreaVector, ["VECTOR"])));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.TraitAreaLeaderLength, ["LDR LNG"], true)));
-        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.TraitAreaLeaderDirection, ["LDR DIR"], true)));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DB SIZE"], true)));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DB BRITE"], true)));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbToggleButton(DcbFunction.DbAreaVectorOnOff, ["VECTOR"])));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderLength, ["LDR LNG"], true)));
+        mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderDirection, ["LDR DIR"], true)));
         mDcbButtons.Add((DcbMenu.DefineTraitArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
         // This trailing placeholder belongs to DefineTraitArea, even though it sits apart from
@@ -310,25 +310,25 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
         mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFullPart, [], "FULL", "PART")));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitude, ["ALTITUDE"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbType, ["TYPE"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbSensors, ["SENSORS"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbCategory, ["CAT"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFix, ["FIX"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocity, ["VELOCITY"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpad, ["SCRATCH", "PAD"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlockSize, ["DB SIZE"], true)));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlockBrightness, ["DB BRITE"], true)));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.TraitAreaVector, ["VECTOR"])));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.TraitAreaLeaderLength, ["LDR LNG"], true)));
-        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.TraitAreaLeaderDirection, ["LDR DIR"], true)));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAltitudeOnOff, ["ALTITUDE"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbTypeOnOff, ["TYPE"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbSensorsOnOff, ["SENSORS"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbCategoryOnOff, ["CAT"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbFixOnOff, ["FIX"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbVelocityOnOff, ["VELOCITY"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbScratchpadOnOff, ["SCRATCH", "PAD"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlockCharSize, ["DB SIZE"], true)));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DataBlocksBrightness, ["DB BRITE"], true)));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbToggleButton(DcbFunction.DbAreaVectorOnOff, ["VECTOR"])));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderLength, ["LDR LNG"], true)));
+        mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbValueButton(DcbFunction.DbAreaLeaderDirection, ["LDR DIR"], true)));
         mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbButton(DcbFunction.Done, ["DONE"])));
 
         // This trailing placeholder belongs to ModifyTraitArea and matches the one at 254.
         mDcbButtons.Add((DcbMenu.ModifyTraitArea, CreateDcbVacantButton()));
         // While the bar is off, only the DCB toggle and the system state stay reachable. That way
         // the bar can always be turned back on.
-        mDcbButtons.Add((DcbMenu.Off, CreateDcbToggleButton(DcbFunction.Dcb, ["DCB"])));
+        mDcbButtons.Add((DcbMenu.Off, CreateDcbToggleButton(DcbFunction.DcbOnOff, ["DCB"])));
         mDcbButtons.Add((DcbMenu.Off, CreateDcbSystemStateButton()));
 
         // Registration comes last so that no display settings event arrives while the button list

@@ -2,16 +2,13 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Runtime.InteropServices;
-using Quamerio.Nas.Common.Utils;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;
-using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Utils;
 using Quamerio.Nas.Data.Facilities;
-using Quamerio.Nas.Data.FileSystem.SaabSaidFileSystem;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
@@ -40,7 +37,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement
         new DcbValueButton(function, lines, showValue, mDisplayContext, mWindow);
 
     private DcbPrefButton CreateDcbPrefButton(DcbFunction function, int prefNumber) =>
-        new DcbPrefButton(function, prefNumber, mDisplayContext, mWindow);
+        new DcbPrefButton(function, [], mDisplayContext, false, mWindow) { PrefNumber = prefNumber };
 
     public Task Initialize()
     {
@@ -367,7 +364,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement
                 prefButton2.PrefNumberOffset = (mPrefPage - 1) * 22;
                 // Reads the whole repository once per preset button on each populate; with
                 // duplicate indexes the first match wins.
-                var presetDto = mTempDataPresetRepository.GetAll().FirstOrDefault(p => p.Index == prefButton2.ActualPrefNumber);
+                var presetDto = mTempDataPresetRepository.GetAll().FirstOrDefault(p => p.Id == prefButton2.ActualPrefNumber);
                 if (presetDto is not null)
                 {
                     prefButton2.PrefName = presetDto.Name;
@@ -445,7 +442,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement
     /// </summary>
     private void CalculateSizes(int charSize)
     {
-        var textBounds = Engine.GetCharSize(FontType.DcbSymbols, charSize);
+        var textBounds = Engine.GetCharSize(FontType.SaabSaid, charSize);
         int size = textBounds.Height * 2 + 9;
 
         mButtonSize = new Size(size * 3, size);

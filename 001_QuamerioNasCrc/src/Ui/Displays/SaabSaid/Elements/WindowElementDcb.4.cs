@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Avalonia.Input;
-using Quamerio.Nas.Crc.Constants;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
@@ -180,7 +179,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         if (!mInputManager.Command.DcbUnlocked)
             return true;
 
-        var desiredCursorType = mInputManager.IsMouseClipped ? CursorType.Dcb : CursorType.Pointer;
+        var desiredCursorType = mInputManager.IsMouseClipped ? CursorType.Dcb : CursorType.Select;
         if (mWindowManager.CurrentCursorType != desiredCursorType)
             EventBus.Publish(this, new SaabSaidCursorChangeRequested(desiredCursorType), DisplaySettings.EventScope);
 

@@ -6,13 +6,12 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Crc.Utils;
-using Quamerio.Nas.Data.Extensions.String;
 using Quamerio.Nas.Data.Facilities;
-using Quamerio.Nas.Data.PositionCodes;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 

@@ -1,16 +1,13 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Quamerio.Nas.Common.Time;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Settings;
-using Quamerio.Nas.Crc.Sound;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
-using Quamerio.Nas.Crc.Ui.Render;
 using Quamerio.Nas.Render.Engine;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;

@@ -4,6 +4,7 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Crc.Utils;
 using static Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands.SaabSaidCommandTypeExtensions;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 

@@ -5,6 +5,7 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 
@@ -23,7 +24,7 @@ public class WindowElementPreviewArea : WindowElementListBase
 
     public override void Render()
     {
-        var color = sColorText.ApplyColorBrightness(CurrentPrefSet.ListsBrightness);
+        var color = RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness);
         var location = CurrentPrefSet.PreviewAreaLocation.GetLocation(mWindowManager.DisplaySize);
 
         // The system response is always the first line, so command lines and the cursor row are
@@ -79,15 +80,15 @@ public class WindowElementPreviewArea : WindowElementListBase
         {
             // Text is placed 0.1 in front of the list depth so the cursor line and the move
             // outline do not fight with it.
-            Engine.RenderText(block, location, mZCoord + 0.1, FontType.Menlo,
+            Engine.RenderText(block, location, mZCoord + 0.1, FontType.SaabSaid,
                 CurrentPrefSet.PreviewAreaCharSize);
         }
 
         // the goofy little cursor at the end
         if (mInputManager.Command.ShowCursor)
         {
-            var charSize = Engine.GetCharSize(FontType.Menlo, CurrentPrefSet.PreviewAreaCharSize);
-            var spacing = Engine.GetFontSpacing(FontType.Menlo, CurrentPrefSet.PreviewAreaCharSize);
+            var charSize = Engine.GetCharSize(FontType.SaabSaid, CurrentPrefSet.PreviewAreaCharSize);
+            var spacing = Engine.GetFontSpacing(FontType.SaabSaid, CurrentPrefSet.PreviewAreaCharSize);
             // Column x is x character widths plus x-1 gaps from the left. Row y is one line height
             // plus LINE_SPACING per line, after the response lines.
             var cursorBegin = new Point(location.X + (charSize.Width * mInputManager.Command.CursorColumn +

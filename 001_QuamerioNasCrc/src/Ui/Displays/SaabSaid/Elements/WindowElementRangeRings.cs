@@ -1,4 +1,5 @@
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
+using System.Drawing;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 

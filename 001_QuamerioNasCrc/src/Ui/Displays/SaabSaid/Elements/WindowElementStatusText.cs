@@ -10,6 +10,7 @@ using Quamerio.Nas.Common;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Timer = System.Timers.Timer;
 using Quamerio.Nas.Render.Engine.Utils;
+using Metar = Quamerio.Nas.Common.Metar;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 
@@ -125,7 +126,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
         fragments.Add(new TextFragment("   ", sColorText));
 
         // metar
-        Color colorTextHighlight = mMetarIsNew && !mBlinkOn ? sColorText.ApplyColorBrightness(50) : sColorText;
+        Color colorTextHighlight = mMetarIsNew && !mBlinkOn ? RenderUtils.ApplyColorBrightness(sColorText, 50) : sColorText;
         if (mMetar is null)
             fragments.Add(new TextFragment("NO METAR AVAILABLE", colorTextHighlight));
         else if (DisplaySettings.ShowFullMetar)
@@ -134,7 +135,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
             fragments.Add(new TextFragment($"{mMetar.Wind}   {mMetar.GetAltimeterString(true)}".Trim(), colorTextHighlight));
 
         // do math for positioning
-        Size size = Engine.MeasureText(new TextBlock(fragments), FontType.SaabSansMono, DisplaySettings.StatusTextFontSize);
+        Size size = Engine.MeasureText(new TextBlock(fragments), FontType.SaabSaid, DisplaySettings.StatusTextFontSize);
         int textHeight = size.Height;
 
         // The text starts beside the DCB only when the DCB is on the left; otherwise it sits
@@ -147,7 +148,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
         int yPos = DisplaySettings.StatusTextAtTop ? topOffset : mWindowManager.DisplaySize.Height - bottomOffset - textHeight - PADDING;
 
         Point topLeft = new(xPos, yPos);
-        Engine.RenderText(new TextBlock(fragments), topLeft, mZCoord + 0.1f, FontType.SaabSansMono, DisplaySettings.StatusTextFontSize, true);
+        Engine.RenderText(new TextBlock(fragments), topLeft, mZCoord + 0.1f, FontType.SaabSaid, DisplaySettings.StatusTextFontSize, true);
 
         // The hit row is the text height plus PADDING above and below, e.g. 14 + 8 = 22 pixels for
         // 14-pixel text.

@@ -17,6 +17,7 @@ using Quamerio.Nas.Render.Engine.Models.Shaders;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
@@ -291,7 +292,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
 
         var trackId = new TextFragment(track.CoastListId, colorOutline);
 
-        Engine.RenderText(trackId, track.Location, mZCoord + 0.2, FontType.DataBlock);
+        Engine.RenderText(trackId, track.Location, mZCoord + 0.2, FontType.SaabSaid);
     }
 
     private void DrawHighlight(GeoPoint location, bool isHeavy)
@@ -344,7 +345,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
     {
         // Determine fonts, sizes, and colors
         var fontSize = track.OverrideDbTraits(mWindow.Id) ? track.GetDbTraits(mWindow.Id).DataBlocksCharSize : WindowSettings.DataBlockCharSize;
-        var fontSizeSmall = Engine.GetCharSize(FontType.DataBlock, fontSize).Height;
+        var fontSizeSmall = Engine.GetCharSize(FontType.SaabSaid, fontSize).Height;
         var colorDataBlocks = RenderUtils.ApplyColorBrightness(
             sColorDataBlocks,
             track.OverrideDbTraits(mWindow.Id) ? track.GetDbTraits(mWindow.Id).DataBlocksBrightness : WindowSettings.DataBlocksBrightness);
@@ -367,7 +368,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         var dbLocationPrecalc = Engine.GeoPointToPoint(track.Location);
 
         var textBlock = new TextBlock(fragments, LINE_SPACING);
-        var dbSizePrecalc = Engine.MeasureText(textBlock, FontType.DataBlock, fontSize);
+        var dbSizePrecalc = Engine.MeasureText(textBlock, FontType.SaabSaid, fontSize);
 
         return new DataBlockContent(
             fragments,
@@ -477,7 +478,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
             new TextBlock(content.Fragments, LINE_SPACING),
             layout.RenderOrigin,
             mZCoord + 0.2,
-            FontType.DataBlock,
+            FontType.SaabSaid,
             content.FontSize);
     }
 
@@ -522,8 +523,8 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         // Line 0 is always added, even empty, so line numbers 1 and 2 stay fixed for the layout
         // math.
         var line0 = track.IsDuplicateBeaconCode ? "DUP BCN" : "";
-        fragments.Add(new TextFragment(line0, colorDataBlocks, blink: true));
-        maxLineWidth = Engine.MeasureText(line0, FontType.DataBlock, fontSize).Width;
+        fragments.Add(new TextFragment(line0, colorDataBlocks, addNewLineToEnd: true));
+        maxLineWidth = Engine.MeasureText(line0, FontType.SaabSaid, fontSize).Width;
         longestHighestLineNumber = 0;
         longestLowestLineNumber = 0;
     }
@@ -552,8 +553,8 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
 
         var line1 = JoinFields(callsignOrBeaconField, altitudeField, sensorField);
 
-        fragments.Add(new TextFragment(line1, colorDataBlocks, blink: true));
-        var line1Size = Engine.MeasureText(line1, FontType.DataBlock, fontSize);
+        fragments.Add(new TextFragment(line1, colorDataBlocks, addNewLineToEnd: true));
+        var line1Size = Engine.MeasureText(line1, FontType.SaabSaid, fontSize);
 
         // In the real scope code, they use the width of the entire line, including blank spaces, when determining leader length/direction, so
         // we'll do the same
@@ -636,11 +637,11 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         // block does not jump when the timeshare flips.
         if (DbLine2SecondaryHasValue(track) && dbLineSecondary.Length > dbLinePrimary.Length)
         {
-            line2Size = Engine.MeasureText(dbLineSecondary, FontType.DataBlock, fontSize);
+            line2Size = Engine.MeasureText(dbLineSecondary, FontType.SaabSaid, fontSize);
         }
         else
         {
-            line2Size = Engine.MeasureText(dbLinePrimary, FontType.DataBlock, fontSize);
+            line2Size = Engine.MeasureText(dbLinePrimary, FontType.SaabSaid, fontSize);
         }
 
         CalculateLineSizes(2, line2Size.Width, ref maxLineWidth, ref longestHighestLineNumber, ref longestLowestLineNumber);
@@ -713,8 +714,8 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
     {
         var callsignOrBeaconField = GetCallsignOrBeaconField(track);
 
-        fragments.Add(new TextFragment(callsignOrBeaconField, colorDataBlocks, blink: true));
-        var line1Size = Engine.MeasureText(callsignOrBeaconField, FontType.DataBlock, fontSize);
+        fragments.Add(new TextFragment(callsignOrBeaconField, colorDataBlocks, addNewLineToEnd: true));
+        var line1Size = Engine.MeasureText(callsignOrBeaconField, FontType.SaabSaid, fontSize);
 
         // In the real scope code, they use the width of the entire line, including blank spaces, when determining leader length/direction, so
         // we'll do the same
@@ -772,7 +773,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         // either requests a wallop, requests a flight plan, or finishes a slew.
         if (mHighlightedIcon is var icon and not null && e.Button == MouseButton.Right)
         {
-            mInputManager.HandleIconSlew(icon, false, start: true);
+            mInputManager.HandleIconSlew(icon, false, isRightClick: true);
             return false;
         }
 
@@ -788,7 +789,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
             }
             else
             {
-                mInputManager.HandleIconSlew(selected, false, start: false);
+                mInputManager.HandleIconSlew(selected, false, isRightClick: false);
             }
 
             return false;

@@ -19,6 +19,7 @@ using Quamerio.Nas.Render.Engine.Models.Shaders;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
 
 // ReSharper disable once CheckNamespace
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
@@ -148,10 +149,10 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             switch (e.NewCommand.Type)
             {
                 case SaabSaidCommandType.DefineRestrictedArea:
-                    mNewArea = new TempArea(SaabSaidTempDataType.Restricted);
+                    mNewArea = new TempArea(SaabSaidTempDataType.RestrictedArea);
                     return;
                 case SaabSaidCommandType.DefineClosedArea:
-                    mNewArea = new TempArea(SaabSaidTempDataType.Closed);
+                    mNewArea = new TempArea(SaabSaidTempDataType.ClosedArea);
                     return;
             }
 
@@ -220,13 +221,13 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
 
             // Add areas
             foreach (var area in mTempDataRepository.GetAllAreas().Where(a =>
-                         a.Type == SaabSaidTempDataType.Closed && !mClosedAreas.ContainsKey(a.Id)))
+                         a.Type == SaabSaidTempDataType.ClosedArea && !mClosedAreas.ContainsKey(a.Id)))
             {
                 BuildArea(area);
             }
 
             foreach (var area in mTempDataRepository.GetAllAreas().Where(a =>
-                         a.Type == SaabSaidTempDataType.Restricted && !mRestrictedAreas.ContainsKey(a.Id)))
+                         a.Type == SaabSaidTempDataType.RestrictedArea && !mRestrictedAreas.ContainsKey(a.Id)))
             {
                 BuildArea(area);
             }
@@ -237,7 +238,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // The Z depends on the type, so closed area fill draws above restricted area fill.
             var polygon = Engine.ConstructPolygon(area.Area.Points, GetZCoord(area.Type));
 
-            if (area.Type == SaabSaidTempDataType.Closed)
+            if (area.Type == SaabSaidTempDataType.ClosedArea)
             {
                 mClosedAreas.Add(area.Id, polygon);
             }
@@ -250,8 +251,8 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
         private double GetZCoord(SaabSaidTempDataType type) =>
             type switch
             {
-                SaabSaidTempDataType.Restricted => RestrictedAreaZCoord,
-                SaabSaidTempDataType.Closed => ClosedAreaZCoord,
+                SaabSaidTempDataType.RestrictedArea => RestrictedAreaZCoord,
+                SaabSaidTempDataType.ClosedArea => ClosedAreaZCoord,
                 _ => mZCoord,
             };
 
@@ -512,7 +513,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
                 var color = area.IsHighlighted
                     ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness)
                     : RenderUtils.ApplyColorBrightness(
-                        area.Type == SaabSaidTempDataType.Closed ? sColorClosedArea : sColorRestrictedArea,
+                        area.Type == SaabSaidTempDataType.ClosedArea ? sColorClosedArea : sColorRestrictedArea,
                         WindowSettings.TempMapAreasBrightness);
 
                 Engine.RenderLineStrip(area.Area.Points, GetZCoord(area.Type), color);
@@ -693,7 +694,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
 
             if (tempArea.IsHighlighted)
                 color = RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness);
-            else if (tempArea.Type == SaabSaidTempDataType.Closed)
+            else if (tempArea.Type == SaabSaidTempDataType.ClosedArea)
             {
                 color = RenderUtils.ApplyColorBrightness(sColorClosedArea, WindowSettings.TempMapAreasBrightness);
             }
@@ -708,7 +709,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // At (110,200) it is 910 % 50, which is 10.
             var grassOffset = (4 * origin.Y + origin.X) % 50f;
 
-            Engine.Render(polygon, new PolygonRenderOptions(color, Shader.DiagonalGrass, new Dictionary<ShaderUniform, object>
+            Engine.Render(polygon, new PolygonRenderOptions(color, Shader.SaabSaidTempArea, new Dictionary<ShaderUniform, object>
             {
                 [ShaderUniform.LeadingEdge] = -grassOffset,
             }));

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Threading.Tasks;
 using Avalonia.Input;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
-using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.CommandStates;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
@@ -42,6 +41,7 @@ public interface IInputManager : IClipsMouse
     /// </summary>
     void CaptureMouse(Rectangle bounds);
     void ReleaseMouse();
+    void RestoreMouseCapture();
     void SetCommand(SaabSaidCommandType newCommandType, string response);
     /// <summary>
     /// All parameters after the type are optional; entries defaults to null.

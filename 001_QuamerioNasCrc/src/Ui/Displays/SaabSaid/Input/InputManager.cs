@@ -25,6 +25,7 @@ using Quamerio.Nas.Render.Engine;
 using RequestFlightPlanCommand = Quamerio.Nas.Crc.Commands.RequestFlightPlan.Command;
 using SendRadioMessageCommand = Quamerio.Nas.Crc.Commands.SendRadioMessage.Command;
 using SetVoiceTypeCommand = Quamerio.Nas.Crc.Commands.SetVoiceType.Command;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input;
 
@@ -1455,6 +1456,21 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		{
 			SetCommand(SaabSaidCommandType.None);
 		}
+	}
+
+	private void ProcessRange()
+	{
+		// The range is entered in hundreds of feet and must lie within the display's range limits.
+		if (!int.TryParse(Command.FirstEntry, out var range) || range < DisplayType.SaabSaid.MinRange() || range > DisplayType.SaabSaid.MaxRange())
+		{
+			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
+			return;
+		}
+
+		mUndoManager.SetStoredSetting(SettingType.Range, ActiveWindowSettings.Range);
+
+		ActiveWindow.Engine.SetRange(ActiveWindowSettings, range);
+		SetCommand(Command.PreviousCommand);
 	}
 
 	private void ProcessRangeRingScale()

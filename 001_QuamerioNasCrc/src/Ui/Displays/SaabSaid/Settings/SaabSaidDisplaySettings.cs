@@ -9,7 +9,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 /// </summary>
 public class SaabSaidDisplaySettings : FacilitySpecificDisplaySettings
 {
-    public override DisplayType DisplayType => DisplayType.SaabSaidDisplay;
+    public override DisplayType DisplayType => DisplayType.SaabSaid;
 
     public bool DisableMousePanZoom { get; set; }
     public bool NightMode { get; set; } = false;

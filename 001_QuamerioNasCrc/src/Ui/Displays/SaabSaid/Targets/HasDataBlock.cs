@@ -54,7 +54,7 @@ public abstract class HasDataBlock
     /// </summary>
     /// <param name="windowId">The ID of the window to toggle data blocks. This is the primary display window ID.</param>
     /// <param name="showDataBlocks">The state to set. If null, remove the override.</param>
-    public void SetShowDataBlock(string windowId, bool? showDataBlocks)
+    public void SetShowDataBlock(string windowId, bool? showDataBlocks = null)
     {
         // Null always clears the plain override, even inside a DataBlocksOff area. A non-null
         // value inside such an area goes only to the area override, so the plain value shows again
@@ -79,7 +79,7 @@ public abstract class HasDataBlock
             : mOverrideTraitAreaLeaderDirection.GetValueOrDefault(windowId) ?? mDbTraits[windowId]!.LeaderDirection;
     }
 
-    public void SetLeaderDirection(string windowId, LeaderDirection? leaderDirection)
+    public void SetLeaderDirection(string windowId, LeaderDirection? leaderDirection = null)
     {
         // Null clears only the plain override. An area override stays until the next SetDbTraits
         // call.

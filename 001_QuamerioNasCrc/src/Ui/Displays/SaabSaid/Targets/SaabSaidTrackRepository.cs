@@ -38,9 +38,9 @@ public class SaabSaidTrackRepository : ISaabSaidTrackRepository, IDisposable
     {
         mTracksSubscription = await mEntitySubscriptionManager.SubscribeToEntities<SaabSaidTrackDto>(
             Topic.SaabSaidTracks(mDisplayContext.Facility.Id),
-            onCreated: track => ReceiveTrack(track, false),
-            onUpdated: track => ReceiveTrack(track, true),
-            onDeleted: DeleteTrack);
+            track => ReceiveTrack(track, false),
+            track => ReceiveTrack(track, true),
+            DeleteTrack);
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Networking;
-using Quamerio.Nas.Messaging;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 using System.Linq;
@@ -36,7 +35,8 @@ public class SaabSaidTempDataPresetRepository : ISaabSaidTempDataPresetRepositor
         mPresetSubscription = await mEntitySubscriptionManager.SubscribeToEntities<SaabSaidTempDataPresetDto>(
             Topic.SaabSaidTempDataPresets(mDisplayContext.Facility.Id),
             ReceivePreset,
-            deleteHandler: DeletePreset);
+            null,
+            DeletePreset);
     }
 
     public void HandleEvent(Disconnected a)

@@ -1,5 +1,4 @@
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Crc.Ui.Colors;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;

@@ -1,6 +1,5 @@
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
-using Quamerio.Nas.Crc.Ui.Colors;
 using Quamerio.Nas.Messaging.Entities;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;

@@ -1,12 +1,8 @@
 using System.Drawing;
 using Ninject;
 using Ninject.Extensions.Factory;
-using Quamerio.Nas.Assets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
-using Quamerio.Nas.Crc.Ui.Extensions.Ninject;
-using Quamerio.Nas.Crc.Ui.Services;
-using Quamerio.Nas.Crc.Ui.Services.Data;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 

@@ -15,6 +15,7 @@ using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Utils;
 using Rectangle = System.Drawing.Rectangle;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 
@@ -391,7 +392,7 @@ public class SaabSaidWindow : IDisposable
                 }
             }
 
-            if (mInputManager.Command.CursorType == SaabSaidCursorType.Normal)
+            if (mInputManager.Command.CursorType == CursorTypeOverride.None)
             {
                 // FirstOrDefault is used only to stop at the first changer that reports it handled
                 // the move. The result is discarded.

@@ -32,7 +32,7 @@ public partial class SaabSaidCommand
 
     public bool HandleBackspace()
     {
-        if (Type == SaabSaidCommandType.Nothing)
+        if (Type == SaabSaidCommandType.None)
         {
             return false;
         }
@@ -47,7 +47,7 @@ public partial class SaabSaidCommand
 
     public void HandleDelete()
     {
-        if (Type == SaabSaidCommandType.Nothing)
+        if (Type == SaabSaidCommandType.None)
         {
             return;
         }
