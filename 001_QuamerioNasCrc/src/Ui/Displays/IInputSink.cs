@@ -21,6 +21,8 @@ public interface IInputSink
 
     bool HandleMouseLeave() => false;
 
+    bool HandlePreviewKeyDown(KeyEventArgs e) => false;
+
     bool HandleKeyDown(KeyEventArgs e) => false;
 
     bool HandleKeyPress(TextInputEventArgs e) => false;

@@ -18,6 +18,7 @@ using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
 using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
+using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
@@ -321,9 +322,9 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
     {
         var content = BuildDataBlockContent(track);
 
-        // A per-track NONE means "no override" and falls back to the window direction as well.
+        // A per-track Default means "no override" and falls back to the window direction as well.
         var preferredDirection = track.GetLeaderDirection(mWindow.Id) ?? WindowSettings.LeaderDirection;
-        if (preferredDirection == LeaderDirection.NONE)
+        if (preferredDirection == LeaderDirection.Default)
         {
             preferredDirection = WindowSettings.LeaderDirection;
         }

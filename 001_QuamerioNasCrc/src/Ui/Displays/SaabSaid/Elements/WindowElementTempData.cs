@@ -20,6 +20,7 @@ using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
 using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
+using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 // ReSharper disable once CheckNamespace
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
@@ -573,33 +574,33 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // setting. Default is treated as NorthEast.
             switch (text.GetLeaderDirection(mWindow.Id) ?? text.GetDbTraits(mWindow.Id)?.LeaderDirection ?? WindowSettings.LeaderDirection)
             {
-                case LeaderDirection.North:
+                case LeaderDirection.N:
                     ang = 360;
                     break;
                 case LeaderDirection.Default:
-                case LeaderDirection.NorthEast:
+                case LeaderDirection.NE:
                     ang = 45;
                     break;
-                case LeaderDirection.East:
+                case LeaderDirection.E:
                     ang = 90;
                     break;
-                case LeaderDirection.SouthEast:
+                case LeaderDirection.SE:
                     ang = 135;
                     break;
-                case LeaderDirection.South:
+                case LeaderDirection.S:
                     ang = 180;
                     break;
-                case LeaderDirection.SouthWest:
+                case LeaderDirection.SW:
                     // For westward leaders, downSide right-aligns the text so it ends at the
                     // leader tip.
                     downSide = true;
                     ang = 225;
                     break;
-                case LeaderDirection.West:
+                case LeaderDirection.W:
                     downSide = true;
                     ang = 270;
                     break;
-                case LeaderDirection.NorthWest:
+                case LeaderDirection.NW:
                     downSide = true;
                     ang = 315;
                     break;
@@ -654,7 +655,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
                 // offset is 0 or 14.
                 var lineOffset = (heightPerLine + LINE_SPACING) * (-1 +
                                                                    (text.GetLeaderDirection(mWindow.Id) ==
-                                                                    LeaderDirection.NorthWest
+                                                                    LeaderDirection.NW
                                                                        ? downSideLine
                                                                        : firstLineLongest
                                                                            ? 1

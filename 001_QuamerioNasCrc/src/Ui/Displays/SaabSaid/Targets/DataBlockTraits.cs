@@ -1,4 +1,5 @@
 using Quamerio.Nas.Common;
+using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 
@@ -48,5 +49,5 @@ public class DataBlockTraits
     // 0.5, 1 or 2 minutes
     public int LeaderLength { get; set; } = 2;
 
-    public LeaderDirection LeaderDirection { get; set; } = LeaderDirection.South;
+    public LeaderDirection LeaderDirection { get; set; } = LeaderDirection.S;
 }

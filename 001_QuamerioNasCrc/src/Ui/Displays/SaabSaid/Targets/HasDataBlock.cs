@@ -1,4 +1,5 @@
 using Quamerio.Nas.Common;
+using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 
