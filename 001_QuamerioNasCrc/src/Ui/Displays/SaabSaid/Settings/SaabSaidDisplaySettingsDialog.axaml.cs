@@ -14,7 +14,7 @@ public partial class SaabSaidDisplaySettingsDialog : DialogWindow
     public SaabSaidDisplaySettingsDialog(SaabSaidDisplaySettingsViewModel viewModel)
     {
         InitializeComponent();
-        // Set after InitializeComponent so the compiled bindings in the XAML, including the font
+        // Set after InitializeComponent so the bindings in the XAML, including the font
         // size choices 1 to 6, resolve against this view model.
         DataContext = viewModel;
     }
