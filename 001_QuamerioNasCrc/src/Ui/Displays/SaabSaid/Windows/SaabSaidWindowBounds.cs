@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
@@ -12,7 +12,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 /// </summary>
 public class SaabSaidWindowBounds
 {
-    [JsonInclude]
+    [JsonProperty]
     public RelativeLocation Location { get; private set; }
     public Size Size { get; set; }
 
