@@ -111,7 +111,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
         List<TextFragment> fragments = [];
 
         // check for connection issues
-        if (!mSessionManager.CurrentSession.IsFsdConnected) fragments.Add(new TextFragment("FSD LINK DOWN   ", Color.Red));
+        if (!mSessionManager.CurrentSession.IsConnected) fragments.Add(new TextFragment("FSD LINK DOWN   ", Color.Red));
         // A network disconnect outranks the observer and inactive warnings, so at most one of
         // these three shows.
         if (!mNetworkClient.IsConnected)
