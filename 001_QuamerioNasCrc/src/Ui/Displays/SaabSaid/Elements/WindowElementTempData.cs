@@ -19,6 +19,8 @@ using Quamerio.Nas.Render.Engine.Models.Shaders;
 using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
+using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
+using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
 
 // ReSharper disable once CheckNamespace
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
@@ -148,10 +150,10 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             switch (e.NewCommand.Type)
             {
                 case SaabSaidCommandType.DefineRestrictedArea:
-                    mNewArea = new TempArea(SaabSaidTempDataType.Restricted);
+                    mNewArea = new TempArea(SaabSaidTempDataType.RestrictedArea);
                     return;
                 case SaabSaidCommandType.DefineClosedArea:
-                    mNewArea = new TempArea(SaabSaidTempDataType.Closed);
+                    mNewArea = new TempArea(SaabSaidTempDataType.ClosedArea);
                     return;
             }
 
@@ -220,13 +222,13 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
 
             // Add areas
             foreach (var area in mTempDataRepository.GetAllAreas().Where(a =>
-                         a.Type == SaabSaidTempDataType.Closed && !mClosedAreas.ContainsKey(a.Id)))
+                         a.Type == SaabSaidTempDataType.ClosedArea && !mClosedAreas.ContainsKey(a.Id)))
             {
                 BuildArea(area);
             }
 
             foreach (var area in mTempDataRepository.GetAllAreas().Where(a =>
-                         a.Type == SaabSaidTempDataType.Restricted && !mRestrictedAreas.ContainsKey(a.Id)))
+                         a.Type == SaabSaidTempDataType.RestrictedArea && !mRestrictedAreas.ContainsKey(a.Id)))
             {
                 BuildArea(area);
             }
@@ -237,7 +239,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // The Z depends on the type, so closed area fill draws above restricted area fill.
             var polygon = Engine.ConstructPolygon(area.Area.Points, GetZCoord(area.Type));
 
-            if (area.Type == SaabSaidTempDataType.Closed)
+            if (area.Type == SaabSaidTempDataType.ClosedArea)
             {
                 mClosedAreas.Add(area.Id, polygon);
             }
@@ -250,8 +252,8 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
         private double GetZCoord(SaabSaidTempDataType type) =>
             type switch
             {
-                SaabSaidTempDataType.Restricted => RestrictedAreaZCoord,
-                SaabSaidTempDataType.Closed => ClosedAreaZCoord,
+                SaabSaidTempDataType.RestrictedArea => RestrictedAreaZCoord,
+                SaabSaidTempDataType.ClosedArea => ClosedAreaZCoord,
                 _ => mZCoord,
             };
 
@@ -512,7 +514,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
                 var color = area.IsHighlighted
                     ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness)
                     : RenderUtils.ApplyColorBrightness(
-                        area.Type == SaabSaidTempDataType.Closed ? sColorClosedArea : sColorRestrictedArea,
+                        area.Type == SaabSaidTempDataType.ClosedArea ? sColorClosedArea : sColorRestrictedArea,
                         WindowSettings.TempMapAreasBrightness);
 
                 Engine.RenderLineStrip(area.Area.Points, GetZCoord(area.Type), color);
@@ -572,33 +574,33 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // setting. Default is treated as NorthEast.
             switch (text.GetLeaderDirection(mWindow.Id) ?? text.GetDbTraits(mWindow.Id)?.LeaderDirection ?? WindowSettings.LeaderDirection)
             {
-                case LeaderDirection.North:
+                case LeaderDirection.N:
                     ang = 360;
                     break;
                 case LeaderDirection.Default:
-                case LeaderDirection.NorthEast:
+                case LeaderDirection.NE:
                     ang = 45;
                     break;
-                case LeaderDirection.East:
+                case LeaderDirection.E:
                     ang = 90;
                     break;
-                case LeaderDirection.SouthEast:
+                case LeaderDirection.SE:
                     ang = 135;
                     break;
-                case LeaderDirection.South:
+                case LeaderDirection.S:
                     ang = 180;
                     break;
-                case LeaderDirection.SouthWest:
+                case LeaderDirection.SW:
                     // For westward leaders, downSide right-aligns the text so it ends at the
                     // leader tip.
                     downSide = true;
                     ang = 225;
                     break;
-                case LeaderDirection.West:
+                case LeaderDirection.W:
                     downSide = true;
                     ang = 270;
                     break;
-                case LeaderDirection.NorthWest:
+                case LeaderDirection.NW:
                     downSide = true;
                     ang = 315;
                     break;
@@ -653,7 +655,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
                 // offset is 0 or 14.
                 var lineOffset = (heightPerLine + LINE_SPACING) * (-1 +
                                                                    (text.GetLeaderDirection(mWindow.Id) ==
-                                                                    LeaderDirection.NorthWest
+                                                                    LeaderDirection.NW
                                                                        ? downSideLine
                                                                        : firstLineLongest
                                                                            ? 1
@@ -693,7 +695,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
 
             if (tempArea.IsHighlighted)
                 color = RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness);
-            else if (tempArea.Type == SaabSaidTempDataType.Closed)
+            else if (tempArea.Type == SaabSaidTempDataType.ClosedArea)
             {
                 color = RenderUtils.ApplyColorBrightness(sColorClosedArea, WindowSettings.TempMapAreasBrightness);
             }
@@ -708,7 +710,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             // At (110,200) it is 910 % 50, which is 10.
             var grassOffset = (4 * origin.Y + origin.X) % 50f;
 
-            Engine.Render(polygon, new PolygonRenderOptions(color, Shader.DiagonalGrass, new Dictionary<ShaderUniform, object>
+            Engine.Render(polygon, new PolygonRenderOptions(color, Shader.SaabSaidTempArea, new Dictionary<ShaderUniform, object>
             {
                 [ShaderUniform.LeadingEdge] = -grassOffset,
             }));
