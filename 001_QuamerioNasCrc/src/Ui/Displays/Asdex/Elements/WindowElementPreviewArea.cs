@@ -2,7 +2,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 
 using System.Drawing;
 
-using Common;
+using Quamerio.Nas.Common;
 
 using Crc.Weather;
 

@@ -1,4 +1,5 @@
 
+using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
@@ -133,7 +134,7 @@ public class WindowElementStatusText : WindowElement, IDisplayElement, IInputSin
         // FSD and Network connection states are most important because no data may be available
         List<TextFragment> textFragments = [];
         // Warnings come first so they sit at the left, ahead of the time.
-        if (!mSessionManager.CurrentSession.IsFsdConnected)
+        if (!mSessionManager.CurrentSession.IsConnected)
         {
             textFragments.Add(new TextFragment("FSD LINK DOWN   ", Color.Red, default, null, false, false));
         }

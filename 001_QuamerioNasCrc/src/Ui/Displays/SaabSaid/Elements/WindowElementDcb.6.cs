@@ -12,7 +12,7 @@ using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
 using System.Drawing;
-using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements;
 

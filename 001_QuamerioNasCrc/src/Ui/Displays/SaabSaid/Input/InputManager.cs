@@ -25,7 +25,7 @@ using Quamerio.Nas.Render.Engine;
 using RequestFlightPlanCommand = Quamerio.Nas.Crc.Commands.RequestFlightPlan.Command;
 using SendRadioMessageCommand = Quamerio.Nas.Crc.Commands.SendRadioMessage.Command;
 using SetVoiceTypeCommand = Quamerio.Nas.Crc.Commands.SetVoiceType.Command;
-using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input;
 

@@ -3,7 +3,7 @@ using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Render.Engine;
-using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 

@@ -1,5 +1,5 @@
 using Quamerio.Nas.Common;
-using LeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 

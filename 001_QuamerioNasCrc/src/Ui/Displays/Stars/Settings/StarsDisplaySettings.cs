@@ -8,9 +8,13 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Settings;
 /// <summary>
 /// Serializable settings for a STARS display.
 /// </summary>
-public class StarsDisplaySettings : FacilitySpecificDisplaySettings, ISupportsTopDownMode
+public class StarsDisplaySettings : FacilitySpecificDisplaySettings, IEngineSettings, ISupportsTopDownMode
 {
     public override DisplayType DisplayType => DisplayType.Stars;
+    public double MaxDepth => 100;
+    public GeoPoint Center { get; set; }
+    public double Range { get; set; } = 40;
+    public double Rotation { get; set; }
 
     public string AreaId { get; set; }
     public string PositionId { get; set; }

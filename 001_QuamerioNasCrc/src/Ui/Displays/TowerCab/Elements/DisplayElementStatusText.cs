@@ -125,7 +125,7 @@ public class DisplayElementStatusText : BaseDisplayElement, IDisplayElement, IIn
         {
             // FSD link state is checked separately from network connection, so both warnings can
             // appear together.
-            if (!mSessionManager.CurrentSession.IsFsdConnected)
+            if (!mSessionManager.CurrentSession.IsConnected)
             {
                 elements.Add(new("FSD LINK DOWN   ", Color.Red));
             }

@@ -9,7 +9,7 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
-using FacilityLeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using FacilityLeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 

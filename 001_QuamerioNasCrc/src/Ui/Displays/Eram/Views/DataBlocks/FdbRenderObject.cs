@@ -11,7 +11,7 @@ using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
-using FacilityLeaderDirection = Quamerio.Nas.Data.Facilities.LeaderDirection;
+using FacilityLeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 
