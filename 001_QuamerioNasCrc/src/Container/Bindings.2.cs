@@ -10,6 +10,7 @@ public partial class Bindings
     partial void LoadSessionBindings()
     {
         Bind<IProfileRepository>().To<ProfileRepository>().InSingletonScope();
+        Bind<Ui.Displays.Stars.PrefSets.IPrefSetRepository>().To<Ui.Displays.Stars.PrefSets.PrefSetRepository>().InSingletonScope();
         Bind<IGlobalDialogService>().To<GlobalDialogService>().InSingletonScope();
         Bind<IClientSessionDialogService>().To<ClientSessionDialogService>().InSingletonScope();
         Bind<IDialogFactory>().ToFactory();
