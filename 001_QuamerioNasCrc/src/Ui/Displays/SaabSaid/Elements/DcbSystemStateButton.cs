@@ -29,6 +29,7 @@ public class DcbSystemStateButton : DcbButton
         EventBus.Register(this);
     }
 
+    [EventHandler]
     public void HandleEvent(ConnectionStateChanged evt) => UpdateText();
 
     protected override void RenderText(double z, int fontSize, int brightness, Color? colorOverride = null)

@@ -246,7 +246,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     if (mOffset * maxRows + maxRows < coastTracks.Count)
     {
       var arrowCoords = new Point(coastLocation.X + mBounds.Width - paddedCharSize.Width, y - arrowSize.Height);
-      Engine.RenderText("v", colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
+      Engine.RenderText(EramChar.DownArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
       mDownArrowBounds = new Rectangle(arrowCoords, arrowSize);
     }
 
@@ -256,7 +256,7 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     if (mOffset != 0)
     {
       var arrowCoords = new Point(coastLocation.X + mBounds.Width - paddedCharSize.Width, mHeaderBounds.Y + mHeaderBounds.Height);
-      Engine.RenderText("^", colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
+      Engine.RenderText(EramChar.UpArrow.ToCharString()!, colorText, arrowCoords, mZCoord, FontType.EramText, 1, true);
       mUpArrowBounds = new Rectangle(arrowCoords, arrowSize);
     }
   }

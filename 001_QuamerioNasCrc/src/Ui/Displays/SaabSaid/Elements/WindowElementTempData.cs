@@ -20,7 +20,6 @@ using Quamerio.Nas.Render.Engine.Renderable;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
 using Quamerio.Nas.Render.Engine.Utils;
 using IInputManager = Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.IInputManager;
-using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 // ReSharper disable once CheckNamespace
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements

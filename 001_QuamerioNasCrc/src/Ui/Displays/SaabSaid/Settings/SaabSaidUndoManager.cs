@@ -7,7 +7,6 @@ using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Crc.Utils;
-using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 

@@ -3,7 +3,6 @@ using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Render.Engine;
-using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 

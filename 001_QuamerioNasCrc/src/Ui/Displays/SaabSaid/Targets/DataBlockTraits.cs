@@ -1,5 +1,4 @@
 using Quamerio.Nas.Common;
-using LeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 
