@@ -41,7 +41,6 @@ public interface IInputManager : IClipsMouse
     /// </summary>
     void CaptureMouse(Rectangle bounds);
     void ReleaseMouse();
-    void RestoreMouseCapture();
     void SetCommand(SaabSaidCommandType newCommandType, string response);
     /// <summary>
     /// All parameters after the type are optional; entries defaults to null.
