@@ -87,7 +87,6 @@ public partial class Bindings : NinjectModule
 
         // Tower cab
         Bind<Ui.Displays.TowerCab.Elements.IBackgroundImageDownloader>().To<Ui.Displays.TowerCab.Elements.BackgroundImageDownloader>().InSingletonScope();
-        Bind<Ui.Displays.TowerCab.Elements.IDisplayElementFactory>().ToFactory();
     }
 
     /// <summary>
