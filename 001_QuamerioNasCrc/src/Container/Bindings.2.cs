@@ -35,6 +35,19 @@ public partial class Bindings
         Bind<Ui.Displays.TowerCab.Input.IInputManager>().To<Ui.Displays.TowerCab.Input.InputManager>().InScope(DisplayScope);
         Bind<Ui.Displays.TowerCab.Aircraft.ITowerCabAircraftRepository>().To<Ui.Displays.TowerCab.Aircraft.TowerCabAircraftRepository>().InScope(DisplayScope);
         ToDisplayFactory(Bind<Ui.Displays.TowerCab.Elements.IDisplayElementFactory>());
+
+        Bind<Ui.Displays.SaabSaid.PrefSets.IPrefSetRepository>().To<Ui.Displays.SaabSaid.PrefSets.PrefSetRepository>().InSingletonScope();
+        Bind<Ui.Displays.SaabSaid.SaabSaidDisplayContext>().ToSelf().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Windows.ISaabSaidWindowManager>().To<Ui.Displays.SaabSaid.Windows.SaabSaidWindowManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Input.IInputManager>().To<Ui.Displays.SaabSaid.Input.InputManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Targets.ISaabSaidTargetRepository>().To<Ui.Displays.SaabSaid.Targets.SaabSaidTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Targets.ISaabSaidTrackRepository>().To<Ui.Displays.SaabSaid.Targets.SaabSaidTrackRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.TempData.ISaabSaidTempDataRepository>().To<Ui.Displays.SaabSaid.TempData.SaabSaidTempDataRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.TempData.ISaabSaidTempDataPresetRepository>().To<Ui.Displays.SaabSaid.TempData.SaabSaidTempDataPresetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Settings.ISaabSaidUndoManager>().To<Ui.Displays.SaabSaid.Settings.SaabSaidUndoManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.PrefSets.IPrefSetManager>().To<Ui.Displays.SaabSaid.PrefSets.PrefSetManager>().InScope(DisplayScope);
+        ToDisplayFactory(Bind<Ui.Displays.SaabSaid.Windows.ISaabSaidWindowFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.SaabSaid.Elements.IWindowElementFactory>());
     }
 
     /// <summary>
