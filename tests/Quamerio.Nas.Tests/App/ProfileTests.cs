@@ -6,6 +6,7 @@ using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
+using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Dialogs;
 using Quamerio.Nas.Crc.Ui.Displays.Stars.PrefSets;
 using Quamerio.Nas.Crc.Ui.Profiles;
@@ -59,7 +60,7 @@ public class ProfileTests : IDisposable
     private class Sessions : ISessionManager
     {
         public List<Profile> Started { get; } = [];
-        public ClientSession? CurrentSession => null;
+        public ClientSession? CurrentSession { get; set; }
         public bool IsSessionStarted => false;
         public void Run() { }
         public Task Run(string profileId) => Task.CompletedTask;
@@ -180,6 +181,24 @@ public class ProfileTests : IDisposable
         File.WriteAllText(Path.Combine(PathProvider.ProfilesFolderPath, "bad.json"), "{");
 
         Assert.Equal(["a", "b"], (await mProfiles.LoadAll()).Select(p => p.Name));
+    }
+
+    [Fact]
+    public async Task ProfileSettings_EditsOfTheSessionProfileAreSaved()
+    {
+        var (list, sessions) = await InstallAndOpenList(SaveProfile("A"));
+        var profile = list.Profiles[0].Profile;
+        sessions.CurrentSession = new ClientSession(profile, mArtccRepository, mProfiles, null!, sessions, mDialogs, new GeneralSettings());
+        var vm = new ProfileSettingsViewModel(sessions, null!);
+        vm.Profile.Name = "B";
+        vm.Profile.ControllerInfo = "INFO A";
+        vm.ControllerListCompactView = true;
+        await vm.OnClosedCommand.ExecuteAsync(null!);
+        mProfiles.Save(sessions.CurrentSession.Profile);
+
+        var saved = (await mProfiles.LoadAll()).Single();
+        Assert.Equal(("B", "INFO A", true), (saved.Name, saved.ControllerInfo, saved.ControllerListSettings.CompactView));
+        list.Dispose();
     }
 
     private Profile SaveProfile(string name) => new() { Name = name, ArtccId = "ZQM" };

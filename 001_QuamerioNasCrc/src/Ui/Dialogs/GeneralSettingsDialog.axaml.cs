@@ -10,7 +10,7 @@ using Serilog;
 
 namespace Quamerio.Nas.Crc.Ui.Dialogs;
 
-public partial class GeneralSettingsDialog : Window
+public partial class GeneralSettingsDialog : DialogWindow
 {
     public GeneralSettingsDialog(GeneralSettingsViewModel viewModel)
     {
