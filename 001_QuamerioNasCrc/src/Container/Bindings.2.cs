@@ -35,6 +35,74 @@ public partial class Bindings
         Bind<Ui.Displays.TowerCab.Input.IInputManager>().To<Ui.Displays.TowerCab.Input.InputManager>().InScope(DisplayScope);
         Bind<Ui.Displays.TowerCab.Aircraft.ITowerCabAircraftRepository>().To<Ui.Displays.TowerCab.Aircraft.TowerCabAircraftRepository>().InScope(DisplayScope);
         ToDisplayFactory(Bind<Ui.Displays.TowerCab.Elements.IDisplayElementFactory>());
+
+        Bind<Ui.Displays.Eram.EramDisplayContext>().ToSelf().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Input.IInputManager>().To<Ui.Displays.Eram.Input.InputManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Input.IMcaManager>().To<Ui.Displays.Eram.Input.McaManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Input.IAutoRepeatManager>().To<Ui.Displays.Eram.Input.AutoRepeatManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.ISectorConfigurationManager>().To<Ui.Displays.Eram.SectorConfigurationManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Tracks.ITrackRepository>().To<Ui.Displays.Eram.Tracks.TrackRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Tracks.ITrackManager>().To<Ui.Displays.Eram.Tracks.TrackManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Targets.IGroundTargetRepository>().To<Ui.Displays.Eram.Targets.GroundTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Targets.IRadarTargetRepository>().To<Ui.Displays.Eram.Targets.RadarTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Targets.IRadarTargetHistoryRepository>().To<Ui.Displays.Eram.Targets.RadarTargetHistoryRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Styles.IStyleManager>().To<Ui.Displays.Eram.Styles.StyleManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.CrrGroups.ICrrGroupManager>().To<Ui.Displays.Eram.CrrGroups.CrrGroupManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.CrrGroups.ICrrGroupRepository>().To<Ui.Displays.Eram.CrrGroups.CrrGroupRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.DataBlocks.IDataBlockRepository>().To<Ui.Displays.Eram.DataBlocks.DataBlockRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.GeoMaps.IGeoMapLoader>().To<Ui.Displays.Eram.GeoMaps.GeoMapLoader>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.RouteLines.IRouteLineRepository>().To<Ui.Displays.Eram.RouteLines.RouteLineRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.ShortTermConflicts.IShortTermConflictRepository>().To<Ui.Displays.Eram.ShortTermConflicts.ShortTermConflictRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Eram.Views.Toolbars.Buttons.IButtonFactory>().To<Ui.Displays.Eram.Views.Toolbars.Buttons.ButtonFactory>().InScope(DisplayScope);
+        ToDisplayFactory(Bind<Ui.Displays.Eram.Views.IViewFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Eram.Views.DataBlocks.IDataBlockRenderObjectFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Eram.Views.Toolbars.Buttons.IMenuFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Eram.Views.Toolbars.Buttons.IButtonSubFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Eram.ScopeMarkers.IScopeMarkerFactory>());
+
+        Bind<Ui.Displays.Stars.StarsDisplayContext>().ToSelf().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Configuration.IStarsConfigurationManager>().To<Ui.Displays.Stars.Configuration.StarsConfigurationManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Consolidation.IConsolidationManager>().To<Ui.Displays.Stars.Consolidation.ConsolidationManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Coordination.ICoordinationListManager>().To<Ui.Displays.Stars.Coordination.CoordinationListManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Coordination.ICoordinationListRepository>().To<Ui.Displays.Stars.Coordination.CoordinationListRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Crda.ICrdaManager>().To<Ui.Displays.Stars.Crda.CrdaManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Crda.IGhostTrackRepository>().To<Ui.Displays.Stars.Crda.GhostTrackRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.GroundTargets.IGroundTargetRepository>().To<Ui.Displays.Stars.GroundTargets.GroundTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.IAudibleAlertManager>().To<Ui.Displays.Stars.AudibleAlertManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Input.ILineNumberRepository>().To<Ui.Displays.Stars.Input.LineNumberRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.PrefSets.IPrefSetManager>().To<Ui.Displays.Stars.PrefSets.PrefSetManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.ShortTermConflicts.IShortTermConflictManager>().To<Ui.Displays.Stars.ShortTermConflicts.ShortTermConflictManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.ShortTermConflicts.IShortTermConflictRepository>().To<Ui.Displays.Stars.ShortTermConflicts.ShortTermConflictRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Tcps.ITcpRepository>().To<Ui.Displays.Stars.Tcps.TcpRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Tracks.ITrackManager>().To<Ui.Displays.Stars.Tracks.TrackManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Tracks.ITrackRepository>().To<Ui.Displays.Stars.Tracks.TrackRepository>().InScope(DisplayScope);
+        ToDisplayFactory(Bind<Ui.Displays.Stars.Coordination.ICoordinationListFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Stars.Elements.IDisplayElementFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Stars.ScopeMarkers.IScopeMarkerFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Stars.SystemLists.ISystemListFactory>());
+
+        Bind<Ui.Displays.Asdex.AsdexDisplayContext>().ToSelf().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.Input.IInputManager>().To<Ui.Displays.Asdex.Input.InputManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.PrefSets.IPrefSetManager>().To<Ui.Displays.Asdex.PrefSets.PrefSetManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.PrefSets.IPrefSetRepository>().To<Ui.Displays.Asdex.PrefSets.PrefSetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.SafetyLogic.IAsdexSafetyLogicConfigurationRepository>().To<Ui.Displays.Asdex.SafetyLogic.AsdexSafetyLogicConfigurationRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.Settings.IAsdexUndoManager>().To<Ui.Displays.Asdex.Settings.AsdexUndoManager>().InScope(DisplayScope);
+        Bind<Ui.Sounds.IAsdexAuralAlertManager>().To<Ui.Sounds.AsdexAuralAlertManager>().InScope(DisplayScope);
+        ToDisplayFactory(Bind<Ui.Displays.Asdex.Windows.IAsdexWindowFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.Asdex.Elements.IWindowElementFactory>());
+
+        Bind<Ui.Displays.SaabSaid.SaabSaidDisplayContext>().ToSelf().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Input.IInputManager>().To<Ui.Displays.SaabSaid.Input.InputManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.PrefSets.IPrefSetManager>().To<Ui.Displays.SaabSaid.PrefSets.PrefSetManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.PrefSets.IPrefSetRepository>().To<Ui.Displays.SaabSaid.PrefSets.PrefSetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Settings.ISaabSaidUndoManager>().To<Ui.Displays.SaabSaid.Settings.SaabSaidUndoManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Targets.ISaabSaidTargetRepository>().To<Ui.Displays.SaabSaid.Targets.SaabSaidTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Targets.ISaabSaidTrackRepository>().To<Ui.Displays.SaabSaid.Targets.SaabSaidTrackRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.TempData.ISaabSaidTempDataPresetRepository>().To<Ui.Displays.SaabSaid.TempData.SaabSaidTempDataPresetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.TempData.ISaabSaidTempDataRepository>().To<Ui.Displays.SaabSaid.TempData.SaabSaidTempDataRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.SaabSaid.Windows.ISaabSaidWindowManager>().To<Ui.Displays.SaabSaid.Windows.SaabSaidWindowManager>().InScope(DisplayScope);
+        ToDisplayFactory(Bind<Ui.Displays.SaabSaid.Windows.ISaabSaidWindowFactory>());
+        ToDisplayFactory(Bind<Ui.Displays.SaabSaid.Elements.IWindowElementFactory>());
     }
 
     /// <summary>
