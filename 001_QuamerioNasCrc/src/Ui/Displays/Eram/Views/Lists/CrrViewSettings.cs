@@ -22,9 +22,13 @@ public class CrrViewSettings : ViewListMenuSettingsBase
     /// </summary>
     public Dictionary<CrrColor, int> ColorBrightness { get; set; } = new()
     {
+        { CrrColor.Green, 90 },
+        { CrrColor.Coral, 90 },
+        { CrrColor.White, 90 },
         { CrrColor.Blue, 90 },
         { CrrColor.Yellow, 90 },
         { CrrColor.Red, 90 },
+        { CrrColor.Olive, 90 },
         { CrrColor.Any, 90 },
     };
 }
