@@ -1,7 +1,7 @@
 // Stands in for the network's servers: the NAS configuration, the status/METAR service, the data API
 // (ARTCC summaries and data), aliases, video maps, nav data, aircraft specs/CWT and the client's
 // update feed, all served from the small hand-made files under data/; and the client hub at
-// /hubs/client with its UDP endpoint on the same port.
+// /hubs/client with its UDP endpoint on the same port, and a replay of an entity file (--entityFile=).
 using System.Text.Json;
 using NasServer.Hubs;
 using ProtoBuf;
@@ -41,6 +41,10 @@ app.MapGet("/aircraft-cwt", () => ServeFile("aircraft-cwt.json", JSON));
 app.MapGet("/releases.{channel}.json", () => Results.Text("{\"Assets\":[]}", JSON));
 app.MapHub<ClientHub>("/hubs/client");
 app.Lifetime.ApplicationStarted.Register(() => UdpEndpoint.Start(app.Urls, app.Lifetime.ApplicationStopping));
+if (app.Configuration["entityFile"] is { } entityFile)
+{
+    app.Lifetime.ApplicationStarted.Register(() => EntityFeed.Start(app.Services, entityFile, app.Lifetime.ApplicationStopping));
+}
 
 app.Run();
 
