@@ -14,4 +14,6 @@ public class MessagesAreaSettings : ToolWindowSettings
             Bounds = new Rect(40, 65, 642, 256),
             ShowTitleBar = true,
         };
+
+    public List<string> Notes { get; set; } = [];
 }

@@ -100,6 +100,10 @@ public class MessagesAreaViewModel : ToolWindowViewModel, IDisposable
 
         mMainTabViewModel = mTabViewModelFactory.CreateMainTabViewModel();
         Tabs.Add(mMainTabViewModel);
+        if (Session.Profile.MessagesAreaSettings.Notes.Count > 0)
+        {
+            CreateNotesTab();
+        }
 
         SetTitle();
     }

@@ -1,6 +1,7 @@
 using Avalonia.Platform.Storage;
 using Quamerio.Nas.Crc.CommandProcessing;
 using Quamerio.Nas.Crc.Events;
+using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Settings;
 using Quamerio.Nas.Crc.Ui.Commands;
 using Quamerio.Nas.Crc.Ui.Controls;
@@ -11,11 +12,14 @@ namespace Quamerio.Nas.Crc.Ui.ToolWindows.MessagesArea;
 public class NotesTabViewModel : BaseTabViewModel
 {
 	private readonly IDotCommandProcessor mDotCommandProcessor;
+	private readonly List<string> mNotes;
 
-	public NotesTabViewModel(GeneralSettings generalSettings, IDotCommandProcessor dotCommandProcessor)
+	public NotesTabViewModel(GeneralSettings generalSettings, IDotCommandProcessor dotCommandProcessor, ISessionManager sessionManager)
 		: base(generalSettings)
 	{
 		mDotCommandProcessor = dotCommandProcessor;
+		mNotes = sessionManager.CurrentSession.Profile.MessagesAreaSettings.Notes;
+		mNotes.ForEach(n => AddText(n, MessageType.Note));
 
 		ProcessCommandLineCommand = new AsyncCommand<string>(ProcessCommandLine);
 	}
@@ -40,6 +44,7 @@ public class NotesTabViewModel : BaseTabViewModel
 		{
 			case ".clear":
 				ClearMessages();
+				mNotes.Clear();
 				return;
 			case ".copy":
 				CopyMessages();
@@ -78,6 +83,7 @@ public class NotesTabViewModel : BaseTabViewModel
 		text = text.Replace("\\t", "    ");
 
 		AddText(text, MessageType.Note);
+		mNotes.Add(text);
 		return Task.CompletedTask;
 	}
 
