@@ -3,6 +3,7 @@
 // update feed, all served from the small hand-made files under data/; and the client hub at
 // /hubs/client with its UDP endpoint on the same port.
 using System.Text.Json;
+using NasServer;
 using NasServer.Hubs;
 using ProtoBuf;
 using Quamerio.Nas.Data.Navigation;
@@ -39,6 +40,7 @@ app.MapGet("/aircraft-specs", () => ServeFile("aircraft-specs.json", JSON));
 app.MapGet("/aircraft-cwt", () => ServeFile("aircraft-cwt.json", JSON));
 // Velopack's web source asks for releases.{channel}.json; an empty feed means no newer version.
 app.MapGet("/releases.{channel}.json", () => Results.Text("{\"Assets\":[]}", JSON));
+app.MapTowerCabImages(dataPath);
 app.MapHub<ClientHub>("/hubs/client");
 app.Lifetime.ApplicationStarted.Register(() => UdpEndpoint.Start(app.Urls, app.Lifetime.ApplicationStopping));
 
