@@ -19,9 +19,11 @@ public partial class DisplayWindow : Window, IDialogOwner
         var headerText = new TextBlock
         {
             Name = "HeaderText",
-            [!TextBlock.TextProperty] = new Binding
+            // HeaderText is bound beside the display so a tab follows a display whose header changes.
+            [!TextBlock.TextProperty] = new MultiBinding
             {
-                Converter = new FuncValueConverter<IDisplayViewModel, string>(d => d == null ? "" : DisplayWindowViewModel.GetHeaderText(d))
+                Bindings = { new Binding(), new Binding("HeaderText") },
+                Converter = new FuncMultiValueConverter<object?, string>(v => v.FirstOrDefault() is IDisplayViewModel d ? DisplayWindowViewModel.GetHeaderText(d) : "")
             },
             Padding = new Thickness(12, 2, 5, 2),
         };
