@@ -18,6 +18,7 @@ public partial class ClientSession
     private INetworkClient? mNetworkClient;
     private NasEnvironment? mEnvironment;
     private string? mSelectedAircraftId;
+    private StartSessionDto? mStartSession;
 
     public Facility? PrimaryRadarFacility => PrimaryFacility == null ? null : Artcc?.DetermineRadarFacility(PrimaryFacility);
     public string Callsign { get; private set; } = "";
@@ -46,16 +47,19 @@ public partial class ClientSession
     public async Task Connect(INetworkClient networkClient, NasEnvironment environment, Position position, PositionRole role,
         NetworkRating rating, string realName)
     {
-        EventBus.Publish(this, new ConnectionInitiated(PrimaryPosition!));
+        var previousPosition = PrimaryPosition;
+        PrimaryPosition = position;
+        EventBus.Publish(this, new ConnectionInitiated(previousPosition!));
         mNetworkClient = networkClient;
         await networkClient.Connect(environment.ClientHubUrl);
         try
         {
             var assembly = GetType().Assembly;
-            await networkClient.Hub.StartSession(new StartSessionDto(Profile.ArtccId, PrimaryFacility?.Id ?? Profile.ArtccId,
+            mStartSession = new StartSessionDto(Profile.ArtccId, PrimaryFacility?.Id ?? Profile.ArtccId,
                 position.Id!, role, rating, assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product,
                 assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? "", realName,
-                Profile.ControllerInfo, Environment.MachineName, null, false));
+                Profile.ControllerInfo, Environment.MachineName, null, false);
+            await networkClient.Hub.StartSession(mStartSession);
         }
         catch
         {
@@ -66,8 +70,6 @@ public partial class ClientSession
         mEnvironment = environment;
         NetworkRating = rating;
         IsObserver = rating == NetworkRating.Observer || role == PositionRole.Observer;
-        var previousPosition = PrimaryPosition;
-        PrimaryPosition = position;
         Profile.LastUsedPositionId = position.Id;
         Profile.LastUsedEnvironment = environment.Name;
         Callsign = position.Callsign ?? "";
@@ -98,6 +100,27 @@ public partial class ClientSession
         }
 
         await mNetworkClient.Disconnect();
+    }
+
+    /// <summary>
+    /// A started server session moves to the new position: the hub replaces it, and an active one is
+    /// activated again.
+    /// </summary>
+    private async Task MoveServerSession(string facilityId, Position position)
+    {
+        if (mNetworkClient is not { IsConnected: true } || !IsServerSessionStarted || mStartSession == null)
+        {
+            return;
+        }
+
+        mStartSession = mStartSession with { FacilityId = facilityId, PositionId = position.Id! };
+        await mNetworkClient.Hub.StartSession(mStartSession);
+        Callsign = position.Callsign ?? "";
+        EventBus.Publish(this, CallsignChanged.Instance);
+        if (IsServerSessionActive)
+        {
+            await mNetworkClient.Hub.ActivateSession();
+        }
     }
 
     public void SetServerSessionActive(bool isActive)

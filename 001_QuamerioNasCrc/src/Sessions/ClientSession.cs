@@ -57,7 +57,7 @@ public partial class ClientSession : IDisposable
     public bool IsServerSessionActive { get; private set; }
 
     /// <summary>
-    /// Loads the profile's ARTCC, takes the primary facility from the profile's first display and
+    /// Loads the profile's ARTCC, takes the primary facility from the profile's first display that has one and
     /// opens the profile's display windows.
     /// </summary>
     public async Task Start()
@@ -67,7 +67,8 @@ public partial class ClientSession : IDisposable
             throw new InvalidSessionStateException("The session has already started.");
         }
 
-        PrimaryDisplaySettings = Profile.DisplayWindowSettings.FirstOrDefault()?.DisplaySettings.FirstOrDefault()
+        var displays = Profile.DisplayWindowSettings.SelectMany(w => w.DisplaySettings).ToList();
+        PrimaryDisplaySettings = displays.OfType<FacilitySpecificDisplaySettings>().FirstOrDefault() ?? displays.FirstOrDefault()
                                  ?? throw new InvalidProfileException("The profile has no displays.");
         Artcc = await mArtccRepository.Load(Profile.ArtccId);
         if (PrimaryDisplaySettings is FacilitySpecificDisplaySettings facilitySettings)
@@ -143,7 +144,7 @@ public partial class ClientSession : IDisposable
     /// Moves a display, or the primary position, from one position of the facility to another; the
     /// displays holding the old position follow the published change.
     /// </summary>
-    public Task ChangeActivePosition(string facilityId, Position currentPosition, Position newPosition)
+    public async Task ChangeActivePosition(string facilityId, Position currentPosition, Position newPosition)
     {
         var isPrimary = PrimaryPosition?.Id == currentPosition.Id;
         if (isPrimary)
@@ -151,10 +152,10 @@ public partial class ClientSession : IDisposable
             PrimaryFacility = Artcc.FindFacility(facilityId) ?? PrimaryFacility;
             PrimaryPosition = newPosition;
             Profile.LastUsedPositionId = newPosition.Id;
+            await MoveServerSession(facilityId, newPosition);
         }
 
         EventBus.Publish(this, new ActivePositionChanged(currentPosition, newPosition, isPrimary));
-        return Task.CompletedTask;
     }
 
     public void HandleEvent(Connected evt) => IsConnected = true;

@@ -4,7 +4,11 @@ using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
+using Quamerio.Nas.Crc.OpenPositions;
+using Quamerio.Nas.Crc.Ui.Dialogs;
 using Quamerio.Nas.Crc.Ui.Displays;
+using Quamerio.Nas.Crc.Ui.Displays.Browser.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.Eram.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 using Avalonia.Threading;
 using Quamerio.Nas.Crc.Ui.Windows.LayoutManager;
@@ -118,6 +122,38 @@ public class SessionTests
         Assert.Equal(2, window.ViewModel.Displays.Count);
         Assert.Equal(2, mSessions.CurrentSession.Profile.DisplayWindowSettings[0].DisplaySettings.Count);
         mSessions.CurrentSession.Profile.HasUnsavedChanges = false;
+        await mSessions.EndSession(false);
+    }
+
+    [AvaloniaFact]
+    public async Task StartSession_BrowserFirst_PrimaryFacilityFromNextDisplay()
+    {
+        sKernel.Get<IOpenPositionRepository>();
+        var profile = NewProfile();
+        profile.DisplayWindowSettings[0].DisplaySettings.Insert(0, new BrowserDisplaySettings { InitialUrl = "http://127.0.0.1/b" });
+        await Start(profile);
+
+        Assert.Equal("QMR", mSessions.CurrentSession.PrimaryFacility?.Id);
+        Assert.Equal(DisplayType.TowerCab, mSessions.CurrentSession.PrimaryDisplayType);
+        await mSessions.EndSession(false);
+    }
+
+    [AvaloniaFact]
+    public async Task ChangeActivePosition_OffersOtherSectorsAndMovesPrimaryPosition()
+    {
+        var window = new DisplayWindowSettings();
+        window.DisplaySettings.Add(new EramDisplaySettings { FacilityId = "ZQM" });
+        var profile = new Profile { Name = "E", ArtccId = "ZQM", LastUsedPositionId = "zqm-10" };
+        profile.DisplayWindowSettings.Add(window);
+        await Start(profile);
+        Assert.True(mSessions.CurrentSession.DisplayWindows[0].ViewModel.CanChangePosition);
+
+        var vm = new ChangeActivePositionViewModel(mSessions, "ZQM", "zqm-10");
+        vm.SelectedPosition = Assert.Single(vm.Positions);
+        await vm.ChangeActivePositionCommand.ExecuteAsync(null!);
+
+        Assert.Equal("zqm-20", mSessions.CurrentSession.PrimaryPosition?.Id);
+        Assert.Equal("zqm-20", profile.LastUsedPositionId);
         await mSessions.EndSession(false);
     }
 

@@ -314,6 +314,8 @@ public class DisplayWindowViewModel : WindowViewModel, IDisposable
         }
     }
 
+    public void HandleEvent(ServerSessionStarted evt) => OnSelectedDisplayChanged();
+
     private void OnSelectedDisplayChanged()
     {
         OnPropertyChanged(nameof(Title));
