@@ -46,7 +46,9 @@ public partial class ClientSession
     public async Task Connect(INetworkClient networkClient, NasEnvironment environment, Position position, PositionRole role,
         NetworkRating rating, string realName)
     {
-        EventBus.Publish(this, new ConnectionInitiated(PrimaryPosition!));
+        var previousPosition = PrimaryPosition;
+        PrimaryPosition = position;
+        EventBus.Publish(this, new ConnectionInitiated(previousPosition!));
         mNetworkClient = networkClient;
         await networkClient.Connect(environment.ClientHubUrl);
         try
@@ -66,8 +68,6 @@ public partial class ClientSession
         mEnvironment = environment;
         NetworkRating = rating;
         IsObserver = rating == NetworkRating.Observer || role == PositionRole.Observer;
-        var previousPosition = PrimaryPosition;
-        PrimaryPosition = position;
         Profile.LastUsedPositionId = position.Id;
         Profile.LastUsedEnvironment = environment.Name;
         Callsign = position.Callsign ?? "";
