@@ -19,7 +19,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons
         private readonly AltitudeLimitsMenu mAltitudeLimitsMenu;
         private bool mIsDisposed;
 
-        protected override Action<bool> PickAction => _ => Toggle();
+        protected override Action<bool> PickAction => Toggle;
 
         public ToggleButton(ButtonType type, int subLevel, TearoffBase tearoff, IStyleManager styles, EramDisplayContext displayContext, IMenuFactory menuFactory)
             : base(type, subLevel, tearoff, styles.ToggleButtonPickAreaInactive, styles.ToggleButtonBorder, styles, displayContext)
@@ -124,8 +124,17 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons
             };
         }
 
-        private void Toggle()
+        private void Toggle(bool isEnter)
         {
+            // The range button zooms out on an enter and in on a pick, in steps that shrink with the
+            // range.
+            if (Type == ButtonType.RangeView)
+            {
+                var step = DisplaySettings.Range > 100 ? 20 : DisplaySettings.Range > 20 ? 5 : 1;
+                mDisplayContext.Engine.IncrementalZoom(DisplaySettings, isEnter ? step : -step);
+                return;
+            }
+
             if (Type.IsRadarFilter())
             {
                 DisplaySettings.RadarFilters = DisplaySettings.RadarFilters.Toggle(Type.ToRadarFilter());
