@@ -69,6 +69,7 @@ public partial class Bindings
         Bind<Ui.Displays.Stars.Crda.IGhostTrackRepository>().To<Ui.Displays.Stars.Crda.GhostTrackRepository>().InScope(DisplayScope);
         Bind<Ui.Displays.Stars.GroundTargets.IGroundTargetRepository>().To<Ui.Displays.Stars.GroundTargets.GroundTargetRepository>().InScope(DisplayScope);
         Bind<Ui.Displays.Stars.IAudibleAlertManager>().To<Ui.Displays.Stars.AudibleAlertManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Stars.Input.IInputManager>().To<Ui.Displays.Stars.Input.InputManager>().InScope(DisplayScope);
         Bind<Ui.Displays.Stars.Input.ILineNumberRepository>().To<Ui.Displays.Stars.Input.LineNumberRepository>().InScope(DisplayScope);
         Bind<Ui.Displays.Stars.PrefSets.IPrefSetManager>().To<Ui.Displays.Stars.PrefSets.PrefSetManager>().InScope(DisplayScope);
         Bind<Ui.Displays.Stars.ShortTermConflicts.IShortTermConflictManager>().To<Ui.Displays.Stars.ShortTermConflicts.ShortTermConflictManager>().InScope(DisplayScope);

@@ -52,6 +52,7 @@ public interface IClientHub
     Task ClearEramPointout(string aircraftId, string pointoutId);
 
     Task UpdateStarsSharedTrackState(UpdateStarsSharedTrackStateDto dto);
+    Task<StarsCommandProcessingResultDto> ProcessStarsCommand(ProcessStarsCommandDto dto);
 
     Task AddAsdexTempData(string facilityId, AsdexTempDataDto tempData);
     Task DeleteAsdexTempData(string facilityId, string tempDataId);

@@ -11,7 +11,7 @@ using Quamerio.Nas.Messaging.Topics;
 
 namespace NasServer.Hubs;
 
-public class ClientHub : Hub
+public partial class ClientHub : Hub
 {
     private readonly NetworkState mState;
 

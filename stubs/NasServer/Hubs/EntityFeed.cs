@@ -46,8 +46,9 @@ public static class EntityFeed
         while (!cancellationToken.IsCancellationRequested)
         {
             var passStart = DateTime.UtcNow;
-            foreach (var (line, entity) in lines)
+            foreach (var (line, fed) in lines)
             {
+                var entity = StarsTrackEdits.Apply(fed);
                 var wait = passStart + TimeSpan.FromSeconds(line.At) - DateTime.UtcNow;
                 if (wait > TimeSpan.Zero)
                 {

@@ -280,8 +280,10 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
         // function does not leave a half-finished spin.
         if (mActiveSpinnerButton != null)
         {
-            mActiveSpinnerButton.HandleMouseDown();
+            // Cleared first: ending the spin publishes DcbFunctionCompleted, which comes back here.
+            var spinner = mActiveSpinnerButton;
             mActiveSpinnerButton = null;
+            spinner.HandleMouseDown();
         }
 
         switch (evt.Function)
@@ -372,8 +374,10 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
         // and returns to Main.
         if (mActiveSpinnerButton != null)
         {
-            mActiveSpinnerButton.HandleMouseDown();
+            // Cleared first: ending the spin publishes DcbFunctionCompleted, which comes back here.
+            var spinner = mActiveSpinnerButton;
             mActiveSpinnerButton = null;
+            spinner.HandleMouseDown();
         }
         else if (IsMouseClipped)
         {
