@@ -38,18 +38,18 @@ public class DisplayElementPreviewArea : IDisplayElement
         var color = RenderUtils.ApplyColorBrightness(StarsDisplay.ColorListText, CurrentPrefSet.BrightnessFdb);
         if (!string.IsNullOrEmpty(mInputManager.Error))
         {
-            block.AddFragment(new(mInputManager.Error, color));
+            block.AddFragment(new(mInputManager.Error, color, addNewLineToEnd: true));
         }
         else if (mInputManager.ReadoutArea.Count > 0)
         {
             foreach (var line in mInputManager.ReadoutArea)
             {
-                block.AddFragment(new(line, color));
+                block.AddFragment(new(line, color, addNewLineToEnd: true));
             }
         }
         else
         {
-            block.AddFragment(new(string.Empty, color));
+            block.AddFragment(new(string.Empty, color, addNewLineToEnd: true));
         }
 
         if (mInputManager.CurrentCommand is not null)
@@ -70,13 +70,13 @@ public class DisplayElementPreviewArea : IDisplayElement
                     bright = true;
                 }
 
-                block.AddFragment(new(prompt, color));
+                block.AddFragment(new(prompt, color, addNewLineToEnd: true));
 
                 if (!string.IsNullOrEmpty(rest))
                 {
                     foreach (var arg in rest.Tokenize())
                     {
-                        block.AddFragment(new(arg, color));
+                        block.AddFragment(new(arg, color, addNewLineToEnd: true));
                     }
                 }
             }
@@ -84,13 +84,13 @@ public class DisplayElementPreviewArea : IDisplayElement
             {
                 foreach (var line in mInputManager.CurrentCommand.Value.PromptLines())
                 {
-                    block.AddFragment(new(line, color));
+                    block.AddFragment(new(line, color, addNewLineToEnd: true));
                 }
 
                 // A null parameter string yields no argument lines rather than failing.
                 foreach (var arg in mInputManager.ParameterString?.Tokenize() ?? [])
                 {
-                    block.AddFragment(new(arg, color));
+                    block.AddFragment(new(arg, color, addNewLineToEnd: true));
                 }
             }
         }
