@@ -4,6 +4,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.OpenGL;
 using Avalonia.OpenGL.Controls;
+using Avalonia.Rendering;
 using Avalonia.Threading;
 using OpenTK;
 using OpenTK.Graphics;
@@ -11,8 +12,13 @@ using OpenTK.Graphics.OpenGL;
 
 namespace OpenTKAvalonia;
 
-public class BaseTkOpenGlControl : OpenGlControlBase
+public class BaseTkOpenGlControl : OpenGlControlBase, ICustomHitTest
 {
+    /// <summary>
+    /// The GL surface draws nothing Avalonia can hit-test, so the whole control takes the pointer.
+    /// </summary>
+    public bool HitTest(Point point) => new Rect(Bounds.Size).Contains(point);
+
     /// <summary>
     /// Called once the GL context exists and the bindings are loaded.
     /// </summary>

@@ -23,6 +23,17 @@ namespace Quamerio.Nas.Crc.Ui
         private static extern int CGDisplayShowCursor(int junk);
         [DllImport("/System/Library/Frameworks/CoreGraphics.framework/CoreGraphics")]
         private static extern int CGAssociateMouseAndMouseCursorPosition(bool connect);
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")]
+        private static extern int XWarpPointer(IntPtr display, IntPtr src, IntPtr dest, int srcX, int srcY, uint srcWidth, uint srcHeight, int destX, int destY);
+        [DllImport("libX11.so.6")]
+        private static extern int XFlush(IntPtr display);
+
+        // On X11 the cursor is warped through a display connection of its own.
+        private static readonly Lazy<IntPtr> sX11Display = new(() => XOpenDisplay(IntPtr.Zero));
 
         private static Point _Position;
         private static Rectangle _Clip;
@@ -64,6 +75,17 @@ namespace Quamerio.Nas.Crc.Ui
                     if (loc.Y == Clip.Bottom) loc.Y -= 1;
                 }
 
+                if (!OperatingSystem.IsMacOS())
+                {
+                    if (OperatingSystem.IsLinux() && sX11Display.Value != IntPtr.Zero)
+                    {
+                        XWarpPointer(sX11Display.Value, IntPtr.Zero, XDefaultRootWindow(sX11Display.Value), 0, 0, 0, 0, (int)loc.X, (int)loc.Y);
+                        XFlush(sX11Display.Value);
+                    }
+
+                    return;
+                }
+
                 CGWarpMouseCursorPosition(loc);
                 // Reconnects mouse movement to the cursor after the warp so input keeps tracking.
                 CGAssociateMouseAndMouseCursorPosition(true);
@@ -74,12 +96,12 @@ namespace Quamerio.Nas.Crc.Ui
         public static void Hide()
         {
             // The argument is ignored by these display calls, which is why it is named junk.
-            CGDisplayHideCursor(1);
+            if (OperatingSystem.IsMacOS()) CGDisplayHideCursor(1);
         }
         /// <summary>Displays the mouse cursor.</summary>
         public static void Show()
         {
-            CGDisplayShowCursor(1);
+            if (OperatingSystem.IsMacOS()) CGDisplayShowCursor(1);
         }
 
         /// <summary>

@@ -29,12 +29,12 @@ public class WindowElementPreviewArea : WindowElementListBase
 
         // The system response is always the first line, so command lines and the cursor row are
         // offset by one.
-        List<TextFragment> fragments = [new(mInputManager.SystemResponse, color)];
+        List<TextFragment> fragments = [new(mInputManager.SystemResponse, color, addNewLineToEnd: true)];
 
         var offset = fragments.Count;
 
         // we will hardcode the otp & etd here. it's a bit easier to do that than through the command class
-        var commandLines = mInputManager.Command.ToLineStrings();
+        var commandLines = mInputManager.Command.ToLineStrings(true);
         string? offsetString = null, distanceString = null;
         // For the cursor location command, the last two command lines get the cursor's position
         // relative to the tower in feet, measured in the display's rotated frame.
@@ -71,7 +71,7 @@ public class WindowElementPreviewArea : WindowElementListBase
                 toAdd += distanceString;
             }
 
-            fragments.Add(new(toAdd, color));
+            fragments.Add(new(toAdd, color, addNewLineToEnd: true));
         }
 
         var block = new TextBlock(fragments, LINE_SPACING);

@@ -323,6 +323,7 @@ public class SaabSaidWindow : IDisposable
     private void HandleMouseDown(PointerEventArgs e)
     {
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
 
         // DCBs always render to main window, so be sure that we should handle a mouse interaction if there are DCBs
         // points that are being clicked on.
@@ -356,6 +357,7 @@ public class SaabSaidWindow : IDisposable
         // DCBs always render to main window, so be sure that we should handle a mouse interaction if there are DCBs
         // points that are being clicked on.
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
 
         foreach (var sink in GetInputSinks())
         {
@@ -374,6 +376,7 @@ public class SaabSaidWindow : IDisposable
     private void HandleMouseMove(PointerEventArgs e)
     {
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
         if (!mInputManager.Command.Type.IsMapRpos())
         {
             // Every sink previews the raw event, whether or not it handles the move that follows.

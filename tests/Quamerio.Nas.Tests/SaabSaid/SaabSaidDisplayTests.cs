@@ -1,0 +1,190 @@
+using System.Text.Json;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Threading;
+using Ninject;
+using Quamerio.Nas.Common;
+using Quamerio.Nas.Crc.Container;
+using Quamerio.Nas.Crc.Events;
+using Quamerio.Nas.Crc.Io;
+using Quamerio.Nas.Crc.NasData;
+using Quamerio.Nas.Crc.Networking;
+using Quamerio.Nas.Crc.Profiles;
+using Quamerio.Nas.Crc.Sessions;
+using Quamerio.Nas.Crc.Ui.Displays;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
+using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
+using Quamerio.Nas.Data.Navigation;
+using Quamerio.Nas.Messaging.Entities;
+using Quamerio.Nas.Messaging.Topics;
+using Quamerio.Nas.Render.Engine;
+
+namespace Quamerio.Nas.Tests.SaabSaid;
+
+/// <summary>
+/// A session on the stand-in ZQM data (tower QMR) with a SAAB SAID display added as a user adds it.
+/// </summary>
+[Collection("App")]
+public class SaabSaidDisplayTests
+{
+    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-saab").FullName;
+    private static readonly StandardKernel sKernel;
+    private static readonly ISessionManager sSessions;
+
+    static SaabSaidDisplayTests()
+    {
+        PathProvider.SetInstallPath(sFolder);
+        var data = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(data, "stubs", "NasServer", "data")))
+        {
+            data = Path.GetDirectoryName(data)!;
+        }
+
+        data = Path.Combine(data, "stubs", "NasServer", "data");
+        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
+        File.Copy(Path.Combine(data, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
+        JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(data, "navdata.json")), JsonSerializerOptions.Web)!
+            .Save(PathProvider.NavDataFilePath).Wait();
+        sKernel = new StandardKernel(new Bindings());
+        sKernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath).Wait();
+        sSessions = sKernel.Get<ISessionManager>();
+    }
+
+    public SaabSaidDisplayTests()
+    {
+        PathProvider.SetInstallPath(sFolder);
+    }
+
+    private static async Task<SaabSaidDisplayViewModel> Open()
+    {
+        var window = new DisplayWindowSettings();
+        window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
+        var profile = new Profile { Name = "SAAB", ArtccId = "ZQM" };
+        profile.DisplayWindowSettings.Add(window);
+        sKernel.Get<IProfileRepository>().Save(profile);
+        await sSessions.StartSession(profile);
+        Dispatcher.UIThread.RunJobs();
+
+        var add = new AddDisplayViewModel(null, sSessions) { SelectedDisplayType = DisplayType.SaabSaid };
+        add.DisplayTypeChangedCommand.Execute(null);
+        add.AddDisplayCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        return sSessions.CurrentSession.DisplayWindows.Select(w => w.ViewModel.Displays.FirstOrDefault())
+            .OfType<SaabSaidDisplayViewModel>().Single();
+    }
+
+    private static async Task Close()
+    {
+        sSessions.CurrentSession.Profile.HasUnsavedChanges = false;
+        await sSessions.EndSession(false);
+    }
+
+    private static void Type(SaabSaidDisplayViewModel vm, string text)
+    {
+        foreach (var c in text)
+        {
+            vm.InputManager.HandleKeyPress(new TextInputEventArgs { Text = c.ToString() });
+        }
+
+        vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Enter }).Wait();
+    }
+
+    [AvaloniaFact]
+    public async Task AddDisplay_OpensForTowerAirportCentredAtDefaultRange()
+    {
+        var vm = await Open();
+
+        Assert.Equal("QMR", vm.DisplayContext.Facility.Id);
+        Assert.Equal("saab-qmr", vm.DisplayContext.Configuration.VideoMapId);
+        Assert.Equal(vm.DisplayContext.Airport.Location, vm.WindowManager.MainWindow.Settings.Center);
+        Assert.Equal(100, vm.WindowManager.ActiveWindow.Settings.Range);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task TypedLeaderLength_ChangesWindow_OutOfRangeIsRejected()
+    {
+        var vm = await Open();
+        var window = vm.WindowManager.ActiveWindow.Settings;
+
+        Type(vm, "/8");
+        Assert.Equal(8, window.LeaderLength);
+        Assert.Equal("", vm.InputManager.SystemResponse);
+        Assert.Equal(SaabSaidCommandType.None, vm.InputManager.Command.Type);
+
+        Type(vm, "/99");
+        Assert.Equal(8, window.LeaderLength);
+        Assert.Equal("INVALID LNG", vm.InputManager.SystemResponse);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task CommandRules_DigitIsLeaderDirection_LetterStartsTag_TempTextLimits()
+    {
+        var vm = await Open();
+        var window = vm.WindowManager.ActiveWindow.Settings;
+
+        Type(vm, "9");
+        Assert.Equal(LeaderDirection.NE, window.LeaderDirection);
+        Type(vm, "5");
+        Assert.Equal("INVALID ENTRY", vm.InputManager.SystemResponse);
+        Assert.Equal(LeaderDirection.NE, window.LeaderDirection);
+
+        Type(vm, "DAL123");
+        Assert.Equal(SaabSaidCommandType.TagTarget, vm.InputManager.Command.Type);
+        Assert.Equal("DAL123", vm.InputManager.Command.FirstEntry);
+        await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Escape });
+        Assert.Equal(SaabSaidCommandType.None, vm.InputManager.Command.Type);
+
+        vm.InputManager.SetCommand(SaabSaidCommandType.DefineTempText);
+        Type(vm, "");
+        Assert.Equal("INVALID ENTRY", vm.InputManager.SystemResponse);
+        Type(vm, "ABCDEFGHIJKLMNOPQ");
+        Assert.Equal("ERROR: MAX LIMIT", vm.InputManager.SystemResponse);
+        vm.InputManager.SetCommand(SaabSaidCommandType.DefineTempText);
+        Type(vm, "CLOSED");
+        Assert.Equal(SaabSaidCommandType.DefineTempTextLocation, vm.InputManager.Command.Type);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task EntityFeed_TargetsOfTheTowerJoinAndLeaveTheDisplay()
+    {
+        var vm = await Open();
+        var entities = sKernel.Get<IEntitySubscriptionManager>();
+        var location = new GeoPoint(40.5, -101.0);
+        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTargets("QMR"),
+            new SaabSaidTargetDto("DAL123", location, [], 317, 317, 20)));
+        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTargets("QMS"),
+            new SaabSaidTargetDto("UAL9", location, [], 0, 0, 0)));
+
+        var known = new KnownAircraftIdsRequested([]);
+        EventBus.Publish(this, known);
+        Assert.Equal(["DAL123"], known.AircraftIds);
+
+        entities.PublishEntityDeletedEvent(new EntityDeletedEvent(Topic.SaabSaidTargets("QMR"), "DAL123"));
+        known = new KnownAircraftIdsRequested([]);
+        EventBus.Publish(this, known);
+        Assert.Empty(known.AircraftIds);
+        Assert.NotNull(vm);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task InsetWindowAndSettings_AreSavedInTheProfile()
+    {
+        var vm = await Open();
+        Type(vm, "/4");
+        vm.WindowManager.AddWindow(new SaabSaidWindowBounds());
+        var id = vm.DisplayContext.Settings.Id;
+        await sSessions.EndSession(false);
+
+        var saved = (await sKernel.Get<IProfileRepository>().LoadAll()).OrderBy(p => p.LastUsedAt).Last();
+        var settings = saved.DisplayWindowSettings.SelectMany(w => w.DisplaySettings).OfType<SaabSaidDisplaySettings>().Single(s => s.Id == id);
+        Assert.Equal(2, settings.CurrentPrefSet.Windows.Count);
+        Assert.Equal(4, settings.CurrentPrefSet.Windows[0].LeaderLength);
+    }
+}
