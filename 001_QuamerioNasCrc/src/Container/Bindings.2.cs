@@ -88,6 +88,13 @@ public partial class Bindings
         Bind<Ui.Displays.Asdex.SafetyLogic.IAsdexSafetyLogicConfigurationRepository>().To<Ui.Displays.Asdex.SafetyLogic.AsdexSafetyLogicConfigurationRepository>().InScope(DisplayScope);
         Bind<Ui.Displays.Asdex.Settings.IAsdexUndoManager>().To<Ui.Displays.Asdex.Settings.AsdexUndoManager>().InScope(DisplayScope);
         Bind<Ui.Sounds.IAsdexAuralAlertManager>().To<Ui.Sounds.AsdexAuralAlertManager>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.SafetyLogic.IAsdexAlertRepository>().To<Ui.Displays.Asdex.SafetyLogic.AsdexAlertRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.SafetyLogic.IAsdexHoldBarsRepository>().To<Ui.Displays.Asdex.SafetyLogic.AsdexHoldBarsRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.Targets.IAsdexTargetRepository>().To<Ui.Displays.Asdex.Targets.AsdexTargetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.Targets.IAsdexTrackRepository>().To<Ui.Displays.Asdex.Targets.AsdexTrackRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.TempData.IAsdexTempDataRepository>().To<Ui.Displays.Asdex.TempData.AsdexTempDataRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.TempData.IAsdexTempDataPresetRepository>().To<Ui.Displays.Asdex.TempData.AsdexTempDataPresetRepository>().InScope(DisplayScope);
+        Bind<Ui.Displays.Asdex.Windows.IAsdexWindowManager>().To<Ui.Displays.Asdex.Windows.AsdexWindowManager>().InScope(DisplayScope);
         ToDisplayFactory(Bind<Ui.Displays.Asdex.Windows.IAsdexWindowFactory>());
         ToDisplayFactory(Bind<Ui.Displays.Asdex.Elements.IWindowElementFactory>());
 

@@ -15,6 +15,14 @@ public record Topic(
 {
     public static Topic OpenPositions(string facilityId) => new(TopicCategory.OpenPositions, facilityId);
 
+    public static Topic AsdexTargets(string facilityId) => new(TopicCategory.AsdexTargets, facilityId);
+
+    public static Topic AsdexTracks(string facilityId) => new(TopicCategory.AsdexTracks, facilityId);
+
+    public static Topic AsdexTempData(string facilityId) => new(TopicCategory.AsdexTempData, facilityId);
+
+    public static Topic AsdexTempDataPresets(string facilityId) => new(TopicCategory.AsdexTempDataPresets, facilityId);
+
     public static Topic AsdexSafetyLogicConfiguration(string facilityId) => new(TopicCategory.AsdexSafetyLogicConfiguration, facilityId);
 
     public static Topic AsdexHoldBars(string facilityId) => new(TopicCategory.AsdexHoldBars, facilityId);

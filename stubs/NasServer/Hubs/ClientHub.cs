@@ -11,7 +11,7 @@ using Quamerio.Nas.Messaging.Topics;
 
 namespace NasServer.Hubs;
 
-public class ClientHub : Hub
+public partial class ClientHub : Hub
 {
     private readonly NetworkState mState;
 
@@ -72,6 +72,7 @@ public class ClientHub : Hub
 
     public async Task Subscribe(Topic topic)
     {
+        SeedAsdexSafetyLogic(topic);
         var entities = mState.Subscribe(Context.ConnectionId, topic);
         if (entities.Count > 0)
         {

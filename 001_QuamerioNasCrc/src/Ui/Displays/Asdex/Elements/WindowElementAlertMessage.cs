@@ -51,7 +51,7 @@ public class WindowElementAlertMessage : WindowElementListBase
             List<TextFragment> fragments = [];
             foreach (var messageLine in alert.MessageLines)
             {
-                fragments.Add(new TextFragment(messageLine, color));
+                fragments.Add(new TextFragment(messageLine, color, addNewLineToEnd: true));
             }
 
             TextBlock fullBlock = new(fragments, LINE_SPACING);

@@ -55,7 +55,7 @@ public class WindowElementPreviewArea : WindowElementListBase
             // settings.
             foreach (var position in Positions.Where(p => p.Id == mDisplayContext.Configuration.DefaultPositionId || DisplaySettings.ActivePositionIds.Contains(p.Id)))
             {
-                lineFragments.Add(new TextFragment($"{position.Name}:{string.Join(",", position.RunwayIds)}", textColor));
+                lineFragments.Add(new TextFragment($"{position.Name}:{string.Join(",", position.RunwayIds)}", textColor, addNewLineToEnd: true));
             }
 
             Engine.RenderText(new TextBlock(lineFragments), rect, mZCoord + 0.1, FontType.Asdex, CurrentPrefSet.PreviewAreaCharSize);
@@ -65,9 +65,9 @@ public class WindowElementPreviewArea : WindowElementListBase
         List<string> towerList = Positions.Where(p => p.Id == mDisplayContext.Configuration.DefaultPositionId || DisplaySettings.ActivePositionIds.Contains(p.Id)).Select(p => p.Name).ToList();
         List<TextFragment> topLines =
         [
-            new($"RWY CFG: {mSafetyLogicConfigurationRepository.GetRunwayConfiguration().Name}", textColor),
-            new($"TWR CFG:{string.Join(",", towerList)}", textColor),
-            new(mInputManager.SystemResponse, textColor)
+            new($"RWY CFG: {mSafetyLogicConfigurationRepository.GetRunwayConfiguration().Name}", textColor, addNewLineToEnd: true),
+            new($"TWR CFG:{string.Join(",", towerList)}", textColor, addNewLineToEnd: true),
+            new(mInputManager.SystemResponse, textColor, addNewLineToEnd: true)
         ];
 
         // The cursor row counts from the fixed three header lines; each inhibit line added below
@@ -79,12 +79,12 @@ public class WindowElementPreviewArea : WindowElementListBase
             // Names follow the order of the configured positions, not the order of the inhibited
             // ids.
             var arrAlertsOffPositions = Positions.Where(p => mSafetyLogicConfigurationRepository.GetAllInhibitedArrivalAlertPositionIds().Contains(p.Id)).Select(p => p.Name).ToList();
-            topLines.Add(new("ARR ALERTS OFF:" + string.Join(",", arrAlertsOffPositions), textColor));
+            topLines.Add(new("ARR ALERTS OFF:" + string.Join(",", arrAlertsOffPositions), textColor, addNewLineToEnd: true));
         }
         if (mTargetRepository.GetAll().Any(t => t.AlertsInhibited))
         {
             startingLine++;
-            topLines.Add(new TextFragment("TRK ALERT INHIB", textColor));
+            topLines.Add(new TextFragment("TRK ALERT INHIB", textColor, addNewLineToEnd: true));
         }
 
         var strings = mInputManager.Command.ToLineStrings(true);
@@ -121,7 +121,7 @@ public class WindowElementPreviewArea : WindowElementListBase
             {
                 line += calculatedZ;
             }
-            topLines.Add(new(line, textColor));
+            topLines.Add(new(line, textColor, addNewLineToEnd: true));
         }
 
         if (topLines.Count > 0)
