@@ -72,6 +72,7 @@ public partial class ClientHub : Hub
 
     public async Task Subscribe(Topic topic)
     {
+        SeedAsdexSafetyLogic(topic);
         var entities = mState.Subscribe(Context.ConnectionId, topic);
         if (entities.Count > 0)
         {
