@@ -41,6 +41,7 @@ app.MapGet("/aircraft-cwt", () => ServeFile("aircraft-cwt.json", JSON));
 app.MapGet("/releases.{channel}.json", () => Results.Text("{\"Assets\":[]}", JSON));
 app.MapHub<ClientHub>("/hubs/client");
 app.Lifetime.ApplicationStarted.Register(() => UdpEndpoint.Start(app.Urls, app.Lifetime.ApplicationStopping));
+app.Lifetime.ApplicationStarted.Register(() => NexradFeed.Start(app.Services));
 if (app.Configuration["entityFile"] is { } entityFile)
 {
     app.Lifetime.ApplicationStarted.Register(() => EntityFeed.Start(app.Services, entityFile, app.Lifetime.ApplicationStopping));

@@ -1,8 +1,10 @@
 /* Stands in for the native voice client library afv_native (ATCClient_* calls): keeps the state the
    program sets and reads back (audio APIs and devices, frequencies with their RX/TX/XC, PTT, gains,
    connection) with no audio. Connect reaches the voice server URL over TCP on a worker thread and
-   reports connected, or an API connection error when it cannot be reached. */
+   reports connected, or an API connection error when it cannot be reached. Each change of state
+   is written as a line to the log file given to Create. */
 #include <netdb.h>
+#include <stdarg.h>
 #include <poll.h>
 #include <pthread.h>
 #include <stdbool.h>
@@ -65,6 +67,7 @@ typedef struct
     EventCallback callback;
     Radio *radios;
     int radioCount;
+    FILE *log;
 } Client;
 
 static const char *INPUT_DEVICES[][2] = { { "standin-mic", "Stand-in microphone" } };
@@ -103,6 +106,10 @@ static void release(Client *c)
     free(c->inputDevice);
     free(c->outputDevice);
     free(c->speakerDevice);
+    if (c->log)
+    {
+        fclose(c->log);
+    }
     pthread_mutex_destroy(&c->lock);
     free(c);
 }
@@ -113,6 +120,20 @@ static void notify(EventCallback cb, int type, void *data1)
     {
         cb(type, data1, NULL);
     }
+}
+
+static void note(Client *c, const char *format, ...)
+{
+    if (!c->log)
+    {
+        return;
+    }
+    va_list args;
+    va_start(args, format);
+    vfprintf(c->log, format, args);
+    va_end(args);
+    fputc('\n', c->log);
+    fflush(c->log);
 }
 
 static Radio *find(Client *c, unsigned int freq)
@@ -208,6 +229,7 @@ static void *connectWorker(void *arg)
         c->connecting = false;
         c->apiConnected = ok;
         c->voiceConnected = ok;
+        note(c, "connect %s: %s", a->url, ok ? "connected" : "unreachable");
     }
     pthread_mutex_unlock(&c->lock);
 
@@ -235,6 +257,8 @@ void *ATCClient_Create(const char *clientName, const char *resourcePath, const c
     c->refs = 1;
     c->baseUrl = copy(baseUrl);
     c->gainAll = 1.0f;
+    c->log = logFilePath ? fopen(logFilePath, "a") : NULL;
+    note(c, "created %s for %s", clientName ? clientName : "", c->baseUrl);
     return c;
 }
 
@@ -264,7 +288,8 @@ void ATCClient_Destroy(void *h)
     void ATCClient_##name(void *h, unsigned int freq, bool active) \
     {                                                               \
         Client *c = h;                                              \
-        LOCKED(c, Radio *r = find(c, freq); if (r) r->field = active); \
+        LOCKED(c, Radio *r = find(c, freq); if (r) { r->field = active;  \
+            note(c, #name " %u %s", freq, active ? "on" : "off"); });  \
     }
 
 #define RADIO_GET(name, expr)                                  \
@@ -355,6 +380,7 @@ void ATCClient_Disconnect(void *h)
     c->apiConnected = false;
     c->ptt = false;
     EventCallback cb = c->callback;
+    note(c, "disconnect");
     pthread_mutex_unlock(&c->lock);
     if (wasConnected)
     {
@@ -377,7 +403,7 @@ void ATCClient_GetAudioApis(void *h, AudioApiCallback callback)
 void ATCClient_SetAudioInputDevice(void *h, const char *device)
 {
     Client *c = h;
-    LOCKED(c, replace(&c->inputDevice, device));
+    LOCKED(c, replace(&c->inputDevice, device); note(c, "inputDevice %s", c->inputDevice));
 }
 
 void ATCClient_GetAudioInputDevices(void *h, unsigned int api, AudioInterfaceCallback callback)
@@ -393,13 +419,13 @@ char *ATCClient_GetDefaultAudioInputDevice(void *h, unsigned int api)
 void ATCClient_SetAudioOutputDevice(void *h, const char *device)
 {
     Client *c = h;
-    LOCKED(c, replace(&c->outputDevice, device));
+    LOCKED(c, replace(&c->outputDevice, device); note(c, "outputDevice %s", c->outputDevice));
 }
 
 void ATCClient_SetAudioSpeakersOutputDevice(void *h, const char *device)
 {
     Client *c = h;
-    LOCKED(c, replace(&c->speakerDevice, device));
+    LOCKED(c, replace(&c->speakerDevice, device); note(c, "speakerDevice %s", c->speakerDevice));
 }
 
 void ATCClient_GetAudioOutputDevices(void *h, unsigned int api, AudioInterfaceCallback callback)
@@ -508,7 +534,7 @@ int ATCClient_GetTransceiverCountForFrequency(void *h, unsigned int freq)
 void ATCClient_SetPtt(void *h, bool ptt)
 {
     Client *c = h;
-    LOCKED(c, c->ptt = ptt);
+    LOCKED(c, c->ptt = ptt; note(c, "ptt %s", ptt ? "down" : "up"));
 }
 
 char *ATCClient_LastTransmitOnFreq(void *h, unsigned int freq)
@@ -560,6 +586,7 @@ bool ATCClient_AddFrequency(void *h, unsigned int freq, const char *station)
         c->radios[c->radioCount++] = (Radio){ .freq = freq, .rx = true, .onHeadset = true, .gain = c->gainAll,
                                               .channel = c->channelAll, .station = copy(station) };
         added = true;
+        note(c, "add %u %s", freq, station ? station : "");
     }
     pthread_mutex_unlock(&c->lock);
     return added;
@@ -571,6 +598,7 @@ void ATCClient_RemoveFrequency(void *h, unsigned int freq)
     LOCKED(c, Radio *r = find(c, freq); if (r) {
         free(r->station);
         *r = c->radios[--c->radioCount];
+        note(c, "remove %u", freq);
     });
 }
 

@@ -1,8 +1,10 @@
 /* Stands in for the native sound player library audioplayer: keeps each player's file, volume and
    playing/looping state with no audio. A one-shot play "finishes" after PLAY_MS on a worker thread and
-   calls the player's done callback; a loop plays until stopped; stop cancels a pending finish.  */
+   calls the player's done callback; a loop plays until stopped; stop cancels a pending finish.
+   Each change of a player's state is reported as a line on standard error. */
 #include <pthread.h>
 #include <stdbool.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
@@ -24,6 +26,11 @@ static pthread_mutex_t sLock = PTHREAD_MUTEX_INITIALIZER;
 static Player *sPlayers;
 static unsigned int sCount;
 
+static void report(unsigned int index, const char *state)
+{
+    fprintf(stderr, "audioplayer: %u %s %s\n", index, state, sPlayers[index].path);
+}
+
 static Player *get(unsigned int index)
 {
     return index < sCount ? &sPlayers[index] : NULL;
@@ -35,6 +42,7 @@ unsigned int createPlayer(const char *path)
     sPlayers = realloc(sPlayers, (sCount + 1) * sizeof(Player));
     sPlayers[sCount] = (Player){ .path = strdup(path ? path : ""), .volume = 1.0f };
     unsigned int index = sCount++;
+    report(index, "created");
     pthread_mutex_unlock(&sLock);
     return index;
 }
@@ -57,6 +65,7 @@ static void *finish(void *arg)
     {
         player->playing = false;
         callback = player->callback;
+        report(p.index, "done");
     }
     pthread_mutex_unlock(&sLock);
 
@@ -77,6 +86,7 @@ static void start(unsigned int index, bool looping)
         player->playing = true;
         player->looping = looping;
         player->generation++;
+        report(index, looping ? "looping" : "playing");
         if (!looping)
         {
             pending = malloc(sizeof(Pending));
@@ -115,6 +125,7 @@ void stop(unsigned int index)
         player->playing = false;
         player->looping = false;
         player->generation++;
+        report(index, "stopped");
     }
     pthread_mutex_unlock(&sLock);
 }

@@ -65,6 +65,12 @@ public static class EventBus
                 .ToList();
         }
 
+        // A publisher that handles its own event updates its state before the others read it.
+        if (handlers.Remove(sender))
+        {
+            handlers.Insert(0, sender);
+        }
+
         foreach (var handler in handlers)
         {
             var method = sMethods.GetOrAdd((handler.GetType(), evt.GetType()), key => FindHandler(key.Handler, key.Event));
