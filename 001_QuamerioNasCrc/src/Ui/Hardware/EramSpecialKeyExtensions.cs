@@ -9,7 +9,8 @@ internal static class EramSpecialKeyExtensions
     {
         try
         {
-            return (EramSpecialKey)(buttonIndex + 1);
+            var key = (EramSpecialKey)(buttonIndex + 1);
+            return Enum.IsDefined(key) ? key : EramSpecialKey.NoOp;
         }
         catch
         {

@@ -9,7 +9,8 @@ internal static class KsdSpecialKeyExtensions
     {
         try
         {
-            return (KsdSpecialKey)(buttonIndex + 1);
+            var key = (KsdSpecialKey)(buttonIndex + 1);
+            return Enum.IsDefined(key) ? key : KsdSpecialKey.NoOp;
         }
         catch
         {
