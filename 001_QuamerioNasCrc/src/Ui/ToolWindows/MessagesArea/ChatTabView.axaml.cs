@@ -39,6 +39,7 @@ public partial class ChatTabView : UserControl
 	{
 		((ObservableCollection<Inline>)MessagesBody.ItemsSource).CollectionChanged += MessageAdded;
 		EventBus.Register(this);
+		CommandLine.Focus();
 	}
 
 	private void ChatTabView_Unloaded(object? sender, RoutedEventArgs e)
