@@ -19,13 +19,10 @@ namespace Quamerio.Nas.Tests.App;
 [Collection("App")]
 public class SessionTests
 {
-    // One kernel for all: its services stay registered on the process-wide event bus.
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-session").FullName;
-    private static readonly StandardKernel sKernel;
-    private static readonly ISessionManager sSessions;
-    private static readonly IProfileRepository sProfiles;
-    private readonly ISessionManager mSessions = sSessions;
-    private readonly IProfileRepository mProfiles = sProfiles;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
+    private readonly ISessionManager mSessions = AppKernel.Sessions;
+    private readonly IProfileRepository mProfiles = sKernel.Get<IProfileRepository>();
 
     public SessionTests()
     {
@@ -36,21 +33,6 @@ public class SessionTests
         }
     }
 
-    static SessionTests()
-    {
-        PathProvider.SetInstallPath(sFolder);
-        var data = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(data, "stubs", "NasServer", "data")))
-        {
-            data = Path.GetDirectoryName(data)!;
-        }
-
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.Copy(Path.Combine(data, "stubs", "NasServer", "data", "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        sKernel = new StandardKernel(new Bindings());
-        sSessions = sKernel.Get<ISessionManager>();
-        sProfiles = sKernel.Get<IProfileRepository>();
-    }
 
     private Profile NewProfile()
     {

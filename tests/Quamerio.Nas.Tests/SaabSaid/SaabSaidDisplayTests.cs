@@ -22,6 +22,8 @@ using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 using Quamerio.Nas.Render.Engine;
 
+using Quamerio.Nas.Tests.App;
+
 namespace Quamerio.Nas.Tests.SaabSaid;
 
 /// <summary>
@@ -30,28 +32,10 @@ namespace Quamerio.Nas.Tests.SaabSaid;
 [Collection("App")]
 public class SaabSaidDisplayTests
 {
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-saab").FullName;
-    private static readonly StandardKernel sKernel;
-    private static readonly ISessionManager sSessions;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
+    private static readonly ISessionManager sSessions = AppKernel.Sessions;
 
-    static SaabSaidDisplayTests()
-    {
-        PathProvider.SetInstallPath(sFolder);
-        var data = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(data, "stubs", "NasServer", "data")))
-        {
-            data = Path.GetDirectoryName(data)!;
-        }
-
-        data = Path.Combine(data, "stubs", "NasServer", "data");
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.Copy(Path.Combine(data, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(data, "navdata.json")), JsonSerializerOptions.Web)!
-            .Save(PathProvider.NavDataFilePath).Wait();
-        sKernel = new StandardKernel(new Bindings());
-        sKernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath).Wait();
-        sSessions = sKernel.Get<ISessionManager>();
-    }
 
     public SaabSaidDisplayTests()
     {
