@@ -14,8 +14,8 @@ namespace Quamerio.Nas.Tests.FlightPlans;
 /// The other controller files a plan through the stand-in hub; the program looks it up with the
 /// .fp command, which opens the editor, and amends it there.
 /// </summary>
-[Collection("Connected")]
-public class FlightPlanEditorTests
+[Collection("App")]
+public class FlightPlanEditorTests(ConnectedClient.Server server) : IClassFixture<ConnectedClient.Server>
 {
     private static FlightPlanDto Plan(string aircraftId) => new(aircraftId, "", FlightPlanStatus.Proposed, null, null!, "B738/L",
         "B738", "M", "", "", "L", true, false, 450, "350", ParsedAltitude.Empty, "QMR", "KJFK", "", "QMR J80 KJFK", "/V/", 1200, 0,
@@ -32,7 +32,7 @@ public class FlightPlanEditorTests
     [AvaloniaFact]
     public async Task LookUp_PlanFiledByOtherController_ShowsItsFields()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         var editor = await FileAndLookUp(app, "QMA201");
 
         Assert.Equal("QMA201", editor.AircraftSearchQuery);
@@ -44,7 +44,7 @@ public class FlightPlanEditorTests
     [AvaloniaFact]
     public async Task Amend_ReachesOtherController()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         var editor = await FileAndLookUp(app, "QMA202");
         editor.Altitude = "370";
         editor.Route = "QMR J80 J64 KJFK";
@@ -57,7 +57,7 @@ public class FlightPlanEditorTests
     [AvaloniaFact]
     public async Task NewBeaconCode_FillsTheCode()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         var editor = await FileAndLookUp(app, "QMA203");
         Assert.Null(editor.AssignedBeaconCode);
 
@@ -69,7 +69,7 @@ public class FlightPlanEditorTests
     [AvaloniaFact]
     public async Task UnknownAircraft_ShowsItsMessageAndEmptyFields()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await FileAndLookUp(app, "QMA204");
         await app.Type(app.MainTab, ".fp ZZZ999");
 
@@ -81,7 +81,7 @@ public class FlightPlanEditorTests
     [AvaloniaFact]
     public async Task InvalidFields_ShowTheirMessageAndSendNothing()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         var editor = await FileAndLookUp(app, "QMA205");
         editor.Speed = "";
         await editor.SaveCommand.ExecuteAsync(null!);

@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Ninject;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.Logging;
 using Quamerio.Nas.Crc.NasData;
@@ -19,6 +18,7 @@ using Quamerio.Nas.Crc.Ui.ToolWindows.MessagesArea;
 using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
+using Quamerio.Nas.Tests.App;
 using Quamerio.Nas.Tests.Network;
 using Serilog;
 using Connect = Quamerio.Nas.Crc.Commands.Connect;
@@ -26,69 +26,56 @@ using Connect = Quamerio.Nas.Crc.Commands.Connect;
 namespace Quamerio.Nas.Tests.Messages;
 
 /// <summary>
-/// The program as a user runs it: a tower cab profile for QMR opened in a session, connected through
-/// the connect command to the stand-in server as QMR_TWR (supervisor), with its errors logged into the
-/// messages area as at start-up. A second controller, QMA_10_CTR, is a plain hub connection that
-/// records what the hub sends it. One for all tests: the app's event bus is process-wide. Each test
-/// connects and disconnects again: the connection's loops resume on the test that started them.
+/// The program as a user runs it, on the app tests' shared kernel: a tower cab profile for QMR opened in
+/// a session, connected through the connect command to the stand-in server as QMR_TWR (supervisor),
+/// with its errors logged into the messages area as at start-up. A second controller, QMA_10_CTR, is a
+/// plain hub connection that records what the hub sends it. Each test starts and ends its own: the
+/// connection's loops resume on the test that started them.
 /// </summary>
 public sealed class ConnectedClient : IAsyncDisposable
 {
-    private static NasServerFixture? sServer;
-    private static ConnectedClient? sInstance;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
+    private static readonly ISessionManager sSessions = AppKernel.Sessions;
 
-    private ConnectedClient(NasServerFixture server, StandardKernel kernel, HubConnection peer)
+    static ConnectedClient()
     {
-        Server = server;
-        Kernel = kernel;
-        Peer = peer;
-        Session = kernel.Get<ISessionManager>().CurrentSession;
-        Messages = kernel.Get<MessagesAreaViewModel>();
+        // One messages area and one flight plan editor per session, the ones its tool windows show.
+        sKernel.Rebind<MessagesAreaViewModel>().ToSelf().InScope(_ => sSessions.IsSessionStarted ? sSessions.CurrentSession : null);
+        sKernel.Rebind<FlightPlanEditorViewModel>().ToSelf().InScope(_ => sSessions.IsSessionStarted ? sSessions.CurrentSession : null);
     }
 
-    public NasServerFixture Server { get; }
-    public StandardKernel Kernel { get; }
+    private ConnectedClient(HubConnection peer)
+    {
+        Peer = peer;
+        Session = sSessions.CurrentSession;
+        Messages = sKernel.Get<MessagesAreaViewModel>();
+    }
+
+    public StandardKernel Kernel => sKernel;
     public ClientSession Session { get; }
     public MessagesAreaViewModel Messages { get; }
     public HubConnection Peer { get; }
     public ConcurrentQueue<(string Method, object?[] Args)> PeerReceived { get; } = new();
     public MainTabViewModel MainTab => (MainTabViewModel)Messages.Tabs[0];
 
-    public static async Task<ConnectedClient> Get()
+    public static async Task<ConnectedClient> Start(Server classServer)
     {
-        if (sInstance == null)
-        {
-            sServer = new NasServerFixture();
-            sInstance = await Create(sServer);
-        }
-
-        await sInstance.Connect();
-        return sInstance;
-    }
-
-    private static async Task<ConnectedClient> Create(NasServerFixture server)
-    {
-        PathProvider.SetInstallPath(Directory.CreateTempSubdirectory("crc-messages").FullName);
-        var kernel = new StandardKernel(new Bindings());
-        // The session's own tool window view models, so the tests type where the windows show.
-        kernel.Rebind<MessagesAreaViewModel>().ToSelf().InSingletonScope();
-        kernel.Rebind<FlightPlanEditorViewModel>().ToSelf().InSingletonScope();
-        Log.Logger = new LoggerConfiguration().WriteTo.ErrorToEventSink(kernel.Get<ErrorToEventSink>()).CreateLogger();
-        var nasConfiguration = kernel.Get<INasConfigurationProvider>();
+        var server = classServer.Fixture;
+        PathProvider.SetInstallPath(AppKernel.Folder);
+        Log.Logger = new LoggerConfiguration().WriteTo.ErrorToEventSink(sKernel.Get<ErrorToEventSink>()).CreateLogger();
+        var nasConfiguration = sKernel.Get<INasConfigurationProvider>();
         nasConfiguration.OverrideServerUrl(server.Url);
         await nasConfiguration.Initialize();
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.WriteAllText(PathProvider.GetArtccDataFilePath("ZQM"), await new HttpClient().GetStringAsync(server.Url + "/api/artccs/ZQM"));
 
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
         var profile = new Profile { Name = "M", ArtccId = "ZQM", Role = PositionRole.Controller, NetworkRating = NetworkRating.Supervisor };
         profile.DisplayWindowSettings.Add(window);
-        kernel.Get<IProfileRepository>().Save(profile);
-        await kernel.Get<ISessionManager>().StartSession(profile);
+        sKernel.Get<IProfileRepository>().Save(profile);
+        await sSessions.StartSession(profile);
 
         var peer = new HubConnectionBuilder().WithUrl(server.Url + "/hubs/client").AddMessagePackProtocol().Build();
-        var client = new ConnectedClient(server, kernel, peer);
+        var client = new ConnectedClient(peer);
         foreach (var method in (string[])["ReceiveAtcMessage", "ReceivePrivateMessage", "ReceiveBroadcastMessage"])
         {
             peer.On(method, [typeof(string), typeof(string)], args =>
@@ -107,27 +94,22 @@ public sealed class ConnectedClient : IAsyncDisposable
         await peer.InvokeAsync("StartSession", new StartSessionDto("ZQM", "ZQM", "zqm-10", PositionRole.Controller,
             NetworkRating.Controller1, "peer", "1", "Peer Controller", "Center info", "peer", null, false));
         await peer.InvokeAsync("Subscribe", new Topic(TopicCategory.FlightPlans, "ZQM"));
+
+        var environment = nasConfiguration.GetEnvironments().First();
+        var position = client.Session.PrimaryFacility!.Positions.First(p => p.Callsign == "QMR_TWR");
+        await sKernel.Get<ICommandBus>().Handle(new Connect.Command(environment, position, PositionRole.Controller, NetworkRating.Supervisor));
+        await WaitUntil(() => client.Session.IsServerSessionActive);
+        await sKernel.Get<IAliasParser>().LoadAliases();
         return client;
-    }
-
-    public async Task Connect()
-    {
-        if (Session.IsConnected)
-        {
-            return;
-        }
-
-        var environment = Kernel.Get<INasConfigurationProvider>().GetEnvironments().First();
-        var position = Session.PrimaryFacility!.Positions.First(p => p.Callsign == "QMR_TWR");
-        await Kernel.Get<ICommandBus>().Handle(new Connect.Command(environment, position, PositionRole.Controller, NetworkRating.Supervisor));
-        await WaitUntil(() => Session.IsServerSessionActive);
-        await Kernel.Get<IAliasParser>().LoadAliases();
     }
 
     public async ValueTask DisposeAsync()
     {
-        await Kernel.Get<INetworkClient>().Disconnect();
+        await sKernel.Get<INetworkClient>().Disconnect();
         await WaitUntil(() => !Session.IsConnected);
+        await sSessions.EndSession(false);
+        await Peer.DisposeAsync();
+        await Log.CloseAndFlushAsync();
     }
 
     public async Task Type(BaseTabViewModel tab, string text)
@@ -161,15 +143,12 @@ public sealed class ConnectedClient : IAsyncDisposable
     }
 
     /// <summary>
-    /// Stops the server once the collection's tests are done.
+    /// The stand-in server for one test class, stopped after it.
     /// </summary>
-    public sealed class ServerLifetime : IDisposable
+    public sealed class Server : IDisposable
     {
-        public void Dispose() => sServer?.Dispose();
-    }
-}
+        public NasServerFixture Fixture { get; } = new();
 
-[CollectionDefinition("Connected", DisableParallelization = true)]
-public class ConnectedCollection : ICollectionFixture<ConnectedClient.ServerLifetime>
-{
+        public void Dispose() => Fixture.Dispose();
+    }
 }

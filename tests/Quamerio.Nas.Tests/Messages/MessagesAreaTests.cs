@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Ninject;
 using Quamerio.Nas.Crc.CommandProcessing;
 using Quamerio.Nas.Crc.Commands;
+using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Ui.ToolWindows.MessagesArea;
 using static Quamerio.Nas.Tests.Messages.ConnectedClient;
 
@@ -12,15 +13,15 @@ namespace Quamerio.Nas.Tests.Messages;
 /// Lines typed in the messages area go through the dot command processor and the command bus to the
 /// stand-in hub; what the other controller sends comes back into the right tab.
 /// </summary>
-[Collection("Connected")]
-public class MessagesAreaTests
+[Collection("App")]
+public class MessagesAreaTests(ConnectedClient.Server server) : IClassFixture<ConnectedClient.Server>
 {
     private record UnhandledCommand : ICommand;
 
     [AvaloniaFact]
     public async Task AtcMessage_ReachesOtherControllerAndBothShowIt()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".atc runway 27 in use");
 
         var (_, args) = await app.PeerReceives("ReceiveAtcMessage", a => (string)a[1]! == "runway 27 in use");
@@ -34,7 +35,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task PrivateMessage_OpensChatTabAndRepliesFromIt()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Peer.InvokeAsync("SendPrivateMessage", "QMR_TWR", "are you open?");
         await WaitUntil(() => app.Messages.Tabs.OfType<ChatTabViewModel>().Any(t => t.Callsign == "QMA_10_CTR"));
         var chat = app.Messages.Tabs.OfType<ChatTabViewModel>().First(t => t.Callsign == "QMA_10_CTR");
@@ -48,7 +49,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task Broadcast_FromSupervisorReachesOthers()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".broadcast field closes at 2200");
 
         await app.PeerReceives("ReceiveBroadcastMessage", a => (string)a[1]! == "field closes at 2200");
@@ -58,7 +59,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task ControllerInfo_ComesBackInTheControllersChatTab()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".chat QMA_10_CTR");
 
         var chat = app.Messages.Tabs.OfType<ChatTabViewModel>().First(t => t.Callsign == "QMA_10_CTR");
@@ -69,7 +70,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task Alias_ExpandsArgumentsAndVariables_AndAnExpandedDotCommandRuns()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         var aliases = app.Kernel.Get<IAliasParser>();
         Assert.Equal("Contact QMA_10_CTR on 127.85, QMR_TWR.", await aliases.Parse(".ctc QMA_10_CTR 127.85"));
         Assert.Equal(".gdx", await aliases.Parse(".gdx"));
@@ -81,7 +82,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task Alias_TextInChatTabGoesToThatController()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".chat QMA_10_CTR");
         var chat = app.Messages.Tabs.OfType<ChatTabViewModel>().First(t => t.Callsign == "QMA_10_CTR");
 
@@ -92,7 +93,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task ProcessorErrors_ShowInTheTab()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".atcx hello");
         await app.Type(app.MainTab, ".msg");
         await app.Type(app.MainTab, ".voice QMA123 X");
@@ -106,8 +107,9 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task BusErrors_NotConnectedAndUnhandledCommand_ShowInMainTab()
     {
-        await using var app = await Get();
-        await app.DisposeAsync();
+        await using var app = await Start(server);
+        await app.Kernel.Get<INetworkClient>().Disconnect();
+        await WaitUntil(() => !app.Session.IsConnected);
 
         await app.Type(app.MainTab, ".atc anyone there");
         await WaitUntil(() => Lines(app.MainTab).Contains("Session has not been started."));
@@ -120,7 +122,7 @@ public class MessagesAreaTests
     [AvaloniaFact]
     public async Task Notes_AreKeptInTheProfileAndShownAgain()
     {
-        await using var app = await Get();
+        await using var app = await Start(server);
         await app.Type(app.MainTab, ".note taxiway B closed");
 
         var notes = app.Messages.Tabs.OfType<NotesTabViewModel>().Single();
