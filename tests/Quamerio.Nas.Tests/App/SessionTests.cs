@@ -20,8 +20,8 @@ namespace Quamerio.Nas.Tests.App;
 public class SessionTests
 {
     // One kernel for all: its services stay registered on the process-wide event bus.
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-session").FullName;
-    private static readonly StandardKernel sKernel;
+    internal static readonly string sFolder = Directory.CreateTempSubdirectory("crc-session").FullName;
+    internal static readonly StandardKernel sKernel;
     private static readonly ISessionManager sSessions;
     private static readonly IProfileRepository sProfiles;
     private readonly ISessionManager mSessions = sSessions;
