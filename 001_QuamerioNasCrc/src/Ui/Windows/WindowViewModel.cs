@@ -41,6 +41,7 @@ public abstract class WindowViewModel : INotifyPropertyChanged
         mLayoutManager = layoutManager;
 
         MaximizeCommand = new AsyncCommand(ToggleConnection);
+        RestoreCommand = new AsyncCommand(ToggleServerSessionActive);
         SaveProfileCommand = new RelayCommand(SaveProfile);
         SaveProfileAsCommand = new RelayCommand(mClientSessionDialogService.ShowSaveProfileAsDialog);
         ShowProfileSettingsCommand = new RelayCommand(mClientSessionDialogService.ShowProfileSettingsDialog);
@@ -72,6 +73,7 @@ public abstract class WindowViewModel : INotifyPropertyChanged
     public bool IsVoiceSwitchVisible => Session.Profile.VoiceSwitchSettings.WindowSettings.IsVisible;
 
     public IAsyncCommand MaximizeCommand { get; }
+    public IAsyncCommand RestoreCommand { get; }
     public IRelayCommand SaveProfileCommand { get; }
     public IRelayCommand SaveProfileAsCommand { get; }
     public IRelayCommand ShowProfileSettingsCommand { get; }
@@ -117,6 +119,21 @@ public abstract class WindowViewModel : INotifyPropertyChanged
         }
 
         await mNetworkClient.Disconnect();
+    }
+
+    /// <summary>
+    /// The second menu item activates or deactivates a started, non-observer server session.
+    /// </summary>
+    private async Task ToggleServerSessionActive()
+    {
+        if (!mNetworkClient.IsConnected || !Session.IsServerSessionStarted || Session.IsObserver)
+        {
+            return;
+        }
+
+        var activate = !Session.IsServerSessionActive;
+        await (activate ? mNetworkClient.Hub.ActivateSession() : mNetworkClient.Hub.DeactivateSession());
+        Session.SetServerSessionActive(activate);
     }
 
     private void ToggleToolWindow(ToolWindowType type)
