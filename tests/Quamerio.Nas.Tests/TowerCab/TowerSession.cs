@@ -1,0 +1,71 @@
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
+using Ninject;
+using Quamerio.Nas.Crc.Container;
+using Quamerio.Nas.Crc.Io;
+using Quamerio.Nas.Crc.Profiles;
+using Quamerio.Nas.Crc.Sessions;
+using Quamerio.Nas.Crc.Ui.Displays;
+using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
+
+namespace Quamerio.Nas.Tests.TowerCab;
+
+/// <summary>
+/// One kernel for the tower cab and browser tests, with ZQM installed in a temporary install folder;
+/// each test starts a session on a profile whose window holds a QMR tower cab display.
+/// </summary>
+internal static class TowerSession
+{
+    internal static readonly string Folder = Directory.CreateTempSubdirectory("crc-tower").FullName;
+    internal static readonly StandardKernel Kernel;
+    internal static readonly string DataFolder;
+
+    static TowerSession()
+    {
+        PathProvider.SetInstallPath(Folder);
+        DataFolder = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(DataFolder, "stubs", "NasServer", "data")))
+        {
+            DataFolder = Path.GetDirectoryName(DataFolder)!;
+        }
+
+        DataFolder = Path.Combine(DataFolder, "stubs", "NasServer", "data");
+        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
+        File.Copy(Path.Combine(DataFolder, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
+        Kernel = new StandardKernel(new Bindings());
+    }
+
+    internal static ISessionManager Sessions => Kernel.Get<ISessionManager>();
+
+    internal static async Task<DisplayWindowViewModel> Start(params DisplaySettings[] more)
+    {
+        PathProvider.SetInstallPath(Folder);
+        var window = new DisplayWindowSettings();
+        window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
+        window.DisplaySettings.AddRange(more);
+        var profile = new Profile { Name = "T", ArtccId = "ZQM" };
+        profile.DisplayWindowSettings.Add(window);
+        await Sessions.StartSession(profile);
+        Dispatcher.UIThread.RunJobs();
+        return Sessions.CurrentSession.DisplayWindows[0].ViewModel;
+    }
+
+    /// <summary>
+    /// Ends the session, saving the profile, and returns the profile as saved.
+    /// </summary>
+    internal static async Task<Profile> EndAndLoad()
+    {
+        var id = Sessions.CurrentSession.Profile.Id;
+        await Sessions.EndSession(false);
+        return (await Kernel.Get<IProfileRepository>().LoadAll()).Single(p => p.Id == id);
+    }
+
+    internal static void ClickSave(Window dialog)
+    {
+        dialog.GetLogicalDescendants().OfType<Button>().Single(b => (b.Content as string) == "Save")
+            .RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+    }
+}
