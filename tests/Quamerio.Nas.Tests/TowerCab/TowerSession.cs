@@ -1,3 +1,4 @@
+using System.Reflection;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
@@ -33,8 +34,12 @@ internal static class TowerSession
 
         DataFolder = Path.Combine(DataFolder, "stubs", "NasServer", "data");
         Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
+        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
         File.Copy(Path.Combine(DataFolder, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        Kernel = new StandardKernel(new Bindings());
+        // The event bus is process-wide, so a second kernel's services would each take the other's
+        // session events: the session tests' kernel is shared when they are built in.
+        Kernel = typeof(App.SessionTests).GetField("sKernel", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as StandardKernel
+                 ?? new StandardKernel(new Bindings());
     }
 
     internal static ISessionManager Sessions => Kernel.Get<ISessionManager>();
