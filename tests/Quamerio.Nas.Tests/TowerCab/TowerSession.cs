@@ -1,9 +1,11 @@
 using System.Reflection;
+using System.Runtime.Loader;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Ninject;
+using Ninject.Extensions.Factory;
 using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.Profiles;
@@ -37,9 +39,11 @@ internal static class TowerSession
         Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
         File.Copy(Path.Combine(DataFolder, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
         // The event bus is process-wide, so a second kernel's services would each take the other's
-        // session events: the session tests' kernel is shared when they are built in.
-        Kernel = typeof(App.SessionTests).GetField("sKernel", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as StandardKernel
-                 ?? new StandardKernel(new Bindings());
+        // session events: the session tests' kernel is shared. The display tests' load context gets
+        // its own, with the factory module named, since Ninject's extension search loads it elsewhere.
+        Kernel = AssemblyLoadContext.GetLoadContext(typeof(TowerSession).Assembly) == AssemblyLoadContext.Default
+            ? (StandardKernel)typeof(App.SessionTests).GetField("sKernel", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!
+            : new StandardKernel(new NinjectSettings { LoadExtensions = false }, new FuncModule(), new Bindings());
     }
 
     internal static ISessionManager Sessions => Kernel.Get<ISessionManager>();
@@ -50,6 +54,8 @@ internal static class TowerSession
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
         window.DisplaySettings.AddRange(more);
+        // Beside the engine tests' 400 px window at the top left of the screen.
+        window.WindowSettings.Bounds = new Quamerio.Nas.Crc.Ui.Windows.LayoutManager.Rect(420, 0, 200, 200);
         var profile = new Profile { Name = "T", ArtccId = "ZQM" };
         profile.DisplayWindowSettings.Add(window);
         await Sessions.StartSession(profile);
