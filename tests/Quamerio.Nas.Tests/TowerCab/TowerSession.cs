@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Runtime.Loader;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
@@ -12,21 +11,33 @@ using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
+using Quamerio.Nas.Tests.App;
 
 namespace Quamerio.Nas.Tests.TowerCab;
 
 /// <summary>
-/// One kernel for the tower cab and browser tests, with ZQM installed in a temporary install folder;
-/// each test starts a session on a profile whose window holds a QMR tower cab display.
+/// Each tower cab and browser test starts a session on a profile whose window holds a QMR tower cab
+/// display.
 /// </summary>
 internal static class TowerSession
 {
-    internal static readonly string Folder = Directory.CreateTempSubdirectory("crc-tower").FullName;
+    internal static readonly string Folder;
     internal static readonly StandardKernel Kernel;
     internal static readonly string DataFolder;
 
+    /// <summary>
+    /// The app tests' kernel, but in the display tests' load context a kernel of its own, with the
+    /// factory module named since Ninject's extension search loads it in the default context.
+    /// </summary>
     static TowerSession()
     {
+        if (AssemblyLoadContext.GetLoadContext(typeof(TowerSession).Assembly) == AssemblyLoadContext.Default)
+        {
+            (Folder, DataFolder, Kernel) = (AppKernel.Folder, AppKernel.ServerData, AppKernel.Kernel);
+            return;
+        }
+
+        Folder = Directory.CreateTempSubdirectory("crc-tower").FullName;
         PathProvider.SetInstallPath(Folder);
         DataFolder = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(DataFolder, "stubs", "NasServer", "data")))
@@ -36,14 +47,8 @@ internal static class TowerSession
 
         DataFolder = Path.Combine(DataFolder, "stubs", "NasServer", "data");
         Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
         File.Copy(Path.Combine(DataFolder, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        // The event bus is process-wide, so a second kernel's services would each take the other's
-        // session events: the session tests' kernel is shared. The display tests' load context gets
-        // its own, with the factory module named, since Ninject's extension search loads it elsewhere.
-        Kernel = AssemblyLoadContext.GetLoadContext(typeof(TowerSession).Assembly) == AssemblyLoadContext.Default
-            ? (StandardKernel)typeof(App.SessionTests).GetField("sKernel", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!
-            : new StandardKernel(new NinjectSettings { LoadExtensions = false }, new FuncModule(), new Bindings());
+        Kernel = new StandardKernel(new NinjectSettings { LoadExtensions = false }, new FuncModule(), new Bindings());
     }
 
     internal static ISessionManager Sessions => Kernel.Get<ISessionManager>();
@@ -51,6 +56,7 @@ internal static class TowerSession
     internal static async Task<DisplayWindowViewModel> Start(params DisplaySettings[] more)
     {
         PathProvider.SetInstallPath(Folder);
+        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
         window.DisplaySettings.AddRange(more);
