@@ -21,20 +21,19 @@ using Quamerio.Nas.Tests.App;
 namespace Quamerio.Nas.Tests.Network;
 
 /// <summary>
-/// The program's network client and session against the stand-in hub. They share the session tests'
-/// container, since its services stay registered on the process-wide event bus.
+/// The program's network client and session against the stand-in hub, in the app tests' kernel.
 /// </summary>
 [Collection("App")]
 public class NetworkTests : IDisposable
 {
     private readonly NasServerFixture mServer = new();
-    private readonly StandardKernel mKernel = SessionTests.sKernel;
+    private readonly StandardKernel mKernel = AppKernel.Kernel;
     private readonly ISessionManager mSessions;
     private readonly INetworkClient mClient;
 
     public NetworkTests()
     {
-        PathProvider.SetInstallPath(SessionTests.sFolder);
+        PathProvider.SetInstallPath(AppKernel.Folder);
         mSessions = mKernel.Get<ISessionManager>();
         mClient = mKernel.Get<INetworkClient>();
     }
