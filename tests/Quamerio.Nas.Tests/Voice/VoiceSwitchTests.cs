@@ -7,6 +7,9 @@ using Ninject;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
 using Quamerio.Nas.Crc.Container;
+using Quamerio.Nas.Crc.Events;
+using Quamerio.Nas.Crc.FlightPlans;
+using Quamerio.Nas.Crc.OpenPositions;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Profiles;
@@ -29,6 +32,7 @@ namespace Quamerio.Nas.Tests.Voice;
 public class VoiceSwitchTests : IDisposable
 {
     private const string FREQUENCY = "118300000";
+    private static readonly TimeSpan TIMEOUT = TimeSpan.FromSeconds(20);
     private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-voice").FullName;
     private static readonly StandardKernel sKernel;
     private readonly NasServerFixture mServer = new();
@@ -70,6 +74,12 @@ public class VoiceSwitchTests : IDisposable
     private async Task<TransceiverSetViewModel> ConnectAsTower(string voiceServerUrl)
     {
         mLogStart = File.Exists(PathProvider.AFVLogFilePath) ? File.ReadAllLines(PathProvider.AFVLogFilePath).Length : 0;
+        Dispatcher.UIThread.UnhandledException += IgnoreOtherTestKernels;
+        foreach (var service in SessionServices)
+        {
+            EventBus.Register(service);
+        }
+
         Voice.OverrideServerUrl(voiceServerUrl);
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
@@ -77,10 +87,10 @@ public class VoiceSwitchTests : IDisposable
         profile.DisplayWindowSettings.Add(window);
         sKernel.Get<IProfileRepository>().Save(profile);
         var sessions = sKernel.Get<ISessionManager>();
-        await sessions.StartSession(profile);
+        await sessions.StartSession(profile).WaitAsync(TIMEOUT);
         var environment = new NasEnvironment("Test", mServer.Url + "/hubs/client", mServer.Url + "/api", false, false);
         await sKernel.Get<ICommandBus>().Handle(new Connect.Command(environment, sessions.CurrentSession!.PrimaryPosition!,
-            PositionRole.Controller, NetworkRating.Controller1));
+            PositionRole.Controller, NetworkRating.Controller1)).WaitAsync(TIMEOUT);
         await Until(() => StandInLog.Any(l => l.StartsWith("connect ")));
         await Until(() => Voice.IsVoiceConnected == StandInLog.Any(l => l.EndsWith(": connected")) &&
                           (!Voice.IsVoiceConnected || StandInLog.Contains($"SetTx {FREQUENCY} on")));
@@ -105,12 +115,29 @@ public class VoiceSwitchTests : IDisposable
         return window;
     }
 
+    /// <summary>
+    /// Other test classes' kernels share the process-wide event bus: their services that read a session on
+    /// session start throw (in async void handlers) when this class starts one, and this kernel's would when
+    /// they do, so this kernel's are on the bus only while its session runs.
+    /// </summary>
+    private static object[] SessionServices =>
+        [sKernel.Get<IFlightPlanRepository>(), sKernel.Get<IOpenPositionRepository>(), sKernel.Get<IAliasParser>()];
+
+    private static void IgnoreOtherTestKernels(object? sender, DispatcherUnhandledExceptionEventArgs e) =>
+        e.Handled |= e.Exception is InvalidSessionStateException;
+
     private static async Task EndSession()
     {
         var sessions = sKernel.Get<ISessionManager>();
-        await sessions.CurrentSession!.Disconnect();
-        await sessions.EndSession(false);
+        await sessions.CurrentSession!.Disconnect().WaitAsync(TIMEOUT);
+        await sessions.EndSession(false).WaitAsync(TIMEOUT);
         Dispatcher.UIThread.RunJobs();
+        foreach (var service in SessionServices)
+        {
+            EventBus.Unregister(service);
+        }
+
+        Dispatcher.UIThread.UnhandledException -= IgnoreOtherTestKernels;
     }
 
     [AvaloniaFact]
@@ -123,16 +150,16 @@ public class VoiceSwitchTests : IDisposable
             Assert.Equal((FeatureState.On, FeatureState.On), (row.TransmitState, row.ReceiveState));
             Assert.Contains($"add {FREQUENCY} ", StandInLog);
 
-            await row.ToggleTransmitEnabledCommand.ExecuteAsync(null);
+            await row.ToggleTransmitEnabledCommand.ExecuteAsync(null).WaitAsync(TIMEOUT);
             Assert.Equal((FeatureState.Off, FeatureState.On), (row.TransmitState, row.ReceiveState));
             Assert.Equal($"SetTx {FREQUENCY} off", StandInLog.Last(l => l.StartsWith("SetTx")));
 
-            await row.ToggleReceiveEnabledCommand.ExecuteAsync(null);
+            await row.ToggleReceiveEnabledCommand.ExecuteAsync(null).WaitAsync(TIMEOUT);
             Assert.Equal(FeatureState.Off, row.ReceiveState);
             Assert.Equal($"remove {FREQUENCY}", StandInLog[^1]);
 
             // Transmit brings receive back: the frequency is added again with TX on.
-            await row.ToggleTransmitEnabledCommand.ExecuteAsync(null);
+            await row.ToggleTransmitEnabledCommand.ExecuteAsync(null).WaitAsync(TIMEOUT);
             Assert.Equal((FeatureState.On, FeatureState.On), (row.TransmitState, row.ReceiveState));
             Assert.Equal($"SetTx {FREQUENCY} on", StandInLog.Last(l => l.StartsWith("SetTx")));
 
