@@ -6,10 +6,6 @@ using Avalonia.Threading;
 using Ninject;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
-using Quamerio.Nas.Crc.Container;
-using Quamerio.Nas.Crc.Events;
-using Quamerio.Nas.Crc.FlightPlans;
-using Quamerio.Nas.Crc.OpenPositions;
 using Quamerio.Nas.Crc.Io;
 using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Profiles;
@@ -19,6 +15,7 @@ using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 using Quamerio.Nas.Crc.Ui.ToolWindows.VoiceSwitch;
 using Quamerio.Nas.Crc.Voice;
+using Quamerio.Nas.Tests.App;
 using Quamerio.Nas.Tests.Network;
 using Connect = Quamerio.Nas.Crc.Commands.Connect;
 
@@ -33,28 +30,18 @@ public class VoiceSwitchTests : IDisposable
 {
     private const string FREQUENCY = "118300000";
     private static readonly TimeSpan TIMEOUT = TimeSpan.FromSeconds(20);
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-voice").FullName;
-    private static readonly StandardKernel sKernel;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
     private readonly NasServerFixture mServer = new();
     private int mLogStart;
 
     static VoiceSwitchTests()
     {
         PathProvider.SetInstallPath(sFolder);
-        var root = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(root, "stubs", "NasServer", "data")))
-        {
-            root = Path.GetDirectoryName(root)!;
-        }
-
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
+        var settings = sKernel.GetBindings(typeof(GeneralSettings)).Any() ? sKernel.Get<GeneralSettings>() : new GeneralSettings();
+        sKernel.Rebind<GeneralSettings>().ToConstant(settings);
+        settings.Ptt0Configuration = PttConfiguration.CreateKeyboard((int)PhysicalKey.ControlRight);
         Directory.CreateDirectory(PathProvider.LogsFolderPath);
-        File.Copy(Path.Combine(root, "stubs", "NasServer", "data", "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        sKernel = new StandardKernel(new Bindings());
-        sKernel.Bind<GeneralSettings>().ToConstant(new GeneralSettings
-        {
-            Ptt0Configuration = PttConfiguration.CreateKeyboard((int)PhysicalKey.ControlRight)
-        });
         sKernel.Get<IPttManager>();
     }
 
@@ -74,12 +61,6 @@ public class VoiceSwitchTests : IDisposable
     private async Task<TransceiverSetViewModel> ConnectAsTower(string voiceServerUrl)
     {
         mLogStart = File.Exists(PathProvider.AFVLogFilePath) ? File.ReadAllLines(PathProvider.AFVLogFilePath).Length : 0;
-        Dispatcher.UIThread.UnhandledException += IgnoreOtherTestKernels;
-        foreach (var service in SessionServices)
-        {
-            EventBus.Register(service);
-        }
-
         Voice.OverrideServerUrl(voiceServerUrl);
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
@@ -115,29 +96,12 @@ public class VoiceSwitchTests : IDisposable
         return window;
     }
 
-    /// <summary>
-    /// Other test classes' kernels share the process-wide event bus: their services that read a session on
-    /// session start throw (in async void handlers) when this class starts one, and this kernel's would when
-    /// they do, so this kernel's are on the bus only while its session runs.
-    /// </summary>
-    private static object[] SessionServices =>
-        [sKernel.Get<IFlightPlanRepository>(), sKernel.Get<IOpenPositionRepository>(), sKernel.Get<IAliasParser>()];
-
-    private static void IgnoreOtherTestKernels(object? sender, DispatcherUnhandledExceptionEventArgs e) =>
-        e.Handled |= e.Exception is InvalidSessionStateException;
-
     private static async Task EndSession()
     {
         var sessions = sKernel.Get<ISessionManager>();
         await sessions.CurrentSession!.Disconnect().WaitAsync(TIMEOUT);
         await sessions.EndSession(false).WaitAsync(TIMEOUT);
         Dispatcher.UIThread.RunJobs();
-        foreach (var service in SessionServices)
-        {
-            EventBus.Unregister(service);
-        }
-
-        Dispatcher.UIThread.UnhandledException -= IgnoreOtherTestKernels;
     }
 
     [AvaloniaFact]
