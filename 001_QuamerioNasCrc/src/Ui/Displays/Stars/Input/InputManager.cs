@@ -182,7 +182,7 @@ public partial class InputManager : IInputManager, IDisposable
             return;
         }
 
-        var screenLocation = e?.Location ?? mDisplayContext.Engine.GeoPointToPoint(location);
+        var screenLocation = e?.Location ?? mDisplayContext.Engine?.GeoPointToPoint(location);
         _ = ExecuteCommand(new ClickedItemLocation(location), screenLocation);
     }
 
