@@ -228,6 +228,25 @@ public class StarsDisplayContext : IDisposable
         }
     }
 
+    /// <summary>
+    /// The primary display works the session's position, so it is active while the server session is.
+    /// </summary>
+    public void HandleEvent(ServerSessionActivated _)
+    {
+        if (Settings.IsPrimary && IsSignedIn)
+        {
+            Activate();
+        }
+    }
+
+    public void HandleEvent(ServerSessionDeactivated _)
+    {
+        if (Settings.IsPrimary && IsActive)
+        {
+            Deactivate();
+        }
+    }
+
     public void HandleEvent(StarsTrackDeleted evt)
     {
         ClearRangeBearingLines(evt.TrackId);
