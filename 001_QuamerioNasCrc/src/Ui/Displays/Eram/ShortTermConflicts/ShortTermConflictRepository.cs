@@ -22,9 +22,17 @@ public class ShortTermConflictRepository : IShortTermConflictRepository, IDispos
         mSessionManager = sessionManager;
         mEntitySubscriptionManager = entitySubscriptionManager;
         EventBus.Register(this);
+
+        // Made with the first reduced data block, after the session started: subscribe at once.
+        if (sessionManager.IsSessionStarted)
+        {
+            Subscribe();
+        }
     }
 
-    public async void HandleEvent(ClientSessionStarted _)
+    public void HandleEvent(ClientSessionStarted _) => Subscribe();
+
+    private async void Subscribe()
     {
         mSubscription = await mEntitySubscriptionManager.SubscribeToEntities<EramShortTermConflictDto>(
             new Topic(TopicCategory.EramShortTermConflicts, mSessionManager.CurrentSession.Artcc.Facility.Id),
