@@ -48,7 +48,7 @@ public static class EntityFeed
             var passStart = DateTime.UtcNow;
             foreach (var (line, fed) in lines)
             {
-                var entity = fed == null ? null : state.Amend(line.Topic, line.Id, fed);
+                var entity = fed == null ? null : state.Amend(line.Topic, line.Id, StarsTrackEdits.Apply(fed)!);
                 var wait = passStart + TimeSpan.FromSeconds(line.At) - DateTime.UtcNow;
                 if (wait > TimeSpan.Zero)
                 {
