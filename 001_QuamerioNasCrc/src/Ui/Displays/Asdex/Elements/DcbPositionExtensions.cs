@@ -6,10 +6,10 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Asdex.Elements;
 public static class DcbPositionExtensions
 {
     /// <summary>
-    /// True for Left and Bottom; every other position is treated as not horizontal.
+    /// True for Top and Bottom; Left and Right stand vertical.
     /// </summary>
     public static bool IsHorizontal(this DcbPosition position)
     {
-        return position is DcbPosition.Left or DcbPosition.Bottom;
+        return position is DcbPosition.Top or DcbPosition.Bottom;
     }
 }

@@ -442,6 +442,7 @@ public class AsdexWindow : IDisposable
     private void HandleMouseDown(PointerEventArgs e)
     {
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
         var cmdType = mInputManager.Command.Type;
 
         // During map reposition or datablock field editing, the sinks are bypassed. The input
@@ -477,6 +478,7 @@ public class AsdexWindow : IDisposable
     private void HandleMouseUp(PointerEventArgs e)
     {
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
         foreach (var sink in GetInputSinks())
         {
             if (sink.HandleMouseUp(mouse))
@@ -500,6 +502,7 @@ public class AsdexWindow : IDisposable
     private void HandleMouseMove(PointerEventArgs e)
     {
         var mouse = new CRCMouseEventArgs(e, mEngineControl);
+        mouse.Update(mEngineControl);
         var cmdType = mInputManager.Command.Type;
 
         if (!cmdType.IsMapRpos())
