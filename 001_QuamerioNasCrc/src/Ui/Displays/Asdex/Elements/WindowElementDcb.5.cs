@@ -162,7 +162,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                     return true;
                 }
                 case DcbFunction.SavePref:
-                    mInputManager.SetCommand(AsdexCommandType.SavePrefSet, mPrefSetManager.GetNextAvailableId());
+                    mInputManager.SetCommand(AsdexCommandType.SavePrefSet, [mPrefSetManager.GetNextAvailableId()]);
                     ActiveButton = button;
                     return true;
                 case DcbFunction.ModifyPref:
