@@ -47,12 +47,17 @@ public class AsdexAuralAlertManager : IAsdexAuralAlertManager, IDisposable
 
     public void Play(List<AsdexAuralAlert> alerts)
     {
+        var wasPlaying = IsPlaying;
         foreach (AsdexAuralAlert alert in alerts)
         {
             mQueue.Add(alert);
         }
 
-        PlayNext();
+        // Alerts added while one plays wait their turn in the queue.
+        if (!wasPlaying)
+        {
+            PlayNext();
+        }
     }
 
     private void PlayNext()
