@@ -1,14 +1,11 @@
 using System.Drawing;
-using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Ninject;
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.Events;
 using Quamerio.Nas.Crc.Io;
-using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Networking;
 using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
@@ -22,10 +19,10 @@ using Quamerio.Nas.Crc.Ui.Displays.Asdex.TempData;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Windows;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 using Quamerio.Nas.Crc.Ui.Sounds;
-using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 using Quamerio.Nas.Render.Engine;
+using Quamerio.Nas.Tests.App;
 
 namespace Quamerio.Nas.Tests.Asdex;
 
@@ -36,29 +33,10 @@ namespace Quamerio.Nas.Tests.Asdex;
 [Collection("App")]
 public class AsdexDisplayTests
 {
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-asdex").FullName;
-    private static readonly StandardKernel sKernel;
-    private static readonly ISessionManager sSessions;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
+    private static readonly ISessionManager sSessions = AppKernel.Sessions;
     private static readonly GeoPoint sOnRunway = new(40.5, -101.0);
-
-    static AsdexDisplayTests()
-    {
-        PathProvider.SetInstallPath(sFolder);
-        var data = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(data, "stubs", "NasServer", "data")))
-        {
-            data = Path.GetDirectoryName(data)!;
-        }
-
-        data = Path.Combine(data, "stubs", "NasServer", "data");
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.Copy(Path.Combine(data, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(data, "navdata.json")), JsonSerializerOptions.Web)!
-            .Save(PathProvider.NavDataFilePath).Wait();
-        sKernel = new StandardKernel(new Bindings());
-        sKernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath).Wait();
-        sSessions = sKernel.Get<ISessionManager>();
-    }
 
     public AsdexDisplayTests()
     {
