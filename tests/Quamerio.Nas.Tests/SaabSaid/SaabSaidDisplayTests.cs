@@ -1,4 +1,5 @@
 using System.Text.Json;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Threading;
@@ -60,6 +61,11 @@ public class SaabSaidDisplayTests
 
     private static async Task<SaabSaidDisplayViewModel> Open()
     {
+        if (sSessions.IsSessionStarted)
+        {
+            await Close();
+        }
+
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
         var profile = new Profile { Name = "SAAB", ArtccId = "ZQM" };
@@ -71,9 +77,17 @@ public class SaabSaidDisplayTests
         var add = new AddDisplayViewModel(null, sSessions) { SelectedDisplayType = DisplayType.SaabSaid };
         add.DisplayTypeChangedCommand.Execute(null);
         add.AddDisplayCommand.Execute(null);
-        Dispatcher.UIThread.RunJobs();
-        return sSessions.CurrentSession.DisplayWindows.Select(w => w.ViewModel.Displays.FirstOrDefault())
+        var vm = sSessions.CurrentSession.DisplayWindows.Select(w => w.ViewModel.Displays.FirstOrDefault())
             .OfType<SaabSaidDisplayViewModel>().Single();
+
+        // The display's windows are made once its view has loaded.
+        for (var i = 0; i < 50 && vm.WindowManager.MainWindow == null; i++)
+        {
+            AvaloniaHeadlessPlatform.ForceRenderTimerTick();
+            Dispatcher.UIThread.RunJobs();
+        }
+
+        return vm;
     }
 
     private static async Task Close()
