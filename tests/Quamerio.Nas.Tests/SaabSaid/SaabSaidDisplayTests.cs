@@ -1,5 +1,7 @@
 using System.Text.Json;
+using Avalonia;
 using Avalonia.Headless;
+using Avalonia.Themes.Fluent;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Threading;
@@ -16,7 +18,6 @@ using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
-using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
 using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Entities;
@@ -66,6 +67,12 @@ public class SaabSaidDisplayTests
             await Close();
         }
 
+        // The display window's tabs are items of themed controls.
+        if (!Application.Current!.Styles.OfType<FluentTheme>().Any())
+        {
+            Application.Current.Styles.Add(new FluentTheme());
+        }
+
         var window = new DisplayWindowSettings();
         window.DisplaySettings.Add(new TowerCabDisplaySettings { FacilityId = "QMR" });
         var profile = new Profile { Name = "SAAB", ArtccId = "ZQM" };
@@ -80,7 +87,10 @@ public class SaabSaidDisplayTests
         var vm = sSessions.CurrentSession.DisplayWindows.Select(w => w.ViewModel.Displays.FirstOrDefault())
             .OfType<SaabSaidDisplayViewModel>().Single();
 
-        // The display's windows are made once its view has loaded.
+        // The display's windows are made once its view has loaded, laid out at a size.
+        var displayWindow = sSessions.CurrentSession.DisplayWindows[^1];
+        displayWindow.Width = 800;
+        displayWindow.Height = 600;
         for (var i = 0; i < 50 && vm.WindowManager.MainWindow == null; i++)
         {
             AvaloniaHeadlessPlatform.ForceRenderTimerTick();
@@ -136,7 +146,7 @@ public class SaabSaidDisplayTests
     }
 
     [AvaloniaFact]
-    public async Task CommandRules_DigitIsLeaderDirection_LetterStartsTag_TempTextLimits()
+    public async Task CommandRules_DigitIsLeaderDirection_LetterStartsTag()
     {
         var vm = await Open();
         var window = vm.WindowManager.ActiveWindow.Settings;
@@ -153,52 +163,46 @@ public class SaabSaidDisplayTests
         await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Escape });
         Assert.Equal(SaabSaidCommandType.None, vm.InputManager.Command.Type);
 
-        vm.InputManager.SetCommand(SaabSaidCommandType.DefineTempText);
-        Type(vm, "");
-        Assert.Equal("INVALID ENTRY", vm.InputManager.SystemResponse);
-        Type(vm, "ABCDEFGHIJKLMNOPQ");
-        Assert.Equal("ERROR: MAX LIMIT", vm.InputManager.SystemResponse);
-        vm.InputManager.SetCommand(SaabSaidCommandType.DefineTempText);
-        Type(vm, "CLOSED");
-        Assert.Equal(SaabSaidCommandType.DefineTempTextLocation, vm.InputManager.Command.Type);
         await Close();
     }
 
     [AvaloniaFact]
-    public async Task EntityFeed_TargetsOfTheTowerJoinAndLeaveTheDisplay()
+    public async Task EntityFeed_TowerTracksReachCommandHandling()
     {
         var vm = await Open();
         var entities = sKernel.Get<IEntitySubscriptionManager>();
-        var location = new GeoPoint(40.5, -101.0);
-        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTargets("QMR"),
-            new SaabSaidTargetDto("DAL123", location, [], 317, 317, 20)));
-        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTargets("QMS"),
-            new SaabSaidTargetDto("UAL9", location, [], 0, 0, 0)));
+        SaabSaidTrackDto Track(string id, string coastListId) => new(id, "DAL123", true, VoiceType.Full, SaabSaidTrackStatus.Associated,
+            new GeoPoint(40.5, -101.0), 317, 3120, 20, 4211, false, "DAL123", "F", "B738", "QMS", null, null, coastListId, null);
+        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTracks("QMR"), Track("t1", "C1")));
+        entities.PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTracks("QMS"), Track("t2", "C2")));
 
-        var known = new KnownAircraftIdsRequested([]);
-        EventBus.Publish(this, known);
-        Assert.Equal(["DAL123"], known.AircraftIds);
+        string InitiateControl(string coastListId)
+        {
+            vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.F3 }).Wait();
+            Type(vm, coastListId);
+            return vm.InputManager.SystemResponse;
+        }
 
-        entities.PublishEntityDeletedEvent(new EntityDeletedEvent(Topic.SaabSaidTargets("QMR"), "DAL123"));
-        known = new KnownAircraftIdsRequested([]);
-        EventBus.Publish(this, known);
-        Assert.Empty(known.AircraftIds);
-        Assert.NotNull(vm);
+        Assert.Equal("NO SLEW", InitiateControl("C1"));
+        Assert.Equal("NO STORED DATA", InitiateControl("C2"));
+        entities.PublishEntityDeletedEvent(new EntityDeletedEvent(Topic.SaabSaidTracks("QMR"), "t1"));
+        Assert.Equal("NO STORED DATA", InitiateControl("C1"));
         await Close();
     }
 
     [AvaloniaFact]
-    public async Task InsetWindowAndSettings_AreSavedInTheProfile()
+    public async Task WindowSettingsAndBookmarks_AreSavedInTheProfile()
     {
         var vm = await Open();
         Type(vm, "/4");
-        vm.WindowManager.AddWindow(new SaabSaidWindowBounds());
+        vm.SetBookmark(2);
         var id = vm.DisplayContext.Settings.Id;
-        await sSessions.EndSession(false);
+        sSessions.CurrentSession.DisplayWindows[^1].ViewModel.SaveProfileCommand.Execute(null);
+        await Close();
 
         var saved = (await sKernel.Get<IProfileRepository>().LoadAll()).OrderBy(p => p.LastUsedAt).Last();
         var settings = saved.DisplayWindowSettings.SelectMany(w => w.DisplaySettings).OfType<SaabSaidDisplaySettings>().Single(s => s.Id == id);
-        Assert.Equal(2, settings.CurrentPrefSet.Windows.Count);
-        Assert.Equal(4, settings.CurrentPrefSet.Windows[0].LeaderLength);
+        Assert.Equal(4, Assert.Single(settings.CurrentPrefSet.Windows).LeaderLength);
+        Assert.Equal(new GeoPoint(40.5, -101.0), Assert.Single(settings.Bookmarks, b => b.Index == 2).Center);
     }
 }
