@@ -118,12 +118,10 @@ public sealed class ConnectedClient : IAsyncDisposable
         await Task.Delay(50);
     }
 
-    public async Task<(string Method, object?[] Args)> PeerReceives(string method, Func<object?[], bool> match)
+    public async Task<object?[]> PeerReceives(string method, Func<object?[], bool> match)
     {
-        (string Method, object?[] Args) found = default;
-        await WaitUntil(() => PeerReceived.Any(r => r.Method == method && match(r.Args)), () => found =
-            PeerReceived.First(r => r.Method == method && match(r.Args)));
-        return found;
+        await WaitUntil(() => PeerReceived.Any(r => r.Method == method && match(r.Args)));
+        return PeerReceived.First(r => r.Method == method && match(r.Args)).Args;
     }
 
     public static List<string> Lines(BaseTabViewModel tab) => tab.Messages.OfType<Run>().Select(r => r.Text ?? "").ToList();
@@ -131,15 +129,13 @@ public sealed class ConnectedClient : IAsyncDisposable
     /// <summary>
     /// Lets the UI thread run what the hub and the error log post to it until the condition holds.
     /// </summary>
-    public static async Task WaitUntil(Func<bool> condition, Action? then = null)
+    public static async Task WaitUntil(Func<bool> condition)
     {
         for (var i = 0; !condition(); i++)
         {
             Assert.True(i < 100, "Timed out waiting.");
             await Task.Delay(50);
         }
-
-        then?.Invoke();
     }
 
     /// <summary>

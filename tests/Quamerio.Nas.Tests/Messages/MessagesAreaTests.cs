@@ -24,7 +24,7 @@ public class MessagesAreaTests(ConnectedClient.Server server) : IClassFixture<Co
         await using var app = await Start(server);
         await app.Type(app.MainTab, ".atc runway 27 in use");
 
-        var (_, args) = await app.PeerReceives("ReceiveAtcMessage", a => (string)a[1]! == "runway 27 in use");
+        var args = await app.PeerReceives("ReceiveAtcMessage", a => (string)a[1]! == "runway 27 in use");
         Assert.Equal("QMR_TWR", args[0]);
         Assert.Contains("[ATC] QMR Quamerio Tower: runway 27 in use", Lines(app.MainTab));
 
