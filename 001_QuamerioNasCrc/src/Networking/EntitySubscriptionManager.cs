@@ -92,7 +92,7 @@ namespace Quamerio.Nas.Crc.Networking
       if (subs.Count == 0)
       {
         this.mEntitySubscriptions.Remove(subscription.Topic);
-        if (this.mSessionManager.CurrentSession.IsServerSessionStarted)
+        if (this.mNetworkClient.IsConnected && this.mSessionManager.CurrentSession.IsServerSessionStarted)
           await this.mNetworkClient.Hub.Unsubscribe(subscription.Topic);
       }
       // Runs even when the topic was not found in the dictionary? No, cancelling an unknown

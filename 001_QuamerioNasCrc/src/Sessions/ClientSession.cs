@@ -93,7 +93,7 @@ public partial class ClientSession : IDisposable
     /// Saves the profile with its window places, then closes the display windows. Display changes
     /// not yet saved are kept only if the user agrees when asked.
     /// </summary>
-    public Task End()
+    public async Task End()
     {
         if (!mIsStarted || mIsEnding)
         {
@@ -108,12 +108,12 @@ public partial class ClientSession : IDisposable
             mProfileRepository.Save(Profile);
         }
 
+        await Disconnect();
         CloseDisplayWindows();
         EventBus.Unregister(this);
 
         Log.Information("Ended session for profile {ProfileName}", Profile.Name);
         EventBus.Publish(this, ClientSessionEnded.Instance);
-        return Task.CompletedTask;
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ using Quamerio.Nas.Data.Navigation;
 namespace Quamerio.Nas.Tests.App;
 
 /// <summary>
-/// The one kernel the app tests share, on the stand-in server's ZQM data and nav data. Its services
+/// The one kernel the app tests share, on the stand-in server's ZQM data, video maps and nav data. Its services
 /// register on the process-wide event bus, so a second kernel's would answer this one's session events.
 /// </summary>
 public static class AppKernel
@@ -30,6 +30,12 @@ public static class AppKernel
         ServerData = Path.Combine(root, "stubs", "NasServer", "data");
         Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
         File.Copy(Path.Combine(ServerData, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
+        Directory.CreateDirectory(Path.GetDirectoryName(PathProvider.GetVideoMapPath("ZQM", "x"))!);
+        foreach (var map in Directory.GetFiles(Path.Combine(ServerData, "video-maps", "ZQM")))
+        {
+            File.Copy(map, PathProvider.GetVideoMapPath("ZQM", Path.GetFileNameWithoutExtension(map)));
+        }
+
         JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(ServerData, "navdata.json")), JsonSerializerOptions.Web)!
             .Save(PathProvider.NavDataFilePath).Wait();
         Kernel = new StandardKernel(new Bindings());

@@ -19,6 +19,8 @@ using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Tests.Network;
 using DisplayPrecedence = Quamerio.Nas.Crc.Ui.Displays.Eram.DisplayPrecedenceManager.DisplayPrecedence;
 
+using Quamerio.Nas.Tests.App;
+
 namespace Quamerio.Nas.Tests.Eram;
 
 /// <summary>
@@ -28,30 +30,13 @@ namespace Quamerio.Nas.Tests.Eram;
 [Collection("App")]
 public class EramDisplayTests
 {
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-eram").FullName;
-    private static readonly string sData;
-    private static readonly StandardKernel sKernel;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly string sData = AppKernel.ServerData;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
     private static readonly NasServerFixture sServer = new("--entityFile=entities/eram.jsonl");
 
     static EramDisplayTests()
     {
-        PathProvider.SetInstallPath(sFolder);
-        sData = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(sData, "stubs", "NasServer", "data")))
-        {
-            sData = Path.GetDirectoryName(sData)!;
-        }
-
-        sData = Path.Combine(sData, "stubs", "NasServer", "data");
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.Copy(Path.Combine(sData, "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        Directory.CreateDirectory(Path.GetDirectoryName(PathProvider.GetVideoMapPath("ZQM", "x"))!);
-        foreach (var map in Directory.GetFiles(Path.Combine(sData, "video-maps", "ZQM")))
-        {
-            File.Copy(map, PathProvider.GetVideoMapPath("ZQM", Path.GetFileNameWithoutExtension(map)));
-        }
-
-        sKernel = new StandardKernel(new Bindings());
         AppDomain.CurrentDomain.ProcessExit += (_, _) => sServer.Dispose();
     }
 

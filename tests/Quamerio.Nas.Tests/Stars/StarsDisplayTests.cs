@@ -18,6 +18,8 @@ using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 
+using Quamerio.Nas.Tests.App;
+
 namespace Quamerio.Nas.Tests.Stars;
 
 /// <summary>
@@ -27,28 +29,13 @@ namespace Quamerio.Nas.Tests.Stars;
 [Collection("App")]
 public class StarsDisplayTests
 {
-    private static readonly string sFolder = Directory.CreateTempSubdirectory("crc-stars").FullName;
-    private static readonly StandardKernel sKernel;
-    private static readonly ISessionManager sSessions;
-    private static readonly IProfileRepository sProfiles;
+    private static readonly string sFolder = AppKernel.Folder;
+    private static readonly StandardKernel sKernel = AppKernel.Kernel;
+    private static readonly ISessionManager sSessions = AppKernel.Sessions;
+    private static readonly IProfileRepository sProfiles = sKernel.Get<IProfileRepository>();
     private StarsDisplayViewModel mDisplay = null!;
     private Profile mProfile = null!;
 
-    static StarsDisplayTests()
-    {
-        PathProvider.SetInstallPath(sFolder);
-        var data = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(data, "stubs", "NasServer", "data")))
-        {
-            data = Path.GetDirectoryName(data)!;
-        }
-
-        Directory.CreateDirectory(PathProvider.ArtccsFolderPath);
-        File.Copy(Path.Combine(data, "stubs", "NasServer", "data", "artccs", "ZQM.json"), PathProvider.GetArtccDataFilePath("ZQM"));
-        sKernel = new StandardKernel(new Bindings());
-        sSessions = sKernel.Get<ISessionManager>();
-        sProfiles = sKernel.Get<IProfileRepository>();
-    }
 
     private IInputManager Input => mDisplay.InputManager;
     private StarsDisplayContext Context => mDisplay.DisplayContext;
