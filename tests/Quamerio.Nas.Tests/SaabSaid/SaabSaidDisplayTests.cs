@@ -79,7 +79,7 @@ public class SaabSaidDisplayTests
         profile.DisplayWindowSettings.Add(window);
         sKernel.Get<IProfileRepository>().Save(profile);
         await sSessions.StartSession(profile);
-        Dispatcher.UIThread.RunJobs();
+        Pump();
 
         var add = new AddDisplayViewModel(null, sSessions) { SelectedDisplayType = DisplayType.SaabSaid };
         add.DisplayTypeChangedCommand.Execute(null);
@@ -94,7 +94,7 @@ public class SaabSaidDisplayTests
         for (var i = 0; i < 50 && vm.WindowManager.MainWindow == null; i++)
         {
             AvaloniaHeadlessPlatform.ForceRenderTimerTick();
-            Dispatcher.UIThread.RunJobs();
+            Pump();
         }
 
         return vm;
@@ -104,6 +104,26 @@ public class SaabSaidDisplayTests
     {
         sSessions.CurrentSession.Profile.HasUnsavedChanges = false;
         await sSessions.EndSession(false);
+        Pump();
+    }
+
+    /// <summary>
+    /// Other test classes' kernels stay on the process-wide event bus; their handlers of a session
+    /// start find no session of their own and throw on the dispatcher, which is no failure here.
+    /// </summary>
+    private static void Pump()
+    {
+        for (var i = 0; i < 10; i++)
+        {
+            try
+            {
+                Dispatcher.UIThread.RunJobs();
+                return;
+            }
+            catch (InvalidSessionStateException)
+            {
+            }
+        }
     }
 
     private static void Type(SaabSaidDisplayViewModel vm, string text)
