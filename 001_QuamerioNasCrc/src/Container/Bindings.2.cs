@@ -1,5 +1,6 @@
 using System.Reflection;
 using Ninject.Activation;
+using Ninject.Infrastructure;
 using Ninject.Extensions.Factory;
 using Ninject.Parameters;
 using Ninject.Syntax;
@@ -120,9 +121,12 @@ public partial class Bindings
     private static void ToDisplayFactory<T>(IBindingToSyntax<T> syntax)
     {
         Func<IContext, IInstanceProvider> provider = ctx => new DisplayInstanceProvider(DisplayScope(ctx));
+        var before = syntax.Kernel.GetBindings(typeof(IInstanceProvider)).ToList();
         typeof(BindToExtensions).GetMethods(BindingFlags.NonPublic | BindingFlags.Static)
             .Single(m => m.Name == nameof(BindToExtensions.ToFactory) && m.IsGenericMethod && m.GetParameters().Length == 3)
             .MakeGenericMethod(typeof(T)).Invoke(null, [syntax, provider, typeof(T)]);
+        // The extension keeps one provider per binding, which would hold the first display for all.
+        syntax.Kernel.GetBindings(typeof(IInstanceProvider)).Except(before).Single().ScopeCallback = StandardScopeCallbacks.Transient;
     }
 
     private static DisplaySettings? DisplayScope(IContext context) =>
