@@ -13,53 +13,18 @@ public partial class ClientHub
     public Task UpdateAsdexSafetyLogicConfiguration(string facilityId, AsdexSafetyLogicConfigurationDto configuration) =>
         Publish(Topic.AsdexSafetyLogicConfiguration(facilityId), facilityId, configuration);
 
-    /// <summary>
-    /// Returns the set already holding the data, -1 for a set number out of range, else 0 once saved;
-    /// the saved data is put in the set.
-    /// </summary>
-    public async Task<int> SaveAsdexTempDataPreset(string facilityId, AsdexTempDataPresetDto preset)
-    {
-        var topic = Topic.AsdexTempDataPresets(facilityId);
-        if (preset.Id < 1 || preset.Id > MAX_ASDEX_PRESET_ID)
-        {
-            return -1;
-        }
+    public Task<int> SaveAsdexTempDataPreset(string facilityId, AsdexTempDataPresetDto preset) =>
+        SaveTempDataPreset(Topic.AsdexTempDataPresets(facilityId), Topic.AsdexTempData(facilityId), preset, preset.Id,
+            MAX_ASDEX_PRESET_ID, p => ((AsdexTempDataPresetDto)p).DataId,
+            d => d is AsdexTempDataDto data ? data with { PresetId = preset.Id } : null);
 
-        var holder = Enumerable.Range(1, MAX_ASDEX_PRESET_ID).Select(i => mState.FindEntity(topic, i.ToString()))
-            .OfType<AsdexTempDataPresetDto>().FirstOrDefault(p => p.DataId == preset.DataId);
-        if (holder != null)
-        {
-            return holder.Id;
-        }
+    public Task ToggleAsdexTempDataPreset(string facilityId, int presetId) =>
+        ToggleTempDataPreset(Topic.AsdexTempDataPresets(facilityId), presetId,
+            p => p is AsdexTempDataPresetDto preset ? preset with { IsActive = !preset.IsActive } : null);
 
-        await Publish(topic, preset.Id.ToString(), preset);
-        var dataTopic = Topic.AsdexTempData(facilityId);
-        if (mState.FindEntity(dataTopic, preset.DataId) is AsdexTempDataDto data)
-        {
-            await Publish(dataTopic, data.Id, data with { PresetId = preset.Id });
-        }
-
-        return 0;
-    }
-
-    public async Task ToggleAsdexTempDataPreset(string facilityId, int presetId)
-    {
-        var topic = Topic.AsdexTempDataPresets(facilityId);
-        if (mState.FindEntity(topic, presetId.ToString()) is AsdexTempDataPresetDto preset)
-        {
-            await Publish(topic, preset.Id.ToString(), preset with { IsActive = !preset.IsActive });
-        }
-    }
-
-    public async Task DeleteAsdexTempDataPreset(string facilityId, int presetId)
-    {
-        var topic = Topic.AsdexTempDataPresets(facilityId);
-        if (mState.FindEntity(topic, presetId.ToString()) is AsdexTempDataPresetDto preset)
-        {
-            await Publish(topic, preset.Id.ToString(), null);
-            await Publish(Topic.AsdexTempData(facilityId), preset.DataId, null);
-        }
-    }
+    public Task DeleteAsdexTempDataPreset(string facilityId, int presetId) =>
+        DeleteTempDataPreset(Topic.AsdexTempDataPresets(facilityId), Topic.AsdexTempData(facilityId), presetId,
+            p => (p as AsdexTempDataPresetDto)?.DataId);
 
     private void SeedAsdexSafetyLogic(Topic topic)
     {

@@ -198,6 +198,53 @@ public partial class ClientHub : Hub
         }
     }
 
+    /// <summary>
+    /// The ASDE-X and SAAB SAID temp data sets: returns the set already holding the data, -1 for a set
+    /// number out of range, else 0 once saved; the saved data is put in the set.
+    /// </summary>
+    private async Task<int> SaveTempDataPreset(Topic topic, Topic dataTopic, IEntity preset, int presetId, int maxPresetId,
+        Func<IEntity, string> dataIdOf, Func<IEntity, IEntity?> inPreset)
+    {
+        if (presetId < 1 || presetId > maxPresetId)
+        {
+            return -1;
+        }
+
+        var dataId = dataIdOf(preset);
+        for (var i = 1; i <= maxPresetId; i++)
+        {
+            if (mState.FindEntity(topic, i.ToString()) is { } holder && dataIdOf(holder) == dataId)
+            {
+                return i;
+            }
+        }
+
+        await Publish(topic, presetId.ToString(), preset);
+        if (mState.FindEntity(dataTopic, dataId) is { } data && inPreset(data) is { } tagged)
+        {
+            await Publish(dataTopic, dataId, tagged);
+        }
+
+        return 0;
+    }
+
+    private async Task ToggleTempDataPreset(Topic topic, int presetId, Func<IEntity, IEntity?> toggled)
+    {
+        if (mState.FindEntity(topic, presetId.ToString()) is { } preset && toggled(preset) is { } changed)
+        {
+            await Publish(topic, presetId.ToString(), changed);
+        }
+    }
+
+    private async Task DeleteTempDataPreset(Topic topic, Topic dataTopic, int presetId, Func<IEntity, string?> dataIdOf)
+    {
+        if (mState.FindEntity(topic, presetId.ToString()) is { } preset && dataIdOf(preset) is { } dataId)
+        {
+            await Publish(topic, presetId.ToString(), null);
+            await Publish(dataTopic, dataId, null);
+        }
+    }
+
     private async Task SendToOthers(string method, string text, Func<NetworkSession, bool> filter)
     {
         var sender = RequireSession();
