@@ -183,20 +183,7 @@ public partial class ClientHub : Hub
         await Publish(session.OpenPositionTopic, session.OpenPosition.Id, session.OpenPosition);
     }
 
-    /// <summary>
-    /// Sends the entity (or, when null, its deletion) to every connection subscribed to a topic it
-    /// reaches, the publisher included.
-    /// </summary>
-    private async Task Publish(Topic topic, string id, IEntity? entity)
-    {
-        foreach (var (subscribedTopic, connectionIds) in mState.Store(topic, id, entity))
-        {
-            var clients = Clients.Clients(connectionIds);
-            await (entity == null
-                ? clients.SendAsync("DeleteEntities", subscribedTopic, new List<string> { id })
-                : clients.SendAsync("ReceiveEntities", subscribedTopic, new List<IEntity> { entity }));
-        }
-    }
+    private Task Publish(Topic topic, string id, IEntity? entity) => mState.Publish(Clients, topic, id, entity);
 
     /// <summary>
     /// The ASDE-X and SAAB SAID temp data sets: returns the set already holding the data, -1 for a set

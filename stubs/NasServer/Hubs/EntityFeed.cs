@@ -55,13 +55,7 @@ public static class EntityFeed
                     await Task.Delay(wait, cancellationToken);
                 }
 
-                foreach (var (topic, connectionIds) in state.Store(line.Topic, line.Id, entity))
-                {
-                    var clients = hub.Clients.Clients(connectionIds);
-                    await (entity == null
-                        ? clients.SendAsync("DeleteEntities", topic, new List<string> { line.Id }, cancellationToken)
-                        : clients.SendAsync("ReceiveEntities", topic, new List<IEntity> { entity }, cancellationToken));
-                }
+                await state.Publish(hub.Clients, line.Topic, line.Id, entity, cancellationToken);
             }
 
             var rest = passStart + passLength - DateTime.UtcNow;
