@@ -70,8 +70,11 @@ public partial class ClientSession
         mEnvironment = environment;
         NetworkRating = rating;
         IsObserver = rating == NetworkRating.Observer || role == PositionRole.Observer;
+        await mProfileRepository.SaveSessionParameters(Profile.Id, environment.Name, position.Id!, role, rating);
         Profile.LastUsedPositionId = position.Id;
         Profile.LastUsedEnvironment = environment.Name;
+        Profile.Role = role;
+        Profile.NetworkRating = rating;
         Callsign = position.Callsign ?? "";
         EventBus.Publish(this, CallsignChanged.Instance);
         if (previousPosition != null && previousPosition.Id != position.Id)

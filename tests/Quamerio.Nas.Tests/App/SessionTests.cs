@@ -88,7 +88,7 @@ public class SessionTests
     }
 
     [AvaloniaFact]
-    public async Task AddDisplay_AddsBrowserTabToWindowOnceUrlGiven()
+    public async Task AddDisplay_AddsBrowserTabToWindowOnceAbsoluteUrlGiven()
     {
         await Start(NewProfile());
         var window = mSessions.CurrentSession.DisplayWindows[0];
@@ -97,6 +97,8 @@ public class SessionTests
 
         vm.SelectedDisplayType = DisplayType.Browser;
         vm.DisplayTypeChangedCommand.Execute(null);
+        Assert.False(vm.AddDisplayCommand.CanExecute(null));
+        vm.Url = "charts/QMR";
         Assert.False(vm.AddDisplayCommand.CanExecute(null));
         vm.Url = "http://127.0.0.1/b";
         vm.AddDisplayCommand.Execute(null);

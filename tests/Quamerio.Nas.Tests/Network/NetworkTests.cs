@@ -145,6 +145,25 @@ public class NetworkTests : IDisposable
     }
 
     [AvaloniaFact]
+    public async Task Connect_StoresRoleAndRatingInProfileFile_NextConnectDialogOffersThem()
+    {
+        var provider = mKernel.Get<INasConfigurationProvider>();
+        provider.OverrideServerUrl(mServer.Url);
+        await provider.Initialize();
+        var session = await StartEramSession();
+        var profiles = mKernel.Get<IProfileRepository>();
+        profiles.Save(session.Profile);
+
+        await session.Connect(mClient, Environment, session.PrimaryPosition!, PositionRole.Controller, NetworkRating.Controller2, "A");
+
+        var saved = (await profiles.LoadAll()).Single(p => p.Id == session.Profile.Id);
+        Assert.Equal((PositionRole.Controller, NetworkRating.Controller2), (saved.Role, saved.NetworkRating));
+        var vm = mKernel.Get<ConnectViewModel>();
+        Assert.Equal((PositionRole.Controller, NetworkRating.Controller2), (vm.Role, vm.NetworkRating));
+        await End(session);
+    }
+
+    [AvaloniaFact]
     public async Task ConnectFailures_HubRejectionDisconnects_UnreachableServerThrows()
     {
         var session = await StartEramSession();

@@ -135,7 +135,7 @@ public class AddDisplayViewModel : IViewCloser
     private bool CanAddDisplay() => SelectedDisplayType switch
     {
         null => false,
-        DisplayType.Browser => !string.IsNullOrWhiteSpace(Url),
+        DisplayType.Browser => BrowserDisplaySettingsViewModel.IsValidUrl(Url),
         DisplayType.Stars => SelectedArea != null && SelectedPosition != null,
         _ => SelectedFacility != null
     };

@@ -215,12 +215,14 @@ public partial class BrowserDisplaySettingsViewModel : INotifyPropertyChanged, I
     /// <summary>
     /// Gets a value indicating whether the Save button should be enabled.
     /// </summary>
-    private bool CanSave()
-    {
-        // Save is enabled only when InitialUrl parses as a Uri. A null InitialUrl fails the parse.
-        // The parsed result is discarded; this is a validity check only.
-        return Uri.TryCreate(InitialUrl, new UriCreationOptions { DangerousDisablePathAndQueryCanonicalization = true}, out _);
-    }
+    private bool CanSave() => IsValidUrl(InitialUrl);
+
+    /// <summary>
+    /// A URL is valid when it parses as an absolute Uri. A null URL fails the parse. The parsed result is
+    /// discarded; this is a validity check only.
+    /// </summary>
+    internal static bool IsValidUrl(string? url) =>
+        Uri.TryCreate(url, new UriCreationOptions { DangerousDisablePathAndQueryCanonicalization = true}, out _);
 
     /// <summary>
     /// Copies the browser's current URL into the editable InitialUrl field.
