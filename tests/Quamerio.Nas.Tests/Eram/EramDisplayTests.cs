@@ -203,6 +203,17 @@ public class EramDisplayTests
         Assert.True(DisplayPrecedence.FdbCdbData.GetZIndex(settings) > DisplayPrecedence.MapData.GetZIndex(settings));
     }
 
+    [Fact]
+    public void DisplayOnTop_LeavesMcaAndResponseAreaInTheirOwnLayers()
+    {
+        var settings = new EramDisplaySettings();
+        settings.DisplayOnTop(DisplayPrecedence.McaView);
+        settings.DisplayOnTop(DisplayPrecedence.ResponseAreaView);
+
+        Assert.Empty(settings.SemiTransparentGroupDisplayPrecedences);
+        Assert.True(DisplayPrecedence.McaView.GetZIndex(settings) > DisplayPrecedence.ResponseAreaView.GetZIndex(settings));
+    }
+
     [AvaloniaFact]
     public async Task EntityFeed_TracksAndDataBlocksMove_HubAnswersCommands_ConflictAndVectorsFollow()
     {

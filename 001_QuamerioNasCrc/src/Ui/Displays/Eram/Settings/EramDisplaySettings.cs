@@ -90,9 +90,12 @@ public class EramDisplaySettings : FacilitySpecificDisplaySettings, IEngineSetti
 
     /// <summary>
     /// Moves the view to the front of its opaque or semi-transparent group, adding it if missing.
+    /// A view in neither group, such as the MCA or the response area, is left as it is.
     /// </summary>
     public void DisplayOnTop(DisplayPrecedenceManager.DisplayPrecedenceSpec spec)
     {
+        if (!spec.Precedence.IsOpaqueView() && !spec.Precedence.IsSemiTransparentView())
+            return;
         var group = spec.Precedence.IsOpaqueView() ? OpaqueGroupDisplayPrecedences : SemiTransparentGroupDisplayPrecedences;
         group.Remove(spec);
         group.Insert(0, spec);
