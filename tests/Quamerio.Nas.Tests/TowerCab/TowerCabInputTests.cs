@@ -13,6 +13,7 @@ namespace Quamerio.Nas.Tests.TowerCab;
 /// A tower cab display drawn through GLX in the display tests' X11 application, given mouse and key
 /// input on its GL control.
 /// </summary>
+[Collection("Display sessions")]
 public class TowerCabInputTests(DisplayFixture display) : IClassFixture<DisplayFixture>
 {
     [Fact]

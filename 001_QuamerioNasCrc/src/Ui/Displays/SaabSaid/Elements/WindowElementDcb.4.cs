@@ -171,7 +171,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
     bool ICursorChanger.HandleMouseMove(CRCMouseEventArgs e)
     {
-        if (!mWindowManager.MainWindow.Engine.RectangleToScreen(mDcbBounds).Contains(GCursor.Position))
+        if (!Engine.RectangleToScreen(mDcbBounds).Contains(GCursor.Position))
             return false;
 
         // While the bar is locked the move is still claimed over the bar, but the cursor is left
@@ -196,7 +196,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     bool IInputSink.HandleMouseMove(CRCMouseEventArgs e)
     {
         if (!DisplaySettings.ShowDcb) return false;
-        var point = mWindowManager.ScreenToDisplay(GCursor.Position);
+        var point = Engine.PointToClient(GCursor.Position);
         mDisplayContext.CursorOverDcb = mDcbBounds.Contains(point);
 
         if (!mDcbBounds.Contains(point))
@@ -239,7 +239,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
             mWindowManager.CycleActiveWindow();
         }
 
-        var point = mWindowManager.ScreenToDisplay(GCursor.Position);
+        var point = Engine.PointToClient(GCursor.Position);
 
         if (!mDcbBounds.Contains(point))
             return false;
@@ -258,6 +258,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
             button.IsDepressed = true;
             mClickedButton = button;
+            // The buttons act on the active window, so a press on an inset's own bar activates it.
+            mWindowManager.SetActiveWindow(mWindow.Id);
             break;
         }
 

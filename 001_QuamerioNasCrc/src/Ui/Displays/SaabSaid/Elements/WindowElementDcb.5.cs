@@ -32,8 +32,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         }
 
         // The position comes from the global cursor, not from the event args, then is mapped into
-        // display coordinates so it can be compared with the button bounds.
-        var clickedPoint = mWindowManager.ScreenToDisplay(GCursor.Position);
+        // this window's coordinates, where its bar's button bounds are laid out.
+        var clickedPoint = Engine.PointToClient(GCursor.Position);
         if (!mDcbBounds.Contains(clickedPoint))
         {
             return false;
