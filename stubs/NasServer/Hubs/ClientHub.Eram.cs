@@ -416,11 +416,15 @@ public partial class NetworkState
         }
     }
 
-    public IEntity Amend(Topic topic, string id, IEntity entity)
+    /// <summary>
+    /// Null for a terminated entity.
+    /// </summary>
+    public IEntity? Amend(Topic topic, string id, IEntity entity)
     {
         lock (mLock)
         {
-            return mAmendments.TryGetValue((topic, id), out var amendment) ? amendment(entity) : entity;
+            return mTerminated.ContainsKey((topic, id)) ? null
+                : mAmendments.TryGetValue((topic, id), out var amendment) ? amendment(entity) : entity;
         }
     }
 }

@@ -162,6 +162,17 @@ public partial class ClientHub : Hub
         });
     }
 
+    /// <summary>
+    /// The voice type shows on each track and target of the aircraft that the hub holds, and stays there.
+    /// </summary>
+    public async Task SetVoiceType(string aircraftId, VoiceType voiceType)
+    {
+        foreach (var (topic, id) in mState.FindEntities(e => !ReferenceEquals(WithVoiceType(e, aircraftId, voiceType), e)))
+        {
+            await Amend<IEntity>(topic, id, e => WithVoiceType(e, aircraftId, voiceType));
+        }
+    }
+
     public List<string> UpdateAutoTrackAirports(UpdateAutoTrackAirportsDto dto) => mState.UpdateAutoTrackAirports(dto);
 
     public Task AddAsdexTempData(string facilityId, AsdexTempDataDto tempData) =>
@@ -231,6 +242,59 @@ public partial class ClientHub : Hub
             await Publish(dataTopic, dataId, null);
         }
     }
+
+    /// <summary>
+    /// The ASDE-X and SAAB SAID track calls change only a track the hub holds.
+    /// </summary>
+    private Task AmendTrack<T>(Topic topic, string trackId, Func<T, T> amendment) where T : IEntity =>
+        mState.FindEntity(topic, trackId) is T ? Amend(topic, trackId, amendment) : Task.CompletedTask;
+
+    /// <summary>
+    /// Tags the aircraft's track, the one held or else the one terminated; an aircraft with neither has
+    /// no track to tag.
+    /// </summary>
+    private async Task TagTarget<T>(Topic topic, string aircraftId, Func<T, string> aircraftIdOf, Func<T, T> tagged) where T : IEntity
+    {
+        bool IsOurs(IEntity e) => e is T track && aircraftIdOf(track) == aircraftId;
+        var id = mState.FindEntities(IsOurs).FirstOrDefault(e => e.Topic == topic).Id ?? mState.Revive(topic, IsOurs);
+        if (id != null)
+        {
+            await Amend(topic, id, tagged);
+        }
+    }
+
+    /// <summary>
+    /// A suspended track takes the first coast list letter that no track of the topic holds.
+    /// </summary>
+    private Task SuspendTrack<T>(Topic topic, string trackId, Func<T, string?> coastListIdOf, Func<T, string, T> suspended) where T : IEntity
+    {
+        var used = mState.GetEntities(topic).OfType<T>().Select(coastListIdOf).ToList();
+        var coastListId = Enumerable.Range('A', 26).Select(c => ((char)c).ToString()).First(l => !used.Contains(l));
+        return AmendTrack<T>(topic, trackId, t => suspended(t, coastListId));
+    }
+
+    /// <summary>
+    /// A terminated track is gone, with the entity feed's later versions of it, until its target is tagged.
+    /// </summary>
+    private async Task TerminateTrack(Topic topic, string trackId)
+    {
+        if (mState.FindEntity(topic, trackId) is { } track)
+        {
+            mState.Terminate(topic, trackId, track);
+            await Publish(topic, trackId, null);
+        }
+    }
+
+    private static IEntity WithVoiceType(IEntity entity, string aircraftId, VoiceType voiceType) => entity switch
+    {
+        AsdexTrackDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        SaabSaidTrackDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        GroundTargetDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        StarsTrackDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        EramTrackDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        TowerCabAircraftDto t when t.AircraftId == aircraftId => t with { VoiceType = voiceType },
+        _ => entity
+    };
 
     private async Task SendToOthers(string method, string text, Func<NetworkSession, bool> filter)
     {
