@@ -1,4 +1,5 @@
 using Quamerio.Nas.Common;
+using Quamerio.Nas.Messaging.Commands;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 using Quamerio.Nas.Tests.Network;
@@ -12,7 +13,7 @@ namespace Quamerio.Nas.Tests.SaabSaid;
 public class SaabSaidHubTests
 {
     [Fact]
-    public async Task TrackCalls_UnknownTrackIsLeftAlone_TerminatedStaysGone_RepeatedTagTagsItsTrackOnce()
+    public async Task TrackCalls_UnknownTrackIsLeftAlone_TerminatedStaysGone_RepeatedTagTagsItsTrackOnce_EditsStay()
     {
         using var server = new NasServerFixture("--entityFile=entities/saab.jsonl");
         await using var peer = await HubPeer.Connect(server, e => (e as SaabSaidTrackDto)?.Id ?? "", Topic.SaabSaidTracks("QMR"));
@@ -29,9 +30,10 @@ public class SaabSaidHubTests
         await peer.Hub.TagSaabSaidTarget("QMR", "N123AB");
         await peer.Hub.TagSaabSaidTarget("QMR", "N123AB");
         await peer.Hub.SetVoiceType("N123AB", VoiceType.ReceiveOnly);
+        await peer.Hub.EditSaabSaidDbFields(new EditSaabSaidDbFieldsDto("QMR", "qmr-t3", "N123AB", "1200", "", "C172", null, "RW13", null));
         await Task.Delay(1500);
         var track = Assert.Single(peer.All<SaabSaidTrackDto>(), t => t.AircraftId == "N123AB");
-        Assert.Equal(("qmr-t3", SaabSaidTrackStatus.ManuallyTagged, "N123AB", VoiceType.ReceiveOnly),
-            (track.Id, track.Status, track.Callsign, track.VoiceType));
+        Assert.Equal(("qmr-t3", SaabSaidTrackStatus.ManuallyTagged, "N123AB", VoiceType.ReceiveOnly, (int?)1200, "RW13"),
+            (track.Id, track.Status, track.Callsign, track.VoiceType, track.BeaconCode, track.Scratchpad1));
     }
 }
