@@ -174,8 +174,8 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
             return false;
         }
 
-        ISelectableIcon icon = (ISelectableIcon?)mTrackRepository.GetByCorrelatedAircraftId(target.AircraftId) ?? target;
-        _ = mInputManager.HandleIconSlew(icon, false, e.Button == MouseButton.Right);
+        // The target itself is slewed: the input manager finds its correlated track where a command needs one.
+        _ = mInputManager.HandleIconSlew(target, false, e.Button == MouseButton.Right);
         return true;
     }
 
