@@ -48,13 +48,14 @@ public static class EntityFeed
             var passStart = DateTime.UtcNow;
             foreach (var (line, fed) in lines)
             {
-                var entity = fed == null ? null : state.Amend(line.Topic, line.Id, StarsTrackEdits.Apply(fed)!);
                 var wait = passStart + TimeSpan.FromSeconds(line.At) - DateTime.UtcNow;
                 if (wait > TimeSpan.Zero)
                 {
                     await Task.Delay(wait, cancellationToken);
                 }
 
+                // Amended when sent, so a change made by a client during the wait is not undone.
+                var entity = fed == null ? null : state.Amend(line.Topic, line.Id, StarsTrackEdits.Apply(fed)!);
                 await state.Publish(hub.Clients, line.Topic, line.Id, entity, cancellationToken);
             }
 
