@@ -1,20 +1,15 @@
-using System.Text.Json;
 using Avalonia;
 using Avalonia.Input;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Ninject;
 using Quamerio.Nas.Common;
-using Quamerio.Nas.Crc.Io;
-using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Networking;
-using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Targets;
-using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Messaging.Topics;
 using Quamerio.Nas.Render.Engine;
@@ -35,19 +30,7 @@ public class AsdexInputTests(DisplayFixture display) : IClassFixture<DisplayFixt
 
     private static void InhibitTrackedTarget() => Dispatcher.UIThread.InvokeAsync(async () =>
     {
-        PathProvider.SetInstallPath(TowerSession.Folder);
-        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
-        // The display finds its airport in the nav data.
-        await JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(TowerSession.DataFolder, "navdata.json")), JsonSerializerOptions.Web)!
-            .Save(PathProvider.NavDataFilePath);
-        await TowerSession.Kernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath);
-        var windowSettings = new DisplayWindowSettings();
-        windowSettings.DisplaySettings.Add(new AsdexDisplaySettings { FacilityId = "QMR" });
-        windowSettings.WindowSettings.Bounds = new Quamerio.Nas.Crc.Ui.Windows.LayoutManager.Rect(640, 0, 600, 400);
-        var profile = new Profile { Name = "A", ArtccId = "ZQM" };
-        profile.DisplayWindowSettings.Add(windowSettings);
-        profile.AllToolWindowSettings.ToList().ForEach(t => t.WindowSettings.IsVisible = false);
-        await TowerSession.Sessions.StartSession(profile);
+        await TowerSession.StartDisplay(new AsdexDisplaySettings { FacilityId = "QMR" });
         var session = TowerSession.Sessions.CurrentSession;
         // Commands are refused while the session is not active.
         session.SetServerSessionActive(true);

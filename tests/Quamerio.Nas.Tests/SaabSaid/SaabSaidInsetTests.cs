@@ -1,17 +1,12 @@
-using System.Text.Json;
 using Avalonia;
 using Avalonia.Input;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Ninject;
-using Quamerio.Nas.Crc.Io;
-using Quamerio.Nas.Crc.NasData;
-using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
 using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Windows;
-using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Render.Engine;
 using Quamerio.Nas.Tests.Engine;
 using Quamerio.Nas.Tests.TowerCab;
@@ -31,21 +26,7 @@ public class SaabSaidInsetTests(DisplayFixture display) : IClassFixture<DisplayF
 
     private static void InsetRange() => Dispatcher.UIThread.InvokeAsync(async () =>
     {
-        PathProvider.SetInstallPath(TowerSession.Folder);
-        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
-        // The display finds its airport in the nav data.
-        await JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(TowerSession.DataFolder, "navdata.json")), JsonSerializerOptions.Web)!
-            .Save(PathProvider.NavDataFilePath);
-        await TowerSession.Kernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath);
-        var windowSettings = new DisplayWindowSettings();
-        windowSettings.DisplaySettings.Add(new SaabSaidDisplaySettings { FacilityId = "QMR" });
-        // Beside the engine tests' and the tower cab tests' windows at the top of the screen.
-        windowSettings.WindowSettings.Bounds = new Quamerio.Nas.Crc.Ui.Windows.LayoutManager.Rect(640, 0, 600, 400);
-        var profile = new Profile { Name = "S", ArtccId = "ZQM" };
-        profile.DisplayWindowSettings.Add(windowSettings);
-        // The tool windows would open over the engine tests' window.
-        profile.AllToolWindowSettings.ToList().ForEach(t => t.WindowSettings.IsVisible = false);
-        await TowerSession.Sessions.StartSession(profile);
+        await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" });
         var window = TowerSession.Sessions.CurrentSession.DisplayWindows[0];
         var windowModel = window.ViewModel;
         var manager = ((SaabSaidDisplayViewModel)windowModel.Displays[0]).WindowManager;

@@ -1,4 +1,5 @@
 using System.Runtime.Loader;
+using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
@@ -7,10 +8,12 @@ using Ninject;
 using Ninject.Extensions.Factory;
 using Quamerio.Nas.Crc.Container;
 using Quamerio.Nas.Crc.Io;
+using Quamerio.Nas.Crc.NasData;
 using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.TowerCab.Settings;
+using Quamerio.Nas.Data.Navigation;
 using Quamerio.Nas.Tests.App;
 
 namespace Quamerio.Nas.Tests.TowerCab;
@@ -67,6 +70,27 @@ internal static class TowerSession
         await Sessions.StartSession(profile);
         Dispatcher.UIThread.RunJobs();
         return Sessions.CurrentSession.DisplayWindows[0].ViewModel;
+    }
+
+    /// <summary>
+    /// Starts a session on a profile whose one window, beside the engine tests' and the tower cab tests'
+    /// windows at the top of the screen, holds the given display; its airport comes from the nav data, and
+    /// the tool windows stay hidden, since they would open over the engine tests' window.
+    /// </summary>
+    internal static async Task StartDisplay(DisplaySettings display)
+    {
+        PathProvider.SetInstallPath(Folder);
+        Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
+        await JsonSerializer.Deserialize<NavDataSet>(File.ReadAllText(Path.Combine(DataFolder, "navdata.json")), JsonSerializerOptions.Web)!
+            .Save(PathProvider.NavDataFilePath);
+        await Kernel.Get<INavDataRepository>().Initialize(PathProvider.NavDataFilePath);
+        var window = new DisplayWindowSettings();
+        window.DisplaySettings.Add(display);
+        window.WindowSettings.Bounds = new Quamerio.Nas.Crc.Ui.Windows.LayoutManager.Rect(640, 0, 600, 400);
+        var profile = new Profile { Name = "D", ArtccId = "ZQM" };
+        profile.DisplayWindowSettings.Add(window);
+        profile.AllToolWindowSettings.ToList().ForEach(t => t.WindowSettings.IsVisible = false);
+        await Sessions.StartSession(profile);
     }
 
     /// <summary>
