@@ -24,11 +24,11 @@ public class AsdexTrack : HasDataBlock, ISelectableIcon
     public int? BeaconCode { get; private set; }
     public bool IsDuplicateBeaconCode { get; private set; }
     public string Callsign { get; private set; } = "";
-    public string? Category { get; private set; }
-    public string? AircraftType { get; private set; }
-    public string? Fix { get; private set; }
-    public string? Scratchpad1 { get; private set; }
-    public string? Scratchpad2 { get; private set; }
+    public string Category { get; private set; } = "";
+    public string AircraftType { get; private set; } = "";
+    public string Fix { get; private set; } = "";
+    public string Scratchpad1 { get; private set; } = "";
+    public string Scratchpad2 { get; private set; } = "";
     public string? CoastListId { get; private set; }
     public DateTime? CoastTimeout { get; private set; }
 
@@ -53,11 +53,11 @@ public class AsdexTrack : HasDataBlock, ISelectableIcon
         BeaconCode = dto.BeaconCode;
         IsDuplicateBeaconCode = dto.IsDuplicateBeaconCode;
         Callsign = dto.Callsign;
-        Category = dto.Category;
-        AircraftType = dto.AircraftType;
-        Fix = dto.Fix;
-        Scratchpad1 = dto.Scratchpad1;
-        Scratchpad2 = dto.Scratchpad2;
+        Category = dto.Category ?? "";
+        AircraftType = dto.AircraftType ?? "";
+        Fix = dto.Fix ?? "";
+        Scratchpad1 = dto.Scratchpad1 ?? "";
+        Scratchpad2 = dto.Scratchpad2 ?? "";
         CoastListId = dto.CoastListId;
         CoastTimeout = dto.CoastTimeout;
     }

@@ -164,7 +164,7 @@ public abstract class MovableViewBase : LocatedViewBase, IEramInputSink, IClipsM
         {
             // The frame is drawn at the mouse position, which stands for the top-left point where
             // the view will go.
-            Engine.RenderQuad(new Rectangle(mMousePos, MoveFrameSize), DisplayPrecedenceManager.DisplayPrecedence.ViewMoveFrame.GetZIndex(DisplaySettings), default(Color), mMoveFrameStyle.ForegroundColor);
+            Engine.RenderQuad(new Rectangle(mMousePos, MoveFrameSize), DisplayPrecedenceManager.DisplayPrecedence.ViewMoveFrame.GetZIndex(DisplaySettings), default(Color), mMoveFrameStyle.ForegroundColor, FRAME_THICKNESS);
         }
     }
 }

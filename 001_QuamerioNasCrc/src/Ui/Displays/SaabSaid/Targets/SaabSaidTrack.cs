@@ -120,11 +120,11 @@ public class SaabSaidTrack : HasDataBlock, ISelectableIcon
         Callsign = dto.Callsign;
         CoastListId = dto.CoastListId;
         CoastTimeout = dto.CoastTimeout;
-        Category = dto.Category;
-        AircraftType = dto.AircraftType;
-        Fix = dto.Fix;
-        Scratchpad1 = dto.Scratchpad1;
-        Scratchpad2 = dto.Scratchpad2;
+        Category = dto.Category ?? string.Empty;
+        AircraftType = dto.AircraftType ?? string.Empty;
+        Fix = dto.Fix ?? string.Empty;
+        Scratchpad1 = dto.Scratchpad1 ?? string.Empty;
+        Scratchpad2 = dto.Scratchpad2 ?? string.Empty;
     }
 
     /// <summary>

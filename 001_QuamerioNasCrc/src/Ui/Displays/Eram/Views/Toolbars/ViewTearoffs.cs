@@ -100,7 +100,8 @@ public class ViewTearoffs : ViewBase, IEramInputSink, IDisposable, IClipsMouse
                 new Rectangle(mMouseLoc, mMovingNode.TotalSize),
                 DisplayPrecedenceManager.DisplayPrecedence.ButtonMoveFrame.GetZIndex(this.DisplaySettings),
                 Color.Empty,
-                mStyles.ButtonMoveFrame.ForegroundColor);
+                mStyles.ButtonMoveFrame.ForegroundColor,
+                MOVE_FRAME_THICKNESS);
         }
 
         // Buttons are created lazily per tearoff id and cached; only ButtonTearoff entries are

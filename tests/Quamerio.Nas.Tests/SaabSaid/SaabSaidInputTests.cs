@@ -1,0 +1,48 @@
+using Avalonia.Threading;
+using Ninject;
+using Quamerio.Nas.Common;
+using Quamerio.Nas.Crc.Networking;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Input.Commands;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Settings;
+using Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
+using Quamerio.Nas.Messaging.Entities;
+using Quamerio.Nas.Messaging.Topics;
+using Quamerio.Nas.Tests.Engine;
+using Quamerio.Nas.Tests.TowerCab;
+
+namespace Quamerio.Nas.Tests.SaabSaid;
+
+/// <summary>
+/// A SAAB SAID display drawn through GLX in the display tests' X11 application, since its field
+/// editor captures the mouse on the display's engine.
+/// </summary>
+[Collection("Display sessions")]
+public class SaabSaidInputTests(DisplayFixture display) : IClassFixture<DisplayFixture>
+{
+    [Fact]
+    public void RightClickOnTrackWithUnsetFields_OpensFieldEditorWithThemEmpty() => display.Run(GetType(), nameof(EditUnsetFields));
+
+    private static void EditUnsetFields() => Dispatcher.UIThread.InvokeAsync(async () =>
+    {
+        await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" });
+        var session = TowerSession.Sessions.CurrentSession;
+        var vm = (SaabSaidDisplayViewModel)session.DisplayWindows[0].ViewModel.Displays[0];
+        for (var i = 0; i < 200 && vm.WindowManager.MainWindow?.Engine == null; i++)
+        {
+            await Task.Delay(50);
+        }
+
+        // The server leaves the fix and both scratchpads unset.
+        var at = vm.DisplayContext.Airport.Location;
+        TowerSession.Kernel.Get<IEntitySubscriptionManager>().PublishEntityReceivedEvent(new EntityReceivedEvent(Topic.SaabSaidTracks("QMR"),
+            new SaabSaidTrackDto("T3", "N123AB", true, VoiceType.Full, SaabSaidTrackStatus.Associated, at, 0, 3120, 20, 1200, false, "N123AB", "L", "C172", null, null, null, null, null)));
+
+        await vm.InputManager.HandleIconSlew(new SaabSaidTarget(new SaabSaidTargetDto("N123AB", at, [], 0, null, 20)), isRightClick: true);
+
+        Assert.Equal(SaabSaidCommandType.EditDatablockFields, vm.InputManager.Command.Type);
+        Assert.Equal(["N123AB", "1200", "L", "C172", "", "", ""], vm.InputManager.Command.Entries);
+        session.Profile.HasUnsavedChanges = false;
+        await TowerSession.Sessions.EndSession(false);
+    }).GetAwaiter().GetResult();
+}
