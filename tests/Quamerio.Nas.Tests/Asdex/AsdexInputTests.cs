@@ -30,15 +30,10 @@ public class AsdexInputTests(DisplayFixture display) : IClassFixture<DisplayFixt
 
     private static void InhibitTrackedTarget() => Dispatcher.UIThread.InvokeAsync(async () =>
     {
-        await TowerSession.StartDisplay(new AsdexDisplaySettings { FacilityId = "QMR" });
+        var vm = await TowerSession.StartDisplay(new AsdexDisplaySettings { FacilityId = "QMR" }, (AsdexDisplayViewModel d) => d.WindowManager.ActiveWindow?.Engine);
         var session = TowerSession.Sessions.CurrentSession;
         // Commands are refused while the session is not active.
         session.SetServerSessionActive(true);
-        var vm = (AsdexDisplayViewModel)session.DisplayWindows[0].ViewModel.Displays[0];
-        for (var i = 0; i < 200 && vm.WindowManager.ActiveWindow?.Engine == null; i++)
-        {
-            await Task.Delay(50);
-        }
 
         var main = vm.WindowManager.MainWindow;
 

@@ -25,13 +25,8 @@ public class SaabSaidInputTests(DisplayFixture display) : IClassFixture<DisplayF
 
     private static void EditUnsetFields() => Dispatcher.UIThread.InvokeAsync(async () =>
     {
-        await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" });
+        var vm = await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" }, (SaabSaidDisplayViewModel d) => d.WindowManager.MainWindow?.Engine);
         var session = TowerSession.Sessions.CurrentSession;
-        var vm = (SaabSaidDisplayViewModel)session.DisplayWindows[0].ViewModel.Displays[0];
-        for (var i = 0; i < 200 && vm.WindowManager.MainWindow?.Engine == null; i++)
-        {
-            await Task.Delay(50);
-        }
 
         // The server leaves the fix and both scratchpads unset.
         var at = vm.DisplayContext.Airport.Location;

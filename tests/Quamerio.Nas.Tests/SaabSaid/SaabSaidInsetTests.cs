@@ -26,14 +26,9 @@ public class SaabSaidInsetTests(DisplayFixture display) : IClassFixture<DisplayF
 
     private static void InsetRange() => Dispatcher.UIThread.InvokeAsync(async () =>
     {
-        await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" });
+        var manager = (await TowerSession.StartDisplay(new SaabSaidDisplaySettings { FacilityId = "QMR" }, (SaabSaidDisplayViewModel d) => d.WindowManager.MainWindow?.Engine)).WindowManager;
         var window = TowerSession.Sessions.CurrentSession.DisplayWindows[0];
         var windowModel = window.ViewModel;
-        var manager = ((SaabSaidDisplayViewModel)windowModel.Displays[0]).WindowManager;
-        for (var i = 0; i < 200 && manager.MainWindow?.Engine == null; i++)
-        {
-            await Task.Delay(50);
-        }
 
         manager.AddWindow(new SaabSaidWindowBounds(new(300, 150), new(500, 300), manager.DisplaySize, manager.ScaleFactor));
         for (var i = 0; i < 200 && window.GetVisualDescendants().OfType<GLControl>().Count(g => g.Bounds.Width > 0) < 2; i++)

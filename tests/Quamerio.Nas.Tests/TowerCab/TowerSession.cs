@@ -75,9 +75,10 @@ internal static class TowerSession
     /// <summary>
     /// Starts a session on a profile whose one window, beside the engine tests' and the tower cab tests'
     /// windows at the top of the screen, holds the given display; its airport comes from the nav data, and
-    /// the tool windows stay hidden, since they would open over the engine tests' window.
+    /// the tool windows stay hidden, since they would open over the engine tests' window. Returns the
+    /// display once the engine that `engine` reads from it is up.
     /// </summary>
-    internal static async Task StartDisplay(DisplaySettings display)
+    internal static async Task<T> StartDisplay<T>(DisplaySettings display, Func<T, object?> engine)
     {
         PathProvider.SetInstallPath(Folder);
         Directory.CreateDirectory(PathProvider.ProfilesFolderPath);
@@ -91,6 +92,13 @@ internal static class TowerSession
         profile.DisplayWindowSettings.Add(window);
         profile.AllToolWindowSettings.ToList().ForEach(t => t.WindowSettings.IsVisible = false);
         await Sessions.StartSession(profile);
+        var vm = (T)Sessions.CurrentSession.DisplayWindows[0].ViewModel.Displays[0];
+        for (var i = 0; i < 200 && engine(vm) == null; i++)
+        {
+            await Task.Delay(50);
+        }
+
+        return vm;
     }
 
     /// <summary>
