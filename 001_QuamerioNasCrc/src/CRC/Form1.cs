@@ -67,7 +67,15 @@ namespace CRC
             if (txt_crc.Text != string.Empty)
             {
                 //1
-                data[0] = Convert.ToInt64(txt_crc.Text, 16);// 將txt_crc內容由16進制字串轉成64位元整數
+                try
+                {
+                    data[0] = Convert.ToInt64(txt_crc.Text, 16);// 將txt_crc內容由16進制字串轉成64位元整數
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 // The hex digits are read as one number and bytes are taken from the top down; for
                 // "010300000001" this byte is 0x01. Fewer than twelve digits leave the leading
                 // bytes zero.
