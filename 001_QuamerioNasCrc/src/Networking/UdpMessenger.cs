@@ -129,6 +129,10 @@ public class UdpMessenger
             {
                 break;
             }
+            catch (SocketException exception)
+            {
+                Log.Error(exception, "Error receiving UDP message");
+            }
         }
 
         Log.Debug("UDP receive task completed");
