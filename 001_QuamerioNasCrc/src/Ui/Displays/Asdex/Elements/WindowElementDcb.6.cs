@@ -174,21 +174,21 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     }
 
     /// <summary>
-    /// The offset is kept between zero and minus the sum of the display and bar lengths along the
-    /// bar's axis. For example, with a 1920 wide display and a 1000 wide bar, the range is -2920 to
-    /// 0.
+    /// The offset is kept between zero and the display length minus the bar length along the
+    /// bar's axis, or zero when the bar fits. For example, with a 1920 wide display and a 2500 wide
+    /// bar, the range is -580 to 0.
     /// </summary>
     private void ClampScrollOffset()
     {
         if (CurrentPrefSet.DcbPosition.IsHorizontal())
         {
             mDisplayContext.DcbScrollOffset =
-                mDisplayContext.DcbScrollOffset.Clamp(-MainEngine.Size.Width - Size.Width, 0);
+                mDisplayContext.DcbScrollOffset.Clamp(Math.Min(MainEngine.Size.Width - Size.Width, 0), 0);
         }
         else
         {
             mDisplayContext.DcbScrollOffset =
-                mDisplayContext.DcbScrollOffset.Clamp(-MainEngine.Size.Height - Size.Height, 0);
+                mDisplayContext.DcbScrollOffset.Clamp(Math.Min(MainEngine.Size.Height - Size.Height, 0), 0);
         }
     }
 
@@ -275,8 +275,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                     new DbTraitAreaEdited(mDisplayContext.SelectedDbArea, ActiveWindow.Id), DisplaySettings.EventScope);
                 break;
             case DcbFunction.DbAreaLeaderDirection:
+                var keypadDirection = mDisplayContext.SelectedDbArea.Traits.LeaderDirection;
+                if (mGeneralSettings.InvertNumericKeypadAsdex)
+                    keypadDirection = keypadDirection.Invert();
                 mDisplayContext.SelectedDbArea.Traits.LeaderDirection =
-                    (LeaderDirection) ScrollValue((int) mDisplayContext.SelectedDbArea.Traits.LeaderDirection,
+                    (LeaderDirection) ScrollValue((int) keypadDirection,
                         forward, 1, 9, out changed);
                 // The inversion is applied after the keypad step, so the stored direction follows
                 // the inverted keypad layout when that setting is on.
