@@ -537,7 +537,7 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         }
 
         var fragments = new List<TextFragment>();
-        var charSize = WindowSettings.TempDataCharSize;
+        var charSize = text.GetDbTraits(mWindow.Id)?.DataBlocksCharSize ?? WindowSettings.TempDataCharSize;
         var heightPixels = Engine.GetCharSize(FontType.Asdex, charSize).Height;
         // The data-block area brightness replaces the window temp text brightness when the text
         // lies in such an area.
