@@ -26,7 +26,8 @@ public static class AsdexCommandTypeExtensions
             or AsdexCommandType.CoastReposition
             or AsdexCommandType.ToolsCoastReposition
             or AsdexCommandType.MultiCoastReposition
-            or AsdexCommandType.AlertReposition;
+            or AsdexCommandType.AlertReposition
+            or AsdexCommandType.MultiAlertReposition;
     }
 
     /// <summary>
