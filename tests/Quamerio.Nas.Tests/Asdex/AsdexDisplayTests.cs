@@ -1,6 +1,7 @@
 using System.Drawing;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Threading;
 using Ninject;
 using Quamerio.Nas.Common;
@@ -228,6 +229,20 @@ public class AsdexDisplayTests
         vm.InputManager.SetRunwayConfigurationRequested(vm.DisplayContext.Configuration.RunwayConfigurations[1]);
 
         Assert.Equal("NOT ALLOWED IN CURRENT STATE", vm.InputManager.SystemResponse);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task VoiceType_TypeLetterAloneWithNothingSlewed_IsAnInvalidEntry()
+    {
+        var vm = await Open();
+        sSessions.CurrentSession.SetServerSessionActive(true);
+
+        await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.F9, KeyModifiers = KeyModifiers.Control });
+        vm.InputManager.HandleKeyPress(new TextInputEventArgs { Text = "V" });
+        await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Enter });
+
+        Assert.Equal("INVALID ENTRY", vm.InputManager.SystemResponse);
         await Close();
     }
 

@@ -1381,6 +1381,12 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
                 return;
             }
 
+            if (entryTokens.Length < 2)
+            {
+                SetCommand(Command.PreviousCommand, "INVALID ENTRY");
+                return;
+            }
+
             mUndoManager.ClearStoredSetting();
             // With no slew, the callsign comes from the second token.
             await mCommandBus.Handle(new SetVoiceTypeCommand(entryTokens[1], entryTokens[0][^1..].ToVoiceType()));
@@ -2146,6 +2152,12 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             var track = mTrackRepository.GetAll().FirstOrDefault(t => t.CoastListId == Command.FirstEntry);
             if (track != null)
             {
+                if (IsReadonly)
+                {
+                    SetCommand(Command.PreviousCommand, "NOT ALLOWED IN CURRENT STATE");
+                    return;
+                }
+
                 mUndoManager.ClearStoredSetting();
                 await mNetworkClient.Hub.TerminateAsdexTrack(FacilityId, track.Id);
                 SetCommand(Command.PreviousCommand);
