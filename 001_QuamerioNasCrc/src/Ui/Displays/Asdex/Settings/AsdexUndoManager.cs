@@ -33,6 +33,8 @@ public class AsdexUndoManager : IAsdexUndoManager
     /// </summary>
     private StoredSetting mStoredSetting;
 
+    private Task mPendingInhibitionReset = Task.CompletedTask;
+
     public AsdexUndoManager(AsdexDisplayContext displayContext, IAsdexWindowManager windowManager, IAsdexTrackRepository trackRepository, IAsdexTempDataRepository tempDataRepository, IAsdexSafetyLogicConfigurationRepository safetyLogicConfigurationRepository, INetworkClient networkClient)
     {
         mDisplayContext = displayContext;
@@ -291,12 +293,9 @@ public class AsdexUndoManager : IAsdexUndoManager
         CurrentPrefSet.VectorLength = DEFAULT_PREF_SET.VectorLength;
         DisplaySettings.DcbOff = DEFAULT_DISPLAY_SETTINGS.DcbOff;
 
-        // The async lambda makes ForEach fire the hub calls without awaiting them. The method
-        // returns before they finish, and any failure in them is not seen here.
-        mSafetyLogicConfigurationRepository.GetAllInhibitedArrivalAlertPositionIds().ToList()
-            .ForEach(async p =>
-                await mNetworkClient.Hub.UpdateAsdexSafetyLogicConfiguration(mDisplayContext.Facility.Id,
-                    mSafetyLogicConfigurationRepository.GetEnableInhibitArrivalAlertsDto(p, false)));
+        // The hub calls run in the background without being awaited here. The method returns
+        // before they finish; UndoDefault waits for them before re-inhibiting.
+        mPendingInhibitionReset = ClearInhibitedArrivalAlerts();
 
         DisplaySettings.ActivePositionIds.Clear();
         // Leaves exactly one active position, the configured default.
@@ -304,6 +303,15 @@ public class AsdexUndoManager : IAsdexUndoManager
 
         SetStoredSetting(SettingType.Default, new StoredPreDefaultSetting(displaySettings, trackShowDataBlockSettings, tempDataShowDataBlockSettings, positions));
         EventBus.Publish(this, DisplayUpdateRequested.Instance, DisplaySettings.EventScope);
+    }
+
+    private async Task ClearInhibitedArrivalAlerts()
+    {
+        foreach (var p in mSafetyLogicConfigurationRepository.GetAllInhibitedArrivalAlertPositionIds().ToList())
+        {
+            await mNetworkClient.Hub.UpdateAsdexSafetyLogicConfiguration(mDisplayContext.Facility.Id,
+                mSafetyLogicConfigurationRepository.GetEnableInhibitArrivalAlertsDto(p, false));
+        }
     }
 
     /// <summary>
@@ -327,6 +335,15 @@ public class AsdexUndoManager : IAsdexUndoManager
         CurrentPrefSet.AlertMessageLocation = storedPrefSet.AlertMessageLocation;
         CurrentPrefSet.VectorLength = storedPrefSet.VectorLength;
         DisplaySettings.DcbOff = storedDisplaySettings.DcbOff;
+
+        try
+        {
+            await mPendingInhibitionReset;
+        }
+        catch
+        {
+            // The positions are re-inhibited below regardless of how the reset calls ended.
+        }
 
         // Re-inhibits each position that was inhibited before the reset. The calls run one at a
         // time and are awaited.
