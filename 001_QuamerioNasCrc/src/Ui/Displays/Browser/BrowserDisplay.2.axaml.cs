@@ -117,6 +117,11 @@ public partial class BrowserDisplay : UserControl, IDisposable
       return;
     }
 
+    if (disposing)
+    {
+      EventBus.Unregister(this);
+    }
+
     mIsDisposed = true;
   }
 
