@@ -96,12 +96,17 @@ public class SectorConfigurationManager : ISectorConfigurationManager, IDisposab
     }
 
     /// <summary>
-    /// Unlike the CRR color, this sends without checking observer status, session state or
-    /// connection.
+    /// Like the CRR color, this is sent only for a non-observer with an active server session and a
+    /// live connection.
     /// </summary>
     public async Task SetVelocityVectorLength(int length)
     {
         CurrentConfiguration = CurrentConfiguration with {VelocityVectorLength = length};
+
+        if (mSessionManager.CurrentSession.IsObserver || !mSessionManager.CurrentSession.IsServerSessionActive || !mNetworkClient.IsConnected)
+        {
+            return;
+        }
 
         await mNetworkClient.Hub.SetEramSectorConfiguration(CurrentConfiguration);
     }
