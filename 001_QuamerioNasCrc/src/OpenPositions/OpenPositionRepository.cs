@@ -37,7 +37,7 @@ public partial class OpenPositionRepository : IOpenPositionRepository
         // The field stays null until the await completes, and Dispose allows for that.
         mOpenPositionsSubscription = await mEntitySubscriptionManager.SubscribeToEntities<OpenPositionDto>(
             Topic.OpenPositions(mSessionManager.CurrentSession.PrimaryFacility?.Id ?? mSessionManager.CurrentSession.Profile.ArtccId),
-            ReceiveOpenPosition, deleteAction: DeleteOpenPosition);
+            ReceiveOpenPosition, deleteAction: DeleteOpenPosition, replaceOrReuse: mOpenPositionsSubscription);
     }
 
     public void HandleEvent(Disconnected _)

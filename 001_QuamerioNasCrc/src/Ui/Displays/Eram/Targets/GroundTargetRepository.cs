@@ -49,7 +49,8 @@ public class GroundTargetRepository : IGroundTargetRepository, IDisposable
             Topic.GroundTargets(mSessionManager.CurrentSession.Artcc.Id),
             (GroundTargetDto target) => ReceiveTarget(target, false),
             (GroundTargetDto target) => ReceiveTarget(target, true),
-            DeleteTarget);
+            DeleteTarget,
+            replaceOrReuse: mSubscription);
     }
 
     public void HandleEvent(Disconnected evt)

@@ -39,7 +39,8 @@ public class RadarTargetHistoryRepository : IRadarTargetHistoryRepository, IDisp
             Topic.EramTargetHistories(mSessionManager.CurrentSession.Artcc.Facility.Id),
             ReceiveEntry,
             ReceiveEntry,
-            DeleteEntry);
+            DeleteEntry,
+            replaceOrReuse: mSubscription);
     }
 
     public void HandleEvent(Disconnected evt)

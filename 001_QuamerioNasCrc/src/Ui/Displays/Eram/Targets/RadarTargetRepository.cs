@@ -44,7 +44,8 @@ public class RadarTargetRepository : IRadarTargetRepository, IDisposable
             Topic.EramTargets(mSessionManager.CurrentSession.Artcc.Facility.Id),
             (EramTargetDto target) => ReceiveTarget(target, false),
             (EramTargetDto target) => ReceiveTarget(target, true),
-            DeleteTarget);
+            DeleteTarget,
+            replaceOrReuse: mSubscription);
     }
 
     public void HandleEvent(Disconnected evt)

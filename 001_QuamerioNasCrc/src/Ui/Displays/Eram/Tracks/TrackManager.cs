@@ -51,7 +51,8 @@ public class TrackManager : ITrackManager, IDisposable
             Topic.EramTracks(mSessionManager.CurrentSession.Artcc.Facility.Id),
             track => ReceiveTrack(track),
             track => ReceiveTrack(track, true),
-            DeleteTrack);
+            DeleteTrack,
+            replaceOrReuse: mSubscription);
     }
 
     public void HandleEvent(Disconnected a)
