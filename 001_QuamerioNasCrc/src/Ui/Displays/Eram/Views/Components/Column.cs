@@ -134,6 +134,9 @@ public class Column : Node
             child.CalculateGrowth(width, height);
         }
 
+        mChildrenHeight = ImpactingRelativeChildren.Sum(c => c.TotalSize.Height);
+        mChildrenHeight += (ImpactingRelativeChildren.Count() - 1) * Gap;
+
         // Absolute children never receive spare space and keep their calculated size.
         ImpactingAbsoluteChildren.ToList().ForEach(c => c.CalculateGrowth(0, 0));
     }

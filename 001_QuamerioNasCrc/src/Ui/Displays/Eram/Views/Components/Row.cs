@@ -129,6 +129,9 @@ public class Row : Node
             child.CalculateGrowth(width, height);
         }
 
+        mChildrenWidth = ImpactingRelativeChildren.Sum(c => c.TotalSize.Width);
+        mChildrenWidth += (ImpactingRelativeChildren.Count() - 1) * Gap;
+
         ImpactingAbsoluteChildren.ToList().ForEach(c => c.CalculateGrowth(0, 0));
     }
 }
