@@ -282,6 +282,7 @@ public abstract class Node
             return true;
         }
 
+        IsHovering = false;
         return false;
     }
 

@@ -265,6 +265,7 @@ public class Text : Node
             return true;
         }
 
+        IsHovering = false;
         return false;
     }
 
