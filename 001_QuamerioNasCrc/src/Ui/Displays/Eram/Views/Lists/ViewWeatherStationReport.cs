@@ -139,7 +139,7 @@ public class ViewWeatherStationReport : ViewListBase
         var lineCount = TotalLineCount;
         // Drop one line at a time until the list fits on the screen. Passing false forces the
         // truncating path even at the maximum line setting.
-        while (Calculate().Height > Engine.Size.Height)
+        while (lineCount > 0 && Calculate().Height > Engine.Size.Height)
         {
             PopulateList(--lineCount, false);
         }
