@@ -227,6 +227,8 @@ public class ViewGroundTargets : IView, IEramInputSink, IClipsMouse
             return true;
         }
 
+        mMouseClickLoc = e.Location;
+
         if (e.Button == MouseButton.Right)
         {
             return false;
