@@ -147,13 +147,13 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Toolbars.Buttons
 
                 // Destination and aircraft data cannot both be hidden; turning off one forces the
                 // other back on. HasFlag here is true only when both flags are set.
-                if (Type == ButtonType.DestinationDisplay && !DisplaySettings.DbFieldFilters.HasFlag(DbFieldFilters.Destination | DbFieldFilters.AircraftData))
+                if (Type == ButtonType.DestinationDisplay && DisplaySettings.DbFieldFilters.HasFlag(DbFieldFilters.Destination | DbFieldFilters.AircraftData))
                 {
-                    DisplaySettings.DbFieldFilters |= DbFieldFilters.AircraftData;
+                    DisplaySettings.DbFieldFilters &= ~DbFieldFilters.AircraftData;
                 }
-                if (Type == ButtonType.AircraftDataDisplay && !DisplaySettings.DbFieldFilters.HasFlag(DbFieldFilters.Destination | DbFieldFilters.AircraftData))
+                if (Type == ButtonType.AircraftDataDisplay && DisplaySettings.DbFieldFilters.HasFlag(DbFieldFilters.Destination | DbFieldFilters.AircraftData))
                 {
-                    DisplaySettings.DbFieldFilters |= DbFieldFilters.Destination;
+                    DisplaySettings.DbFieldFilters &= ~DbFieldFilters.Destination;
                 }
 
                 return;
