@@ -157,6 +157,7 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
     /// </summary>
     public void HandleEvent(DisplayDeactivated a)
     {
+        mRightClickLoc = null;
         if (mPanning)
         {
             mPanning = false;

@@ -122,6 +122,7 @@ public class WindowElementCanvas : WindowElement, IDisplayElement, IInputSink, I
   {
     // Losing the display mid-drag would otherwise leave the capture, the mouse lock and the hidden
     // cursor in place.
+    mRightClickLoc = null;
     if (mPanning)
     {
       mPanning = false;
