@@ -175,8 +175,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         }
 
         mDisplayContext.DcbScrollOffset += direction;
-        // Keeps the offset between 0 and minus the sum of the display size and the DCB size along
-        // the bar's axis.
+        // Keeps the offset between 0 and the display size minus the DCB size along the bar's axis, or
+        // 0 when the bar fits.
         ClampScrollOffset();
 
         if (oldOffset != mDisplayContext.DcbScrollOffset)
@@ -196,14 +196,14 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
     {
         if (CurrentPrefSet.DcbPosition.IsHorizontal())
         {
-            // Example: a 1920 wide display with a 1000 wide bar allows offsets from -2920 to 0.
+            // Example: a 1920 wide display with a 2500 wide bar allows offsets from -580 to 0.
             mDisplayContext.DcbScrollOffset = mDisplayContext.DcbScrollOffset.Clamp(
-                -MainEngine.Size.Width - Size.Width, 0);
+                Math.Min(MainEngine.Size.Width - Size.Width, 0), 0);
         }
         else
         {
             mDisplayContext.DcbScrollOffset = mDisplayContext.DcbScrollOffset.Clamp(
-                -MainEngine.Size.Height - Size.Height, 0);
+                Math.Min(MainEngine.Size.Height - Size.Height, 0), 0);
         }
     }
 
@@ -320,15 +320,22 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                 break;
 
             case DcbFunction.DbAreaLeaderDirection:
-                mDisplayContext.SelectedDbArea.Traits.LeaderDirection = (LeaderDirection)ScrollValue(
-                    (int)mDisplayContext.SelectedDbArea.Traits.LeaderDirection, forward, 1, 9, out changed);
-                // With the inverted keypad option on, the scrolled direction is inverted after
-                // clamping.
+                var currentDirection = mDisplayContext.SelectedDbArea.Traits.LeaderDirection;
+                // With the inverted keypad option on, the direction is scrolled in inverted keypad
+                // space and inverted back after clamping.
                 if (mGeneralSettings.InvertNumericKeypadSaid)
                 {
-                    mDisplayContext.SelectedDbArea.Traits.LeaderDirection =
-                        mDisplayContext.SelectedDbArea.Traits.LeaderDirection.Invert();
+                    currentDirection = currentDirection.Invert();
                 }
+
+                var scrolledDirection = (LeaderDirection)ScrollValue(
+                    (int)currentDirection, forward, 1, 9, out changed);
+                if (mGeneralSettings.InvertNumericKeypadSaid)
+                {
+                    scrolledDirection = scrolledDirection.Invert();
+                }
+
+                mDisplayContext.SelectedDbArea.Traits.LeaderDirection = scrolledDirection;
 
                 EventBus.Publish(this,
                     new SaabSaidDbTraitAreaEdited(mDisplayContext.SelectedDbArea, ActiveWindow.Id,
