@@ -740,7 +740,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         }
         else
         {
-            iconIndex = iconIndex == 0 ? mIconsInHoverRange.Count - 1 : iconIndex - 1;
+            iconIndex = iconIndex <= 0 ? mIconsInHoverRange.Count - 1 : iconIndex - 1;
         }
 
         mHighlightedIcon = mIconsInHoverRange[iconIndex];
