@@ -606,7 +606,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Elements
             }
 
             var text1 = new List<TextFragment>();
-            var textSize = WindowSettings.TempDataCharSize;
+            var textSize = text.GetDbTraits(mWindow.Id)?.DataBlocksCharSize ?? WindowSettings.TempDataCharSize;
             var heightPerLine = Engine.GetCharSize(FontType.SaabSaid, textSize).Height;
 
             var color = RenderUtils.ApplyColorBrightness(
