@@ -189,6 +189,10 @@ public class SaabSaidDisplayTests
 
         Assert.Equal("NO SLEW", InitiateControl("C1"));
         Assert.Equal("NO STORED DATA", InitiateControl("C2"));
+        // Terminating by coast list id is refused like every other edit while the session is read-only.
+        vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.F5 }).Wait();
+        Type(vm, "C1");
+        Assert.Equal("NOT ALLOWED IN CURRENT STATE", vm.InputManager.SystemResponse);
         entities.PublishEntityDeletedEvent(new EntityDeletedEvent(Topic.SaabSaidTracks("QMR"), "t1"));
         Assert.Equal("NO STORED DATA", InitiateControl("C1"));
         await Close();

@@ -1341,6 +1341,12 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 				return;
 			}
 
+			if (entries.Length < 2)
+			{
+				SetCommand(Command.PreviousCommand, "INVALID ENTRY");
+				return;
+			}
+
 			mUndoManager.ClearStoredSetting();
 			// With no track slewed, the callsign comes from the second token of the entry.
 			await mCommandBus.Handle(new SetVoiceTypeCommand(entries[1],
@@ -2035,6 +2041,12 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 				mTrackRepository.GetAll().FirstOrDefault(t => t.CoastListId == Command.FirstEntry);
 			if (coastTrack != null)
 			{
+				if (IsReadonly)
+				{
+					SetCommand(Command.PreviousCommand, "NOT ALLOWED IN CURRENT STATE");
+					return;
+				}
+
 				mUndoManager.ClearStoredSetting();
 				await mNetworkClient.Hub.TerminateSaabSaidTrack(FacilityId, coastTrack.Id);
 				SetCommand(Command.PreviousCommand);
