@@ -72,6 +72,7 @@ public partial class AsdexDisplay : UserControl, IDisposable, IClipsMouse
         // having no top level fails on the next line.
         mDisplayWindow = (Window?)TopLevel.GetTopLevel(this);
         mDisplayWindow!.Activated += Window_Activated;
+        mDisplayWindow.Deactivated += Window_Deactivated;
 
         // The window manager is initialized, then given the current canvas size. SizeChanged only
         // reports later changes. Bounds are truncated to whole pixels, so 800.6 becomes 800.
@@ -96,6 +97,7 @@ public partial class AsdexDisplay : UserControl, IDisposable, IClipsMouse
         if (mDisplayWindow != null)
         {
             mDisplayWindow.Activated -= Window_Activated;
+            mDisplayWindow.Deactivated -= Window_Deactivated;
             mDisplayWindow = null;
         }
 
@@ -167,6 +169,7 @@ public partial class AsdexDisplay : UserControl, IDisposable, IClipsMouse
             if (mDisplayWindow != null)
             {
                 mDisplayWindow.Activated -= Window_Activated;
+                mDisplayWindow.Deactivated -= Window_Deactivated;
                 mDisplayWindow = null;
             }
 

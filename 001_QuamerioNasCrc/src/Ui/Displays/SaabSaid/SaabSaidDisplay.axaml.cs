@@ -81,6 +81,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid
 
             // Register for window activated event
             mDisplayWindow.Activated += Window_Activated;
+            mDisplayWindow.Deactivated += Window_Deactivated;
 
             WindowManager.Initialize();
 
@@ -113,6 +114,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid
             if (mDisplayWindow != null)
             {
                 mDisplayWindow.Activated -= Window_Activated;
+                mDisplayWindow.Deactivated -= Window_Deactivated;
                 mDisplayWindow = null;
             }
 
@@ -188,6 +190,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid
                 if (mDisplayWindow != null)
                 {
                     mDisplayWindow.Activated -= Window_Activated;
+                    mDisplayWindow.Deactivated -= Window_Deactivated;
                     mDisplayWindow = null;
                 }
 
