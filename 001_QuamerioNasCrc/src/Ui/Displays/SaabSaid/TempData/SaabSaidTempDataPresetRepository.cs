@@ -60,7 +60,10 @@ public class SaabSaidTempDataPresetRepository : ISaabSaidTempDataPresetRepositor
     {
         // Ids arrive as strings; non-numeric ids are ignored.
         if (int.TryParse(presetId, out var presetIdInt))
+        {
             mPresets.RemoveAll(p => p.Id == presetIdInt);
+            EventBus.Publish(this, RefreshSaabSaidTempDataRequested.Instance, mDisplayContext.EventScope);
+        }
     }
 
     public IEnumerable<SaabSaidTempDataPresetDto> GetAll()
