@@ -12,7 +12,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.Targets;
 /// <summary>
 /// Manages synchronizing targets in a SAAB SAID display.
 /// </summary>
-public class SaabSaidTargetRepository : ISaabSaidTargetRepository
+public class SaabSaidTargetRepository : ISaabSaidTargetRepository, IDisposable
 {
     // On the Saab, the max degree turn is 30, the limit for rotating is 45 knots
     private const double MAX_TURN_DEG = 30;

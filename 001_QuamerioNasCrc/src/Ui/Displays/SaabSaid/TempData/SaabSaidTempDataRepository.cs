@@ -9,7 +9,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.SaabSaid.TempData;
 /// Manages synchronizing custom temporary map data in a SAAB SAID display.
 /// Also used to retrieve temp data objects for rendering.
 /// </summary>
-public class SaabSaidTempDataRepository : ISaabSaidTempDataRepository
+public class SaabSaidTempDataRepository : ISaabSaidTempDataRepository, IDisposable
 {
     private readonly List<ITempDataObject> mTempData = [];
     private readonly SaabSaidDisplayContext mDisplayContext;
