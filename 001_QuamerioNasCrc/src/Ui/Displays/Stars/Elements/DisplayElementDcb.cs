@@ -1910,9 +1910,19 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
     /// <param name="key"></param>
     private void MoveCursorToButton(DcbButtonKey key)
     {
-        // Location is in unscrolled DCB coordinates, so the target ignores mScrollOffset and the
+        // Bounds are in unscrolled DCB coordinates, so they are shifted by mScrollOffset and the
         // Bottom/Right edge offset. The cursor is placed at the button's centre.
-        var point = mDisplayContext.Engine.PointToScreen(mButtons[key].Location);
+        var bounds = mButtons[key].Bounds;
+        if (CurrentPrefSet.DcbLocation.IsHorizontal())
+        {
+            bounds.Offset(mScrollOffset, 0);
+        }
+        else
+        {
+            bounds.Offset(0, mScrollOffset);
+        }
+
+        var point = mDisplayContext.Engine.PointToScreen(RelativeToAbsolute(bounds).Location);
         point.Offset(mButtons[key].Width / 2, mButtons[key].Height / 2);
         GCursor.Position = point;
     }
