@@ -165,6 +165,7 @@ public class StarsDisplayTests
     {
         await Open();
         mDisplay.SignIn();
+        Assert.True(Context.IsActive);
         var subscriptions = sKernel.Get<IEntitySubscriptionManager>();
         var tracks = Topic.StarsTracks("Q90");
         subscriptions.PublishEntityReceivedEvent(new EntityReceivedEvent(tracks, TrackDto("1", 40.6, -100.9)));

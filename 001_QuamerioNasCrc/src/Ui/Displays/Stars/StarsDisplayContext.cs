@@ -433,9 +433,9 @@ public class StarsDisplayContext : IDisposable
         SignedInAt = DateTime.UtcNow;
         EventBus.Publish(this, DisplaySignedIn.Instance, EventScope);
 
-        // Becomes active only if the session already counts an active STARS display for this
-        // position.
-        if (mSessionManager.CurrentSession.CountActiveStarsDisplaysByPositionId(Position.Id) > 0)
+        // Becomes active only if the session counts no active STARS display for this position
+        // yet.
+        if (mSessionManager.CurrentSession.CountActiveStarsDisplaysByPositionId(Position.Id) == 0)
         {
             Activate();
         }
