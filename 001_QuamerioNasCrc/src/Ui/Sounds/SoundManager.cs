@@ -40,6 +40,7 @@ public class SoundManager : ISoundManager
 
         try
         {
+            StopLooping();
             // This is set before playing, so a player that throws still counts as current and is
             // not retried.
             CurrentAudibleAlert = soundEvent;
