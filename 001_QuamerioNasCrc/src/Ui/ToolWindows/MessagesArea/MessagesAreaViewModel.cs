@@ -96,7 +96,7 @@ public class MessagesAreaViewModel : ToolWindowViewModel, IDisposable
         CloseTabCommand = new RelayCommand<BaseTabViewModel>(CloseTab);
         SelectNextTabCommand = new RelayCommand(SelectNextTab, () => Tabs.Count > 1);
         SelectPreviousTabCommand = new RelayCommand(SelectPreviousTab, () => Tabs.Count > 1);
-        CloseSelectedTabCommand = new RelayCommand(() => CloseTab(SelectedTab), () => SelectedTab.IsCloseable);
+        CloseSelectedTabCommand = new RelayCommand(() => CloseTab(SelectedTab), () => SelectedTab is { IsCloseable: true });
 
         mMainTabViewModel = mTabViewModelFactory.CreateMainTabViewModel();
         Tabs.Add(mMainTabViewModel);
@@ -459,6 +459,12 @@ public class MessagesAreaViewModel : ToolWindowViewModel, IDisposable
     async Task<ChatTabViewModel> CreateChatTab(string callsign)
     {
         var realName = await mNetworkClient.Hub.GetRealName(callsign);
+
+        var existingTab = GetChatTab(callsign);
+        if (existingTab != null)
+        {
+            return existingTab;
+        }
 
         var chatTab = mTabViewModelFactory.CreateChatTabViewModel(callsign);
         chatTab.AddText($"Name: {realName ?? "Unknown"}", MessageType.Info);
