@@ -219,7 +219,7 @@ namespace Quamerio.Nas.Common
         [GeneratedRegex(@"\b(\d{1,2})?( *M?(\d)/(\d+))?SM\b")]
         private static partial Regex VisibilityRegex();
 
-        [GeneratedRegex(@"\b(?:VV|BKN|OVC)(\d{3})\b")]
+        [GeneratedRegex(@"\b(?:VV|BKN|OVC)(\d{3})(?:CB|TCU)?\b")]
         private static partial Regex CeilingRegex();
 
         [GeneratedRegex(@"\bRMK\b")]

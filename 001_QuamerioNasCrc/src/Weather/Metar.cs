@@ -16,7 +16,7 @@ public record Metar
     private static readonly Regex sVariableWindDirectionRegex = new("\\b(\\d{3})V(\\d{3})\\b");
     private static readonly Regex sAltimeterRegex = new("\\b(A|Q)(\\d{4})\\b");
     private static readonly Regex sVisibilityRegex = new("\\b(\\d{1,2})?( *M?(\\d)/(\\d+))?SM\\b");
-    private static readonly Regex sCeilingRegex = new("\\b(?:VV|BKN|OVC)(\\d{3})\\b");
+    private static readonly Regex sCeilingRegex = new("\\b(?:VV|BKN|OVC)(\\d{3})(?:CB|TCU)?\\b");
     private static readonly Regex sRemarksRegex = new("\\bRMK\\b");
 
     /// <summary>

@@ -32,6 +32,15 @@ public class MetarTests
         Assert.Equal(MetarCondition.Vfr, metar.Conditions);
     }
 
+    [Fact]
+    public void CeilingCountsLayerWithCumulonimbus()
+    {
+        var metar = new Metar("KJFK 121651Z 31015KT 5SM BKN008CB OVC015 A2992");
+
+        Assert.Equal(800, metar.Ceiling);
+        Assert.Equal(MetarCondition.Ifr, metar.Conditions);
+    }
+
     [Theory]
     [InlineData("KJFK 1216Z 31015KT")]
     [InlineData("KJFK 129951Z 31015KT")]
