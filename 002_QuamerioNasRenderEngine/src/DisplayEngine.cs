@@ -767,8 +767,9 @@ public class DisplayEngine : Deconstructable
     {
         var size = new Size(mGlControl.Width, mGlControl.Height);
         // The view size is in logical units, while the buffer is sized in device pixels using the
-        // scale cached at the last frame.
-        var bufferSize = new Size((int)(mGlControl.Width * mScale), (int)(mGlControl.Height * mScale));
+        // current window scale factor.
+        var scaleFactor = WindowScaleFactor;
+        var bufferSize = new Size((int)(mGlControl.Width * scaleFactor), (int)(mGlControl.Height * scaleFactor));
         MakeCurrent();
         mViewManager.Size = size;
         mFrameBuffer.Resize(bufferSize);
@@ -1061,8 +1062,17 @@ public class DisplayEngine : Deconstructable
         if (mIsDeconstructed)
             return;
 
+        if (mFrameTimer is not null)
+        {
+            mFrameTimer.Stop();
+            mFrameTimer.Tick -= FrameTimer_Tick;
+            mGlControl.Paint -= Handle_Render;
+        }
+        ((Avalonia.Controls.Control)mGlControl).SizeChanged -= Handle_SizeChanged;
+
         // The engine's GL-owning helpers are released before the base class marks the engine as
         // deconstructed. After that, UpdateDisplay does nothing.
+        MakeCurrent();
         mShaderManager.Deconstruct();
         mFrameBuffer.Deconstruct();
         mPrimitiveRenderer.Deconstruct();
