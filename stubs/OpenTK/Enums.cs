@@ -185,5 +185,6 @@ public enum ActiveUniformType
 
 public enum GetProgramParameterName
 {
+    LinkStatus = 0x8B82,
     ActiveUniforms = 0x8B86,
 }

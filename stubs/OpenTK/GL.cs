@@ -150,6 +150,8 @@ public static unsafe class GL
 
     public static void DeleteProgram(int program) => Api.DeleteProgram((uint)program);
 
+    public static string GetProgramInfoLog(int program) => Api.GetProgramInfoLog((uint)program);
+
     public static void GetProgram(int program, GetProgramParameterName pname, out int @params) => Api.GetProgram((uint)program, (E)pname, out @params);
 
     public static void GetActiveUniform(int program, int uniformIndex, int bufSize, out int length, out int size, out ActiveUniformType type, out string name)

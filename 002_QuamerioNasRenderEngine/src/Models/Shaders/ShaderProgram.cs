@@ -238,6 +238,16 @@ internal class ShaderProgram : Deconstructable
     GL.DetachShader(shaderProgramHandle, vertexShaderHandle);
     GL.DetachShader(shaderProgramHandle, fragmentShaderHandle);
 
+    GL.GetProgram(shaderProgramHandle, GetProgramParameterName.LinkStatus, out int linkStatus);
+    if (linkStatus == 0)
+    {
+      string infoLogProgram = GL.GetProgramInfoLog(shaderProgramHandle);
+      GL.DeleteProgram(shaderProgramHandle);
+      GL.DeleteShader(vertexShaderHandle);
+      GL.DeleteShader(fragmentShaderHandle);
+      throw new ApplicationException($"Error linking shader program: {infoLogProgram}");
+    }
+
     return shaderProgramHandle;
   }
 
