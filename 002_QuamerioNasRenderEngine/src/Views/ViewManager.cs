@@ -46,7 +46,7 @@ internal class ViewManager
   /// <summary>
   /// These are the scaled render dimensions.
   /// </summary>
-  internal Size RenderSize => new(mSize.Width * (int)mScale, mSize.Height * (int)mScale);
+  internal Size RenderSize => new((int)(mSize.Width * mScale), (int)(mSize.Height * mScale));
 
   internal GeoPoint Center
   {
@@ -261,8 +261,8 @@ internal class ViewManager
     var rangeMeasurement = mDisplayType.GetRangeMeasurement();
     var unit = mDisplayType.GetRangeUnits();
 
-    var pixels = (mMainScreenSize?.Width ?? RenderSize.Width) / (int)mScale;
-    var height = (mMainScreenSize?.Height ?? RenderSize.Height) / (int)mScale;
+    var pixels = (mMainScreenSize?.Width ?? RenderSize.Width) / mScale;
+    var height = (mMainScreenSize?.Height ?? RenderSize.Height) / mScale;
 
     var halfPixels = rangeMeasurement switch
     {

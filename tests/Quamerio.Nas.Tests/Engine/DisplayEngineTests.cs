@@ -129,6 +129,10 @@ public class DisplayEngineTests(DisplayFixture display) : IClassFixture<DisplayF
             // STARS puts 40 nm between the centre and the nearer edge, 200 px away.
             var stars = new ViewManager(size, new TestEngineSettings { DisplayType = DisplayType.Stars, Center = DisplayHost.Settings.Center, Range = 40 });
             Assert.Equal(51, stars.FeetToPixels(6076 * 10.1));
+
+            // At 150 % scaling the same view renders on 1.5 times as many device pixels.
+            var scaled = new ViewManager(size, new TestEngineSettings { DisplayType = DisplayType.Stars, Center = DisplayHost.Settings.Center, Range = 40 }, 1.5);
+            Assert.Equal(new Size(1200, 600), scaled.RenderSize);
             return 0;
         });
     }
