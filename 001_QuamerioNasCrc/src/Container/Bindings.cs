@@ -90,7 +90,7 @@ public partial class Bindings : NinjectModule
     }
 
     /// <summary>
-    /// The session's services that need the display types; Bindings.2.cs binds them.
+    /// The session's services that need the display types; Bindings.Displays.cs binds them.
     /// </summary>
     partial void LoadSessionBindings();
 
