@@ -322,7 +322,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         mButtonSize = new Size(verticalRank * 3, verticalRank);
         // Horizontal layout uses two rows of buttons with 3-pixel gaps. The 9 covers the outer
         // margins and the gap between the rows.
-        var horizontalSize = new Size((mButtonSize.Width + 3) * COLUMN_COUNT + 3, mButtonSize.Height * 2 + 9);
+        var horizontalSize = new Size((mButtonSize.Width + BUTTON_SPACING) * COLUMN_COUNT + BUTTON_SPACING, mButtonSize.Height * 2 + 9);
         var verticalSize = new Size(mButtonSize.Width + 6, mButtonSize.Height * COLUMN_COUNT * 2 + 87);
         var currentSize = CurrentPrefSet.DcbPosition.IsHorizontal() ? horizontalSize : verticalSize;
         Size = mDisplayContext.DcbMenu == DcbMenu.Off ? mOffSize : currentSize;
@@ -422,11 +422,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
                 // Column n starts at n*3 + (n-1)*width from x. For example, with width 87 the
                 // second column starts at x+93.
-                var bx = columnCount * 3 + (columnCount - 1) * mButtonSize.Width + x;
+                var bx = columnCount * BUTTON_SPACING + (columnCount - 1) * mButtonSize.Width + x;
                 // The first row sits 3 below the top and the second row 6 plus one button height
                 // below it.
                 var by = (rowCount == 1 ? 3 : 6 + mButtonSize.Height) + y;
-                button.Bounds = new Rectangle(bx, by, mButtonSize.Width, button.IsLarge ? mButtonSize.Height * 2 + 3 : mButtonSize.Height);
+                button.Bounds = new Rectangle(bx, by, mButtonSize.Width, button.IsLarge ? mButtonSize.Height * 2 + BUTTON_SPACING : mButtonSize.Height);
 
                 // A large button fills both rows of its column, so the next button starts a new
                 // column. Otherwise the first row is filled, then the second.
@@ -485,11 +485,11 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                     continue;
                 }
 
-                var height = button.IsLarge ? mButtonSize.Height * 2 + 3 : mButtonSize.Height;
+                var height = button.IsLarge ? mButtonSize.Height * 2 + BUTTON_SPACING : mButtonSize.Height;
 
                 button.Bounds = new Rectangle(bx, by, mButtonSize.Width, height);
 
-                by += height + 3;
+                by += height + BUTTON_SPACING;
 
                 PopulateButtonData(button);
                 button.Render(mZCoord + 0.01, Math.Min(charSize, CurrentPrefSet.DcbCharSize), CurrentPrefSet.DcbBrightness);

@@ -449,7 +449,7 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement
 
         // Horizontal bar: columns with a 3-pixel gap each plus a 3-pixel margin, and two rows plus
         // 9. Vertical bar: one column, with rows stacked at twice COLUMN_COUNT plus 87.
-        var hSize = new Size((mButtonSize.Width + 3) * COLUMN_COUNT + 3, mButtonSize.Height * 2 + 9);
+        var hSize = new Size((mButtonSize.Width + BUTTON_SPACING) * COLUMN_COUNT + BUTTON_SPACING, mButtonSize.Height * 2 + 9);
         var vSize = new Size(mButtonSize.Width + 6, mButtonSize.Height * COLUMN_COUNT * 2 + 87);
         var dcbSize = CurrentPrefSet.DcbPosition.IsHorizontal() ? hSize : vSize;
         // When the bar is switched off, a fixed size is used, whatever the char size.

@@ -92,10 +92,10 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
 
                 // Columns are spaced by button width plus a 3-pixel gap. Column 2 starts at 6 +
                 // width past the bar's left edge.
-                var x = column * 3 + (column - 1) * mButtonSize.Width + dcbX;
+                var x = column * BUTTON_SPACING + (column - 1) * mButtonSize.Width + dcbX;
                 var y = (row == 1 ? 3 : 6 + mButtonSize.Height) + dcbY;
 
-                button.Bounds = new(x, y, mButtonSize.Width, button.IsLarge ? mButtonSize.Height * 2 + 3 : mButtonSize.Height);
+                button.Bounds = new(x, y, mButtonSize.Width, button.IsLarge ? mButtonSize.Height * 2 + BUTTON_SPACING : mButtonSize.Height);
                 // Buttons fill two rows top to bottom before moving to the next column. A large
                 // button spans both rows, so it always ends its column.
                 if (row == 2 || row == 1 && button.IsLarge)
@@ -153,9 +153,9 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
                 if (!ButtonIsVisible(button))
                     continue;
 
-                var height = button.IsLarge ? mButtonSize.Height * 2 + 3 : mButtonSize.Height;
+                var height = button.IsLarge ? mButtonSize.Height * 2 + BUTTON_SPACING : mButtonSize.Height;
                 button.Bounds = new(x, y, mButtonSize.Width, height);
-                y += height + 3;
+                y += height + BUTTON_SPACING;
 
                 PopulateButtonData(button);
                 button.Render(mZCoord + 0.01, Math.Min(textHeight, CurrentPrefSet.DcbCharSize), CurrentPrefSet.DcbBrightness);
