@@ -145,7 +145,7 @@ public class ProfileRepository : IProfileRepository
 				if (wasUpdated)
 					Save(profile);
 
-				// CRC-263: skip loading a profile if we don't have the given ARTCC data installed
+				// Skip loading a profile if we don't have the given ARTCC data installed
 				if (!mArtccRepository.IsInstalled(profile.ArtccId))
 				{
 					Log.Error("Skipping profile {Id} due to missing ARTCC data for {ARTCC}", profile.Id, profile.ArtccId);
@@ -298,7 +298,6 @@ public class ProfileRepository : IProfileRepository
 			}
 		}
 
-		// CRC-322
 		foreach (var displayWindow in profile.DisplayWindowSettings)
 		{
 			foreach (var displaySetting in displayWindow.DisplaySettings.OfType<StarsDisplaySettings>())
