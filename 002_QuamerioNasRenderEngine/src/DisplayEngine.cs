@@ -391,7 +391,7 @@ public class DisplayEngine : Deconstructable
 
     public void RenderQuad(GeoPoint geoPoint, SizeF sizeInFeet, double zIndex, Color fillColor)
     {
-        var size = new SizeF((float)FeetToPixels(sizeInFeet.Width), (float)FeetToPixels(sizeInFeet.Height));
+        var size = new SizeF(FeetToPixels(sizeInFeet.Width), FeetToPixels(sizeInFeet.Height));
         var location = GeoPointToPointToVector(geoPoint);
 
         // The rectangle is centred on the origin, then translated to the projected point, so the

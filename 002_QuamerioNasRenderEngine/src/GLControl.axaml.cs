@@ -181,7 +181,7 @@ public partial class GLControl : BaseTkOpenGlControl
 
   internal Point PointToScreen(Point pt)
   {
-    var tmp = new Avalonia.Point((double)pt.X, (double)pt.Y);
+    var tmp = new Avalonia.Point(pt.X, pt.Y);
     var result = this.PointToScreen(tmp);
     return new Point(result.X, result.Y);
   }
@@ -201,7 +201,7 @@ public partial class GLControl : BaseTkOpenGlControl
 
   internal Rectangle RectangleToScreen(Rectangle rect)
   {
-    var tmp = new Avalonia.Point((double)rect.X, (double)rect.Y);
+    var tmp = new Avalonia.Point(rect.X, rect.Y);
     var result = this.PointToScreen(tmp);
     rect.X = result.X;
     rect.Y = result.Y;

@@ -221,7 +221,7 @@ public class GeneralSettingsViewModel : INotifyPropertyChanged
             return;
         }
 
-        var pttConfiguration = PttConfiguration.CreateJoystick(evt.JoystickName, (int)evt.Button);
+        var pttConfiguration = PttConfiguration.CreateJoystick(evt.JoystickName, evt.Button);
         // A button rejected earlier in this scan is skipped, so pressing it again does not bring
         // the prompt back.
         if (mIgnoreList.Contains(pttConfiguration))
