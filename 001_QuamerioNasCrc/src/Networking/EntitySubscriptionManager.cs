@@ -24,7 +24,7 @@ namespace Quamerio.Nas.Crc.Networking
     {
       mNetworkClient = networkClient;
       mSessionManager = sessionManager;
-      EventBus.Register(this, 0);
+      EventBus.Register(this, EventBus.GLOBAL_SCOPE);
     }
 
     public async void HandleEvent(ServerSessionStarted evt)
