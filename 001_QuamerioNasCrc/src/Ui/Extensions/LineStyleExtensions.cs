@@ -8,9 +8,9 @@ public static class LineStyleExtensions
     /// 16-bit stipple mask, one bit per pattern step; Solid and any unlisted style map to all bits
     /// set, which draws a continuous line.
     /// </summary>
-    public static ushort GetStipplePattern(this LineStyle lse)
+    public static ushort GetStipplePattern(this LineStyle style)
     {
-        return lse switch
+        return style switch
         {
             LineStyle.ShortDashed => 0xFF,
             LineStyle.LongDashed => 0xF0F,
@@ -23,9 +23,9 @@ public static class LineStyleExtensions
     /// Repeat count for each pattern bit; the patterned styles are stretched by 2, the rest stay at
     /// 1.
     /// </summary>
-    public static int GetStippleFactor(this LineStyle lse)
+    public static int GetStippleFactor(this LineStyle style)
     {
-        return lse switch
+        return style switch
         {
             LineStyle.ShortDashed => 2,
             LineStyle.LongDashed => 2,
