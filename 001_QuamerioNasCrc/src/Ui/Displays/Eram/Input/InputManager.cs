@@ -1077,7 +1077,7 @@ public partial class InputManager : IInputManager, IDisposable
         var inputDir = (LeaderDirection)int.Parse(input);
         if (mVcsKeyboardReader.IsEramKeyboardPresent || mGeneralSettings.InvertNumericKeypadEram)
         {
-            return (LeaderDirection)((global::Quamerio.Nas.Common.LeaderDirection)inputDir).Invert();
+            return inputDir.Invert();
         }
         
         return inputDir;

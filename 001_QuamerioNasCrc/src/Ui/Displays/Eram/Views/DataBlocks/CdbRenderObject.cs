@@ -9,7 +9,6 @@ using Quamerio.Nas.Crc.Ui.Displays.Eram.Tracks;
 using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
-using FacilityLeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 
@@ -203,7 +202,7 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
         //Calculate the text position.
 
         var textPosition = new Point(
-            point2.X + (((FacilityLeaderDirection)Cdb.LeaderDirection).IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
+            point2.X + (Cdb.LeaderDirection.IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
             point2.Y - lineHeight);
 
         //Calculate bounding boxes and render text

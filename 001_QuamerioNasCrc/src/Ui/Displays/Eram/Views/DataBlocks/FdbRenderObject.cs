@@ -11,7 +11,6 @@ using Quamerio.Nas.Data.Facilities;
 using Quamerio.Nas.Data.VideoMaps;
 using Quamerio.Nas.Messaging.Entities;
 using Quamerio.Nas.Render.Engine.Renderable.Text;
-using FacilityLeaderDirection = Quamerio.Nas.Common.LeaderDirection;
 
 namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.DataBlocks;
 
@@ -146,7 +145,7 @@ public class FdbRenderObject : LeaderLineDataBlockRenderObject
 
         var charSize = Engine.GetCharSize(FontType.EramText, fontSize);
         var width = Engine.MeasureText(new string(' ', lines.Max(l => l.Length) + 2), FontType.EramText, fontSize).Width;
-        var isLeft = ((FacilityLeaderDirection)Fdb.LeaderDirection).IsLeftSideEram();
+        var isLeft = Fdb.LeaderDirection.IsLeftSideEram();
         var fieldsAnchor = new Point(point2.X + (isLeft ? -(width + DB_LEADER_OFFSET) : DB_LEADER_OFFSET), point2.Y - charSize.Height / 2);
 
         var textBlock = new TextBlock(LINE_SPACING);

@@ -74,7 +74,7 @@ public abstract class LeaderLineDataBlockRenderObject : BaseDataBlockRenderObjec
     /// </summary>
     private static (Vector2, Vector2) GetLeaderLineOffsets(LeaderDirection leaderDirection, int leaderLength)
     {
-        var heading = ((global::Quamerio.Nas.Common.LeaderDirection)leaderDirection).GetHeading();
+        var heading = leaderDirection.GetHeading();
         NavCalc.GetDeltas(LEADER_ANCHOR_OFFSET, heading, out var xOffset, out var yOffset);
         NavCalc.GetDeltas(LEADER_ANCHOR_OFFSET + leaderLength, heading, out var xOffsetMax, out var yOffsetMax);
 
