@@ -177,7 +177,7 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
             fragments.Add(new TextFragment(mLine3, fieldAStyle.ForegroundColor));
         }
 
-        var textBlock = new TextBlock(fragments, 7);
+        var textBlock = new TextBlock(fragments, LINE_SPACING);
 
         //Deal with velocity limit.
 
@@ -202,12 +202,12 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
         //Calculate the text position.
 
         var textPosition = new Point(
-            point2.X + (Cdb.LeaderDirection.IsLeftSideEram() ? -(blockSize.Width + 5) : 5),
+            point2.X + (Cdb.LeaderDirection.IsLeftSideEram() ? -(blockSize.Width + DB_LEADER_OFFSET) : DB_LEADER_OFFSET),
             point2.Y - lineHeight);
 
         //Calculate bounding boxes and render text
 
-        DwellBoxBounds = Rectangle.Inflate(new Rectangle(textPosition, blockSize), 2, 2);
+        DwellBoxBounds = Rectangle.Inflate(new Rectangle(textPosition, blockSize), DWELL_PADDING, DWELL_PADDING);
         // FieldABounds covers only the first line's measured size, whereas DwellBoxBounds covers
         // the whole block inflated by 2 pixels on every side.
         FieldABounds = new Rectangle(textPosition, firstLineSize);

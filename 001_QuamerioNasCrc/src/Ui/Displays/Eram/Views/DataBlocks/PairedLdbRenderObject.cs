@@ -103,7 +103,7 @@ public class PairedLdbRenderObject : BaseLdbRenderObject
                    (!string.IsNullOrWhiteSpace(mLine2) ? 1 : 0) +
                    (!string.IsNullOrWhiteSpace(mLine3) ? 1 : 0);
         var rect = GetRectangle(fieldsAnchor, 1, 1, rows, longest, fontSize);
-        rect = Rectangle.Inflate(rect, 2, 2);
+        rect = Rectangle.Inflate(rect, DWELL_PADDING, DWELL_PADDING);
         return rect;
     }
 
@@ -145,7 +145,7 @@ public class PairedLdbRenderObject : BaseLdbRenderObject
 
         var style = GetStyle();
 
-        var tb = new TextBlock(7);
+        var tb = new TextBlock(LINE_SPACING);
         tb.AddLine(mLine1, style.ForegroundColor); // FldA
         tb.AddLine(mLine2, style.ForegroundColor); // FldB & FldC
         tb.AddLine(mLine3, style.ForegroundColor); // FldL & FldD
@@ -169,7 +169,7 @@ public class PairedLdbRenderObject : BaseLdbRenderObject
             var emphasisBox = mIsBeaconSelected
                 ? mStyles.LdbEmphasisBoxWithBeaconSelection
                 : mStyles.LdbEmphasisBox;
-            Engine.RenderQuad(DwellBox, zIndex, default, emphasisBox.ForegroundColor, 1);
+            Engine.RenderQuad(DwellBox, zIndex, default, emphasisBox.ForegroundColor, DWELL_THICKNESS);
         }
 
         // Save for edit purposes

@@ -110,7 +110,7 @@ public class UnpairedLdbRenderObject : BaseLdbRenderObject
 
         var style = GetStyle();
 
-        var tb = new TextBlock(7);
+        var tb = new TextBlock(LINE_SPACING);
         tb.AddLine(mLine1, style.ForegroundColor);
         tb.AddLine(mLine2, style.ForegroundColor);
         tb.AddLine(mLine3, style.ForegroundColor);
