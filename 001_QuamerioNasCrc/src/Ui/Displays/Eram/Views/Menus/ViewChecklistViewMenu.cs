@@ -68,7 +68,7 @@ public class ViewChecklistViewMenu : MenuViewBase
             mStyles.CheckListViewMenuHighlightBrightnessPickArea,
             mStyles.CheckListViewBorder,
             mStyles.CheckListViewMenuCursorEmphasis,
-            autoRepeatManager) { PickAction = isEnter => { IncDec(isEnter, ViewSettings, HIGHLIGHT_BRIGHTNESS_PROP_NAME, 100, 0, 2, RefreshStyles); } };
+            autoRepeatManager) { PickAction = isEnter => { IncDec(isEnter, ViewSettings, HIGHLIGHT_BRIGHTNESS_PROP_NAME, MAX_BRIGHTNESS, MIN_BRIGHTNESS, BRIGHTNESS_STEP_SIZE, RefreshStyles); } };
 
         // Labelled "TEXT", but it drives the overall Brightness value through the same helper as
         // the other menus.

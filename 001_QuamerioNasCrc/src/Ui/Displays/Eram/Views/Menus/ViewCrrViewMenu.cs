@@ -195,7 +195,7 @@ public class ViewCrrViewMenu : MenuViewBase
 
         if (increment)
         {
-            if (brightness >= 100)
+            if (brightness >= MAX_BRIGHTNESS)
             {
                 // At the limit, an invalid-entry cursor is shown and auto-repeat is cancelled, so
                 // a held button does not keep firing against the limit.
@@ -204,18 +204,18 @@ public class ViewCrrViewMenu : MenuViewBase
                 return;
             }
 
-            ViewSettings.ColorBrightness[ViewSettings.SelectedColor] = brightness + 2;
+            ViewSettings.ColorBrightness[ViewSettings.SelectedColor] = brightness + BRIGHTNESS_STEP_SIZE;
         }
         else
         {
-            if (brightness <= 0)
+            if (brightness <= MIN_BRIGHTNESS)
             {
                 EventBus.Publish(this, new EramCursorChangeRequested(CursorType.InvalidSelect), EventScope);
                 EventBus.Publish(this, AutoRepeatCanceled.Instance);
                 return;
             }
 
-            ViewSettings.ColorBrightness[ViewSettings.SelectedColor] = brightness - 2;
+            ViewSettings.ColorBrightness[ViewSettings.SelectedColor] = brightness - BRIGHTNESS_STEP_SIZE;
         }
 
         RefreshStyles();

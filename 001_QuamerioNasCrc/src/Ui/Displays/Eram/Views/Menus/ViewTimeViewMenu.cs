@@ -77,7 +77,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Eram.Views.Menus
                 mStyles.TimeViewMenuCursorEmphasis
             )
             {
-                PickAction = isEnter => IncDec(isEnter, ViewSettings, FONT_PROP_NAME, MAX_FONT_SIZE, 1, RefreshStyles)
+                PickAction = isEnter => IncDec(isEnter, ViewSettings, FONT_PROP_NAME, MAX_FONT_SIZE, MIN_FONT_SIZE, RefreshStyles)
             };
 
             mBrightnessPickArea = new MenuIncDecPickArea(

@@ -65,7 +65,7 @@ public partial class AltitudeLimitsMenu
 
     Root = new()
     {
-      Border = new(1, styles.AltitudeLimitsMenuBorder),
+      Border = new(BORDER_WIDTH, styles.AltitudeLimitsMenuBorder),
       Style = styles.AltitudeLimitsMenuBackground,
       Padding = new(5),
       Gap = 3,
