@@ -36,7 +36,7 @@ public class DisplayElementCanvas(StarsDisplayContext displayContext, IInputMana
     #region Input Sink
 
     /// <inheritdoc />
-    public int InputPriority => 12;
+    public int InputPriority => StarsDisplay.Z_DEPTH_CANVAS;
 
     /// <inheritdoc />
     public bool HandleMouseDown(CRCMouseEventArgs e)

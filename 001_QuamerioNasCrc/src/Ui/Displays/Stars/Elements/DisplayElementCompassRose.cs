@@ -57,7 +57,7 @@ public class DisplayElementCompassRose : IDisplayElement
 
     public DisplayElementCompassRose(StarsDisplayContext displayContext)
     {
-        mZCoord = -8;
+        mZCoord = -StarsDisplay.Z_DEPTH_COMPASS_ROSE;
         mHashMarks = [];
 
         mDisplayContext = displayContext;

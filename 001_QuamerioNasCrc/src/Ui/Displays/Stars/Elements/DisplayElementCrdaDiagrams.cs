@@ -23,7 +23,7 @@ public class DisplayElementCrdaDiagrams : IDisplayElement
 
     public DisplayElementCrdaDiagrams(StarsDisplayContext displayContext, ICrdaManager crdaManager)
     {
-        mZCoord = -6;
+        mZCoord = -StarsDisplay.Z_DEPTH_TOOLS;
         mDisplayContext = displayContext;
         mCrdaManager = crdaManager;
     }

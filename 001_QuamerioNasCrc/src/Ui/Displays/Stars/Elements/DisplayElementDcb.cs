@@ -37,7 +37,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
     /// </summary>
     public bool IsMouseClipped => mMouseIsSubmenuCaptured || mMouseCaptureButton != null;
 
-    public int InputPriority { get; } = 5;
+    public int InputPriority { get; } = StarsDisplay.Z_DEPTH_DCB;
 
     /// <summary>
     ///     Boolean indicating whether the instance has been disposed.

@@ -27,7 +27,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
     /// </summary>
     public class DisplayElementGhostTracks : IDisplayElement, IInputSink
     {
-        public int InputPriority => 3;
+        public int InputPriority => StarsDisplay.Z_DEPTH_GHOST_TRACKS;
 
         private const int LINE_SPACING = 4;
 

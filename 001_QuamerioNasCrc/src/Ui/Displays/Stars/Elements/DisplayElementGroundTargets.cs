@@ -94,7 +94,7 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
 
         public DisplayElementGroundTargets(StarsDisplayContext displayContext, IInputManager inputManager, IGroundTargetRepository repository)
         {
-            mZCoord = -4;
+            mZCoord = -StarsDisplay.Z_DEPTH_GROUND_TARGETS;
             mDisplayContext = displayContext;
             mInputManager = inputManager;
             mRepository = repository;

@@ -25,7 +25,7 @@ public class DisplayElementLocationHighlight : IDisplayElement, IDisposable
     {
         mDisplayContext = displayContext;
         mBlinkTimer.Tick += (_, _) => AdvanceBlinkPhase();
-        mZCoord = -6;
+        mZCoord = -StarsDisplay.Z_DEPTH_TOOLS;
 
         EventBus.Register(this, mDisplayContext.EventScope);
     }

@@ -27,7 +27,7 @@ public class DisplayElementMinimumSeparationData : IDisplayElement
 
     public DisplayElementMinimumSeparationData(StarsDisplayContext displayContext, ITrackManager trackManager)
     {
-        mZCoord = -6;
+        mZCoord = -StarsDisplay.Z_DEPTH_TOOLS;
         mDisplayContext = displayContext;
         mTrackManager = trackManager;
     }

@@ -62,7 +62,7 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
 
     private readonly Dictionary<PrecipitationLevel, Polygon> mPolygons = [];
 
-    private readonly double mZCoord = -11;
+    private readonly double mZCoord = -StarsDisplay.Z_DEPTH_NEXRAD;
 
     private DisplayEngine Engine => mDisplayContext.Engine;
     private PrefSet CurrentPrefSet => mDisplayContext.Settings.CurrentPrefSet;

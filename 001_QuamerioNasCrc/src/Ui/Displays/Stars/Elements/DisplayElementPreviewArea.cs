@@ -22,7 +22,7 @@ public class DisplayElementPreviewArea : IDisplayElement
 
     public DisplayElementPreviewArea(StarsDisplayContext displayContext, IInputManager inputManager)
     {
-        mZCoord = -7;
+        mZCoord = -StarsDisplay.Z_DEPTH_LISTS;
         mDisplayContext = displayContext;
         mInputManager = inputManager;
     }

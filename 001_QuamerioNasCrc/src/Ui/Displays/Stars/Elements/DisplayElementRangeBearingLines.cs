@@ -22,7 +22,7 @@ public class DisplayElementRangeBearingLines : IDisplayElement
 
     public DisplayElementRangeBearingLines(StarsDisplayContext displayContext)
     {
-        mZCoord = -6;
+        mZCoord = -StarsDisplay.Z_DEPTH_TOOLS;
         mDisplayContext = displayContext;
     }
 

@@ -21,7 +21,7 @@ public class DisplayElementRangeRings : IDisplayElement, IDisposable
 
     public DisplayElementRangeRings(StarsDisplayContext displayContext)
     {
-        mZCoord = -10;
+        mZCoord = -StarsDisplay.Z_DEPTH_RANGE_RINGS;
         mDisplayContext = displayContext;
     }
 

@@ -18,7 +18,7 @@ public class DisplayElementScopeMarkers : IDisplayElement, IDisposable
 
     private StarsDisplaySettings DisplaySettings => mDisplayContext.Settings;
 
-    private readonly double mZCoord = -9;
+    private readonly double mZCoord = -StarsDisplay.Z_DEPTH_VIDEO_MAPS;
     private readonly List<IScopeMarker> mMarkers = [];
 
     private bool mIsDisposed;

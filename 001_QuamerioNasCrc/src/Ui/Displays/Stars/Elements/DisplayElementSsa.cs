@@ -13,7 +13,7 @@ public class DisplayElementSsa : IDisplayElement
 {
     private const int LINE_SPACING = 8;
 
-    private readonly double mZCoord = -7;
+    private readonly double mZCoord = -StarsDisplay.Z_DEPTH_LISTS;
     private readonly StarsDisplayContext mDisplayContext;
     private readonly IMetarRepository mMetarRepository;
     private PrefSet CurrentPrefSet => mDisplayContext.Settings.CurrentPrefSet;

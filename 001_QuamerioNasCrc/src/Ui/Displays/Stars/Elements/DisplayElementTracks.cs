@@ -95,7 +95,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
     private LineStrip mUnitJRing;
     private Color mColorTpaGraphics;
 
-    public int InputPriority => 2;
+    public int InputPriority => StarsDisplay.Z_DEPTH_TRACKS;
 
     private Prefs CurrentPrefSet => mDisplayContext.Settings.CurrentPrefSet;
     private StarsArea Area => mDisplayContext.Area;

@@ -48,7 +48,7 @@ public class DisplayElementVideoMaps : IDisplayElement
     public DisplayElementVideoMaps(StarsDisplayContext displayContext)
     {
         mDisplayContext = displayContext;
-        mZCoord = -9d;
+        mZCoord = -StarsDisplay.Z_DEPTH_VIDEO_MAPS;
         SetColors();
         EventBus.Register(this, mDisplayContext.EventScope);
     }

@@ -32,7 +32,7 @@ public abstract class SystemList
         mTitle = "";
         mLines = new List<string>();
         // Fixed depth shared by every list, passed to the engine with each text render.
-        mZCoord = -7;
+        mZCoord = -StarsDisplay.Z_DEPTH_LISTS;
         mBrightness = 100;
     }
 
