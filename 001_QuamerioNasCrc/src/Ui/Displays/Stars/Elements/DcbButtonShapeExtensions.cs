@@ -17,9 +17,9 @@ public static class DcbButtonShapeExtensions
         // value with no arm throws instead of returning an empty size.
         return shape switch
         {
-            DcbButtonShape.HalfHeight => new Size(76, 40),
-            DcbButtonShape.FullHeight => new Size(76, 80),
-            DcbButtonShape.Weather => new Size(horizontal ? 49 : 76, horizontal ? 80 : 50),
+            DcbButtonShape.HalfHeight => new Size(DcbButton.FULL_WIDTH, DcbButton.HALF_HEIGHT),
+            DcbButtonShape.FullHeight => new Size(DcbButton.FULL_WIDTH, DcbButton.FULL_HEIGHT),
+            DcbButtonShape.Weather => new Size(horizontal ? DcbButton.WX_WIDTH_HORIZONTAL : DcbButton.FULL_WIDTH, horizontal ? DcbButton.FULL_HEIGHT : DcbButton.WX_HEIGHT_VERTICAL),
             _ => throw new ApplicationException($"Unsupported {nameof(DcbButtonShape)} value: {shape}")
         };
     }
