@@ -203,7 +203,7 @@ public class PrefSetRepository : IPrefSetRepository
 
         // Each step raises Version by exactly one, so a version 0 set runs both steps in order and
         // sets at 2 or above are left as they are.
-        while (prefSet.Version < 2)
+        while (prefSet.Version < PrefSet.CURRENT_VERSION)
         {
             switch (prefSet.Version)
             {
