@@ -616,7 +616,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
                 mMouseWheelDelta += e.Delta.Y > 0 ? 1 : -1;
 
                 // If the delta is not greater than 10 or less than -10, return.
-                if (mMouseWheelDelta is <= SCROLL_DELTA_AMOUNT and >= -10)
+                if (mMouseWheelDelta is <= SCROLL_DELTA_AMOUNT and >= -SCROLL_DELTA_AMOUNT)
                 {
                     return true;
                 }
