@@ -1952,7 +1952,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
                 // The MainMap1..MainMap6 keys must be consecutive enum values because slot keys
                 // are computed by integer addition. The same rule applies to MapsMap1 and
                 // PrefSlot1 below.
-                var key = (DcbButtonKey)((int)DcbButtonKey.MainMap1 + i);
+                var key = DcbButtonKey.MainMap1 + i;
                 if (id != null)
                 {
                     var map = mDisplayContext.VideoMaps.GetValueOrDefault((int)id);
@@ -1996,7 +1996,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
             // Fill the remaining buttons with empties
             for (; i < MAIN_MENU_MAP_COUNT; i++)
             {
-                var key = (DcbButtonKey)((int)DcbButtonKey.MainMap1 + i);
+                var key = DcbButtonKey.MainMap1 + i;
                 mButtons[key].Text = null;
                 mButtons[key].Tag = null;
                 mButtons[key].IsPushed = false;
@@ -2073,7 +2073,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
             int i = 0;
             foreach (var id in mDisplayContext.ActiveMapGroup.MapIds.Skip(MAIN_MENU_MAP_COUNT))
             {
-                var key = (DcbButtonKey)((int)DcbButtonKey.MapsMap1 + i);
+                var key = DcbButtonKey.MapsMap1 + i;
                 if (id != null)
                 {
                     var map = mDisplayContext.VideoMaps.GetValueOrDefault((int)id);
@@ -2113,7 +2113,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
             // Fill the remaining buttons with empties
             for (; i < MAPS_SUBMENU_MAP_COUNT; i++)
             {
-                var key = (DcbButtonKey)((int)DcbButtonKey.MapsMap1 + i);
+                var key = DcbButtonKey.MapsMap1 + i;
                 mButtons[key].Text = null;
                 mButtons[key].Tag = null;
                 mButtons[key].IsPushed = false;
@@ -2164,7 +2164,7 @@ public partial class DisplayElementDcb : IDisplayElement, IInputSink, IClipsMous
             // List the limit as the STARS pref limit, which is 32
             for (int i = 0; i < MAPS_SUBMENU_MAP_COUNT; i++)
             {
-                var key = (DcbButtonKey)((int)DcbButtonKey.PrefSlot1 + i);
+                var key = DcbButtonKey.PrefSlot1 + i;
                 string label;
                 // Slot i shows the i-th set returned by LoadAll. Slots beyond the count, or with a
                 // null id, are disabled with no tag, so clicking them cannot load anything.
