@@ -74,16 +74,15 @@ public class ConsolidationManager : IConsolidationManager
     private List<Tcp> CondenseTcps(List<Tcp> tcps, Tcp thisTcp, List<Tcp> defaultConsolidation, bool separateBasic)
     {
         var condensedTcpList = new List<Tcp>();
-        var orderedTcps = defaultConsolidation;
 
         // This removes thisTcp from the caller's DefaultConsolidation list itself, not from a
         // copy, so the item's list stays changed after the call.
-        orderedTcps.Remove(thisTcp);
+        defaultConsolidation.Remove(thisTcp);
 
         var subsetLists = new Dictionary<int, List<Tcp>>();
 
         // we check if any basic consolidations exist first
-        foreach (var tcp in orderedTcps)
+        foreach (var tcp in defaultConsolidation)
         {
             // When separateBasic is true, positions held as basic consolidations are left out of
             // the subset grouping so the display can print each one with its own '*'.

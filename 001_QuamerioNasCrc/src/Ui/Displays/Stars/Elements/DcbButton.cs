@@ -286,7 +286,7 @@ public class DcbButton(DcbButtonType behavior, double minValue, double maxValue,
             {
                 // Centered: one line straddles the centre, two sit either side, three stack around
                 // a middle line; lines past the third overlap the third.
-                int u = labels.Length switch
+                uY = labels.Length switch
                 {
                     1 => -heightAdj,
                     2 => lineIdx == 0 ? (-size.Height - linePadding) : linePadding,
@@ -297,7 +297,6 @@ public class DcbButton(DcbButtonType behavior, double minValue, double maxValue,
                         _ => heightAdj + linePadding * 2
                     },
                 };
-                uY = u;
             }
 
             Point drawPoint = new(center.X - size.Width / 2, center.Y + uY);
