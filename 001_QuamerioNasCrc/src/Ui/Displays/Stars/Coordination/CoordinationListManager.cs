@@ -289,10 +289,10 @@ public class CoordinationListManager : ICoordinationListManager
             }
             else
             {
-                var wkr = mAircraftSpecRepository.Get(fp.AircraftType);
-                if (wkr != null)
+                var aircraftSpec = mAircraftSpecRepository.Get(fp.AircraftType);
+                if (aircraftSpec != null)
                 {
-                    item.AircraftCategory = wkr.WakeTurbulenceCategory;
+                    item.AircraftCategory = aircraftSpec.WakeTurbulenceCategory;
                 }
             }
         }
