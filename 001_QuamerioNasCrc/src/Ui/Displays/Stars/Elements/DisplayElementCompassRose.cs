@@ -116,9 +116,8 @@ public class DisplayElementCompassRose : IDisplayElement
 
         var halfWidth = w / 2f;
         var halfHeight = h / 2f;
-        // Despite the names, these are the center x and center y of the area.
-        var screenLeft = mCacheBuiltForRenderArea.X + halfWidth;
-        var screenTop = mCacheBuiltForRenderArea.Y + halfHeight;
+        var centerX = mCacheBuiltForRenderArea.X + halfWidth;
+        var centerY = mCacheBuiltForRenderArea.Y + halfHeight;
 
         // Process all labels in 5 deg. increments
         for (var heading = MIN_INCREMENT; heading <= 360; heading += INCREMENT)
@@ -143,26 +142,26 @@ public class DisplayElementCompassRose : IDisplayElement
             {
                 // Special Cases
                 case 90:
-                    startPoint = new PointF(mCacheBuiltForRenderArea.Right, screenTop);
-                    endPoint = new PointF(mCacheBuiltForRenderArea.Right - hashMarkOffset, screenTop);
+                    startPoint = new PointF(mCacheBuiltForRenderArea.Right, centerY);
+                    endPoint = new PointF(mCacheBuiltForRenderArea.Right - hashMarkOffset, centerY);
                     labelLocation = new PointF(endPoint.X - lineLabelSize.Width - labelOffsetMargin, endPoint.Y - lineLabelSize.Height / 2f);
                     break;
 
                 case 180:
-                    startPoint = new PointF(screenLeft, mCacheBuiltForRenderArea.Bottom);
-                    endPoint = new PointF(screenLeft, mCacheBuiltForRenderArea.Bottom - hashMarkOffset);
+                    startPoint = new PointF(centerX, mCacheBuiltForRenderArea.Bottom);
+                    endPoint = new PointF(centerX, mCacheBuiltForRenderArea.Bottom - hashMarkOffset);
                     labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y - labelOffsetMargin - lineLabelSize.Height);
                     break;
 
                 case 270:
-                    startPoint = new PointF(mCacheBuiltForRenderArea.Left, screenTop);
-                    endPoint = new PointF(mCacheBuiltForRenderArea.Left + hashMarkOffset, screenTop);
+                    startPoint = new PointF(mCacheBuiltForRenderArea.Left, centerY);
+                    endPoint = new PointF(mCacheBuiltForRenderArea.Left + hashMarkOffset, centerY);
                     labelLocation = new PointF(endPoint.X + labelOffsetMargin, endPoint.Y - (lineLabelSize.Height / 2f));
                     break;
 
                 case 360:
-                    startPoint = new PointF(screenLeft, mCacheBuiltForRenderArea.Top);
-                    endPoint = new PointF(screenLeft, mCacheBuiltForRenderArea.Top + hashMarkOffset);
+                    startPoint = new PointF(centerX, mCacheBuiltForRenderArea.Top);
+                    endPoint = new PointF(centerX, mCacheBuiltForRenderArea.Top + hashMarkOffset);
                     labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y + labelOffsetMargin);
                     break;
 
@@ -199,7 +198,7 @@ public class DisplayElementCompassRose : IDisplayElement
                             tanVal = (float)Math.Tan(offset * (Math.PI / 180));
                             firstLookup = tanVal * triHeight;
 
-                            startPoint = new PointF(mCacheBuiltForRenderArea.Right, screenTop + firstLookup);
+                            startPoint = new PointF(mCacheBuiltForRenderArea.Right, centerY + firstLookup);
                             var interruptPointC = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X - hashMarkOffset, startPoint.Y - interruptPointC);
                             labelLocation = new PointF(endPoint.X - labelOffsetMargin - lineLabelSize.Width, endPoint.Y - (lineLabelSize.Height / 2f));
@@ -207,7 +206,7 @@ public class DisplayElementCompassRose : IDisplayElement
                         else
                         {
                             // We're still in the z=b quadrant
-                            startPoint = new PointF(screenLeft + firstLookup, mCacheBuiltForRenderArea.Bottom);
+                            startPoint = new PointF(centerX + firstLookup, mCacheBuiltForRenderArea.Bottom);
                             var interruptPoint = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X - interruptPoint, mCacheBuiltForRenderArea.Bottom - hashMarkOffset);
                             labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y - labelOffsetMargin - lineLabelSize.Height);
@@ -228,7 +227,7 @@ public class DisplayElementCompassRose : IDisplayElement
                             tanVal = (float)Math.Tan(offset * (Math.PI / 180));
                             firstLookup = tanVal * triHeight;
 
-                            startPoint = new PointF(mCacheBuiltForRenderArea.Left, screenTop + firstLookup);
+                            startPoint = new PointF(mCacheBuiltForRenderArea.Left, centerY + firstLookup);
                             var interruptPointC = tanVal * hashMarkOffset;
                             endPoint = new PointF(mCacheBuiltForRenderArea.Left + hashMarkOffset, startPoint.Y - interruptPointC);
                             labelLocation = new PointF(endPoint.X + labelOffsetMargin, endPoint.Y - (lineLabelSize.Height / 2f));
@@ -236,7 +235,7 @@ public class DisplayElementCompassRose : IDisplayElement
                         else
                         {
                             // We're still in the z=b quadrant
-                            startPoint = new PointF(screenLeft - firstLookup, mCacheBuiltForRenderArea.Bottom);
+                            startPoint = new PointF(centerX - firstLookup, mCacheBuiltForRenderArea.Bottom);
                             var interruptPoint = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X + interruptPoint, mCacheBuiltForRenderArea.Bottom - hashMarkOffset);
                             labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y - labelOffsetMargin - lineLabelSize.Height);
@@ -255,7 +254,7 @@ public class DisplayElementCompassRose : IDisplayElement
                             tanVal = (float)Math.Tan(offset * (Math.PI / 180));
                             firstLookup = tanVal * triHeight;
 
-                            startPoint = new PointF(mCacheBuiltForRenderArea.Left, screenTop - firstLookup);
+                            startPoint = new PointF(mCacheBuiltForRenderArea.Left, centerY - firstLookup);
                             var interruptPointC = tanVal * hashMarkOffset;
                             endPoint = new PointF(mCacheBuiltForRenderArea.Left + hashMarkOffset, startPoint.Y + interruptPointC);
                             labelLocation = new PointF(endPoint.X + labelOffsetMargin, endPoint.Y - (lineLabelSize.Height / 2f));
@@ -263,7 +262,7 @@ public class DisplayElementCompassRose : IDisplayElement
                         else
                         {
                             // We're still in the z=b quadrant
-                            startPoint = new PointF(screenLeft - firstLookup, mCacheBuiltForRenderArea.Top);
+                            startPoint = new PointF(centerX - firstLookup, mCacheBuiltForRenderArea.Top);
                             var interruptPoint = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X + interruptPoint, mCacheBuiltForRenderArea.Top + hashMarkOffset);
                             labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y + labelOffsetMargin);
@@ -282,7 +281,7 @@ public class DisplayElementCompassRose : IDisplayElement
                             tanVal = (float)Math.Tan(offset * (Math.PI / 180));
                             firstLookup = tanVal * triHeight;
 
-                            startPoint = new PointF(mCacheBuiltForRenderArea.Right, screenTop - firstLookup);
+                            startPoint = new PointF(mCacheBuiltForRenderArea.Right, centerY - firstLookup);
                             var interruptPointC = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X - hashMarkOffset, startPoint.Y + interruptPointC);
                             labelLocation = new PointF(endPoint.X - labelOffsetMargin - lineLabelSize.Width, endPoint.Y - (lineLabelSize.Height / 2f));
@@ -290,7 +289,7 @@ public class DisplayElementCompassRose : IDisplayElement
                         else
                         {
                             // We're still in the z=b quadrant
-                            startPoint = new PointF(screenLeft + firstLookup, mCacheBuiltForRenderArea.Top);
+                            startPoint = new PointF(centerX + firstLookup, mCacheBuiltForRenderArea.Top);
                             var interruptPoint = tanVal * hashMarkOffset;
                             endPoint = new PointF(startPoint.X - interruptPoint, mCacheBuiltForRenderArea.Top + hashMarkOffset);
                             labelLocation = new PointF(endPoint.X - (lineLabelSize.Width / 2f), endPoint.Y + labelOffsetMargin);
