@@ -233,17 +233,17 @@ namespace Quamerio.Nas.Crc.Ui.Displays.Stars.Elements
 
             // The connector is drawn only when the line crosses both boxes. When the block
             // overlaps the aircraft box, one of them may be null.
-            var line = GeometryUtils.GetLineRectangleIntersectionPoint(target.ScreenLocation, 
+            var aircraftIntersection = GeometryUtils.GetLineRectangleIntersectionPoint(target.ScreenLocation, 
                                                                        dbScreenLoc, 
                                                                        aircraftBoundingBox);
 
             var dataBlockIntersection =
                 GeometryUtils.GetLineRectangleIntersectionPoint(target.ScreenLocation, dbScreenLoc, target.DataBlockBoundingBox);
 
-            if (line != null && dataBlockIntersection != null)
+            if (aircraftIntersection != null && dataBlockIntersection != null)
             {
                 // Render the line connecting the data block and the aircraft
-                Engine.RenderLine(line.Value,
+                Engine.RenderLine(aircraftIntersection.Value,
                                   dataBlockIntersection.Value,
                                   mZCoord,
                                   dataBlockColor,
