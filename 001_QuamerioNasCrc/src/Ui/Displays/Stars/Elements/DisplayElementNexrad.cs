@@ -228,8 +228,8 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
 
         if (DisplaySettings.ShowWx1 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel1) is { } p1)
         {
-            Color sFillColor = RenderUtils.ApplyColorBrightness(color1, CurrentPrefSet.BrightnessWx);
-            Engine.Render(p1, new PolygonRenderOptions(sFillColor));
+            Color fillColor = RenderUtils.ApplyColorBrightness(color1, CurrentPrefSet.BrightnessWx);
+            Engine.Render(p1, new PolygonRenderOptions(fillColor));
         }
 
         // Level 2 reuses level 1's color with the stipple texture, and 4 and 6 follow the same
@@ -254,8 +254,8 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
         }
         if (DisplaySettings.ShowWx3 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel3) is { } p3)
         {
-            Color sFillColor = RenderUtils.ApplyColorBrightness(color2, CurrentPrefSet.BrightnessWx);
-            Engine.Render(p3, new PolygonRenderOptions(sFillColor));
+            Color fillColor = RenderUtils.ApplyColorBrightness(color2, CurrentPrefSet.BrightnessWx);
+            Engine.Render(p3, new PolygonRenderOptions(fillColor));
         }
 
         if (DisplaySettings.ShowWx4 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel4) is { } p4)
@@ -277,8 +277,8 @@ public class DisplayElementNexrad : IDisplayElement, IDisposable
         }
         if (DisplaySettings.ShowWx5 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel5) is { } p5)
         {
-            Color sFillColor = RenderUtils.ApplyColorBrightness(color3, CurrentPrefSet.BrightnessWx);
-            Engine.Render(p5, new PolygonRenderOptions(sFillColor));
+            Color fillColor = RenderUtils.ApplyColorBrightness(color3, CurrentPrefSet.BrightnessWx);
+            Engine.Render(p5, new PolygonRenderOptions(fillColor));
         }
 
         if (DisplaySettings.ShowWx6 && mPolygons.GetValueOrDefault(PrecipitationLevel.StarsLevel6) is { } p6)
