@@ -109,15 +109,15 @@ public class DisplayElementVideoMaps : IDisplayElement
 
         // A is counted as brighter only when its value is strictly greater, so equal values keep B
         // dimmer in the order below.
-        var aVisible = CurrentPrefSet.BrightnessMpa > CurrentPrefSet.BrightnessMpb;
+        var aIsBrighter = CurrentPrefSet.BrightnessMpa > CurrentPrefSet.BrightnessMpb;
 
         // The dimmer group is drawn first and the brighter one second, so where lines overlap the
         // brighter colour ends up on top; with equal brightness B is dimmer-first and A draws
         // last.
-        var category = aVisible ? StarsMapBrightnessCategory.B : StarsMapBrightnessCategory.A;
-        var otherCategory = aVisible ? StarsMapBrightnessCategory.A : StarsMapBrightnessCategory.B;
-        var brightness = aVisible ? CurrentPrefSet.BrightnessMpb : CurrentPrefSet.BrightnessMpa;
-        var otherBrightness = aVisible ? CurrentPrefSet.BrightnessMpa : CurrentPrefSet.BrightnessMpb;
+        var category = aIsBrighter ? StarsMapBrightnessCategory.B : StarsMapBrightnessCategory.A;
+        var otherCategory = aIsBrighter ? StarsMapBrightnessCategory.A : StarsMapBrightnessCategory.B;
+        var brightness = aIsBrighter ? CurrentPrefSet.BrightnessMpb : CurrentPrefSet.BrightnessMpa;
+        var otherBrightness = aIsBrighter ? CurrentPrefSet.BrightnessMpa : CurrentPrefSet.BrightnessMpb;
 
         // A group set to zero brightness is not drawn at all.
         if (brightness > 0)
