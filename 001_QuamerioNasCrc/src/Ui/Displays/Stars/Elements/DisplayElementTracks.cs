@@ -821,7 +821,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         DetermineHandoffInfo(track, out var externalHandoffString, out var handoffCharacter, out var isHandoffBlinking);
         var groundSpeed = (track.GroundSpeed ?? 0) / 10;
         // Identing tracks are pinned to phase 1, so they never rotate to the alternate contents.
-        var blinkIdOff = track.IsIdenting ? 1 : mDataBlockPhase;
+        var sharePhase = track.IsIdenting ? 1 : mDataBlockPhase;
 
         var arrivalAirport = mNavDataRepository.GetAirport(flightPlan.Destination);
         var arrivalAirportString = arrivalAirport?.FaaId ?? flightPlan.Destination;
@@ -945,7 +945,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         outBoxText = outBoxText.PadRight(width, ' ');
         altitudeBoxText = altitudeBoxText.PadRight(width, ' ');
         string symbol =
-            blinkIdOff switch
+            sharePhase switch
             {
                 5 or 6 => $"{outBoxText}{scratchpadOneBoxText,1}{blockSb,-5}",
                 11 or 12 => $"{altitudeBoxText}{scratchpadZeroBoxText,1}{blockSb,-5}",
@@ -1058,7 +1058,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
             return;
 
         var groundSpeed = (track.GroundSpeed ?? 0) / 10;
-        var blinkIdOff = track.IsIdenting ? 1 : mDataBlockPhase;
+        var sharePhase = track.IsIdenting ? 1 : mDataBlockPhase;
         var isSpcData = metadata.Spcs != StarsSpecialPurposeCodes.None;
         var inhibitedString = mDisplayContext.GetInhibitedIndicator(track);
         // While the beacon readout is held, the code replaces the aircraft id if one exists.
@@ -1203,7 +1203,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         altitudeBoxText = altitudeBoxText.PadRight(width, ' ');
 
         string symbol =
-            blinkIdOff switch
+            sharePhase switch
             {
                 5 or 6 => $"{outBoxText}{scratchpadOneBoxText,1}{censoredAircraftType,-5}",
                 11 or 12 => $"{altitudeBoxText}{scratchpadZeroBoxText,1}{displayAltitude,-5}",
@@ -1323,7 +1323,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
         bool renderedLs = !string.IsNullOrEmpty(pointout);
         // The fourth line is dropped only when both its share-phase value and scratchpad 2 are
         // blank.
-        bool renderedFourthLine = !string.IsNullOrEmpty(fourthLine.ValueForSharePhase(blinkIdOff).value.Trim()) || !string.IsNullOrEmpty(scratchpadTwoField.Trim());
+        bool renderedFourthLine = !string.IsNullOrEmpty(fourthLine.ValueForSharePhase(sharePhase).value.Trim()) || !string.IsNullOrEmpty(scratchpadTwoField.Trim());
 
         List<TextFragment> symbols = [];
         var charSize = Engine.GetCharSize(FontType.Stars, CurrentPrefSet.CharSizeDataBlocks);
@@ -1381,7 +1381,7 @@ public class DisplayElementTracks : IDisplayElement, IInputSink, IDisposable
 
         if (renderedFourthLine)
         {
-            var fourthLineRetreived = fourthLine.ValueForSharePhase(blinkIdOff);
+            var fourthLineRetreived = fourthLine.ValueForSharePhase(sharePhase);
             symbols.Add(new(fourthLineRetreived.value, fourthLineRetreived.color));
 
             symbols.Add(new(scratchpadTwoField, !isHandoffBlinking && isSecondLineBlinking && mIsBlinkOff ? RenderUtils.ApplyColorBrightness(fullColorBrightness, 25) : fullColorBrightness, addNewLineToEnd: true));
