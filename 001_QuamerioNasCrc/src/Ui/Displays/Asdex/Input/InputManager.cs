@@ -352,7 +352,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 
                 case Key.F11:
                     // Example: Windows.Count of 5 means 4 extra windows, so F11 does nothing.
-                    if (CurrentPrefSet.Windows.Count - 1 >= 4) // 4 because there is always the "main" window
+                    if (CurrentPrefSet.Windows.Count - 1 >= AsdexDisplayContext.MAX_NUM_INSET_WINDOWS) // 4 because there is always the "main" window
                     {
                         break;
                     }
@@ -1234,7 +1234,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
         }
 
         // Valid leader lengths are 0 to 15.
-        if (leaderLength < 0 || leaderLength > 15)
+        if (leaderLength < AsdexDisplayContext.MIN_LEADER_LENGTH || leaderLength > AsdexDisplayContext.MAX_LEADER_LENGTH)
         {
             SetCommand(Command.PreviousCommand, "INVALID LNG");
             return;
@@ -1582,7 +1582,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
         }
 
         // Brightness is 1 to 99 for every brightness command.
-        if (brightness is < 1 or > 99)
+        if (brightness is < AsdexDisplayContext.MIN_BRIGHTNESS or > AsdexDisplayContext.MAX_BRIGHTNESS)
         {
             SetCommand(Command.PreviousCommand, "INVALID ENTRY");
             return;
@@ -1641,7 +1641,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 
         // && binds tighter than ||: every size must be 1–6, and DCB size must also be no more than
         // 3. Example: 5 is valid for data blocks but rejected for DCB.
-        if (charSize is < 1 or > 6 || charSize > 3 && Command.Type == AsdexCommandType.DcbCharSize)
+        if (charSize is < AsdexDisplayContext.MIN_CHAR_SIZE or > AsdexDisplayContext.MAX_CHAR_SIZE || charSize > AsdexDisplayContext.MAX_DCB_CHAR_SIZE && Command.Type == AsdexCommandType.DcbCharSize)
         {
             SetCommand(Command.PreviousCommand, "INVALID SIZE");
             return;
@@ -1762,7 +1762,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
         }
 
         // History length is 1 to 7.
-        if (length is < 1 or > 7)
+        if (length is < AsdexDisplayContext.MIN_HISTORY_LENGTH or > AsdexDisplayContext.MAX_HISTORY_LENGTH)
         {
             SetCommand(Command.PreviousCommand, "INVALID ENTRY");
             return;
@@ -1832,7 +1832,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
         }
 
         // Vector length is 1 to 20.
-        if (length is < 1 or > 20)
+        if (length is < AsdexDisplayContext.MIN_VECTOR_LENGTH or > AsdexDisplayContext.MAX_VECTOR_LENGTH)
         {
             SetCommand(Command.PreviousCommand, "INVALID ENTRY");
             return;
@@ -1861,14 +1861,14 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 
         // Set numbers stop at 88. When 1–88 are all taken, the entry is left blank for the
         // operator to fill in.
-        SetCommand(AsdexCommandType.SaveTempDataPresetText, [newId <= 88 ? $"{newId}" : ""]);
+        SetCommand(AsdexCommandType.SaveTempDataPresetText, [newId <= AsdexDisplayContext.MAX_NUM_TEMP_DATA_PRESETS ? $"{newId}" : ""]);
     }
 
     private async Task ProcessSaveTempDataPresetText()
     {
         // The set number must be 1–88 and not already used.
         if (!int.TryParse(Command.Entries.First(), out var setNumber) ||
-            setNumber is < 1 or > 88 ||
+            setNumber is < 1 or > AsdexDisplayContext.MAX_NUM_TEMP_DATA_PRESETS ||
             mPresetRepository.GetAll().ToList().Exists(p => p.Id == setNumber))
         {
             ShowSystemResponse("INVALID SET");
@@ -2035,7 +2035,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             return;
         }
 
-        if (charSize is < 1 or > 6)
+        if (charSize is < AsdexDisplayContext.MIN_CHAR_SIZE or > AsdexDisplayContext.MAX_CHAR_SIZE)
         {
             SetCommand(Command.PreviousCommand, "INVALID SIZE");
             return;
@@ -2055,7 +2055,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             return;
         }
 
-        if (brightness is < 1 or > 99)
+        if (brightness is < AsdexDisplayContext.MIN_BRIGHTNESS or > AsdexDisplayContext.MAX_BRIGHTNESS)
         {
             SetCommand(Command.PreviousCommand, "INVALID ENTRY");
             return;
@@ -2075,7 +2075,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
             return;
         }
 
-        if (leaderLength is < 0 or > 15)
+        if (leaderLength is < AsdexDisplayContext.MIN_LEADER_LENGTH or > AsdexDisplayContext.MAX_LEADER_LENGTH)
         {
             SetCommand(Command.PreviousCommand, "INVALID LNG");
             return;

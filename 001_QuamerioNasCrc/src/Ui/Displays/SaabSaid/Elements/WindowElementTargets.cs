@@ -400,7 +400,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         // Lengthens the leader one unit at a time up to 15, and at each length tries all eight
         // directions clockwise from the preferred one, so a nearby direction at the preferred
         // length wins over a longer leader.
-        for (var length = preferredLength; length <= 15; ++length)
+        for (var length = preferredLength; length <= SaabSaidDisplayContext.MAX_LEADER_LENGTH; ++length)
         {
             for (var offset = 0; offset < sLeaderDirectionDeconflictionOrder.Length; ++offset)
             {

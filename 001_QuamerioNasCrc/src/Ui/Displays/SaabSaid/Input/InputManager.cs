@@ -336,7 +336,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 				case Key.F11:
 					// The main window counts as one entry in Windows, so this allows at most four
 					// extra windows. With five windows, 5 - 1 = 4 and F11 does nothing.
-					if (CurrentPrefSet.Windows.Count - 1 >= 4)
+					if (CurrentPrefSet.Windows.Count - 1 >= SaabSaidDisplayContext.MAX_NUM_INSET_WINDOWS)
 					{
 						break;
 					}
@@ -1200,7 +1200,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// Leader lengths run 0-15. Zero is allowed.
-		if (length is < 0 or > 15)
+		if (length is < SaabSaidDisplayContext.MIN_LEADER_LENGTH or > SaabSaidDisplayContext.MAX_LEADER_LENGTH)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID LNG");
 			return;
@@ -1488,7 +1488,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// Range ring scale runs 1-100.
-		if (scale < 1 || scale > 100)
+		if (scale < SaabSaidDisplayContext.MIN_RANGE_RING_SCALE || scale > SaabSaidDisplayContext.MAX_RANGE_RING_SCALE)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
 			return;
@@ -1544,7 +1544,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// Brightness values run 1-99. Zero is rejected.
-		if (brightness < 1 || brightness > 99)
+		if (brightness < SaabSaidDisplayContext.MIN_BRIGHTNESS || brightness > SaabSaidDisplayContext.MAX_BRIGHTNESS)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
 			return;
@@ -1601,8 +1601,8 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 			return;
 		}
 
-		if (charSize < 1 || charSize > 6 ||
-		    (charSize > 3 && Command.Type == SaabSaidCommandType.DcbCharSize))
+		if (charSize < SaabSaidDisplayContext.MIN_CHAR_SIZE || charSize > SaabSaidDisplayContext.MAX_CHAR_SIZE ||
+		    (charSize > SaabSaidDisplayContext.MAX_DCB_CHAR_SIZE && Command.Type == SaabSaidCommandType.DcbCharSize))
 		{
 			SetCommand(Command.PreviousCommand, "INVALID SIZE");
 			return;
@@ -1645,7 +1645,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// History length runs 1-7.
-		if (historyLength < 1 || historyLength > 7)
+		if (historyLength < SaabSaidDisplayContext.MIN_HISTORY_LENGTH || historyLength > SaabSaidDisplayContext.MAX_HISTORY_LENGTH)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
 			return;
@@ -1719,7 +1719,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// Vector length runs 1-20.
-		if (length < 1 || length > 20)
+		if (length < SaabSaidDisplayContext.MIN_VECTOR_LENGTH || length > SaabSaidDisplayContext.MAX_VECTOR_LENGTH)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
 			return;
@@ -1747,14 +1747,14 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 		}
 
 		// Ids run 1-88. When all are taken, the number field starts empty.
-		SetCommand(SaabSaidCommandType.SaveTempDataPresetText, new[] { newId <= 88 ? newId.ToString() : "" });
+		SetCommand(SaabSaidCommandType.SaveTempDataPresetText, new[] { newId <= SaabSaidDisplayContext.MAX_NUM_TEMP_DATA_PRESETS ? newId.ToString() : "" });
 	}
 
 	private async Task ProcessSaveTempDataPresetText()
 	{
 		// The set number must be 1-88 and unused, and the name in the second entry must be 1-7
 		// characters.
-		if (!int.TryParse(Command.Entries.First(), out var setNumber) || setNumber is < 1 or > 88 ||
+		if (!int.TryParse(Command.Entries.First(), out var setNumber) || setNumber is < 1 or > SaabSaidDisplayContext.MAX_NUM_TEMP_DATA_PRESETS ||
 		    mPresetRepository.GetAll().ToList().Exists(p => p.Id == setNumber))
 		{
 			ShowSystemResponse("INVALID SET");
@@ -1917,7 +1917,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 			return;
 		}
 
-		if (charSize < 1 || charSize > 6)
+		if (charSize < SaabSaidDisplayContext.MIN_CHAR_SIZE || charSize > SaabSaidDisplayContext.MAX_CHAR_SIZE)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID SIZE");
 			return;
@@ -1940,7 +1940,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 			return;
 		}
 
-		if (brightness < 1 || brightness > 99)
+		if (brightness < SaabSaidDisplayContext.MIN_BRIGHTNESS || brightness > SaabSaidDisplayContext.MAX_BRIGHTNESS)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID ENTRY");
 			return;
@@ -1963,7 +1963,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 			return;
 		}
 
-		if (length is < 0 or > 15)
+		if (length is < SaabSaidDisplayContext.MIN_LEADER_LENGTH or > SaabSaidDisplayContext.MAX_LEADER_LENGTH)
 		{
 			SetCommand(Command.PreviousCommand, "INVALID LNG");
 			return;
