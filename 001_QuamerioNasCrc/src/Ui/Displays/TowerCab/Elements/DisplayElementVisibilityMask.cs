@@ -154,7 +154,7 @@ public class DisplayElementVisibilityMask : BaseDisplayElement, IDisplayElement
         // 400 it is 300 − 150 × 0.5 = 225), and is 150 above that.
         if (DisplaySettings.Range <= FADE_DEPTH_MIN_RANGE)
         {
-            fadeDepthInPixels = (int)FADE_DEPTH_MIN_RANGE;
+            fadeDepthInPixels = FADE_DEPTH_MIN_RANGE;
         }
         else if (DisplaySettings.Range <= FADE_DEPTH_MAX_RANGE)
         {
