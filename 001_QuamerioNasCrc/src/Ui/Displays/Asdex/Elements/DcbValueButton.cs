@@ -31,8 +31,7 @@ public class DcbValueButton : DcbButton
     {
         if (ShowValue)
         {
-            int isolatedValue = -1;
-            if (Lines.Count > 1 && !int.TryParse(Lines[1], out isolatedValue))
+            if (Lines.Count > 1 && !int.TryParse(Lines[1], out _))
             {
                 if (Lines.Count < 3)
                 {

@@ -71,12 +71,12 @@ public class WindowElementSafetyLogicRunways : WindowElement, IDisplayElement
             var diagLineFourEnd = dPoint.AddVector(1, diagLineFourBearing, mDisplayContext.LongitudeScaleFactor);
 
             // Find intersection points for X markings
-            GeoCalc.FindIntersection(diagLineOneStart, diagLineOneEnd, bPoint, cPoint, out _, out var xonw, out var firstStart, out var _, out var _);
+            GeoCalc.FindIntersection(diagLineOneStart, diagLineOneEnd, bPoint, cPoint, out _, out _, out var firstStart, out var _, out var _);
             // Diagonals from A and C end on side D-A and those from B and D end on side B-C, so
             // the four segments form crossing strokes rather than a full-length X.
-            GeoCalc.FindIntersection(diagLineTwoStart, diagLineTwoEnd, dPoint, aPoint, out xonw, out _, out var secondStart, out var _, out var _);
-            GeoCalc.FindIntersection(diagLineThreeStart, diagLineThreeEnd, dPoint, aPoint, out _, out xonw, out var thirdStart, out var _, out var _);
-            GeoCalc.FindIntersection(diagLineFourStart, diagLineFourEnd, bPoint, cPoint, out xonw, out _, out var fourthStart, out var _, out var _);
+            GeoCalc.FindIntersection(diagLineTwoStart, diagLineTwoEnd, dPoint, aPoint, out _, out _, out var secondStart, out var _, out var _);
+            GeoCalc.FindIntersection(diagLineThreeStart, diagLineThreeEnd, dPoint, aPoint, out _, out _, out var thirdStart, out var _, out var _);
+            GeoCalc.FindIntersection(diagLineFourStart, diagLineFourEnd, bPoint, cPoint, out _, out _, out var fourthStart, out var _, out var _);
 
             Engine.RenderLine(
                 aPoint,
