@@ -203,8 +203,8 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
         }
 
         // Brightness is applied from the list brightness preference with 20 as the third argument.
-        Color textColor = Quamerio.Nas.Render.Engine.Utils.RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, 20);
-        Color dwellColor = Quamerio.Nas.Render.Engine.Utils.RenderUtils.ApplyColorBrightness(sColorDwell, CurrentPrefSet.ListsBrightness, 20);
+        Color textColor = Quamerio.Nas.Render.Engine.Utils.RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
+        Color dwellColor = Quamerio.Nas.Render.Engine.Utils.RenderUtils.ApplyColorBrightness(sColorDwell, CurrentPrefSet.ListsBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
         DateTime time = DateTime.UtcNow;
         int fontSize = CurrentPrefSet.CoastSuspendCharSize;
         var charSize = Engine.GetCharSize(FontType.Asdex, fontSize);

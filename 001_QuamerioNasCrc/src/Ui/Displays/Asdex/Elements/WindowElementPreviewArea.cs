@@ -43,7 +43,7 @@ public class WindowElementPreviewArea : WindowElementListBase
 
     public override void Render()
     {
-        var textColor = RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, 20);
+        var textColor = RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
         var rect = CurrentPrefSet.PreviewAreaLocation.GetLocation(mWindowManager.DisplaySize);
 
         // This command replaces the whole preview with one line per shown position and returns

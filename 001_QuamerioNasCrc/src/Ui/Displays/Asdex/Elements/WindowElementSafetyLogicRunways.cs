@@ -109,7 +109,7 @@ public class WindowElementSafetyLogicRunways : WindowElement, IDisplayElement
         }
 
         // Draw Hold bars
-        var color = RenderUtils.ApplyColorBrightness(sColorHoldBar, WindowSettings.HoldBarsBrightness, 20);
+        var color = RenderUtils.ApplyColorBrightness(sColorHoldBar, WindowSettings.HoldBarsBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         // Bars whose status is None are not drawn.
         foreach (var bar in mAsdexHoldBarsRepository.GetAll().Where(b => b.Status != AsdexHoldBarStatus.Suppressed))

@@ -53,11 +53,11 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         foreach (var target in mTargetRepository.GetAll())
         {
             var inAlert = mAlertRepository.AircraftIsInAlert(target.AircraftId);
-            var color = RenderUtils.ApplyColorBrightness(inAlert ? sColorAlert : sColorTarget, WindowSettings.TrackBrightness, 20);
+            var color = RenderUtils.ApplyColorBrightness(inAlert ? sColorAlert : sColorTarget, WindowSettings.TrackBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
             if (WindowSettings.ShowHistory)
             {
-                var historyColor = RenderUtils.ApplyColorBrightness(sColorHistory, WindowSettings.TrackBrightness, 20);
+                var historyColor = RenderUtils.ApplyColorBrightness(sColorHistory, WindowSettings.TrackBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
                 foreach (var point in target.HistoryLocations.Take(WindowSettings.HistoryLength))
                 {
                     Engine.RenderQuad(point, new SizeF(HISTORY_SIZE_FEET, HISTORY_SIZE_FEET), mZCoord, historyColor);
@@ -102,7 +102,7 @@ public class WindowElementTargets : WindowElement, IDisplayElement, IInputSink
         var full = traits?.FullDataBlocks ?? WindowSettings.FullDataBlocks;
         var charSize = traits?.DataBlocksCharSize ?? WindowSettings.DataBlockCharSize;
         var brightness = traits?.DataBlocksBrightness ?? WindowSettings.DataBlocksBrightness;
-        var color = RenderUtils.ApplyColorBrightness(inAlert ? sColorAlert : sColorDataBlock, brightness, 20);
+        var color = RenderUtils.ApplyColorBrightness(inAlert ? sColorAlert : sColorDataBlock, brightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         var showBeacon = track.ShowBeaconCodeUntil > DateTime.UtcNow;
         var line1 = showBeacon && track.BeaconCode.HasValue ? $"{track.Callsign} {track.BeaconCode:0000}" : track.Callsign;

@@ -541,7 +541,7 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         var heightPixels = Engine.GetCharSize(FontType.Asdex, charSize).Height;
         // The data-block area brightness replaces the window temp text brightness when the text
         // lies in such an area.
-        var color = RenderUtils.ApplyColorBrightness(text.IsHighlighted ? sColorHighlight : sColorText, text.GetDbTraits(mWindow.Id)?.DataBlocksBrightness ?? WindowSettings.TempMapTextBrightness, 20);
+        var color = RenderUtils.ApplyColorBrightness(text.IsHighlighted ? sColorHighlight : sColorText, text.GetDbTraits(mWindow.Id)?.DataBlocksBrightness ?? WindowSettings.TempMapTextBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         fragments.Add(new TextFragment(text.Line1, color, default, default, false, true));
         if (!string.IsNullOrWhiteSpace(text.Line2))
@@ -591,7 +591,7 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
 
     private void DrawTextAnchor(TempText text)
     {
-        var color = RenderUtils.ApplyColorBrightness(text.IsHighlighted ? sColorHighlight : sColorText, text.GetDbTraits(mWindow.Id)?.DataBlocksBrightness ?? WindowSettings.TempMapTextBrightness, 20);
+        var color = RenderUtils.ApplyColorBrightness(text.IsHighlighted ? sColorHighlight : sColorText, text.GetDbTraits(mWindow.Id)?.DataBlocksBrightness ?? WindowSettings.TempMapTextBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
         Engine.RenderAtGeoPoint(mTextAnchor, text.Location, 0, 1, false, new LineStripRenderOptions(color));
     }
     
@@ -608,8 +608,8 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         foreach (var area in mTempDataRepository.GetAllVisible(mTempDataPresetRepository).OfType<TempArea>())
         {
             var color = area.IsHighlighted
-                ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness, 20)
-                : RenderUtils.ApplyColorBrightness(area.Type == TempDataType.ClosedArea ? sColorClosedArea : sColorRestrictedArea, WindowSettings.TempMapAreasBrightness, 20);
+                ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE)
+                : RenderUtils.ApplyColorBrightness(area.Type == TempDataType.ClosedArea ? sColorClosedArea : sColorRestrictedArea, WindowSettings.TempMapAreasBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
             
             Engine.RenderLineStrip(area.Area.Points, GetZCoord(area.Type), color);
         }
@@ -666,10 +666,10 @@ public class WindowElementTempData : WindowElement, IDisplayElement, IInputSink,
         }
         
         var color = area.IsHighlighted
-            ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness, 20)
+            ? RenderUtils.ApplyColorBrightness(sColorHighlight, WindowSettings.TempMapAreasBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE)
             : area.Type == TempDataType.ClosedArea 
-                ? RenderUtils.ApplyColorBrightness(sColorClosedArea, WindowSettings.TempMapAreasBrightness, 20)
-                : RenderUtils.ApplyColorBrightness(sColorRestrictedArea, WindowSettings.TempMapAreasBrightness, 20);
+                ? RenderUtils.ApplyColorBrightness(sColorClosedArea, WindowSettings.TempMapAreasBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE)
+                : RenderUtils.ApplyColorBrightness(sColorRestrictedArea, WindowSettings.TempMapAreasBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         var point = (PointF) Engine.GeoPointToPoint(area.Area.Points[0]);
         // This gives each polygon's hatch its own rotation, based on where its first point sits on

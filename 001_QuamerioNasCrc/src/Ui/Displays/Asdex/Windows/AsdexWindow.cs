@@ -300,7 +300,7 @@ public class AsdexWindow : IDisposable
 
         var backgroundColor = mDisplayContext.Settings.NightMode ? sColorBackgroundNight : sColorBackgroundDay;
 
-        var windowBackgroundColor = RenderUtils.ApplyColorBrightness(backgroundColor, Settings.BackgroundBrightness, 20);
+        var windowBackgroundColor = RenderUtils.ApplyColorBrightness(backgroundColor, Settings.BackgroundBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
         Engine.BackgroundColor = windowBackgroundColor;
 
         mElements.ForEach(e => e.Render());

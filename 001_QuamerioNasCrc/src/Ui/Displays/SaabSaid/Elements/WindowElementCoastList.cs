@@ -176,8 +176,8 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     if (!CurrentPrefSet.ShowCoastList)
       return;
 
-    var colorText = RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, 20);
-    var colorDwell = RenderUtils.ApplyColorBrightness(sColorDwell, CurrentPrefSet.ListsBrightness, 20);
+    var colorText = RenderUtils.ApplyColorBrightness(sColorText, CurrentPrefSet.ListsBrightness, SaabSaidDisplayContext.MIN_BRIGHTNESS_VALUE);
+    var colorDwell = RenderUtils.ApplyColorBrightness(sColorDwell, CurrentPrefSet.ListsBrightness, SaabSaidDisplayContext.MIN_BRIGHTNESS_VALUE);
     var utc = DateTime.UtcNow;
 
     var coastLocation = CurrentPrefSet.CoastListLocation.GetLocation(mWindowManager.DisplaySize);
