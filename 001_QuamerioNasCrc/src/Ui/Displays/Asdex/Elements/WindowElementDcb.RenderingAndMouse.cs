@@ -368,8 +368,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
             CalculateSizes(charSize);
         }
 
-        var effectiveBackgroundColor = RenderUtils.ApplyColorBrightness(sColorDcbBackground, CurrentPrefSet.DcbBrightness, 20);
-        var effectiveButtonBorderColor = RenderUtils.ApplyColorBrightness(sColorDcbButtonBorder, CurrentPrefSet.DcbBrightness, 20);
+        var effectiveBackgroundColor = RenderUtils.ApplyColorBrightness(sColorDcbBackground, CurrentPrefSet.DcbBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
+        var effectiveButtonBorderColor = RenderUtils.ApplyColorBrightness(sColorDcbButtonBorder, CurrentPrefSet.DcbBrightness, AsdexDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         // The collapsed bar is one button column wide and two rows high. It is taken from the
         // button size just fitted, and CalculateSizes assigns it to Size while the menu is off.

@@ -46,8 +46,8 @@ public partial class WindowElementDcb : WindowElement, IDisplayElement, IInputSi
         // the 3-pixel gap between rows. With 60x20 buttons that gives 66x49.
         mOffSize = new(mButtonSize.Width + 6, mButtonSize.Height * 2 + 9);
 
-        var background = RenderUtils.ApplyColorBrightness(sColorDcbBackground, CurrentPrefSet.DcbBrightness, 20);
-        var borderColor = RenderUtils.ApplyColorBrightness(sColorDcbButtonBorder, CurrentPrefSet.DcbBrightness, 20);
+        var background = RenderUtils.ApplyColorBrightness(sColorDcbBackground, CurrentPrefSet.DcbBrightness, SaabSaidDisplayContext.MIN_BRIGHTNESS_VALUE);
+        var borderColor = RenderUtils.ApplyColorBrightness(sColorDcbButtonBorder, CurrentPrefSet.DcbBrightness, SaabSaidDisplayContext.MIN_BRIGHTNESS_VALUE);
 
         if (CurrentPrefSet.DcbPosition.IsHorizontal())
         {
