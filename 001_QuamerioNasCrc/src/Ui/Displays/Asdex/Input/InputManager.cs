@@ -352,7 +352,7 @@ public partial class InputManager : IInputManager, IClipsMouse, IDisposable
 
                 case Key.F11:
                     // Example: Windows.Count of 5 means 4 extra windows, so F11 does nothing.
-                    if (CurrentPrefSet.Windows.Count - 1 >= AsdexDisplayContext.MAX_NUM_INSET_WINDOWS) // 4 because there is always the "main" window
+                    if (CurrentPrefSet.Windows.Count - 1 >= AsdexDisplayContext.MAX_NUM_INSET_WINDOWS) // - 1 because the "main" window is also in the list
                     {
                         break;
                     }
