@@ -227,6 +227,8 @@ public class ViewGroundTargets : IView, IEramInputSink, IClipsMouse
             return true;
         }
 
+        // This records where a drag may start. HandleMouseMove compares against it to detect
+        // movement from this point.
         mMouseClickLoc = e.Location;
 
         if (e.Button == MouseButton.Right)
@@ -252,9 +254,6 @@ public class ViewGroundTargets : IView, IEramInputSink, IClipsMouse
                     EventBus.Publish(this, new FlightPlanRequested(clickedTarget.AircraftId));
                 }
 
-                // This records where a drag may start. HandleMouseMove compares against it to
-                // detect movement from this point.
-                mMouseClickLoc = e.Location;
                 return true;
             }
         }
