@@ -27,6 +27,7 @@ using Quamerio.Nas.Crc.Ui.Hardware;
 using Quamerio.Nas.Crc.Ui.Startup;
 using Quamerio.Nas.Crc.Ui.ViewModels;
 using Quamerio.Nas.Crc.Updates;
+using Quamerio.Nas.Crc.Utils;
 using Quamerio.Nas.Crc.Voice;
 
 namespace Quamerio.Nas.Crc;
@@ -82,6 +83,7 @@ public partial class App : Application
         {
             Formatting = Formatting.Indented,
             TypeNameHandling = TypeNameHandling.Auto,
+            SerializationBinder = new ProgramTypesBinder(),
             Converters = new List<JsonConverter> { new StringEnumConverter() },
         };
 
