@@ -167,7 +167,17 @@ public class ViewGeoMaps : IView, IDisposable
             // Render turns the pending line specs into engine line strips after the load finishes,
             // rather than building them inside the load.
             mNeedsCacheUpdate = true;
-            await UpdateCacheInternal();
+            try
+            {
+                await UpdateCacheInternal();
+            }
+            catch (Exception ex)
+            {
+                // A map that fails part way keeps what was read before the failure, and Render
+                // draws again.
+                Log.Error(ex, "Error loading geo map {GeoMap}", DisplaySettings.ActiveGeoMap);
+                mLoadingGeoMap = false;
+            }
         }
     }
 
