@@ -1,4 +1,5 @@
 using System.Timers;
+using Avalonia.Threading;
 using Quamerio.Nas.Common;
 using Quamerio.Nas.Crc.CommandProcessing;
 using Quamerio.Nas.Crc.Events;
@@ -133,6 +134,14 @@ public class SaabSaidTargetRepository : ISaabSaidTargetRepository, IDisposable
 
     private void HeadingUpdateTimer_Tick(object? sender, EventArgs e)
     {
+        // The timer ticks on a pool thread, while updates, deletes and drawing use the targets on
+        // the UI thread, so the tick's work moves there too.
+        if (!Dispatcher.UIThread.CheckAccess())
+        {
+            Dispatcher.UIThread.Post(() => HeadingUpdateTimer_Tick(sender, e));
+            return;
+        }
+
         // A target qualifies when its heading differs from the requested one and more than one
         // second has passed since its last rotation. A LastRotateTime never set is old enough.
         DateTime now = DateTime.UtcNow;
