@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
@@ -12,6 +13,7 @@ using Quamerio.Nas.Crc.Profiles;
 using Quamerio.Nas.Crc.Sessions;
 using Quamerio.Nas.Crc.Ui.Displays;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex;
+using Quamerio.Nas.Crc.Ui.Displays.Asdex.Input.Commands;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.PrefSets;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.SafetyLogic;
 using Quamerio.Nas.Crc.Ui.Displays.Asdex.Settings;
@@ -173,6 +175,18 @@ public class AsdexDisplayTests
         }
 
         Assert.False(sounds.IsPlaying);
+
+        // An alert cut off by Stop leaves no handler behind to end a later alert early.
+        sounds.Play([AsdexAuralAlert.Warning]);
+        sounds.Stop();
+        var heard = Stopwatch.StartNew();
+        sounds.Play([AsdexAuralAlert.Warning, AsdexAuralAlert.Runway]);
+        for (var i = 0; i < 50 && sounds.IsPlaying; i++)
+        {
+            await Task.Delay(50);
+        }
+
+        Assert.True(heard.ElapsedMilliseconds >= 350, $"two alerts ended after {heard.ElapsedMilliseconds} ms");
         await Close();
     }
 
@@ -243,6 +257,36 @@ public class AsdexDisplayTests
         await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Enter });
 
         Assert.Equal("INVALID ENTRY", vm.InputManager.SystemResponse);
+        await Close();
+    }
+
+    [AvaloniaFact]
+    public async Task Editing_DeleteTakesTheCharacterAtTheCursor_CommandsWithoutFieldsTakeUpAndBackspace()
+    {
+        var vm = await Open();
+        sSessions.CurrentSession.SetServerSessionActive(true);
+        var input = vm.InputManager;
+
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.F7 });
+        foreach (var c in "ABC")
+        {
+            input.HandleKeyPress(new TextInputEventArgs { Text = c.ToString() });
+        }
+
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Left });
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Delete });
+        Assert.Equal("AB", input.Command.FirstEntry);
+
+        // TC (tower runway assignments) has no line at all.
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Escape });
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.F7 });
+        input.HandleKeyPress(new TextInputEventArgs { Text = "T" });
+        input.HandleKeyPress(new TextInputEventArgs { Text = "C" });
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Enter });
+        Assert.Equal(AsdexCommandType.TowerRunwayAssignments, input.Command.Type);
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Up });
+        await input.HandleKeyDown(new KeyEventArgs { Key = Key.Back });
+        Assert.NotEqual(AsdexCommandType.TowerRunwayAssignments, input.Command.Type);
         await Close();
     }
 

@@ -1,3 +1,4 @@
+using Avalonia.Input;
 using Avalonia.Threading;
 using Ninject;
 using Quamerio.Nas.Common;
@@ -37,6 +38,11 @@ public class SaabSaidInputTests(DisplayFixture display) : IClassFixture<DisplayF
 
         Assert.Equal(SaabSaidCommandType.EditDatablockFields, vm.InputManager.Command.Type);
         Assert.Equal(["N123AB", "1200", "L", "C172", "", "", ""], vm.InputManager.Command.Entries);
+
+        // PREFS is a prompt alone, with no entry for Up to move to.
+        vm.InputManager.SetCommand(SaabSaidCommandType.Prefs);
+        await vm.InputManager.HandleKeyDown(new KeyEventArgs { Key = Key.Up });
+        Assert.Equal(SaabSaidCommandType.Prefs, vm.InputManager.Command.Type);
         session.Profile.HasUnsavedChanges = false;
         await TowerSession.Sessions.EndSession(false);
     }).GetAwaiter().GetResult();

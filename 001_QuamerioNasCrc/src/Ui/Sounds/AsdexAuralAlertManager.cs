@@ -41,6 +41,12 @@ public class AsdexAuralAlertManager : IAsdexAuralAlertManager, IDisposable
 
     public void Stop()
     {
+        // The player that is cut off never ends, so its handler is detached here.
+        if (CurrentPlayer != null)
+        {
+            CurrentPlayer.MediaEnded -= OnMediaEnded;
+        }
+
         mQueue.Clear();
         mMediaPlayers.Values.ToList().ForEach(m => m.Stop());
     }

@@ -197,14 +197,13 @@ public class AsdexCommand
             if (string.IsNullOrEmpty(mEntry))
                 return;
 
-            // Leaves the text unchanged when the cursor is on the last character or past the end.
-            if (mCursorPosition >= mEntry.Length - 1)
+            // With the cursor at the end, nothing lies to its right to delete.
+            if (mCursorPosition >= mEntry.Length)
                 return;
 
-            // Removes the character after the one at the cursor (cursor plus one), not the
-            // character at the cursor. With "ABC" and the cursor at 0, "AC" remains. The cursor
-            // index does not change.
-            mEntry = mEntry.Remove(mCursorPosition + 1, 1);
+            // Removes the character at the cursor. With "ABC" and the cursor at 0, "BC" remains.
+            // The cursor index does not change.
+            mEntry = mEntry.Remove(mCursorPosition, 1);
         }
 
         public void HandleArrow(Key key)
@@ -396,8 +395,7 @@ public class AsdexCommand
                 ProcessOnEnter = true;
                 break;
             case AsdexCommandType.TowerRunwayAssignments:
-                // An empty layout has no entries. FirstEntry would throw here, and HandleBackspace
-                // would throw on mCommandLines.Last() because no line exists.
+                // An empty layout has no entries, so FirstEntry would throw here.
                 mCommandLines = [];
                 break;
             case AsdexCommandType.SetScratchpad1:
@@ -1421,7 +1419,7 @@ public class AsdexCommand
     /// <summary>
     /// Returns true when the caller may cancel or step back from the command. None never allows
     /// that here. Without an active field, the last element of the last line decides, which for a
-    /// prompt-only layout is a literal and so returns true.
+    /// prompt-only layout is a literal and so returns true, as does an empty layout.
     /// </summary>
     public bool HandleBackspace()
     {
@@ -1433,8 +1431,8 @@ public class AsdexCommand
             return ActiveEntry.HandleBackspace();
         }
 
-        var last = mCommandLines.Last();
-        return last.Last().HandleBackspace();
+        var last = mCommandLines.LastOrDefault();
+        return last?.Last().HandleBackspace() ?? true;
     }
 
     public void HandleDelete()
@@ -1493,12 +1491,15 @@ public class AsdexCommand
 
     /// <summary>
     /// Moves focus one step and stops at either end without wrapping. When no field is active, the
-    /// first field is activated even if the direction is backward. A layout with no entries throws
-    /// on entries[0].
+    /// first field is activated even if the direction is backward. A layout with no entries has
+    /// nothing to move to.
     /// </summary>
     private void CycleActiveEntry(bool next)
     {
         var entries = mCommandLines.SelectMany(e => e).OfType<CommandEntry>().ToList();
+
+        if (entries.Count == 0)
+            return;
 
         if (ActiveEntry == null)
         {

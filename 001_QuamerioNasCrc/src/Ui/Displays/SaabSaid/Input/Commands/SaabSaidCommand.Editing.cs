@@ -106,9 +106,14 @@ public partial class SaabSaidCommand
         // Entries are numbered in reading order across all lines; plain string elements are
         // skipped.
         List<CommandEntry> commandEntries = mCommandLines.SelectMany(e => e).OfType<CommandEntry>().ToList();
+        // A command with no entries at all has nothing to move to.
+        if (commandEntries.Count == 0)
+        {
+            return;
+        }
+
         if (ActiveEntry == null)
         {
-            // Throws if the command has no entries at all.
             commandEntries[0].IsActive = true;
             return;
         }
