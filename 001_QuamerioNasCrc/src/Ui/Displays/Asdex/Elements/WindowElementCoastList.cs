@@ -298,12 +298,12 @@ public class WindowElementCoastList : WindowElementListBase, ICursorChanger
     }
 
     /// <summary>
-    /// Dwelling tracks are tagged "S" and suspended ones "D"; every other status gets "C".
+    /// Suspended tracks are tagged "S" and dwelling (dropped) ones "D"; every other status gets "C".
     /// </summary>
     private static string GetEntryChar(AsdexTrack track) => track.Status switch
     {
-        AsdexTrackStatus.Suspended => "D",
-        AsdexTrackStatus.Dropped => "S",
+        AsdexTrackStatus.Suspended => "S",
+        AsdexTrackStatus.Dropped => "D",
         _ => "C"
     };
 }

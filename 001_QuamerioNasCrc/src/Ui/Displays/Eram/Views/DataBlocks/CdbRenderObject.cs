@@ -153,8 +153,10 @@ public class CdbRenderObject : LeaderLineDataBlockRenderObject
     public override void Render(bool blinkOn, bool timeSharePhase)
     {
         // Render calls Update first, so the anchor, visibility and the three line strings are
-        // refreshed on every frame before any drawing starts.
+        // refreshed on every frame before any drawing starts; a hidden block draws nothing.
         Update();
+        if (!IsVisible)
+            return;
 
         var fieldAStyle = Cdb.DwellDisplayed ? mStyles.CdbWithEmphasisFieldA : mStyles.CdbFieldA;
 

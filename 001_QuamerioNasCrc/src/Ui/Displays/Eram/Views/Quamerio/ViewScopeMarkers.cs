@@ -64,12 +64,12 @@ public class ViewScopeMarkers : IView, IDisposable
             {
                 location = fix.Location;
                 // The symbol depends only on id length: 2 characters give a LOB square, 5 give a
-                // VOR symbol, and any other length gives a user-defined symbol.
+                // user-defined (fix) symbol, and any other length gives a VOR symbol.
                 symbolStyle = fix.Id.Length switch
                 {
                     2 => SymbolStyle.Ndb,
-                    5 => SymbolStyle.Vor,
-                    _ => SymbolStyle.OtherWaypoints
+                    5 => SymbolStyle.OtherWaypoints,
+                    _ => SymbolStyle.Vor
                 };
             }
             else
